@@ -1,0 +1,46 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LannoRio.Pellalix.Designer.CommonControls
+{
+    /// <summary>
+    /// Interaction logic for PellalixElementNodeIcon.xaml
+    /// </summary>
+    public partial class PellalixElementNodeIcon : UserControl
+    {
+        /// <summary>
+        /// Sizing values for this icon. Width, height and font size all fall back to 16 when a host
+        /// sets nothing.
+        /// </summary>
+        public int CustomWidth
+        {
+            get { return (int)GetValue(CustomWidthProperty); }
+            set { SetValue(CustomWidthProperty, value); }
+        }
+        /// <summary>
+        /// These are int-typed, so a fractional XAML value fails to convert. The metadata has no
+        /// change callback, so a value only has an effect where it is bound.
+        /// </summary>
+        public static readonly DependencyProperty CustomWidthProperty = DependencyProperty.Register("CustomWidth", typeof(int), typeof(PellalixElementNodeIcon),
+                                                                       new PropertyMetadata(16));
+        public int CustomHeight
+        {
+            get { return (int)GetValue(CustomHeightProperty); }
+            set { SetValue(CustomHeightProperty, value); }
+        }
+        public static readonly DependencyProperty CustomHeightProperty = DependencyProperty.Register("CustomHeight", typeof(int), typeof(PellalixElementNodeIcon),
+                                                               new PropertyMetadata(16));
+
+        public int CustomFontSize
+        {
+            get { return (int)GetValue(CustomFontSizeProperty); }
+            set { SetValue(CustomFontSizeProperty, value); }
+        }
+        public static readonly DependencyProperty CustomFontSizeProperty = DependencyProperty.Register("CustomFontSize", typeof(int), typeof(PellalixElementNodeIcon),
+                                                                       new PropertyMetadata(16));
+        public PellalixElementNodeIcon()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

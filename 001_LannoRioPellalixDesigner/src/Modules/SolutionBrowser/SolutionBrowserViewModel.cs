@@ -1,0 +1,180 @@
+using GalaSoft.MvvmLight.Command;
+using LannoRio.Pellalix.Designer.Common.Logging;
+using LannoRio.Pellalix.Designer.Designer;
+using LannoRio.Pellalix.Designer.Modules.Folders;
+using LannoRio.Pellalix.Designer.UserControls;
+using LannoRio.Pellalix.Engine;
+using LannoRio.Pellalix.Engine.Data;
+using LannoRio.Pellalix.Engine.Designer;
+using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Metadata;
+using LannoRio.Pellalix.Engine.Providers.Database;
+using Serilog;
+using Serilog.Context;
+using Pellalix.Common;
+using System.Net.Http;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
+{
+    /// <summary>
+    /// Backs the solution browser with the server, database and folder tree of the solution server.
+    /// </summary>
+    public class SolutionBrowserViewModel : BaseViewModel
+    {
+        private LannoRio.Pellalix.Designer.Modules.Folders.FoldersViewModel _foldersViewModel;
+
+       private LannoRio.Pellalix.Designer.Designer.DesignerError _error;
+
+       private LannoRio.Pellalix.Engine.Providers.Database.FrameworkDbProvider _solutionServerProvider;
+
+
+        public SolutionBrowserViewModel(LannoRio.Pellalix.Engine.Providers.Database.FrameworkDbProvider provider)
+        {
+            this.FrameworkDbProvider = provider;
+            Initialize();
+        }
+
+        public void Initialize()
+        {
+
+        }
+
+        #region Properties
+
+        public DesignerError Error
+        {
+            get { return _error; }
+            set
+            {
+                if (_error != value)
+                {
+                    _error = value;
+                    RaisePropertyChanged("Error");
+                }
+            }
+        }
+
+        public LannoRio.Pellalix.Designer.Modules.Folders.FoldersViewModel FoldersViewModel
+        {
+            get
+            {
+                if (_foldersViewModel == null)
+                {
+                    // Created lazily from FrameworkDbProvider, not from SolutionServerProvider.
+                    _foldersViewModel = new LannoRio.Pellalix.Designer.Modules.Folders.FoldersViewModel(this.FrameworkDbProvider);
+
+                }
+                return _foldersViewModel;
+            }
+            set
+            {
+                _foldersViewModel = value;
+            }
+        }
+
+        public LannoRio.Pellalix.Engine.Providers.Database.FrameworkDbProvider SolutionServerProvider
+        {
+            get { return _solutionServerProvider; }
+            set
+            {
+                if (_solutionServerProvider != value)
+                {
+                    _solutionServerProvider = value;
+                    // Dropping the folder view model makes the next read rebuild it; every
+                    // dependent property is then raised.
+                    _foldersViewModel = null;
+                    RaisePropertyChanged("SolutionServerProvider");
+                    RaisePropertyChanged("FoldersViewModel");
+                    RaisePropertyChanged("Server");
+                    RaisePropertyChanged("Database");
+                    RaisePropertyChanged("DataSource");
+                }
+            }
+        }
+
+        public string Server
+        {
+            get
+            {
+                if (SolutionServerProvider == null)
+                {
+                    return string.Empty;
+                }
+                return SolutionServerProvider.DataSource;
+            }
+        }
+
+        public string Database
+        {
+            get
+            {
+                if (SolutionServerProvider == null)
+                {
+                    return string.Empty;
+                }
+                return SolutionServerProvider.InitialCatalog;
+            }
+        }
+
+        /// <summary>
+        /// Format is "server\catalog", for example "SRV01\Reports", or just the server when the
+        /// catalog is blank. The null check is on SolutionServerProvider, but the values come from
+        /// FrameworkDbProvider.
+        /// </summary>
+        public string DataSource
+        {
+            get
+            {
+                if (SolutionServerProvider == null)
+                {
+                    return string.Empty;
+                }
+
+                if (!string.IsNullOrWhiteSpace(this.FrameworkDbProvider.InitialCatalog))
+                {
+                    return FrameworkDbProvider.DataSource + "\\" + this.FrameworkDbProvider.InitialCatalog;
+                }
+                else
+                {
+                    return FrameworkDbProvider.DataSource;
+                }
+            }
+        }
+
+
+        #endregion
+
+
+
+        #region Methods
+
+
+        private void solutionObjects_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            RaisePropertyChanged("SolutionObjects");
+        }
+
+
+
+
+
+        /// <summary>
+        /// Goes through the FoldersViewModel property, so the folder view model is created on
+        /// demand.
+        /// </summary>
+        public PellalixFolder GetDefaultFolder(PellalixEntityType entityType)
+        {
+            return FoldersViewModel.GetDefaultFolder(entityType);
+        }
+
+
+        
+
+
+
+        #endregion
+    }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace LannoRio.Pellalix.Designer.UserControls
+{
+    /// <summary>
+    /// a user control to select a column from a "list" and use it as the variable
+    /// </summary>
+    public partial class QueryColumnSelector : UserControl
+    {
+        public static readonly DependencyProperty HideTextBoxProperty = DependencyProperty.Register("HideTextBox", typeof(bool), typeof(QueryColumnSelector), new PropertyMetadata(false));
+        public bool HideTextBox
+        {
+            get => (bool)GetValue(HideTextBoxProperty);
+            set => SetValue(HideTextBoxProperty, value);
+        }
+
+
+        public static readonly DependencyProperty QueryColumnsProperty = DependencyProperty.Register("QueryColumns", typeof(Dictionary<string, string>), typeof(QueryColumnSelector), new PropertyMetadata(default));
+        public Dictionary<string, string> QueryColumns
+        {
+            get { return (Dictionary<string, string>)GetValue(QueryColumnsProperty); }
+            set { SetValue(QueryColumnsProperty, value); }
+        }
+
+        /// <summary>
+        /// a event whenever a new value has been selected
+        /// </summary>
+        public event EventHandler<KeyValuePair<string, string>> SelectedQueryColumnChangedCallback;
+
+        /// <summary>
+        /// an event when the selection has been cleared
+        /// </summary>
+        public event EventHandler ClearSelectedQueryColumnChangedCallback;
+
+        public QueryColumnSelector()
+        {
+            this.InitializeComponent();
+        }
+
+        private void cboColumns_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (cboColumns.SelectedItem == null) return;
+
+            var objSelected = (KeyValuePair<string, string>)cboColumns.SelectedItem;
+
+            if (string.IsNullOrWhiteSpace(objSelected.Key)) this.DataContext = string.Empty;
+            else this.DataContext = objSelected.Key;
+
+            if (SelectedQueryColumnChangedCallback != null)
+            {
+                if (cboColumns.SelectedItem != null)
+                {
+                    SelectedQueryColumnChangedCallback.Invoke(this, objSelected);
+                }
+            }
+        }
+
+        private void tbColumn_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            // only replaces the datacontext.
+            this.DataContext = tbColumn.Text;
+
+            // if the columns are not available... return
+            if (QueryColumns == null) return;
+
+            // if the typed text matches no column - the selection is cleared
+            var objKeyValuePair = QueryColumns.Any(x => x.Key == tbColumn.Text);
+            if (!objKeyValuePair)
+            {
+                if (ClearSelectedQueryColumnChangedCallback != null) ClearSelectedQueryColumnChangedCallback.Invoke(this, new EventArgs());
+            }
+        }
+    }
+}

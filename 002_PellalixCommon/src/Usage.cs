@@ -1,0 +1,18 @@
+using System;
+
+namespace Pellalix.Common
+{
+    /// <summary>
+    /// Attribute listing the usage types that apply to the member it decorates.
+    /// </summary>
+    public class Usage : Attribute
+    {
+        public UsageType[] Usages;
+
+        public Usage(UsageType[] usages)
+        {
+            this.Usages = usages;
+        }
+
+    }
+}

@@ -1,0 +1,14 @@
+using Pellalix.Common;
+
+namespace LannoRio.Pellalix.Engine.Messages
+{
+    /// <summary>
+    /// Announces an opened element; Source identifies the sender so listeners can skip their own
+    /// message.
+    /// </summary>
+    public class ElementOpenedPayload
+    {
+        public IPellalixBaseElement ObjectToHandle { get; set; }
+        public object Source { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LannoRio.Pellalix.Engine.Messages
+{
+	/// <summary>
+	/// Signals that an Excel file for RequestedReportID is ready on the server.
+	/// </summary>
+	public class ExcelDocumentReadyOnServerPayload
+	{
+		public string RequestedReportID { get; set; }
+		public object DocumentToken { get; set; }
+	}
+}
