@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Pellalix.Common.Collections;
-using Pellalix.Common.Extensions;
 using System.Runtime.CompilerServices;
 
 namespace Pellalix.Common
@@ -11,6 +10,7 @@ namespace Pellalix.Common
     /// </summary>
     public enum PellalixBaseElementStatus
     {
+        NotSet = -1,
         None = 0,
         New = 10,
         Dirty = 20,

@@ -23,6 +23,7 @@ namespace Pellalix.Common
     /// </summary>
     public enum UsageType
     {
+        None = -1,
         All = 0,
         Web = 1,
         Mobile = 2,

@@ -201,8 +201,7 @@ namespace Pellalix.Common.Configuration
             // Only Server copies anything. For every other source this method does nothing.
             if (source == Source.Server)
             {
-                string newLocation = FileLocationHelper.ServerConfigurationFilePath +
-                                     @"\" + GlobalConstants.ConfigurationFileName;
+                string newLocation = Path.Combine(FileLocationHelper.ServerConfigurationFilePath, GlobalConstants.ConfigurationFileName);
 
                 // This is an exact string comparison, so the same file written with a different
                 // case or separator is still treated as a different location.
@@ -507,8 +506,7 @@ namespace Pellalix.Common.Configuration
         /// <param name="source">the source</param>
         public static string GetConfigurationFilePathAndName(Source source)
         {
-            // This joins with a backslash, so the resulting path is Windows-style.
-            return GetConfigurationFilePath(source) + @"\" + GlobalConstants.ConfigurationFileName;
+            return Path.Combine(GetConfigurationFilePath(source), GlobalConstants.ConfigurationFileName);
         }
 
         /// <summary>
@@ -518,7 +516,7 @@ namespace Pellalix.Common.Configuration
         /// <param name="tryMoreThanOnePath">Check if file exists somewhere</param>
         public static string GetConfigurationFilePathAndName(Source source, bool tryMoreThanOnePath)
         {
-            return GetConfigurationFilePath(source, tryMoreThanOnePath) + @"\" + GlobalConstants.ConfigurationFileName;
+            return Path.Combine(GetConfigurationFilePath(source, tryMoreThanOnePath), GlobalConstants.ConfigurationFileName);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
-using Pellalix.Common.Code;
 using Pellalix.Common.Logging;
 using Pellalix.Common.Models;
 using Pellalix.Common.Olap;

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
-using Pellalix.Common.Extensions;
 
 namespace Pellalix.Common.Logging
 {

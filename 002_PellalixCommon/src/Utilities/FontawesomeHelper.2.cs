@@ -1,4 +1,3 @@
-using res = global::Pellalix.Common.Properties.Resources;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 
