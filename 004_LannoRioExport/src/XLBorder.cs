@@ -16,7 +16,7 @@ namespace LannoRio.Export
     public class XLBorder
     {
         
-        private readonly ILogger<XLBorder> log = Pellalix.Common.Logging.Logging.LoggerFactory.CreateLogger<XLBorder>();
+        private readonly ILogger<XLBorder> log = global::Pellalix.Common.Logging.Logging.LoggerFactory.CreateLogger<XLBorder>();
 
         public XLBorder(XElement element)
         {

@@ -16,7 +16,7 @@ namespace LannoRio.Export
 
         public XLFont()
         {
-            Element = new XElement("font");
+            Element = new XElement(XLWorkbook.SheetNS + "font");
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace LannoRio.Export
         public XLFont(XElement element)
         {
             // A null element gives an empty font element, so Element is never null.
-            Element = element ?? new XElement("font");
+            Element = element ?? new XElement(XLWorkbook.SheetNS + "font");
         }
 
         /// <summary>
