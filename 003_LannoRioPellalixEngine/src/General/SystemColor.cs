@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using Pellalix.Common;
 using Pellalix.Common.Collections;
 using Pellalix.Common.Utilities;
-using LannoRio.Pellalix.Engine.Configuration;
 using Newtonsoft.Json;
 using MongoDB.Bson.Serialization.Attributes;
 

@@ -13,7 +13,6 @@ using QueryCell = LannoRio.Pellalix.Engine.Result.QueryCell;
 using QueryColumn = LannoRio.Pellalix.Engine.Result.QueryColumn;
 using QueryConnection = Pellalix.Common.Olap.QueryConnection;
 using QueryHierarchy = LannoRio.Pellalix.Engine.Result.QueryHierarchy;
-using QueryLevel = Pellalix.Common.Olap.QueryLevel;
 using QueryMember = LannoRio.Pellalix.Engine.Result.QueryMember;
 using QueryResult = LannoRio.Pellalix.Engine.Result.QueryResult;
 using QueryRow = LannoRio.Pellalix.Engine.Result.QueryRow;

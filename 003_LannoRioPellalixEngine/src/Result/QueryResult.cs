@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Pellalix.Common;
 using Pellalix.Common.Logging;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Query.RW;
 using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.ReportDefinition;

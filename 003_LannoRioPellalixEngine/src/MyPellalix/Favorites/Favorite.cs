@@ -1,7 +1,6 @@
 #region Using Directives
 
 using Newtonsoft.Json;
-using LannoRio.Pellalix.Engine.Common.Web.Repository;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
 using System;
 using System.Collections.Generic;

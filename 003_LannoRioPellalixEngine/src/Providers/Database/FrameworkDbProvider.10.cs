@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
-using static LannoRio.Pellalix.Engine.Common.Constants;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {

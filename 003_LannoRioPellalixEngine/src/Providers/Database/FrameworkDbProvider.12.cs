@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using Microsoft.Extensions.Logging;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Providers.Database.Sql;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Schemas.Database;

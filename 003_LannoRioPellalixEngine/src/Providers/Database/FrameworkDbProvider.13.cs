@@ -1,20 +1,12 @@
-using LannoRio.Pellalix.Engine.Extensions.DashboardDefinition;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.ReportDefinition.DataBinding;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.SearchAndSort;
 using LannoRio.Pellalix.Engine.Schemas.Database;
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Extensions.Logging;
 using Pellalix.Common;
-using Pellalix.Common.Cube;
 using Pellalix.Common.Olap;
-using LannoRio.Pellalix.Engine.Extensions.Cube;
-using LannoRio.Pellalix.Engine.Extensions.DataSource;
-using LannoRio.Pellalix.Engine.Extensions.Report;
-using LannoRio.Pellalix.Engine.Utilities;
 using Pellalix.Common.Utilities;
 using System;
 using System.Collections.Generic;
@@ -23,10 +15,8 @@ using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
-using LannoRio.Pellalix.Engine.ReportDefinition.Dimensions;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Pellalix.Engine.Providers.Database;
-using LannoRio.Pellalix.Engine.Extensions.FilterPresenter;
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
     /// <summary>

@@ -19,9 +19,7 @@ using LannoRio.Pellalix.Engine.ReportDefinition;
 using Utilities = Pellalix.Common.Utilities.Utilities;
 using StringFunctions = Pellalix.Common.Utilities.StringFunctions;
 using MongoDB.Bson;
-using ADOTabular;
 using static System.Net.Mime.MediaTypeNames;
-using static LannoRio.Pellalix.Engine.General.Layout;
 using Pellalix.Engine.Providers.Database;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database

@@ -3,12 +3,9 @@ using MongoDB.Bson.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Bson;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.MyPellalix.ExtensionMethods;
-using LannoRio.Pellalix.Engine.MyPellalix.Queries;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.Result;
 using LannoRio.Pellalix.Engine.Schemas.Database;
-using LannoRio.Pellalix.Engine.Schemas.Query;
 using Pellalix.Engine.Providers.Database;
 using System;
 using System.Collections.Concurrent;
@@ -20,11 +17,8 @@ using System.Threading.Tasks;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using Microsoft.Extensions.Logging;
-using Pellalix.Logger;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
 using Pellalix.Common.Utilities;
-using LannoRio.Pellalix.Engine.Background;
-using LannoRio.Pellalix.Engine.General.User;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {

@@ -10,24 +10,9 @@ using System.Threading.Tasks;
 using Pellalix.Common;
 using Pellalix.Common.Olap;
 using Pellalix.Engine.Providers.Database;
-using LannoRio.Common.Schemas;
-using LannoRio.Pellalix.Engine.MyPellalix.DashBoards;
-using LannoRio.Pellalix.Engine.MyPellalix.DashBoards.DashBoardTabs;
-using LannoRio.Pellalix.Engine.MyPellalix.DashBoards.ToolBarActions;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
-using LannoRio.Pellalix.Engine.MyPellalix.Menus;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;
-using Pellalix.Common.Objects;
-using LannoRio.Common.Schemas.Database;
 using LannoRio.Pellalix.Engine.MyPellalix;
-using LannoRio.Pellalix.Engine.MyPellalix.Reports;
-using LannoRio.Pellalix.Engine.MyPellalix.Reports.Configurations;
-using LannoRio.Pellalix.Engine.MyPellalix.Reports.ReportColumns;
-using LannoRio.Pellalix.Engine.MyPellalix.Access;
-using LannoRio.Pellalix.Engine.MyPellalix.Grids;
-using LannoRio.Pellalix.Engine.MyPellalix.Grids.GridFieldConfigurations;
-using LannoRio.Pellalix.Engine.MyPellalix.VisualAnalysis;
-using LannoRio.Pellalix.Engine.MyPellalix.VisualAnalysis.SetMembers;
 using LannoRio.Pellalix.Engine.Providers.Database;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database

@@ -13,21 +13,11 @@ using Newtonsoft.Json.Converters;
 using System.Data.SqlClient;
 using Microsoft.Extensions.Logging;
 
-using LannoRio.Pellalix.Engine.Common;
-using LannoRio.Pellalix.Engine.Configuration.Utils;
-using LannoRio.Pellalix.Engine.MyPellalix.Catalogs;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;
-using LannoRio.Pellalix.Engine.Providers.Database.QueryStatements;
-using LannoRio.Pellalix.Engine.Schemas.ADOMD;
 using LannoRio.Pellalix.Engine.Schemas.Database;
-using LannoRio.Pellalix.Engine.Security;
-using LannoRio.License.Objects;
 
-using static LannoRio.Pellalix.Engine.Schemas.Database.CredentialVaultSchema;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
-using LannoRio.Pellalix.Engine.Providers.ADOMD.Utils;
 
-using LannoRio.Pellalix.Engine.MyPellalix.DataItems;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {

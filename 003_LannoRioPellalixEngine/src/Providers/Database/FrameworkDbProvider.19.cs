@@ -14,46 +14,22 @@ using Pellalix.Common.Utilities;
 
 using Newtonsoft.Json;
 
-using Pellalix.Engine.Core;
 using Pellalix.Engine.Providers.Database;
-using Pellalix.Engine.Version;
-using Pellalix.Engine.Version.Pellalix.Engine.Version;
-using Pellalix.Engine.Version.Exceptions;
 
-using LannoRio.Pellalix.Engine.CubeAnalysis.OLAP;
-using LannoRio.Pellalix.Engine.CubeAnalysis.Schemas.Attributes;
 using LannoRio.Pellalix.Engine.ElementDependencies;
-using LannoRio.Pellalix.Engine.ReportDefinition.DataExtractionEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Schemas.Database;
 
 using Pellalix.Common;
 using Pellalix.Common.Olap;
-using Pellalix.Common.Whale;
-using Pellalix.Common.Security.Credential;
 
-using LannoRio.Pellalix.Engine.ReportDefinition.ChartEntities;
-using LannoRio.Pellalix.Engine.SpecializedAnalytics.WhatIf;
 
-using LannoRio.Pellalix.Engine.Collections;
 using LannoRio.Pellalix.Engine.General;
 
 using System.Threading.Tasks;
-using Pellalix.Engine.Providers.Database.Builder;
-using LannoRio.Pellalix.Engine.AI;
-using LannoRio.Pellalix.Engine.Datasources.Database;
-using LannoRio.Pellalix.Engine.SpecializedAnalytics.WhatIfNew;
-using Pellalix.Common.Diagnostics;
-using Pellalix.Engine.Providers.Database.Migration;
-using ReportDefinitionAttribute = LannoRio.Pellalix.Engine.ReportDefinition.DataExtractionEntities.ReportDefinitionAttribute;
-using Pellalix.Engine.Providers.Database.Resolvers;
-using LannoRio.Monitoring.UserMonitoring;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;
-using LannoRio.Pellalix.Engine.Cubes;
-using LannoRio.Pellalix.Engine.FilterManagers;
 using LannoRio.Pellalix.Engine.Providers.Database;
-using LannoRio.Monitoring.ElementAccess;
 using Microsoft.Extensions.Logging;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database

@@ -312,7 +312,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 				}
 			}
 
-			foreach (Pellalix.Engine.ReportDefinition.ReportEntities.Report report in GetReports())
+			foreach (LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities.Report report in GetReports())
 			{
 				string xmlReport = GetXml(report.ID, PellalixEntityType.Report);
 				if (!string.IsNullOrWhiteSpace(xmlReport) && SearchInXml(xmlReport, from))
@@ -322,7 +322,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 				}
 			}
 
-			foreach (Pellalix.Engine.ReportDefinition.Containers.ReportContainer reportContainer in GetReportContainers())
+			foreach (LannoRio.Pellalix.Engine.ReportDefinition.Containers.ReportContainer reportContainer in GetReportContainers())
 			{
 				string originalXml = GetXml(reportContainer.ID, PellalixEntityType.ReportContainer);
 				if (!string.IsNullOrWhiteSpace(originalXml) && SearchInXml(originalXml, from))
@@ -332,7 +332,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 				}
 			}
 
-			foreach (Pellalix.Engine.ReportDefinition.Menu.Menu menu in GetMenus())
+			foreach (LannoRio.Pellalix.Engine.ReportDefinition.Menu.Menu menu in GetMenus())
 			{
 				string originalXml = GetXml(menu.ID, PellalixEntityType.Menu);
 				if (!string.IsNullOrWhiteSpace(originalXml) && SearchInXml(originalXml, from))

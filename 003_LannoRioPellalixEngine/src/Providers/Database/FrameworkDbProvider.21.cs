@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using Pellalix.Common;
-using Pellalix.Common.ReportDefinition.Embedded;
 using Pellalix.Common.Utilities;
 using Pellalix.Engine.Providers.Database;
 using System.Data.SqlTypes;

@@ -5,7 +5,6 @@ using Pellalix.Common.Security;
 using Pellalix.Common.Utilities;
 using Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Providers.Database.Sql;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
@@ -275,28 +274,28 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         // present.
                         if (!string.IsNullOrEmpty(queryXml))
                         {
-                            if (queryType == Pellalix.Engine.Schemas.Database.QueryType.MDX)
+                            if (queryType == LannoRio.Pellalix.Engine.Schemas.Database.QueryType.MDX)
                             {
                                 QueryDefinition query = StringFunctions.Deserialize<QueryDefinition>(queryXml, null);
                                 query.IsSystemElement = GetDataRowField<bool>(reportRow, "QueryIsSystemElement");
                                 query.SystemElementNoOverride = GetDataRowField<bool>(reportRow, "QuerySystemElementNoOverride");
                                 report.Query = query;
                             }
-                            else if (queryType == Pellalix.Engine.Schemas.Database.QueryType.SQL)
+                            else if (queryType == LannoRio.Pellalix.Engine.Schemas.Database.QueryType.SQL)
                             {
                                 DatabaseQueryDefinition query = StringFunctions.Deserialize<DatabaseQueryDefinition>(queryXml, null);
                                 query.IsSystemElement = GetDataRowField<bool>(reportRow, "QueryIsSystemElement");
                                 query.SystemElementNoOverride = GetDataRowField<bool>(reportRow, "QuerySystemElementNoOverride");
                                 report.Query = query;
                             }
-                            else if (queryType == Pellalix.Engine.Schemas.Database.QueryType.AppInsight)
+                            else if (queryType == LannoRio.Pellalix.Engine.Schemas.Database.QueryType.AppInsight)
                             {
                                 AppInsightsQueryDefinition query = StringFunctions.Deserialize<AppInsightsQueryDefinition>(queryXml, null);
                                 query.IsSystemElement = GetDataRowField<bool>(reportRow, "QueryIsSystemElement");
                                 query.SystemElementNoOverride = GetDataRowField<bool>(reportRow, "QuerySystemElementNoOverride");
                                 report.Query = query;
                             }
-                            else if (queryType == Pellalix.Engine.Schemas.Database.QueryType.DAX)
+                            else if (queryType == LannoRio.Pellalix.Engine.Schemas.Database.QueryType.DAX)
                             {
                                 DaxQueryDefinition query = StringFunctions.Deserialize<DaxQueryDefinition>(queryXml, null);
                                 query.IsSystemElement = GetDataRowField<bool>(reportRow, "QueryIsSystemElement");

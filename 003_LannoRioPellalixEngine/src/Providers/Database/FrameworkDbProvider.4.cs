@@ -3,21 +3,15 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Data;
 using Microsoft.Extensions.Logging;
-using LannoRio.Pellalix.Engine.Logging;
-using LannoRio.Pellalix.Engine.Providers.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.FolderEntities;
 using ReportContentDefinition = LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.SystemPrintEntities;
 using System.Text.Json;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
 using Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Schemas.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Database.Common.Definition;
 using LannoRio.Pellalix.Engine.Framework;
-using LannoRio.Pellalix.Database.Framework.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database

@@ -10,32 +10,18 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
-using Pellalix.Engine.Common;
 using Pellalix.Engine.Providers.Database;
-using LannoRio.Pellalix.Engine.Query.Result;
-using LannoRio.Pellalix.Engine.Query.Result.Cells;
-using LannoRio.Pellalix.Engine.Query.Result.Columns;
-using LannoRio.Pellalix.Engine.Query.Result.Connection;
-using LannoRio.Pellalix.Engine.Query.Result.Disaggregation;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
-using LannoRio.Pellalix.Engine.Schemas.Application;
-using LannoRio.Pellalix.Engine.Schemas.ContextFilters;
 using LannoRio.Pellalix.Engine.Schemas.Database;
 using Utilities = Pellalix.Common.Utilities.Utilities;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
     using System.Collections.Generic;
-    using ReportDefinition.ConnectionEntities;
     using ReportDefinition.FilterEntities;
-    using ReportDefinition.FolderEntities;
-    using ReportDefinition.Pages;
     using ReportDefinition.Image;
     using ReportDefinition.ReportEntities;
-    using Schemas.Attributes;
     using Query.Definition;
-    using Query.Result;
-    using Query.Result.Columns;
     using Query;
     using Schemas.Database;
 

@@ -11,17 +11,8 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
-using Pellalix.Common.Utilities.Json;
-using Pellalix.Common.Utilities.Xml;
-using LannoRio.Pellalix.Engine.Datasources;
-using LannoRio.Pellalix.Engine.DbDataSources;
-using LannoRio.Pellalix.Engine.Logging;
-using LannoRio.Pellalix.Engine.ReportDefinition.Datasources;
-using LannoRio.Pellalix.Engine.ReportDefinition.Fields;
 using LannoRio.Pellalix.Engine.ReportDefinition.Image;
 using LannoRio.Pellalix.Engine.Schemas.Database;
-using LannoRio.Pellalix.Engine.Server;
-using LannoRio.Pellalix.Engine.Users;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
@@ -162,7 +153,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             IsSystemElement = isSystemElement,
                             SystemElementNoOverride = systemElementNoOverride,
                             Img = Utilities.HexStringToByteArray(val.Remove(0, 2)),
-                            LastSaved = updatedDate
                         };
 
                         if (log.IsEnabled(LogLevel.Debug))

@@ -10,7 +10,6 @@ using Pellalix.Common.Utilities;
 using Pellalix.Engine.Providers;
 using Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
-using LannoRio.Pellalix.Engine.ReportDefinition.Data;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Schemas.Database;

@@ -6,7 +6,6 @@ using Pellalix.Engine.Providers.Database;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
 using System.Linq;
-using LannoRio.Pellalix.Engine.Query.ResultSetEntities;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using Common = Pellalix.Common;
 

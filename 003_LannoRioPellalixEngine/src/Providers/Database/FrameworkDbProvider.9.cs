@@ -8,15 +8,6 @@ using Pellalix.Common;
 using LannoRio.Pellalix.Engine.Followers;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Schemas.Database;
-using LannoRio.Pellalix.Engine.Tables;
-using LannoRio.Pellalix.Engine.Files;
-using LannoRio.Pellalix.Engine.Dictionary;
-using LannoRio.Pellalix.Engine.Application;
-using LannoRio.Pellalix.Engine.Skins;
-using WMF = System.Windows.Media;
-using LannoRio.Pellalix.Engine.Statements;
-using LannoRio.Pellalix.Engine.Pages;
-using LannoRio.Pellalix.Engine.Charts;
 using Pellalix.Engine.Providers.Database;
 using Pellalix.Common.Olap;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
-using LannoRio.Pellalix.Engine.Common;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;

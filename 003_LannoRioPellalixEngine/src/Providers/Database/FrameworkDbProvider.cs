@@ -1,7 +1,5 @@
 using GalaSoft.MvvmLight;
 using Microsoft.Extensions.Logging;
-using LannoRio.Pellalix.Engine.Converters;
-using LannoRio.Pellalix.Engine.Enums;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -14,21 +12,11 @@ using LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup;
 using LannoRio.Pellalix.Engine.Schemas;
 using LannoRio.Pellalix.Engine.Schemas.Database;
 using LannoRio.Pellalix.Engine.Schemas.Database.Entitites;
-using LannoRio.Pellalix.Engine.Schemas.Database.Providers;
-using LannoRio.Pellalix.Engine.Schemas.Database.Queries;
-using LannoRio.Pellalix.Engine.Schemas.Elements;
-using LannoRio.Pellalix.Engine.Statics;
-using LannoRio.Pellalix.Engine.Utils;
-using LannoRio.Pellalix.Engine.ViewModels.ReportEditor;
-using LannoRio.Pellalix.Push.General;
-using LannoRio.Pellalix.Push.Query.PushQueryDefinitions;
-using LannoRio.Pellalix.Push.Query.ReportSearch;
 using Pellalix.Cache;
 using Pellalix.Common;
 using Pellalix.Common.Database;
 using Pellalix.Common.Logging;
 using Pellalix.Common.Olap;
-using Pellalix.Common.Serializers;
 using Pellalix.Common.Utilities;
 using Pellalix.Engine.Providers.Database;
 using System;
@@ -649,7 +637,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
                         CommonQueryDefinition definition = null;
 
-                        QueryType iQueryType = Utilities.Utilities.StringToEnum<QueryType>(queryType);
+                        QueryType iQueryType = Utilities.StringToEnum<QueryType>(queryType);
 
                         // Global variables are substituted into the raw XML text before
                         // deserialization, and only in General mode. In Push mode the stored XML

@@ -6,7 +6,6 @@ using LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup;
 using System.Text.RegularExpressions;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using System.Globalization;
-using LannoRio.Pellalix.Engine.Log;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Result;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using Pellalix.Common.ExtensionMethods;
 using Pellalix.Common.Utilities;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;

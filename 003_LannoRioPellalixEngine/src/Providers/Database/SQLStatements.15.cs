@@ -5,20 +5,15 @@ using Pellalix.Common.Utilities;
 
 using Pellalix.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
-using LannoRio.Pellalix.Engine.ReportDefinition.QueryColumn;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Drilldown;
-using LannoRio.Pellalix.Engine.Exceptions;
-using LannoRio.Pellalix.Engine.Googleanalytics;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Microsoft.Extensions.Logging;
 using LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup;
-using LannoRio.Pellalix.Engine.ReportDefinition.ReportSimulation;
 using Pellalix.Common.Collections;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
@@ -61,7 +56,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 sqlSetStatement.AppendLine(String.Format("MenuURL = '{0}',", RemoveHarmfulSQLCharacters(Menu.Url)));
                 sqlSetStatement.AppendLine(String.Format("AssemblyURI = '{0}',", RemoveHarmfulSQLCharacters(Menu.AssemblyUri)));
                 sqlSetStatement.AppendLine(String.Format("AssemblyStartupClass = '{0}',", RemoveHarmfulSQLCharacters(Menu.AssemblyStartupClass)));
-                string serializedMenu = StringFunctions.Serialize<Menu>(Menu, null);
+                string serializedMenu = StringFunctions.Serialize(Menu, null);
                 sqlSetStatement.AppendLine(String.Format("MenuXML = '{0}',", RemoveHarmfulSQLCharacters(serializedMenu)));
 
                 sqlWhereStatement.AppendLine(String.Format("MenuID = '{0}'", RemoveHarmfulSQLCharacters(Menu.ID)));

@@ -1,7 +1,6 @@
 using Pellalix.Common;
 using LannoRio.Pellalix.Engine.General;
 using Pellalix.Common.Utilities;
-using Pellalix.Common.Identity;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
@@ -14,9 +13,6 @@ using Type = Pellalix.Common.PellalixEntityType;
 using Microsoft.Extensions.Logging;
 using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
 using LannoRio.Pellalix.Engine.MyPellalix.Favorites;
-using Pellalix.Common.Extensions;
-using LannoRio.Pellalix.Engine.Data.InnerDataProvider;
-using LannoRio.Pellalix.Engine.DataSchema;
 using System;
 using System.Collections.Generic;
 using System.Linq;

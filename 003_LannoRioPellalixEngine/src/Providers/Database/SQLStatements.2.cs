@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Pellalix.Common;
-using LannoRio.Pellalix.Engine.General.SysParam;
+using static LannoRio.Pellalix.Engine.General.SysParam;
 using System.Linq;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database {
@@ -580,7 +580,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
     }
 
     /// <summary>
-    /// SysParamType.Undefined means no type filter. The ParameterID filter must then open its own
+    /// SysParamType.All means no type filter. The ParameterID filter must then open its own
     /// WHERE; otherwise it is joined with AND.
     /// </summary>
     public static string GetSystemParameters(SysParamType paramType, string paramId) {
@@ -598,9 +598,9 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
         strb.AppendLine("FROM SystemParameters");
         // The enum name is written as the stored ParameterType text, so the column values must
         // match the enum member names.
-        if (paramType != SysParamType.Undefined) { strb.AppendLine("WHERE ParameterType = '" + paramType.ToString() + "'"); }
+        if (paramType != SysParamType.All) { strb.AppendLine("WHERE ParameterType = '" + paramType.ToString() + "'"); }
         if (!String.IsNullOrEmpty(paramId)) {
-          if (paramType != SysParamType.Undefined) { strb.AppendLine("AND "); } else { strb.AppendLine("WHERE "); }
+          if (paramType != SysParamType.All) { strb.AppendLine("AND "); } else { strb.AppendLine("WHERE "); }
           strb.Append(" ParameterID = '" + SQLStatements.RemoveHarmfulSQLCharacters(paramId) + "' ");
         }
         strb.AppendLine("ORDER BY ParameterID");

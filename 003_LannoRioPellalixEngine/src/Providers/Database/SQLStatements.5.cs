@@ -1,7 +1,4 @@
 using Microsoft.Extensions.Logging;
-using LannoRio.Pellalix.Engine.ReportDefinition.DataAccessDefinition;
-using LannoRio.Pellalix.Engine.ReportDefinition.Filters;
-using LannoRio.Pellalix.Engine.Utils;
 using System;
 using System.Linq;
 using System.Text;

@@ -58,7 +58,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine(@"Delete From SystemParameters");
-                if(paramType != SysParamType.seebNotDefined)
+                if(paramType != SysParamType.All)
                     sb.AppendLine(@"WHERE ParameterType = '" + paramType.ToString() + "'");
 
                 return sb.ToString();

@@ -2,7 +2,6 @@
 
 using Microsoft.Extensions.Logging;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Geography;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Schemas.Database;

@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using Pellalix.Common;
-using Pellalix.Common.ExtensionMethods;
 using Pellalix.Common.Utilities;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;

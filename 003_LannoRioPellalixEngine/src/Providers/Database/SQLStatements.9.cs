@@ -1,13 +1,11 @@
 using Microsoft.Extensions.Logging;
 using System;
 using System.Text;
-using LannoRio.Pellalix.Engine.ReportDefinition.EntityBase;
 using LannoRio.Pellalix.Engine.ReportDefinition.Image;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
 using LannoRio.Pellalix.Engine.ReportDefinition;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Providers.Database;
-using LannoRio.Pellalix.Engine.Presentations.Data;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging.Abstractions;
 using Pellalix.Common;

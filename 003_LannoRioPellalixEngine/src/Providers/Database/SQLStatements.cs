@@ -66,7 +66,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         }
 
         /// <summary>
-        /// Builds a query for all non-deleted queries. When type is QueryType.None it returns every
+        /// Builds a query for all non-deleted queries. When type is QueryType.All it returns every
         /// type; otherwise it returns only the given type.
         /// </summary>
         public static string GetQueries(QueryType type)
@@ -94,7 +94,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 sql.AppendLine("FROM Queries");
                 sql.AppendLine("WHERE DeletedDate is null");
 
-                if (type != QueryType.None)
+                if (type != QueryType.All)
                 {
                     // The enum is written in by its name, not its numeric value, so QueryTypeID
                     // must hold the enum member names as text. Renaming an enum member would stop
@@ -149,7 +149,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // JOIN, so the result is the same as an inner join. Moving this condition into the
                 // ON clause would bring back queries that no report uses.
                 sql.AppendLine("WHERE q.DeletedDate is null AND r.ReportID IS NOT NULL ");
-                if (type != QueryType.None)
+                if (type != QueryType.All)
                 {
                     sql.AppendLine($"AND q.QueryTypeID = '{type}'");
                 }
@@ -191,7 +191,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 sql.Append("QueryTypeID ");
                 sql.AppendLine("FROM Queries");
                 sql.AppendLine("WHERE DeletedDate is null");
-                if (type != QueryType.None)
+                if (type != QueryType.All)
                 {
                     sql.AppendLine($"AND QueryTypeID = '{type}'");
                 }

@@ -476,7 +476,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 					{
 						// Name, Caption and UniqueName all take CATALOG_NAME, because the rowset
 						// gives no separate caption.
-						var cat = new Database()
+						var cat = new LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites.Database()
 						{
 							Name = row["CATALOG_NAME"].ToString(),
 							Description = row["DESCRIPTION"].ToString(),
@@ -1384,7 +1384,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		/// and parses the result. It never throws. Errors while building the query or an empty
 		/// query return early, before any connection is taken.
 		/// </summary>
-		public System.Threading.Tasks.Task<LannoRio.Pellalix.Engine.Result.QueryResult> ExecuteDaxAsync(Pellalix.Engine.Query.State.Dax.DaxState daxState, int executionTimeout = 0, Pellalix.Engine.Query.State.Dax.DaxDefinitionDrilledRow drilledRow = null)
+		public System.Threading.Tasks.Task<LannoRio.Pellalix.Engine.Result.QueryResult> ExecuteDaxAsync(LannoRio.Pellalix.Engine.Query.State.Dax.DaxState daxState, int executionTimeout = 0, LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionDrilledRow drilledRow = null)
 		{
 			AdomdConnection conn = null;
 			string query = string.Empty;
@@ -1607,10 +1607,10 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		/// Loads tabular metadata through ADOTabular and converts it to the DAX definition tree. On
 		/// failure an error is logged and an empty list is returned.
 		/// </summary>
-		public List<Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> GetDaxMetaStructure()
+		public List<LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> GetDaxMetaStructure()
 		{
 
-            var model = new List<Pellalix.Engine.Query.State.Dax.DaxDefinitionModel>();
+            var model = new List<LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel>();
 
 
 			using (ADOTabular.ADOTabularConnection cnn = new ADOTabular.ADOTabularConnection(ConnectionString, ADOTabular.Enums.AdomdType.AnalysisServices, ADOTabular.ADOTabularMetadataDiscovery.DISCOVER))
@@ -1830,15 +1830,15 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		/// without children. For visible tables, display folders come first, followed by columns
 		/// outside any folder.
 		/// </summary>
-		private List<Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> BuildDaxMetaTree(SortedDictionary<string, ADOTabular.ADOTabularModel> models)
+		private List<LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> BuildDaxMetaTree(SortedDictionary<string, ADOTabular.ADOTabularModel> models)
 		{
             List<ADOTabular.ADOTabularDisplayFolder> folderConsumedColumns = new List<ADOTabular.ADOTabularDisplayFolder>();
 
-            List<Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> daxModels = new List<Pellalix.Engine.Query.State.Dax.DaxDefinitionModel>();
+            List<LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel> daxModels = new List<LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel>();
 
             foreach (var mdl in models)
             {
-                Pellalix.Engine.Query.State.Dax.DaxDefinitionModel daxModel = new Pellalix.Engine.Query.State.Dax.DaxDefinitionModel();
+                LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel daxModel = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionModel();
 
                 daxModel.Name = mdl.Value.Name;
                 daxModel.Caption = mdl.Value.Caption;
@@ -1848,7 +1848,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
                 foreach (var table in mdl.Value.Tables)
                 {
-                    var daxTable = new Pellalix.Engine.Query.State.Dax.DaxDefinitionTable();
+                    var daxTable = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionTable();
                     daxTable.IsVisible = table.IsVisible;
                     daxTable.Name = table.InternalReference;
                     daxTable.ModelName = daxModel.Name;
@@ -1866,7 +1866,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
                             {
                                 if (folderItem is ADOTabular.ADOTabularDisplayFolder folder)
                                 {
-                                    var daxFolder = new Pellalix.Engine.Query.State.Dax.DaxDefinitionFolder();
+                                    var daxFolder = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionFolder();
                                     daxFolder.Caption = folder.Name;
                                     daxFolder.ModelName = daxFolder.Name;
                                     daxFolder.IsVisible = folder.IsVisible;
@@ -1921,7 +1921,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		/// Maps one ADOTabular column to a hierarchy, a measure or a plain column node, based on
 		/// ObjectType.
 		/// </summary>
-		private Pellalix.Engine.Query.State.Dax.DaxDefinitionBaseElement AddColumnNode(ADOTabular.ADOTabularColumn col, Pellalix.Engine.Query.State.Dax.DaxDefinitionTable daxTable, string modelName)
+		private LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionBaseElement AddColumnNode(ADOTabular.ADOTabularColumn col, LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionTable daxTable, string modelName)
 		{
 
             if (col.ObjectType == ADOTabular.ADOTabularObjectType.Hierarchy)
@@ -1929,7 +1929,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
                 // Found a hierarchy
                 var hierarchy = col as ADOTabular.ADOTabularHierarchy;
 
-                var daxHierarchy = new Pellalix.Engine.Query.State.Dax.DaxDefinitionHierarchy();
+                var daxHierarchy = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionHierarchy();
                 daxHierarchy.Caption = hierarchy.Caption;
                 daxHierarchy.Name = hierarchy.Name;
                 daxHierarchy.ModelName = modelName;
@@ -1939,7 +1939,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
                 foreach (var level in hierarchy.Levels)
                 {
-                    var daxLevel = new Pellalix.Engine.Query.State.Dax.DaxDefinitionLevel();
+                    var daxLevel = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionLevel();
                     daxLevel.Name = level.Name;
                     daxLevel.ModelName = modelName;
                     daxLevel.DaxName = level.DaxName;
@@ -1948,7 +1948,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
                     daxLevel.TableName = daxTable.Name;
                     daxLevel.HierarchyName = daxHierarchy.Name;
 
-                    var daxColumn = new Pellalix.Engine.Query.State.Dax.DaxDefinitionColumn();
+                    var daxColumn = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionColumn();
 
                     daxColumn.Caption = level.Column.Caption;
                     daxColumn.ModelName = modelName;
@@ -1971,7 +1971,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
             }
             else if (col.ObjectType == ADOTabular.ADOTabularObjectType.Measure)
             {
-				var daxMeasure = new Pellalix.Engine.Query.State.Dax.DaxDefinitionMeasure();
+				var daxMeasure = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionMeasure();
 
 				daxMeasure.Caption = col.Caption;
 				daxMeasure.Name = col.Name;
@@ -1986,7 +1986,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 			}
 			else
 			{
-				var daxColumn = new Pellalix.Engine.Query.State.Dax.DaxDefinitionColumn();
+				var daxColumn = new LannoRio.Pellalix.Engine.Query.State.Dax.DaxDefinitionColumn();
 
 				daxColumn.Caption = col.Caption;
 				daxColumn.ColumnName = col.Name;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Query.State.CalculationHelpers;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
 using Pellalix.Common.Collections;

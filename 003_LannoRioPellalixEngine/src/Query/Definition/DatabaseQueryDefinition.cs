@@ -5,11 +5,9 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
-using ADOTabular.Utils;
 using Pellalix.Common.Collections;
 using Pellalix.Common.Logging;
 using Pellalix.Common.Olap;
-using Pellalix.Common.OS;
 using Pellalix.Common.Olap;
 using Pellalix.Common;
 using Microsoft.Extensions.Logging;
@@ -423,7 +421,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
 
             // Exact type check, so calculated members skip the database comparison and never set
             // Database or Connection; subclasses are not covered.
-            if (Element.GetType() == typeof(LannoRio.Pellalix.Engine.ReportDefinition.CalculatedMember))
+            if (Element.GetType() == typeof(CalculatedMember))
                 return true;
 
 
@@ -462,7 +460,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             // The rename check ignores case; any other property change only raises Parameters.
             if (e.PropertyName.ToLower() == "uniquename")
             {
-                foreach (ReportDefinition.ReportEntities.QueryDefinitionBaseElement param in paramList)
+                foreach (QueryDefinitionBaseElement param in paramList)
                 {
                     if (param != null)
                     {

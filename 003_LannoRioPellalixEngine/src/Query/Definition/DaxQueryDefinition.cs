@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Pellalix.Common.Collections;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Providers.Cache;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
@@ -82,7 +81,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
         /// from system parameters only when exactly one match is found. Otherwise the current
         /// values are kept.
         /// </summary>
-        public void InitializeNewQuery(FrameworkDbProvider provider)
+        public void InitializeNewQuery(global::Pellalix.Engine.Providers.Database.IPellalixFrameworkProvider provider)
         {
             base.InitializeNewQuery();
 

@@ -1,11 +1,7 @@
-using LannoRio.Pellalix.Common.Data;
 using System;
 using System.Windows;
 using System.Xml.Serialization;
 using System.ComponentModel;
-using LannoRio.Pellalix.Common.Utilities;
-using LannoRio.Pellalix.Common.Navigation;
-using LannoRio.Pellalix.Engine.Extensions;
 using MongoDB.Bson.Serialization.Attributes;
 using LannoRio.Pellalix.Engine.Query;
 

@@ -659,7 +659,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
         /// </summary>
         internal void ApplyConfigs(SettingsEngine settingsEngine)
 		{
-			FormatString = settingsEngine.Get(FormatString, string.Empty, ObjectType.CalculatedMember, ColumnType, "FormatString");
+			FormatString = settingsEngine.Get(FormatString, string.Empty, LannoRio.Pellalix.Engine.General.ObjectType.CalculatedMember, ColumnType, "FormatString");
 		}
     }
 

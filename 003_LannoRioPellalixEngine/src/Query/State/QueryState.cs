@@ -2654,7 +2654,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
                 {
                     if (Measures[i] is QueryDefinitionBaseElement)
                     {
-                        if (((QueryDefinitionBaseElement)Measures[i]).SourceType == SourceType.Cube || ((QueryDefinitionBaseElement)Measures[i]).SourceType == SourceType.Undefined)
+                        if (((QueryDefinitionBaseElement)Measures[i]).SourceType == ElementSourceType.Cube || ((QueryDefinitionBaseElement)Measures[i]).SourceType == ElementSourceType.None)
                         {
                             sbMeasures.Append(Measures[i].UniqueName);
                         }

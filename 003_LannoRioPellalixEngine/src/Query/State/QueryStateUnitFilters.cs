@@ -11,7 +11,6 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
     using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 
-    using Tuple = LannoRio.Pellalix.Engine.Query.State.Tuple;
 
     [XmlInclude(typeof(DatePickerAppliedFilterItem))]
     [KnownType(typeof(DatePickerAppliedFilterItem))]

@@ -4,7 +4,6 @@ using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Pellalix.Common;
 using Pellalix.Common.Collections;
-using Pellalix.Common.Extensions;
 using Pellalix.Common.Utilities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Engine.ReportDefinition.ReportEntities.Presenters;

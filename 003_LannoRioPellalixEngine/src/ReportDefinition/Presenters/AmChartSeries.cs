@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LannoRio.Pellalix.Engine.ExtensionMethods;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.ComponentModel;
 using Pellalix.Common;
-using Pellalix.Common.ExtensionMethods;
 using LannoRio.Pellalix.Engine.Result;
 using System.Collections.ObjectModel;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
 using Pellalix.Common.Collections;
-using LannoRio.Pellalix.Engine.ReportDefinition.ResultPresenters;
 using Newtonsoft.Json;
 using MongoDB.Bson.Serialization.Attributes;
 

@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using Pellalix.Common.Collections;
-using LannoRio.Pellalix.Engine.ExtensionMethods;
-using LannoRio.Pellalix.Engine.ReportDefinition.pRest;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities.Presenters;
 using System.Collections.Specialized;
 

@@ -44,7 +44,8 @@ public enum LabelBulletPositionType
 {
     After = 0,
     Before = 10,
-    Middle=20
+    Middle=20,
+    Auto = 30
 }
 public enum ImageSliderInfoboxTemplate
 {
@@ -105,6 +106,7 @@ public enum LegendMarkerSizeType
     XLarge = -20,
     Large = -10,
     Medium = 0,
+    Normal = 10,
     Small = 20,
     XSmall = 30
 }
@@ -146,7 +148,8 @@ public enum PieLabelStyleType
     Tight = 10,
     Inside = 20,
     Curved = 30,
-    Smart = 40
+    Smart = 40,
+    Normal = 50
 }
 
 public enum PointBulletShapeType
@@ -154,7 +157,8 @@ public enum PointBulletShapeType
     None=0,
     Circle=10,
     Square=20,
-    Triangle=30
+    Triangle=30,
+    Void=40
 }
 
 
@@ -163,6 +167,7 @@ public enum PointBulletSizeType
     XLarge = -20,
     Large = -10,
     Medium = 0,
+    Normal = 10,
     Small = 20,
     XSmall = 30
 }
@@ -170,6 +175,7 @@ public enum PointBulletSizeType
 public enum ReportPropertyElement
 {
     None                        =   0,
+    Default                     =   1,
 
     StaticText                  =   5,
 

@@ -2,7 +2,6 @@ using Pellalix.Common.Collections;
 using Pellalix.Common.Utilities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities.Presenters;
-using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities.Presenters.XVizModels;
 using System;
 using System.Collections.Specialized;
 using System.Xml.Serialization;

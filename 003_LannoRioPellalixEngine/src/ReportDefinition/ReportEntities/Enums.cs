@@ -195,3 +195,15 @@ public enum PageOrientation
     Portrait=10,
     Landscape=20
 }
+
+/// <summary>
+/// The WPF System.Windows.Media.Stretch names in the WPF order (0-3), so stored XML and numbers
+/// read back unchanged.
+/// </summary>
+public enum Stretch
+{
+    None,
+    Fill,
+    Uniform,
+    UniformToFill
+}

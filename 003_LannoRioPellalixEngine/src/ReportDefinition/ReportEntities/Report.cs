@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Pellalix.Common;
 using System.Xml.Serialization;
-using LannoRio.Pellalix.Engine.Spreadsheet;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using Pellalix.Common.Collections;
@@ -14,8 +13,6 @@ using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using Newtonsoft.Json;
 using MongoDB.Bson.Serialization.Attributes;
-using LannoRio.Pellalix.Engine.OfflineSupport;
-using LannoRio.Pellalix.Engine.Commands;
 using DBQuery = LannoRio.Pellalix.Engine.Query;
 namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
 {
@@ -2405,7 +2402,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         /// </summary>
         public void ApplyConfigs(SettingsEngine settingsEngine)
         {
-            this.BackgroundColor = settingsEngine.Get<string>(this.BackgroundColor, DefaultBackgroundColor, ObjectType.Report, this.ID, "BackgroundColor");
+            this.BackgroundColor = settingsEngine.Get<string>(this.BackgroundColor, DefaultBackgroundColor, LannoRio.Pellalix.Engine.General.ObjectType.Report, this.ID, "BackgroundColor");
 
             foreach (ReportRegion reg in this.Regions)
             {

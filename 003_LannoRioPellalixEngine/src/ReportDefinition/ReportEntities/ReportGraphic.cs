@@ -1,10 +1,8 @@
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
-using LannoRio.Pellalix.Engine.Serialization;
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Windows.Media;
 
 namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
 {

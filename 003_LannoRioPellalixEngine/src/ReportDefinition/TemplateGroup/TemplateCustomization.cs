@@ -9,7 +9,6 @@ using Pellalix.Common;
 using Pellalix.Common.Collections;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.ElementDependencies;
-using LannoRio.Pellalix.Engine.Repository;
 
 namespace LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup
 {

@@ -7,13 +7,9 @@ using MongoDB.Bson.Serialization.Attributes;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight;
 using Pellalix.Common;
-using LannoRio.Pellalix.Engine.Repository;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Report;
-using LannoRio.Pellalix.Engine.TempWriteBack;
-using LannoRio.Pellalix.Engine.Anaylzer;
 using Pellalix.Common.Collections;
 
 namespace LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup

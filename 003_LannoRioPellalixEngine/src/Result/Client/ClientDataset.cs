@@ -5,15 +5,11 @@ using Newtonsoft.Json.Linq;
 using System.Data.SqlClient;
 using System.Xml;
 using System.Xml.Serialization;
-using LannoRio.Common.Data;
 using System.Data;
 
-using LannoRio.Pellalix.Engine.Meta;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using System.Linq;
-using LannoRio.Pellalix.Engine.Common;
-using ADOTabular;
 using System.Dynamic;
 
 namespace LannoRio.Pellalix.Engine.Result.Client

@@ -1,5 +1,4 @@
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Query.State.Definition;
 
 namespace LannoRio.Pellalix.Engine.Query.State.Dax;
 

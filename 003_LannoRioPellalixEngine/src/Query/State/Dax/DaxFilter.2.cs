@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Pellalix.Common;
-using LannoRio.Pellalix.Engine.Olap;
 using LannoRio.Pellalix.Engine.Schemas;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Microsoft.AnalysisServices.AdomdClient;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Pellalix.Common;
-using Pellalix.Common.Authentication;
 
 namespace LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites
 {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using Microsoft.AnalysisServices.AdomdClient;
 using Pellalix.Common;
-using Pellalix.Common.Authentication;
 
 namespace LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites
 {

@@ -5,7 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.AnalysisServices.AdomdClient;
 using Pellalix.Common;
-using Pellalix.Common.Authentication;
 
 namespace LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites
 {

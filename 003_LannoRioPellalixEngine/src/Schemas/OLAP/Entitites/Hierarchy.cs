@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Pellalix.Common;
-using Pellalix.Common.Authentication;
 
 namespace LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites
 {

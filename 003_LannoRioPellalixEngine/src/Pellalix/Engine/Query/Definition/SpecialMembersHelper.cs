@@ -3,15 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Utilities;
 using SpecialMember = Pellalix.Engine.Query.Definition.SpecialMember;
 
 namespace Pellalix.Engine.Query.Definition
 {
     /// <summary>
     /// Put on SpecialMembers enum values. Values without it never reach any list in
-    /// SpecialMembersHelper. Only the two names are required; everything else defaults to null,
-    /// Ordinary and not obsolete.
+    /// SpecialMembersHelper. Only the unique name is required; the friendly name defaults to it
+    /// without its '_' characters, everything else to null, Ordinary and not obsolete.
     /// </summary>
     public class SpecialMemberAttribute : Attribute
     {
@@ -19,19 +18,29 @@ namespace Pellalix.Engine.Query.Definition
 
         public string FriendlyName { get; }
 
-        public string WhatItDoes { get; }
+        public string WhatItDoes { get; set; }
 
-        public string Description { get; }
+        public string Description { get; set; }
 
-        public string Usage { get; }
+        public string Usage { get; set; }
 
-        public string ExampleCode { get; }
+        public string ExampleCode { get; set; }
 
-        public string ExampleCodeDax { get; }
+        public string ExampleCodeDax { get; set; }
 
         public SpecialMemberType SpecialMemberType { get; }
 
         public bool Obsolete { get; }
+
+        public string Definition { get => WhatItDoes; set => WhatItDoes = value; }
+
+        public string Example { get => ExampleCode; set => ExampleCode = value; }
+
+        public string UsageExample { get => ExampleCodeDax; set => ExampleCodeDax = value; }
+
+        public SpecialMemberAttribute(string uniqueName) : this(uniqueName, uniqueName.Trim('_')) { }
+
+        public SpecialMemberAttribute(string uniqueName, SpecialMemberType specialMemberType) : this(uniqueName, uniqueName.Trim('_'), specialMemberType: specialMemberType) { }
 
         public SpecialMemberAttribute(
             string uniqueName, string friendlyName,

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using LannoRio.Pellalix.Engine.Providers.Pellalix.External.Services.UserInterfaceService.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
