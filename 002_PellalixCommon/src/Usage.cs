@@ -9,7 +9,7 @@ namespace Pellalix.Common
     {
         public UsageType[] Usages;
 
-        public Usage(UsageType[] usages)
+        public Usage(params UsageType[] usages)
         {
             this.Usages = usages;
         }

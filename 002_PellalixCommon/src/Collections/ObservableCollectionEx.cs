@@ -14,6 +14,12 @@ namespace Pellalix.Common.Collections
     public class ObservableCollectionEx<T> : ObservableCollection<T> where T : INotifyPropertyChanged
     {
         /// <summary>
+        /// ObservableCollection keeps PropertyChanged protected; this makes it public so callers can
+        /// subscribe from outside. Handlers go to the same event the base raises.
+        /// </summary>
+        public new event PropertyChangedEventHandler PropertyChanged { add => base.PropertyChanged += value; remove => base.PropertyChanged -= value; }
+
+        /// <summary>
         /// Handlers are moved before the base raises the event. A Replace carries both OldItems and
         /// NewItems.
         /// </summary>

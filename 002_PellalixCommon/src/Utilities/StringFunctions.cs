@@ -99,7 +99,7 @@ namespace Pellalix.Common.Utilities
         /// <summary>
         /// Serializes an object to a string using the XmlSerializer. RootName can be optionally provided, this specifies the Root Element of the Serialization.
         /// </summary>
-        public static string Serialize<T>(T value, string rootName = null)
+        public static string Serialize<T>(this T value, string rootName = null)
         {
             if (value == null)
             {
@@ -227,7 +227,7 @@ namespace Pellalix.Common.Utilities
         /// Deserializes an object from a Xml Serialized string.
         /// </summary>
         /// <typeparam name="T">The type to return.</typeparam>
-        public static T Deserialize<T>(string xml, string rootName = null)
+        public static T Deserialize<T>(this string xml, string rootName = null)
         {
             if (string.IsNullOrEmpty(xml))
             {

@@ -144,7 +144,7 @@ namespace Pellalix.Common.Utilities
         /// <summary>
         /// Converts a boolean to 1 = true, 0 = false
         /// </summary>
-        public static short BoolToInt(bool val)
+        public static short BoolToInt(this bool val)
         {
             return (val) ? ((short)1) : ((short)0);
         }
@@ -152,7 +152,7 @@ namespace Pellalix.Common.Utilities
         /// <summary>
         /// Converts a bool? to 1 = true, 0 = false or null
         /// </summary>
-        public static short BoolToInt(bool? val)
+        public static short BoolToInt(this bool? val)
         {
             return (val.HasValue) ? ((val.Value)? (short)1 : (short)0) : ((short)0);
         }
@@ -160,7 +160,7 @@ namespace Pellalix.Common.Utilities
         /// <summary>
         /// Converts a short to a bool: 0 = false, anything else = true.
         /// </summary>
-        public static bool IntToBool(short val)
+        public static bool IntToBool(this short val)
         {
             return (val == 0) ? false : true;
         }
@@ -172,7 +172,7 @@ namespace Pellalix.Common.Utilities
         /// </summary>
         /// <typeparam name="T">The Type of Enum.</typeparam>
         /// <param name="input">A string containing the enum name, NOT the integer value.</param>
-        public static T StringToEnum<T>(string input)
+        public static T StringToEnum<T>(this string input)
         {
             if (string.IsNullOrEmpty(input))
             {
@@ -199,7 +199,7 @@ namespace Pellalix.Common.Utilities
         /// Converts a DateTime object into a Valid Date String for use in Database Queries. This function also spits out the word 'Null' if the string is a DateTime.MinValue if you know
         /// what I mean.
         /// </summary>
-        public static string CreateDBDateStringValue(DateTime theDate)
+        public static string CreateDBDateStringValue(this DateTime theDate)
         {
             if (theDate == DateTime.MinValue)
             {
@@ -213,7 +213,7 @@ namespace Pellalix.Common.Utilities
         /// Converts a DateTime object into a Valid Date String for use in Database Queries. This function also spits out the word 'Null' if the string is a DateTime.MinValue if you know
         /// what I mean.
         /// </summary>
-        public static string CreateDBDateStringValue(string datestring)
+        public static string CreateDBDateStringValue(this string datestring)
         {
             try
             {
