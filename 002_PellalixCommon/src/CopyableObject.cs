@@ -76,6 +76,14 @@ namespace Pellalix.Common
         LinearProgressPresenter = 550,
         SparklinePresenter = 560,
         FavoritePresenter = 570,
-        VideoPresenter = 580
+        VideoPresenter = 580,
+        Axis = 590,
+        QUERYELEMENT = 600,
+        /// <summary>
+        /// CloneOnly and FullModel are single bits above the other numbers, so the two can be
+        /// OR-ed (QueryDefinitionBaseElement's default) without giving another member's value.
+        /// </summary>
+        CloneOnly = 1024,
+        FullModel = 2048
     }
 }

@@ -34,6 +34,8 @@ namespace Pellalix.Common
         [Description("Percentage")]Star = 20,
         [Description("Star")]NewStar = 21,
         Pixel = 30,
+        Picture = 40,
+        RATIO = 50,
     }
 
     public enum SubCubeBehavior

@@ -37,7 +37,12 @@ namespace Pellalix.Common
         /// This is for customer to query cube direct without any checks
         /// like MDX
         /// </summary>
-        Custom = 40
+        Custom = 40,
+
+        Undefined = 0,
+        SQL = 50,
+        AutoSelect = 60,
+        ColumnFilter = 70
     }
 
     public enum FilterAssociationType
@@ -60,7 +65,9 @@ namespace Pellalix.Common
         /// <summary>
         /// Value is based on the uniqueName of the member
         /// </summary>
-        UniqueName = 40
+        UniqueName = 40,
+
+        AND = 50
     }
 
     /// <summary>
@@ -116,7 +123,10 @@ namespace Pellalix.Common
         YMD = 10,
         YWD = 20,
         YM = 30,
-        YBQM = 40
+        YBQM = 40,
+        NotApplicable = -1,
+        DD_MM_YYYY = 50,
+        YYYY_MM_DD = 60
     }
 
     /// <summary>
@@ -126,7 +136,8 @@ namespace Pellalix.Common
     public enum ActionType
     {
         URL = 1,
-        Drillthrough = 256
+        Drillthrough = 256,
+        Action = 0
     }
 
     /// <summary>
@@ -139,6 +150,8 @@ namespace Pellalix.Common
         /// </summary>
         Group = 1,
         NoGroup = 2,
+        Automatic = 3,
+        AutomaticIfPossible = 4,
     }
 
     public enum FontWeight
@@ -224,7 +237,11 @@ namespace Pellalix.Common
         New = 30,
         Missing = 40,
         Newest = 50,
-        Oldest = 60
+        Oldest = 60,
+        NewestOnDB1 = 70,
+        NewestOnDB2 = 80,
+        MissingOnDB1 = 90,
+        MissingOnDB2 = 100
     }
 
     /// <summary>

@@ -29,5 +29,35 @@ namespace Pellalix.Common
         MissingDB1 = 220,
         MissingDB2 = 230,
         WriteAnyway = 240,
+
+        /// <summary>
+        /// Undefined shares 0 with None: VersionControlElement derives Status while its field
+        /// still holds 0.
+        /// </summary>
+        Undefined = 0,
+        OK = 1,
+        NotChanged = 2,
+        Created = 11,
+        Updated = 21,
+        /// <summary>
+        /// Edited is 22, so New | Edited gives 30, the value of NewAndDirty.
+        /// </summary>
+        Edited = 22,
+        MarkedForDeletion = 41,
+        PendingDeletion = 42,
+        ReadyToBeDeleted = 43,
+        Deleted = 44,
+        ToDelete = 45,
+        Obsolete = 46,
+        Checked = 50,
+        NewEditedChecked = 60,
+        SystemProjectChanges = 70,
+        SystemProjectChangesChecked = 80,
+        OnlyIn1 = 250,
+        OnlyIn2 = 260,
+        InBoth = 270,
+        MoreRecentIn1 = 280,
+        MoreRecentIn2 = 290,
+        Unknown = 300,
     }
 }

@@ -61,6 +61,32 @@ namespace Pellalix.Common
         InputDefinition = 2500, 
         MapPresenterLayer = 2600, // Map layer within report definition
         PresenterContainer = 3000,
+
+        CustomQuery = 130,
+        VariantQuery = 140,
+        SourceQuery = 175,
+        ParameterQuery = 180,
+        QueryGenerator = 185,
+        QueryDefinition = 190,
+        SqlStatement = 195,
+        DashboardGauge = 270,
+        MdxFilter = 550,
+        QueryFilter = 555,
+        StandardFilter = 560,
+        CustomFilterDefinition = 565,
+        CategoryFilter = 570,
+        DimensionFilter = 575,
+        KPIFilter = 580,
+        DateFilter = 585,
+        ParameterFilter = 590,
+        ImageStyle = 610,
+        Datasource = 950,
+        DocumentPart = 1210,
+        OpenXmlTable = 1220,
+        OpenXmlChart = 1230,
+        SystemColorRole = 1540,
+        Application = 3100,
+        ProjectListItem = 3200,
     }
   
     /// <summary>
@@ -83,6 +109,18 @@ namespace Pellalix.Common
         /// All is 99, above every single server type.
         /// </summary>
         All = 99,
+
+        NotSet = -1,
+        Default = 0,
+        SSAS_TABULAR = 11,
+        Vertica = 21,
+        MySQL = 22,
+        PostgreSQL = 23,
+        ODBC = 24,
+        SQLite = 25,
+        OleDB = 26,
+        AzureSQL = 27,
+        ControlDatabase = 61,
 
     }
 }

@@ -16,6 +16,8 @@ namespace Pellalix.Common
         None = 0,
         Private = 10,
         Public = 20,
+        CacheProperties = 30,
+        CachedPublicStoragePrivate = 40,
     }
 
     /// <summary>
@@ -29,7 +31,11 @@ namespace Pellalix.Common
         Mobile = 2,
         Excel = 3,
         Pdf = 4,
-        Email = 5
+        Email = 5,
+        BestPracticesOnly = 6,
+        OperationsOnly = 7,
+        Viewer = 8,
+        parent = 9
     }
 
     public enum ReportUsageAction
@@ -57,6 +63,9 @@ namespace Pellalix.Common
         SqlError = -23,
         KqlError = -24,
         DaxError = -25,
+        QueryGenerateError = -30,
+        QueryBuildError = -40,
+        QuerySyntaxError = -50,
     }
 
 

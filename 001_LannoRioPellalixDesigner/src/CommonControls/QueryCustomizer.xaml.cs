@@ -64,12 +64,12 @@ namespace LannoRio.Pellalix.Designer.CommonControls
             if (QueryType == QueryType.SQL)
             {
                 cbUseThisForAll.Content = "Use this for all SQL Queries";
-                cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.SQLServer);
+                cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.DatabaseEngine);
             }
             if (QueryType == QueryType.ApplicationInsights)
             {
                 cbUseThisForAll.Content = "Use this for all AppInsight Queries";
-                cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.ApplicationInsights);
+                cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.AppInsights);
             }
             if (QueryType == QueryType.MultidimensionalDAX)
             {

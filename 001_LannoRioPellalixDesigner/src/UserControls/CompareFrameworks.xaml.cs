@@ -261,7 +261,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
             // This default covers rbFilterOnAll. The sort argument is passed as null because only
             // the filter changes here.
-            var filter = CompareFrameworkFilter.ShowAll;
+            var filter = CompareFrameworkFilter.All;
 
             if (rbFilterOnNewestDB1.IsChecked == true)
                 filter = CompareFrameworkFilter.NewestOnDB1;

@@ -85,7 +85,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
         private void bntOpenFolder_Click(object sender, RoutedEventArgs e)
         {
-            SelectFolderWindow sfw = new SelectFolderWindow(PellalixEntityType.CONTEXT_FILTER);
+            SelectFolderWindow sfw = new SelectFolderWindow(PellalixEntityType.ContextFilter);
             sfw.Title = "Select folder";
             sfw.Height = 350;
             sfw.Width = 300;

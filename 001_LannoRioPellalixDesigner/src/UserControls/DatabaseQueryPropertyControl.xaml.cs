@@ -286,7 +286,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
     {
       // Only database connections appear in the combo box, matching the filter used when the list
       // is first built.
-      if (payload.Connection.ServerType != ServerTypes.Database)
+      if (payload.Connection.ServerType != ServerTypes.DatabaseEngine)
       {
         return;
       }
@@ -321,7 +321,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         if (this._connections == null && this.FrameworkDbProvider != null)
         {
           // only use processing instruction
-          var connections = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.Database);
+          var connections = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.DatabaseEngine);
           this._connections = new ObservableCollection<QueryConnection>();
           foreach (var connection in connections)
           {

@@ -76,7 +76,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             if (report?.Query != null && report.Query.Connection != null)
             {
                 var queryDefinition = report.Query;
-                if (queryDefinition.Connection.ServerType == global::Pellalix.Common.ServerTypes.SSAS)
+                if (queryDefinition.Connection.ServerType == global::Pellalix.Common.ServerTypes.AnalysisServices)
                 {
                     var provider = new global::Pellalix.Designer.Providers.SSASProviderApi(queryDefinition.Connection, (System.Windows.Application.Current as App).MainShell.PellalixClient);
                     var theState = new QueryState(queryDefinition);
@@ -84,7 +84,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                     return queryResult;
                 }
 
-                if (queryDefinition.Connection.ServerType == global::Pellalix.Common.ServerTypes.SQL)
+                if (queryDefinition.Connection.ServerType == global::Pellalix.Common.ServerTypes.DatabaseEngine)
                 {
                     var provider = new Engine.Providers.BaseSqlProvider(queryDefinition.Connection, (System.Windows.Application.Current as App).MainShell.SqlQuery);
                     QueryState queryState = new(queryDefinition);

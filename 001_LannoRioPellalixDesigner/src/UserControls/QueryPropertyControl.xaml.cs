@@ -242,7 +242,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             // Only OLAP connections are tracked in this designer. Messages about any other server
             // type are ignored.
-            if (payload.Connection.ServerType != ServerTypes.Olap)
+            if (payload.Connection.ServerType != ServerTypes.AnalysisServices)
             {
                 return;
             }

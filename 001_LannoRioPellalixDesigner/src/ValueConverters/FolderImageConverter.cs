@@ -61,7 +61,7 @@ namespace LannoRio.Pellalix.Designer.ValueConverters
             // System filters are checked first, then custom filters, then the caching policy.
             if ((value as Filter)?.IsSystemFilter ?? false)
               return "/Images/SystemFilter.png";
-            if (value != null && ((Filter)value).FilterType == global::Pellalix.Common.FilterType.CustomFilter)
+            if (value != null && ((Filter)value).FilterType == global::Pellalix.Common.FilterType.Custom)
               return "/Images/Custom_Filter_32.png";
             return ((Filter)value).CachePolicy == QueryResultCacheType.CachedPublicStoragePrivate ? "/Images/Filter_Cached_Public_32.png" : "/Images/Funnel.png";
           case "ContextFilter": return "/Images/ContextFilter_32.png";

@@ -28,6 +28,17 @@ namespace Pellalix.Common.Logging
         /// </summary>
         InvalidUserName = -1001,
         InvalidPassword = -1002,
+
+        NotExecuted = 10,
+        Exceptionics = -110,
+        Fatality = -120,
+        Exception = -130,
+        UnspecifiedError = -140,
+        MdxExceptionics = -210,
+        ConnectionExceptionics = -310,
+        NullOrEmptySQLString = -610,
+        SQLExecutionException = -620,
+        SQLParsingError = -630,
        
     }
 }

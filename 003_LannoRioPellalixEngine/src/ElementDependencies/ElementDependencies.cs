@@ -303,7 +303,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
         private static void PopulateFilterDependency(IPellalixFrameworkProvider frameworkDbProvider, PellalixElementNode result, FilterAssociation item, bool includeContent, string content, Filter filter)
         {
             if (item.FilterID.Equals(GlobalConstants.DATE_PICKER_FILTER_ID)) return;
-            if (item.FilterType == FilterType.CustomFilter)
+            if (item.FilterType == FilterType.Custom)
             {
                 PopulateDependency(frameworkDbProvider, result, DependencyType.Uses, PellalixEntityType.Filter, item.FilterID, item.Name, item.Filter.LastSaved, item.Filter.LastSavedBy, includeContent, content, filter, "CustomFilter");
             }
@@ -1014,7 +1014,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
                     {
                         result.Content = content;
                     }
-                    if (filter.FilterType == FilterType.CustomFilter)
+                    if (filter.FilterType == FilterType.Custom)
                     {
                         result.Tag = "CustomFilter";
                     }

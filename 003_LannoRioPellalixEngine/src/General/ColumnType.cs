@@ -32,7 +32,7 @@ namespace LannoRio.Pellalix.Engine.General
         public PellalixEntityType EntityType
         {
             // Reports the Column entity type.
-            get { return PellalixEntityType.Column; }
+            get { return PellalixEntityType.ColumnType; }
         }
 
         [XmlIgnore()]

@@ -29,7 +29,7 @@ namespace LannoRio.Pellalix.Engine.General
         public PellalixEntityType EntityType
         {
             // Returns Column, the same entity type as ColumnType.
-            get { return PellalixEntityType.Column; }
+            get { return PellalixEntityType.DocType; }
         }
 
         [XmlIgnore()]

@@ -844,7 +844,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 catch (Exception ex)
                 {
                     log.LogError(ex, string.Empty);
-                    baseelement.DefaultFolder = PellalixEntityType.None;
+                    baseelement.DefaultFolder = PellalixEntityType.Unknown;
                 }
 
                 baseelement.Folder = GetDataRowField<string>(row, "ParentFolder");

@@ -30,7 +30,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         /// Get all folders from the database
         /// </summary>
         /// <returns>all folders in a list</returns>
-        public List<IPellalixBaseElement> GetFolders(string folderId = "", PellalixEntityType entityType = PellalixEntityType.UnknownType)
+        public List<IPellalixBaseElement> GetFolders(string folderId = "", PellalixEntityType entityType = PellalixEntityType.Unknown)
         {
             // Debug messages are built only when that level is enabled, so the string work costs
             // nothing otherwise.
@@ -102,7 +102,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                     {
                                         // An unparsable DefaultFolder value must not abort the
                                         // whole load. It is logged and the folder falls back to
-                                        // UnknownType.
+                                        // Unknown.
                                         folder.DefaultFolder = global::Pellalix.Common.Utilities.StringFunctions
                                             .StringToEnum<PellalixEntityType>(
                                                 GetDataRowField<string>(r, "DefaultFolder"));
@@ -110,7 +110,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                     catch (Exception e)
                                     {
                                         log.LogError(e, string.Empty);
-                                        folder.DefaultFolder = PellalixEntityType.UnknownType;
+                                        folder.DefaultFolder = PellalixEntityType.Unknown;
                                     }
 
                                     // The parent can only be resolved against elements already
@@ -404,7 +404,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         catch (Exception e)
                         {
                             log.LogError(e, string.Empty);
-                            folder.DefaultFolder = PellalixEntityType.UnknownType;
+                            folder.DefaultFolder = PellalixEntityType.Unknown;
                         }
                         // Only the parent id is set here. ParentFolder stays unset because no
                         // other folders are loaded in this call.

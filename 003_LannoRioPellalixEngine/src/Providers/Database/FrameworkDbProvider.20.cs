@@ -20,7 +20,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 		{
 			switch (type)
 			{
-				case PellalixEntityType.MdxQuery:
+				case PellalixEntityType.Query:
 					// The as-cast yields null when the stored query is a different kind, so asking
 					// with the wrong type gives an empty string.
 					QueryDefinition queryDef = GetQuery(id) as QueryDefinition;
@@ -33,7 +33,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 						break;
 					}
 
-				case PellalixEntityType.QueryDatabase:
+				case PellalixEntityType.DatabaseQuery:
 					DatabaseQueryDefinition databaseQueryDef = GetQuery(id) as DatabaseQueryDefinition;
 					if (databaseQueryDef != null)
 					{
@@ -44,7 +44,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 						break;
 					}
 
-				case PellalixEntityType.QueryAppInsights:
+				case PellalixEntityType.AppInsightsQuery:
 					AppInsightsQueryDefinition appInsightsQueryDef = GetQuery(id) as AppInsightsQueryDefinition;
 					if (appInsightsQueryDef != null)
 					{
@@ -55,7 +55,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 						break;
 					}
 
-				case PellalixEntityType.QueryDAX:
+				case PellalixEntityType.DaxQuery:
 					DaxQueryDefinition daxQueryDef = GetQuery(id) as DaxQueryDefinition;
 					if (daxQueryDef != null)
 					{
@@ -168,7 +168,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 					}
 					break;
 
-				case PellalixEntityType.HTMLTemplate:
+				case PellalixEntityType.HtmlTemplate:
 					List<ReportDefinition.ReportEntities.HtmlTemplate> htmlTemplates = GetHtmlTemplates(id);
 					// Exactly one template must match. Zero or several give an empty string.
 					if (htmlTemplates != null && htmlTemplates.Count == 1)
@@ -249,10 +249,10 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 			originalXml = resultingXml = caption = string.Empty;
 			switch (entityType)
 			{
-				case PellalixEntityType.MdxQuery:
-				case PellalixEntityType.QueryDatabase:
-				case PellalixEntityType.QueryAppInsights:
-				case PellalixEntityType.QueryDAX:
+				case PellalixEntityType.Query:
+				case PellalixEntityType.DatabaseQuery:
+				case PellalixEntityType.AppInsightsQuery:
+				case PellalixEntityType.DaxQuery:
 					return this.ReplaceInQuery(id, from, to, out originalXml, out resultingXml, out caption);
 
 				case PellalixEntityType.Report:
@@ -300,7 +300,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 		{
 			foreach (CommonQueryDefinition query in GetQueries(QueryType.MDX))
 			{
-				string originalXml = GetXml(query.ID, PellalixEntityType.MdxQuery);
+				string originalXml = GetXml(query.ID, PellalixEntityType.Query);
 				// An item is rewritten only when its XML contains the term. A term that appears
 				// only in a name, description or folder is left unchanged here.
 				if (!string.IsNullOrWhiteSpace(originalXml) && SearchInXml(originalXml, from))

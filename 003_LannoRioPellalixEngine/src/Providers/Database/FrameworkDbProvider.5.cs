@@ -471,8 +471,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         $"Cannot execute SQL without a valid query connection. The query connection is null.");
 
                 // Context filters are read through the shared GetFilters statement, narrowed by
-                // FilterType.ContextFilter.
-                strSQL = SQLStatements.GetFilters(IncludeInactiveContextFilters, FilterType.ContextFilter);
+                // FilterType.Context.
+                strSQL = SQLStatements.GetFilters(IncludeInactiveContextFilters, FilterType.Context);
                 if (string.IsNullOrEmpty(strSQL))
                     return null;
 

@@ -625,8 +625,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // Passord log check applicable to savepoints, application insight and Azure derivate sources (Azure SQL DB with pwd, SSAS Tabular).
                 // These sources doesn't handle SSPI to be passed through, unlike on-prem SQL server.
 
-                if (Connection.ServerType == Common.ServerTypes.AppInsight ||
-                    Connection.Authentication != Common.AuthenticationTypes.SSPI)
+                if (Connection.ServerType == Common.ServerTypes.AppInsights ||
+                    Connection.Authentication != Common.AuthenticationTypes.WindowsAuthentication)
                 {
                     if (string.IsNullOrWhiteSpace(Connection.Password))
                     {
@@ -754,20 +754,20 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
             try
             {
-                // Only OLAP (covering both MDX and DAX queries), SQLDB and AppInsight connections
-                // are handled. Any other server type returns false and changes nothing.
+                // Only AnalysisServices (covering both MDX and DAX queries), DatabaseEngine and
+                // AppInsights connections are handled. Any other type returns false and changes nothing.
                 List<CommonQueryDefinition> stagingQueries = null;
-                if (connection.ServerType == Common.ServerTypes.OLAP)
+                if (connection.ServerType == Common.ServerTypes.AnalysisServices)
                 {
                     // getting queries from database, not from UI!
                     stagingQueries = GetQueries(LannoRio.Pellalix.Engine.Schemas.Database.QueryType.MDX); // do not filter on isLastVersion!
                     stagingQueries.AddRange(GetQueries(LannoRio.Pellalix.Engine.Schemas.Database.QueryType.DAX));
                 }
-                else if (connection.ServerType == Common.ServerTypes.SQLDB)
+                else if (connection.ServerType == Common.ServerTypes.DatabaseEngine)
                 {
                     stagingQueries = GetQueries(LannoRio.Pellalix.Engine.Schemas.Database.QueryType.SQL); // do not filter on isLastVersion!
                 }
-                else if (connection.ServerType == Common.ServerTypes.AppInsight)
+                else if (connection.ServerType == Common.ServerTypes.AppInsights)
                 {
                     stagingQueries = GetQueries(LannoRio.Pellalix.Engine.Schemas.Database.QueryType.AppInsight); // do not filter on isLastVersion!
                 }

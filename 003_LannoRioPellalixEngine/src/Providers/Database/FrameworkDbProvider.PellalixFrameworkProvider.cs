@@ -148,7 +148,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                     catch (Exception ex)
                                     {
                                         log.LogError(ex, string.Empty);
-                                        item.DefaultFolder = PellalixEntityType.None;
+                                        item.DefaultFolder = PellalixEntityType.Unknown;
                                     }
 
                                     parentFolderID = GetDataRowField<String>(dr, "ParentFolder");

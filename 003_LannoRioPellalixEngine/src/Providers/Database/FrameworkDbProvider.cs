@@ -309,7 +309,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // method still returns true. Message is set only after a successful delete.
                 switch (objectToUpdate.EntityType)
                 {
-                    case PellalixEntityType.QUERY:
+                    case PellalixEntityType.Query:
                         // Types are matched exactly, so a subclass of one of these definitions
                         // matches none of the branches. In that case nothing is deleted, but
                         // Message is still set and true is returned.
@@ -347,7 +347,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.DATABASE_QUERY:
+                    case PellalixEntityType.DatabaseQuery:
                         if (!provider.DeleteQuery(objectToUpdate as DatabaseQueryDefinition))
                         {
                             SQLErrorMessage = "Could not delete DatabaseQuery";
@@ -355,7 +355,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.APP_INSIGHTS_QUERY:
+                    case PellalixEntityType.AppInsightsQuery:
                         if (!provider.DeleteQuery(objectToUpdate as AppInsightsQueryDefinition))
                         {
                             SQLErrorMessage = "Could not delete AppInsightsQuery";
@@ -363,7 +363,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.DAX_QUERY:
+                    case PellalixEntityType.DaxQuery:
                         if (!provider.DeleteQuery(objectToUpdate as DaxQueryDefinition))
                         {
                             SQLErrorMessage = "Could not delete DaxQuery";
@@ -371,7 +371,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.REPORT:
+                    case PellalixEntityType.Report:
                         if (!provider.DeleteReport(objectToUpdate as Report))
                         {
                             SQLErrorMessage = "Could not delete Report";
@@ -379,7 +379,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.REPORT_CONTAINER:
+                    case PellalixEntityType.ReportContainer:
                         if (!provider.DeleteReportContainer(objectToUpdate as ReportContainer))
                         {
                             SQLErrorMessage = "Could not delete ReportContainer";
@@ -387,7 +387,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.MENU_GROUP:
+                    case PellalixEntityType.MenuGroup:
                         if (!provider.DeleteMenuGroup(objectToUpdate as MenuGroup))
                         {
                             SQLErrorMessage = "Could not delete MenuGroup";
@@ -395,7 +395,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.MENU:
+                    case PellalixEntityType.Menu:
                         if (!provider.DeleteMenu(objectToUpdate as Menu))
                         {
                             SQLErrorMessage = "Could not delete Menu";
@@ -403,7 +403,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.FILTER:
+                    case PellalixEntityType.Filter:
                         if (!provider.DeleteFilter(objectToUpdate as Filter))
                         {
                             SQLErrorMessage = "Could not delete Filter";
@@ -411,7 +411,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.CONTEXT_FILTER:
+                    case PellalixEntityType.ContextFilter:
                         if (!provider.DeleteContextFilter(objectToUpdate as ContextFilter))
                         {
                             SQLErrorMessage = "Could not delete ContextFilter";
@@ -419,7 +419,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.TILE_TEMPLATE:
+                    case PellalixEntityType.TileTemplate:
                         if (!provider.DeleteTileTemplate(objectToUpdate as TileTemplate))
                         {
                             SQLErrorMessage = "Could not delete TileTemplate";
@@ -427,7 +427,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.IMAGE:
+                    case PellalixEntityType.Image:
                         if (!provider.DeleteImage(objectToUpdate as Image))
                         {
                             SQLErrorMessage = "Could not delete Image";
@@ -435,7 +435,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         }
                         objectToUpdate.Message = objectToUpdate.Caption + " DELETED!";
                         break;
-                    case PellalixEntityType.TEMPLATE_GROUP:
+                    case PellalixEntityType.TemplateGroup:
                         if (!provider.DeleteTemplateGroup(objectToUpdate as TemplateGroup))
                         {
                             SQLErrorMessage = "Could not delete TemplateGroup";

@@ -290,21 +290,21 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 setString.AppendLine(string.Format("ConnectionDescription = '{0}',", RemoveHarmfulSQLCharacters(connection.Description)));
                 switch (connection.ServerType)
                 {
-                    case ServerTypes.ADOMD:
+                    case ServerTypes.AnalysisServices:
                         setString.AppendLine(string.Format("ConnectionTypeID = '{0}',", RemoveHarmfulSQLCharacters(Engine.Schemas.Database.QueryType.MDX.ToString())));
                         break;
-                    case ServerTypes.MicrosoftSQL:
+                    case ServerTypes.DatabaseEngine:
                     case ServerTypes.ODBC:
                     case ServerTypes.SQLite:
                     case ServerTypes.OleDB:
                         setString.AppendLine(string.Format("ConnectionTypeID = '{0}',", RemoveHarmfulSQLCharacters(Engine.Schemas.Database.QueryType.SQL.ToString())));
                         break;
 
-                    case ServerTypes.API:
+                    case ServerTypes.WebApi:
                         setString.AppendLine(string.Format("ConnectionTypeID = '{0}',", RemoveHarmfulSQLCharacters(Engine.Schemas.Database.QueryType.API.ToString())));
                         break;
 
-                    case ServerTypes.APPINSIGHT:
+                    case ServerTypes.AppInsights:
                         setString.AppendLine(string.Format("ConnectionTypeID = '{0}',", RemoveHarmfulSQLCharacters(Engine.Schemas.Database.QueryType.AppInsight.ToString())));
                         break;
 

@@ -312,13 +312,13 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 // All query kinds share one table. QueryTypeID separates MDX, SQL, AppInsight and
                 // DAX, so the same ID stored under another type is not returned.
-                case PellalixEntityType.MdxQuery:
+                case PellalixEntityType.Query:
                     return string.Format("SELECT QueryXML FROM Queries AS xml WHERE QueryTypeID='MDX' AND QueryID = '{0}'", id);
 
-                case PellalixEntityType.SqlQuery:
+                case PellalixEntityType.DatabaseQuery:
                     return string.Format("SELECT QueryXML FROM Queries AS xml WHERE QueryTypeID='SQL' AND QueryID = '{0}'", id);
 
-                case PellalixEntityType.AppInsightQuery:
+                case PellalixEntityType.AppInsightsQuery:
                     return string.Format("SELECT QueryXML FROM Queries AS xml WHERE QueryTypeID='AppInsight' AND QueryID = '{0}'", id);
 
                 case PellalixEntityType.DaxQuery:

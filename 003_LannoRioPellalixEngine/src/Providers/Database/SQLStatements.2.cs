@@ -200,11 +200,11 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
 
         switch (serverType) {
 
-          case ServerTypes.OnPremiseMicrosoftServerAnalysisServices:
+          case ServerTypes.AnalysisServices:
             queryDefinitionTag = "QueryDefinition";
             break;
 
-          case ServerTypes.OnPremiseMicrosoftSQLServerSpecialQueries:
+          case ServerTypes.DatabaseEngine:
             queryDefinitionTag = "DatabaseQueryDefinition";
             break;
 

@@ -615,7 +615,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         /// <summary>
         /// Returns sql to select all folders
         /// </summary>
-        public static string GetFolders(string folderId = "", PellalixEntityType type = PellalixEntityType.None)
+        public static string GetFolders(string folderId = "", PellalixEntityType type = PellalixEntityType.Unknown)
         {
             if (log.IsEnabled(LogLevel.Debug)) log.LogDebug("Start GetFolders");
 
@@ -635,7 +635,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     // separates this clause from the AND, WHERE or ORDER BY that follows.
                     sbSQL.Append(string.Format("WHERE f.FolderId = '{0}' ", EscapeSqlLiteral(folderId)));
                 }
-                if (type != PellalixEntityType.None)
+                if (type != PellalixEntityType.Unknown)
                 {
                     if (!string.IsNullOrWhiteSpace(folderId))
                     {

@@ -322,16 +322,16 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 valList.Append($"'{RemoveHarmfulSQLCharacters(Connection.Caption)}',");
                 valList.Append($"'{RemoveHarmfulSQLCharacters(Connection.Description)}',");
                 switch (Connection.ServerType) {
-                    case ServerTypes.OLAP:
+                    case ServerTypes.AnalysisServices:
                         valList.Append($"'{RemoveHarmfulSQLCharacters(QueryType.MDX.ToString())}',");
                         break;
-                    case ServerTypes.SQL:
+                    case ServerTypes.DatabaseEngine:
                     case ServerTypes.Vertica:
                     case ServerTypes.MySQL:
                     case ServerTypes.PostgreSQL:
                         valList.Append($"'{RemoveHarmfulSQLCharacters(QueryType.SQL.ToString())}',");
                         break;
-                    case ServerTypes.API:
+                    case ServerTypes.WebApi:
                         valList.Append($"'{RemoveHarmfulSQLCharacters(QueryType.API.ToString())}',");
                         break;
                     case ServerTypes.AppInsights:

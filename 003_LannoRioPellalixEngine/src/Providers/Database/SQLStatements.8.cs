@@ -468,7 +468,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 fromTableValues.Append(string.Format("'{0}',", RemoveHarmfulSQLCharacters(filter.LastSaved)));
                 fromTableValues.Append(string.Format("'{0}',", RemoveHarmfulSQLCharacters(filter.LastSavedBy)));
                 fromTableValues.Append(string.Format("{0}, ", filter.SortOrder.ToString()));
-                fromTableValues.Append(string.Format("'{0}' ", FilterType.Filter.ToString().ToUpper()));
+                fromTableValues.Append(string.Format("'{0}' ", FilterType.Standard.ToString().ToUpper()));
 
                 sqlStatement.AppendLine(string.Format("INSERT INTO {0}", "Filters"));
                 sqlStatement.AppendLine(string.Format("({0})", fromTableColumns.ToString().TrimEnd(',')));
@@ -570,7 +570,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
                 fromTableValues.Append(string.Format("NULL,"));
                 fromTableValues.Append(string.Format("'{0}',", RemoveHarmfulSQLCharacters(contextFilter.LastSavedBy)));
-                fromTableValues.Append(string.Format("'{0}' ", FilterType.ContextFilter.ToString().ToUpper()));
+                fromTableValues.Append(string.Format("'{0}' ", FilterType.Context.ToString().ToUpper()));
 
                 sqlStatement.AppendLine(string.Format("INSERT INTO {0}", "Filters"));
                 sqlStatement.AppendLine(string.Format("({0})", fromTableColumns.ToString().TrimEnd(',')));

@@ -481,7 +481,7 @@ public class PellalixDataReader
                 qResult.Rows.Add(queryRow);
             }
 
-            qResult.ExecutionStatus = ExecutionStatus.Success;
+            qResult.ExecutionStatus = ExecutionStatus.OK;
         }
         catch (Exception ex)
         {

@@ -277,7 +277,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 				if (!isTimeout)
 				{
 					LannoRio.Pellalix.Engine.Result.MdxResultParser parser = new LannoRio.Pellalix.Engine.Result.MdxResultParser();
-					// FillQueryResult may set its own ExecutionStatus. Success is assigned only if
+					// FillQueryResult may set its own ExecutionStatus. OK is assigned only if
 					// it left the status at NotExecuted.
 					parser.FillQueryResult(cs, ref queryResult);
 
@@ -285,7 +285,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
 					if (queryResult.ExecutionStatus == ExecutionStatus.NotExecuted)
 					{
-						ExecutionStatus = ExecutionStatus.Success;
+						ExecutionStatus = ExecutionStatus.OK;
 					}
 				}
 
@@ -300,10 +300,10 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 			finally
 			{
 				stpConnClosing.Start();
-				// Only connections that ended in Success or an MDX error go back to the pool.
+				// Only connections that ended in OK or an MDX error go back to the pool.
 				// After a connection or general error the connection is neither returned nor
 				// closed here.
-				if (ExecutionStatus == ExecutionStatus.Success || ExecutionStatus == ExecutionStatus.MdxExceptionics)
+				if (ExecutionStatus == ExecutionStatus.OK || ExecutionStatus == ExecutionStatus.MdxExceptionics)
 				{
 					pool.Return(ConnectionString, conn);
 				}
@@ -1546,7 +1546,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 						// null and a fresh one is created below.
 						queryResult = parser.GetQueryResult(ds);
 
-						ExecutionStatus = ExecutionStatus.Success;
+						ExecutionStatus = ExecutionStatus.OK;
 					}
 					catch (Exception e)
 					{

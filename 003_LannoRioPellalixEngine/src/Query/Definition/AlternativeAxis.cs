@@ -44,7 +44,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
 
         private string _orderByUniqueName;
 
-        private OrderType _orderType = OrderType.Unknown;
+        private OrderType _orderType = OrderType.NONE;
 
         private bool? _preventIndent;
 

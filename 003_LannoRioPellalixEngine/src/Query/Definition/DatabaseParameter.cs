@@ -7,7 +7,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
         public DatabaseParameter()
         {
             // Marks the copy type so copies are treated as database parameters.
-            CopyType = CopyableObjectType.ParameterDatabase;
+            CopyType = CopyableObjectType.DatabaseParameter;
         }
     }
 }

@@ -97,7 +97,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         {
             get
             {
-                return this.Elements.Any(p => p.SubCubeBehavior == SubCubeBehavior.AlwaysSubcube);
+                return this.Elements.Any(p => p.SubCubeBehavior == SubCubeBehavior.AlwaysSubCube);
             }
         }
         /// <summary>

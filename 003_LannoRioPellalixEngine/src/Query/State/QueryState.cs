@@ -68,7 +68,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         private List<AppliedFilterItem> _appliedFilterItems = null;
         private List<AppliedCustomFilterItem> _appliedCustomFilterItems = null;
         private string _orderByUniqueName = null;
-        private OrderType _orderType = OrderType.None;
+        private OrderType _orderType = OrderType.NONE;
         private bool _orderByIsOverridden = false;
         private AppliedFilterItem _singleAppliedFilterValueItem = null;
         private bool _hierarchicalSorting = true;
@@ -676,7 +676,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
                     if (alternativeAxisInUse != null)
                     {
-                        orderType = (alternativeAxisInUse.OrderType != OrderType.None) ? alternativeAxisInUse.OrderType : OrderType;
+                        orderType = (alternativeAxisInUse.OrderType != OrderType.NONE) ? alternativeAxisInUse.OrderType : OrderType;
                         OrderType = orderType;
                     }
                 }
@@ -809,7 +809,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         {
             get
             {
-                if (QueryStateType == ServerTypes.SqlServer)
+                if (QueryStateType == ServerTypes.DatabaseEngine)
                 {
                     foreach (var afi in AppliedFilterItems)
                     {
@@ -840,17 +840,17 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
             if (Def is QueryDefinition)
             {
-                QueryStateType = ServerTypes.OLAP;
+                QueryStateType = ServerTypes.AnalysisServices;
                 PopulateFromQueryDefinition((Def as QueryDefinition));
             }
             else if (Def is DatabaseQueryDefinition)
             {
-                QueryStateType = ServerTypes.SqlServer;
+                QueryStateType = ServerTypes.DatabaseEngine;
                 PopulateFromQueryDefinition((Def as DatabaseQueryDefinition));
             }
             else if (Def is AppInsightsQueryDefinition)
             {
-                QueryStateType = ServerTypes.Kusto;
+                QueryStateType = ServerTypes.AppInsights;
                 PopulateFromQueryDefinition((Def as AppInsightsQueryDefinition));
             }
             else
@@ -863,7 +863,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         {
             log = Logging.LoggerFactory.CreateLogger<QueryState>();
 
-            QueryStateType = ServerTypes.OLAP;
+            QueryStateType = ServerTypes.AnalysisServices;
             PopulateFromQueryDefinition(Def);
         }
 
@@ -871,7 +871,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         {
             log = Logging.LoggerFactory.CreateLogger<QueryState>();
 
-            QueryStateType = ServerTypes.SqlServer;
+            QueryStateType = ServerTypes.DatabaseEngine;
             PopulateFromQueryDefinition(Def);
         }
 
@@ -888,7 +888,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
             AppliedFilterItems.Clear();
             FilterParameterAssociations.Clear();
             ContextFilterParameterAssociations.Clear();
-            CellProperties = CellProperties.Undefined;
+            CellProperties = CellProperties.Default;
             SingleAppliedValueFilterItem = null;
         }
 
@@ -1319,13 +1319,13 @@ namespace LannoRio.Pellalix.Engine.Query.State
             OrderType = SortingType;
             if (!HierarchicalSorting)
             {
-                if (OrderType == OrderType.Ascending)
+                if (OrderType == OrderType.ASC)
                 {
-                    OrderType = OrderType.NonHierArray;
+                    OrderType = OrderType.BASC;
                 }
-                else if (OrderType == OrderType.Descending)
+                else if (OrderType == OrderType.DESC)
                 {
-                    OrderType = OrderType.NonHierDesc;
+                    OrderType = OrderType.BDESC;
                 }
             }
             return BuildMdx(false);
@@ -2546,26 +2546,26 @@ namespace LannoRio.Pellalix.Engine.Query.State
                         if (alternativeAxisInUse.HierarchicalSorting.HasValue && alternativeAxisInUse.HierarchicalSorting.Value)
                         {
                             // Reset to hierarchical!
-                            if (OrderType == OrderType.NonHierArray)
+                            if (OrderType == OrderType.BASC)
                             {
-                                OrderType = OrderType.Ascending;
+                                OrderType = OrderType.ASC;
                             }
-                            else if (OrderType == OrderType.NonHierDesc)
+                            else if (OrderType == OrderType.BDESC)
                             {
-                                OrderType = OrderType.Descending;
+                                OrderType = OrderType.DESC;
                             }
                         }
                         else
                         {
                             if (!HierarchicalSorting)
                             {
-                                if (OrderType == OrderType.Ascending)
+                                if (OrderType == OrderType.ASC)
                                 {
-                                    OrderType = OrderType.NonHierArray;
+                                    OrderType = OrderType.BASC;
                                 }
-                                else if (OrderType == OrderType.Descending)
+                                else if (OrderType == OrderType.DESC)
                                 {
-                                    OrderType = OrderType.NonHierDesc;
+                                    OrderType = OrderType.BDESC;
                                 }
                             }
                         }
@@ -3191,15 +3191,15 @@ namespace LannoRio.Pellalix.Engine.Query.State
             {
                 sbExpression.Append(" CELL PROPERTIES VALUE, FORMATTED_VALUE, FORE_COLOR, BACK_COLOR, FONT_FLAGS, FONT_NAME, FONT_SIZE ");
             }
-            if (CellProperties == CellProperties.BackForeColor)
+            if (CellProperties == CellProperties.ColorFormatting)
             {
                 sbExpression.Append(" CELL PROPERTIES VALUE, FORMATTED_VALUE, FORE_COLOR, BACK_COLOR");
             }
-            else if (CellProperties == CellProperties.CellOrdinal)
+            else if (CellProperties == CellProperties.OrdinalOnly)
             {
                 sbExpression.Append(" CELL PROPERTIES CELL_ORDINAL");
             }
-            else if (CellProperties == CellProperties.Value)
+            else if (CellProperties == CellProperties.ValueOnly)
             {
                 sbExpression.Append(" CELL PROPERTIES VALUE");
             }

@@ -29,7 +29,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         /// This is important to make sure we are creating a copy of reference types 
         /// when [Override Base Results] is used.
         /// </summary>
-        public AmChartSeries() : base() { CopyType = CopyableObjectType.Deep; }
+        public AmChartSeries() : base() { CopyType = CopyableObjectType.AmChartSeries; }
 
         /// <summary>
         /// Runtime-only flag; it raises no notification, so bindings on it are not refreshed when

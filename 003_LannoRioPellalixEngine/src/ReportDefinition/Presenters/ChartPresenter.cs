@@ -41,7 +41,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             PresenterType = PresenterType.Chart;
             HorizontalAlignment = "Stretch";
             VerticalAlignment = "Stretch";
-            CopyType = CopyableObjectType.Chart;
+            CopyType = CopyableObjectType.ChartPresenter;
         }
 
         [XmlAttribute("ShowTitle")]

@@ -32,7 +32,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             PresenterType = PresenterType.Funnel;
             this.HorizontalAlignment = "Stretch";
             this.VerticalAlignment = "Stretch";
-            CopyType = global::Pellalix.Common.CopyableObjectType.Funnel;
+            CopyType = global::Pellalix.Common.CopyableObjectType.FunnelPresenter;
             // The presenter listens to its own PropertyChanged event; the handler currently does
             // nothing.
             this.PropertyChanged += FunnelPresenter_PropertyChanged;

@@ -127,7 +127,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup
         {
             get
             {
-                return PellalixEntityType.TemplateCustomization;
+                return PellalixEntityType.TemplateCustomizations;
             }
         }
 

@@ -118,7 +118,7 @@ namespace Pellalix.Engine.Providers.Database
         List<Translation> GetDocTranslations(string docTypeId = null, string languageId = null);
 
 
-        List<IPellalixBaseElement> GetFolders(string folderId = "", PellalixEntityType entityType = PellalixEntityType.System);
+        List<IPellalixBaseElement> GetFolders(string folderId = "", PellalixEntityType entityType = PellalixEntityType.Unknown);
         ReportContainer GetReportContainer(string reportContainerID, bool alwaysReadReport = false);
         List<Report> GetReports();
         List<SystemColor> GetSystemColors();
