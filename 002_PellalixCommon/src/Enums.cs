@@ -40,7 +40,6 @@ namespace Pellalix.Common
         Custom = 40,
 
         Undefined = 0,
-        SQL = 50,
         AutoSelect = 60,
         ColumnFilter = 70
     }

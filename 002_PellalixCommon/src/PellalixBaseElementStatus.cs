@@ -53,11 +53,6 @@ namespace Pellalix.Common
         NewEditedChecked = 60,
         SystemProjectChanges = 70,
         SystemProjectChangesChecked = 80,
-        OnlyIn1 = 250,
-        OnlyIn2 = 260,
-        InBoth = 270,
-        MoreRecentIn1 = 280,
-        MoreRecentIn2 = 290,
         Unknown = 300,
     }
 }

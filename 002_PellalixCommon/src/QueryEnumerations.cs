@@ -16,8 +16,6 @@ namespace Pellalix.Common
         None = 0,
         Private = 10,
         Public = 20,
-        CacheProperties = 30,
-        CachedPublicStoragePrivate = 40,
     }
 
     /// <summary>

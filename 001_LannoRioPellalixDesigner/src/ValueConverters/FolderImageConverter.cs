@@ -55,7 +55,7 @@ namespace LannoRio.Pellalix.Designer.ValueConverters
           case "DaxQueryDefinition": return "/Images/Dachshund_Contoured_64.png";
           case "Report":
             // Reports and filters cached with public storage get a separate cached icon.
-            return (value as Report).CachePolicy == QueryResultCacheType.CachedPublicStoragePrivate ? "/Images/Report_Cached_Public_32.png" : "/Images/Report.png";
+            return (value as Report).CachePolicy == QueryResultCacheType.Public ? "/Images/Report_Cached_Public_32.png" : "/Images/Report.png";
           case "TileTemplate": return "/Images/TileTemplate_32.png";
           case "Filter":
             // System filters are checked first, then custom filters, then the caching policy.
@@ -63,7 +63,7 @@ namespace LannoRio.Pellalix.Designer.ValueConverters
               return "/Images/SystemFilter.png";
             if (value != null && ((Filter)value).FilterType == global::Pellalix.Common.FilterType.Custom)
               return "/Images/Custom_Filter_32.png";
-            return ((Filter)value).CachePolicy == QueryResultCacheType.CachedPublicStoragePrivate ? "/Images/Filter_Cached_Public_32.png" : "/Images/Funnel.png";
+            return ((Filter)value).CachePolicy == QueryResultCacheType.Public ? "/Images/Filter_Cached_Public_32.png" : "/Images/Funnel.png";
           case "ContextFilter": return "/Images/ContextFilter_32.png";
           case "Image": return "/Images/Presenter_Image_32.png";
           case "UserRole": return "/Images/UserRole.png";

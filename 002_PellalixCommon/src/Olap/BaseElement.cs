@@ -181,6 +181,17 @@ namespace Pellalix.Common.Olap
 
         public PellalixEntityType EntityTypeOtherThanQueryMember { get; set; }
 
+        /// <summary>
+        /// The element's place among its siblings.
+        /// </summary>
+        public int SortOrder { get; set; }
+
+        public string ValidationMessage { get; set; }
+
+        public SubCubeBehavior SubCubeBehavior { get; set; }
+
+        public string DaxName { get; set; }
+
         #endregion
 
         #region Methods

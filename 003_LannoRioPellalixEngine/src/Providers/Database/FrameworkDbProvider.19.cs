@@ -651,15 +651,15 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             switch (statusCode)
             {
                 case "<-": // Only in 1
-                    return PellalixBaseElementStatus.OnlyIn1;
+                    return PellalixBaseElementStatus.MissingDB2;
                 case "->": // Only in 2
-                    return PellalixBaseElementStatus.OnlyIn2;
+                    return PellalixBaseElementStatus.MissingDB1;
                 case "==": // In both
-                    return PellalixBaseElementStatus.InBoth;
+                    return PellalixBaseElementStatus.Equal;
                 case "++": // 1 has more recent version
-                    return PellalixBaseElementStatus.MoreRecentIn1;
+                    return PellalixBaseElementStatus.NewestDB1;
                 case "--": // 2 has more recent version
-                    return PellalixBaseElementStatus.MoreRecentIn2;
+                    return PellalixBaseElementStatus.NewestDB2;
                 default: // Nothing returned?
                     return PellalixBaseElementStatus.Unknown;
             }

@@ -215,7 +215,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
                 }
 
-                SqlQuery = SQLStatements.GetFilters(IncludeInactiveFilters, FilterType.SQL);
+                SqlQuery = SQLStatements.GetFilters(IncludeInactiveFilters, FilterType.Standard);
 
                 // An empty statement gives null, while a null result set gives an empty list, so
                 // callers must handle both.
@@ -360,7 +360,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
                 }
 
-                SqlQuery = SQLStatements.GetFiltersForReport(reportId, FilterType.SQL);
+                SqlQuery = SQLStatements.GetFiltersForReport(reportId, FilterType.Standard);
 
                 if (String.IsNullOrEmpty(SqlQuery))
                 {

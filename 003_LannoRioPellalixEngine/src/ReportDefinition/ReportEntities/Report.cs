@@ -2004,7 +2004,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         {
             get 
             {
-                return this.CachePolicy == global::Pellalix.Common.QueryResultCacheType.CacheProperties;
+                return this.CachePolicy == global::Pellalix.Common.QueryResultCacheType.Public;
             }
         }
 
