@@ -340,6 +340,14 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		}
 
 		/// <summary>
+		/// Synchronous form of ExecuteMdxAsync, which completes synchronously, so this does not block.
+		/// </summary>
+		public LannoRio.Pellalix.Engine.Result.QueryResult ExecuteMdx(string mdx, int executionTimeout = 0)
+		{
+			return ExecuteMdxAsync(mdx, executionTimeout).Result;
+		}
+
+		/// <summary>
 		/// Lists cube actions from MDSCHEMA_ACTIONS. Each non-empty argument becomes a restriction,
 		/// and empty or null arguments leave that column unfiltered.
 		/// </summary>
@@ -1601,6 +1609,15 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 			queryResult.ParsingErrorMessage = ParsingErrorMessage;
 
 			return System.Threading.Tasks.Task.FromResult(queryResult);
+		}
+
+		/// <summary>
+		/// Synchronous form of ExecuteDaxAsync without a drilled row; the async method completes
+		/// synchronously, so this does not block.
+		/// </summary>
+		public LannoRio.Pellalix.Engine.Result.QueryResult ExecuteDax(LannoRio.Pellalix.Engine.Query.State.Dax.DaxState daxState, int executionTimeout = 0)
+		{
+			return ExecuteDaxAsync(daxState, executionTimeout).Result;
 		}
 
 		/// <summary>

@@ -1,0 +1,13 @@
+// Stand-in for DAX Studio's ADOTabular library, which no package registry serves: a small
+// working replacement holding only the members SSASProviderDirect calls (GetDaxMetaStructure,
+// BuildDaxMetaTree and AddColumnNode in 003_LannoRioPellalixEngine/src/Providers/OLAP).
+namespace ADOTabular
+{
+    /// <summary>
+    /// A user hierarchy; its levels in level order, without the (All) level.
+    /// </summary>
+    public class ADOTabularHierarchy : ADOTabularColumn
+    {
+        public List<ADOTabularLevel> Levels { get; } = new List<ADOTabularLevel>();
+    }
+}
