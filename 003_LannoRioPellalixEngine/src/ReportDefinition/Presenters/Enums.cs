@@ -437,7 +437,9 @@ public enum ColumnDisplayType
     [Usage(UsageType.Web, UsageType.Mobile, UsageType.BestPracticesOnly, UsageType.OperationsOnly)]BPActivityIndicated=70,
     [Usage(UsageType.Web, UsageType.Mobile, UsageType.BestPracticesOnly, UsageType.OperationsOnly)]BPCommentIndicated=71,
     [Usage(UsageType.Web, UsageType.Mobile, UsageType.BestPracticesOnly, UsageType.OperationsOnly)]CheckBox=80,
-    [Usage(UsageType.Web, UsageType.Mobile, UsageType.BestPracticesOnly, UsageType.OperationsOnly)]TextBox=90
+    [Usage(UsageType.Web, UsageType.Mobile, UsageType.BestPracticesOnly, UsageType.OperationsOnly)]TextBox=90,
+    [Usage(UsageType.All)]IconSet=100,
+    [Usage(UsageType.All)]HistogramSlider=110
 }
 public enum ColumnSeperator
 {
