@@ -27,9 +27,17 @@ namespace Pellalix.Common.Database
         Task<DataTable> ExecuteReadSQLAsync(string sqlStatement, QueryConnection queryConnection,
             string interactionGuid = null, int executionTimeout = 0);
         /// <summary>
-        /// useTransaction is true by default.
+        /// Runs a statement whose values are passed as parameters (name with or without '@').
         /// </summary>
-        void ExecuteWriteSQL(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true);
+        DataTable ExecuteReadSQL(string sqlStatement, IDictionary<string, object> parameters, QueryConnection queryConnection);
+        /// <summary>
+        /// useTransaction is true by default. Returns the rows affected.
+        /// </summary>
+        int ExecuteWriteSQL(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true);
+        /// <summary>
+        /// Runs a statement whose values are passed as parameters. Returns the rows affected.
+        /// </summary>
+        int ExecuteWriteSQL(string sqlStatement, IDictionary<string, object> parameters, QueryConnection queryConnection, bool useTransaction = true);
 
         Task<bool> ExecuteWriteSQLAsync(string sqlStatement, QueryConnection queryConnection,
             bool useTransaction = true);
@@ -37,7 +45,10 @@ namespace Pellalix.Common.Database
         /// This variant and its async form do not require any rows to be affected.
         /// </summary>
         void ExecuteWriteSQLNoRowsAffectedRequired(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true);
-        Task<bool> ExecuteWriteSQLNoRowsAffectedRequiredAsync(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true);
+        /// <summary>
+        /// rejectDuplicateKey: a duplicate-key error reaches the caller instead of being ignored.
+        /// </summary>
+        Task<bool> ExecuteWriteSQLNoRowsAffectedRequiredAsync(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true, bool rejectDuplicateKey = false);
         Task StoreActivityLogRecords(IEnumerable<ActivityLogRecord> activityRecords, QueryConnection queryConnection);
         Task UpdateFollowers(string actor, IEnumerable<string> storesToFollow, QueryConnection queryConnection);
         /// <summary>

@@ -26,11 +26,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
     /// methods and the global variable saves rethrow, while the delete methods and the input
     /// definition and map layer saves return false instead.
     /// </summary>
-    public class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
+    public partial class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
     {
-        protected ILogger log = null;
-        public string UserName { get; set; }
-
         public ObservableCollection<GlobalVariable> GetGlobalVariables(QueryConnection GlobalVariable)
         {
             if (log.IsEnabled(LogLevel.Debug)) log.LogDebug("Start GetGlobalVariables");
@@ -120,7 +117,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             }
         }
 
-        private string _tmpLastSaved = null;
         public bool SaveGlobalVariable(GlobalVariable GlobalVariable)
         {
             if (log.IsEnabled(LogLevel.Debug)) log.LogDebug("Start SaveGlobalVariable");

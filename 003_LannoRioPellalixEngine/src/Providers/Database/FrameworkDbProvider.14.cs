@@ -12,7 +12,7 @@ using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
-    public class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
+    public partial class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
     {
         /// <summary>
         /// Copies each selected element from this provider (the source) to targetProvider, then, if

@@ -27,19 +27,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
     /// <summary>
     /// implements IPellalixFrameworkProvider, interface for talking to framework of pellalix
     /// </summary>
-    public class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
+    public partial class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
     {
-        protected ILogger log;
-        private string _tmpLastSaved;
-
-        #region Properties
-        /// <summary>
-        /// User name this requests are executed
-        /// </summary>
-        public string UserName { get; set; }
-
-        #endregion
-
         #region ISysAdminProvider implementation
 
         public DataTable GetCompareFrameworksFolders()
@@ -819,7 +808,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         /// Returns all the configs in the database matching the current context
         /// </summary>
         /// <returns></returns>
-        public new List<Config> GetConfigs()
+        public List<Config> GetConfigs()
         {
             // Uses the query connection of this provider for the config lookup.
             return GetConfigs(QueryConnection);

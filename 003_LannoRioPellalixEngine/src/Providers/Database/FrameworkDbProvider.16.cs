@@ -22,12 +22,8 @@ using Pellalix.Common.Utilities;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
-    public class FrameworkDbProvider : BaseSqlProvider, IDbProvider, global::Pellalix.Engine.Providers.Database.IPellalixFrameworkProvider
+    public partial class FrameworkDbProvider : BaseSqlProvider, IDbProvider, global::Pellalix.Engine.Providers.Database.IPellalixFrameworkProvider
     {
-        protected ILogger log = null;
-
-        public string UserName { get; set; }
-
         /// <summary>
         /// Reads all config rows through the given connection rather than the QueryConnection
         /// property. Returns null when no statement is produced, an empty list when the read yields
@@ -638,11 +634,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 log.LogDebug("End CleanupHistory");
             }
         }
-
-        /// <summary>
-        /// History entries older than this many days, two weeks, are cleanup candidates.
-        /// </summary>
-        private const int DaysToCleanup = 14;
 
         public List<Tuple<string, DateTime>> GetCleanupCandidates(global::Pellalix.Common.PellalixEntityType elementType)
         {

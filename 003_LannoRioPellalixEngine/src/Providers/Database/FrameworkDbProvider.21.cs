@@ -14,12 +14,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database;
 
 public partial class FrameworkDbProvider : BaseSqlProvider, IDbProvider, IPellalixFrameworkProvider
 {
-    public enum FrameworkMode
-    {
-        General = 10,
-        Designer = 20
-    }
-
     /// <summary>
     /// Reads the folder by id, replaces the term in caption, description and internal name, stamps
     /// the current time and writes the row back. Returns false if the SQL is empty, the table is

@@ -650,7 +650,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // filter as passed in; its result is later folded into ignoreTimestamp, which
                 // means a filter whose last save is the default is updated without the timestamp
                 // comparison even when the caller asked for one.
-                var lastSaveIsDefault = this.IsLastSavedDefault(filter);
+                var lastSaveIsDefault = IsLastSavedDefault(filter);
                 if (!ignoreTimestamp)
                 {
                     // Version validation runs only when the caller did not ask to ignore the

@@ -42,7 +42,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 // Check to see if the user is updating the default image because the default image
                 // should always be updated.
-                var defaultSave = this.IsLastSavedDefault(Image);
+                var defaultSave = IsLastSavedDefault(Image);
 
                 // Validation is decided by the caller's flag alone, before the flag is widened by
                 // defaultSave below. A default save with ignoreTimestamp false is therefore still

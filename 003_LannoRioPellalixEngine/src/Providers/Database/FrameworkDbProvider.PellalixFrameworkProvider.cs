@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using SQLStatements = LannoRio.Pellalix.Engine.Repositories.Database.SQLStatements;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
 {
@@ -51,9 +50,9 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 {
                     try
                     {
-                        string reportId = this.GetDataRowField<String>(dr, "ReportId");
-                        string internalName = this.GetDataRowField<String>(dr, "InternalName");
-                        string displayName = this.GetDataRowField<String>(dr, "ReportName");
+                        string reportId = GetDataRowField<String>(dr, "ReportId");
+                        string internalName = GetDataRowField<String>(dr, "InternalName");
+                        string displayName = GetDataRowField<String>(dr, "ReportName");
 
                         // The query can return a report more than once, so rows whose ReportId is
                         // already in the list are skipped. The match is case-sensitive.
@@ -197,7 +196,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                     // PopulateFolderProperties is passed the elements built so far
                                     // so it can attach the item to a folder that was already read.
                                     // It also sets the status.
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -209,7 +208,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "ContextFilter":
                                 {
                                     ContextFilter item = new ContextFilter();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -221,7 +220,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "DatabaseQuery":
                                 {
                                     DatabaseQueryDefinition item = new DatabaseQueryDefinition();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -233,7 +232,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "Query":
                                 {
                                     QueryDefinition item = new QueryDefinition();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -245,7 +244,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "Image":
                                 {
                                     Image item = new Image();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -257,7 +256,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "Report":
                                 {
                                     Report item = new Report();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -269,7 +268,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "AppInsightsQuery":
                                 {
                                     AppInsightsQueryDefinition item = new AppInsightsQueryDefinition();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -281,7 +280,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "DaxQuery":
                                 {
                                     DaxQueryDefinition item = new DaxQueryDefinition();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -293,7 +292,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "TileTemplate":
                                 {
                                     TileTemplate item = new TileTemplate();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -305,7 +304,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "MenuGroup":
                                 {
                                     MenuGroup item = new MenuGroup();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -350,7 +349,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "ReportContainer":
                                 {
                                     ReportContainer item = new ReportContainer();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;
@@ -362,7 +361,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             case "TemplateGroup":
                                 {
                                     TemplateGroup item = new TemplateGroup();
-                                    PopulateFolderProperties(item, dr, elements, doGetStatus: true);
+                                    PopulateFolderProperties(item, dr, elements, includeCompareInfo: true);
                                     if (string.IsNullOrEmpty(item.Name))
                                     {
                                         item.Name = item.Caption;

@@ -31,7 +31,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 if (this.QueryConnection == null)
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
-                sqlStatement = this.SQLStatements.GetQueriesUsingConnection(connectionID);
+                sqlStatement = SQLStatements.GetQueriesUsingConnection(connectionID);
                 if (string.IsNullOrEmpty(sqlStatement))
                     return null;
                 var results = new List<CommonQueryDefinition>();
@@ -146,7 +146,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 if (this.QueryConnection == null)
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
-                sqlStatement = this.SQLStatements.GetQueries(queryType);
+                sqlStatement = SQLStatements.GetQueries(queryType);
                 // A null or empty statement means no query is available for this type. Null is
                 // returned, not an empty list, so callers must check for null.
                 if (string.IsNullOrEmpty(sqlStatement))
@@ -260,7 +260,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 if (this.QueryConnection == null)
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
-                sqlStatement = this.SQLStatements.GetQueriesUsedInReports(queryType);
+                sqlStatement = SQLStatements.GetQueriesUsedInReports(queryType);
                 if (string.IsNullOrEmpty(sqlStatement))
                     return null;
                 var results = new List<CommonQueryDefinition>();
@@ -361,7 +361,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 if (this.QueryConnection == null)
                     throw new Exception("Cannot execute SQL without a valid query connection. The query connection is null.");
-                sqlStatement = this.SQLStatements.GetQueriesLite(queryType);
+                sqlStatement = SQLStatements.GetQueriesLite(queryType);
                 if (string.IsNullOrEmpty(sqlStatement))
                     return null;
                 var results = new List<CommonQueryDefinition>();
@@ -513,7 +513,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 // This is read before validation and the update so it reflects the stored state
                 // before the save.
-                var isDefault = this.IsLastSavedDefault(query);
+                var isDefault = IsLastSavedDefault(query);
                 if (!ignoreTimestamp)
                 {
                     this.ValidateVersionElement(query);
@@ -525,18 +525,18 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 ignoreTimestamp = (ignoreTimestamp || isDefault || ignoreTimestampWhenSaving);
                 if (query.IsNew)
                 {
-                    sqlStatement = this.SQLStatements.InsertQuery(query);
+                    sqlStatement = SQLStatements.InsertQuery(query);
                 }
                 else
                 {
                     // take current db version and copy to history (only when it's an update)
                     if (query is QueryDefinition)
                     {
-                        sqlStatementHistory = this.SQLStatements.CopyQueryToHistory(query.ID, isUpdateFrameworks, this.UserName);
+                        sqlStatementHistory = SQLStatements.CopyQueryToHistory(query.ID, isUpdateFrameworks, this.UserName);
                     }
                     // _tmpLastSaved is the last-saved marker the update checks against unless the
                     // timestamp check is skipped.
-                    sqlStatement = this.SQLStatements.UpdateQuery(query, this._tmpLastSaved, ignoreTimestamp, this.UserName);
+                    sqlStatement = SQLStatements.UpdateQuery(query, this._tmpLastSaved, ignoreTimestamp, this.UserName);
                 }
                 if (string.IsNullOrEmpty(sqlStatement))
                     return false;
@@ -581,7 +581,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             {
                 // Only the query ID is used. Errors are recorded in SQLErrorMessage and reported
                 // as false instead of being thrown.
-                sqlStatement = this.SQLStatements.DeleteQuery(query.ID);
+                sqlStatement = SQLStatements.DeleteQuery(query.ID);
                 if (string.IsNullOrEmpty(sqlStatement))
                     return false;
 
@@ -617,7 +617,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             var sqlStatement = "";
 
             // take current db version and copy to history
-            var sqlStatementHistory = this.SQLStatements.CopyQueryToHistory(id, false, this.UserName);
+            var sqlStatementHistory = SQLStatements.CopyQueryToHistory(id, false, this.UserName);
             if (!string.IsNullOrWhiteSpace(sqlStatementHistory))
             {
                 // execute the insert
@@ -626,7 +626,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
             try
             {
-                sqlStatement = this.SQLStatements.RestoreQueryFromHistory(id, revisionDate);
+                sqlStatement = SQLStatements.RestoreQueryFromHistory(id, revisionDate);
                 if (string.IsNullOrEmpty(sqlStatement))
                     return false;
 
@@ -695,7 +695,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 var detailsCopy = qd.Serialize(null);
 
                 // insert a new record with the xml from the history table, and a new ID.
-                sqlStatement = this.SQLStatements.RestoreQueryCopyFromHistory(id, revisionDate, detailsCopy, qd.ID, qd.Name, timestamp, this.UserName);
+                sqlStatement = SQLStatements.RestoreQueryCopyFromHistory(id, revisionDate, detailsCopy, qd.ID, qd.Name, timestamp, this.UserName);
                 if (log.IsEnabled(LogLevel.Debug))
                 {
                     log.LogDebug("RestoreQueryCopyFromHistory: sqlStatement is " + sqlStatement);

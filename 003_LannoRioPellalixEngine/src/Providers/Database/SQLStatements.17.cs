@@ -721,15 +721,5 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 }
             }
         }
-
-        /// <summary>
-        /// Doubles single quotes so the value can sit inside a '...' literal, for example O'Neil
-        /// becomes O''Neil. A null input returns null, which interpolation turns into an empty
-        /// literal ''.
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value?.Replace("'", "''");
-        }
     }
 }

@@ -9,18 +9,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
     {
 
         /// <summary>
-        /// Escapes single quotes so a value can be placed inside a SQL string literal
-        /// </summary>
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubling each single quote keeps the value inside one SQL string literal, e.g. a'b
-            // becomes a''b, so the statement reads it as the text a'b. A null value stays null,
-            // and concatenating null in C# adds nothing, so callers passing null get the literal
-            // ''.
-            return value?.Replace("'", "''");
-        }
-
-        /// <summary>
         /// Returns sql to select all reports
         /// </summary>
         public static string GetReports()

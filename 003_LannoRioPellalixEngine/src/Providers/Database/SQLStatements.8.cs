@@ -15,7 +15,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 {
     public static partial class SQLStatements
     {
-        private static ILogger log = PellalixServices.CreateLogger(typeof(SQLStatements));
         public static string InsertFilterGroup(FilterGroup filterGroup, string userName)            
         {
             if (log.IsEnabled(LogLevel.Debug)) { log.LogDebug("Start InsertFilterGroup"); }
