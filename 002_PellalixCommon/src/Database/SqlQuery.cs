@@ -153,7 +153,7 @@ namespace Pellalix.Common.Database
                         {
                             rowsAffected = command.ExecuteNonQuery();
                         }
-                        catch (SqlException ex) when (!rejectDuplicateKey && ex.Errors.Cast<SqlError>().All(x => x.Number == 2601 || x.Number == 2627))
+                        catch (SqlException ex) when (!rejectDuplicateKey && ex.Errors.Cast<SqlError>().Any(x => x.Number == 2601 || x.Number == 2627))
                         {
                             rowsAffected = 0;
                         }
