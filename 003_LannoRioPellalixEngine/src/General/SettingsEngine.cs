@@ -424,7 +424,7 @@ namespace LannoRio.Pellalix.Engine.General
                         else 
                         {                            
                             // If this throws, result keeps the fallback it had on entry.
-                            result = config.SettingsValue.DeserializeFromString<T>();
+                            result = config.SettingsValue.Deserialize<T>();
                             if (log.IsEnabled(LogLevel.Debug))
                             {
                                 log.LogDebug("GetFromConfig returns a Deserialized value from Config " + config.ToString());

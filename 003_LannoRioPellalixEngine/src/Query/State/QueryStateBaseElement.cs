@@ -17,6 +17,12 @@ namespace LannoRio.Pellalix.Engine.Query.State
         }
 
         /// <summary>
+        /// The attribute hierarchy behind the element's level; the date picker names its DAX date
+        /// column after it when set.
+        /// </summary>
+        public string LevelAttributeHierarchyName { get; set; }
+
+        /// <summary>
         /// Copies only the identifying fields from the schema element; Caption and ImageKey stay at
         /// their defaults.
         /// </summary>

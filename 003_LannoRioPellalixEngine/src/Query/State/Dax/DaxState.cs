@@ -1616,7 +1616,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                 sb.AppendLine($"{"\""}{val.ColumnName}{"\""},{val.DaxName},");
             }
 
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine(")");
 
 
@@ -1657,7 +1657,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                         sb.AppendLine($"NONVISUAL({row.FilterName}),");
                     }
                 }
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
 
 
 
@@ -1707,7 +1707,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
 
                     sb.AppendLine($"{"\""}{val.ColumnName}{"\""},{ignoreDax},");
                 }
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
                 sb.AppendLine($"{Constants.NEWLINE})");
 
 
@@ -1736,7 +1736,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             {
                 sb.AppendLine($"{"\""}{val.ColumnName}{"\""},[{val.ColumnName}],");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine(")");
             return sb.ToString();
         }
@@ -1817,7 +1817,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             }
             else
             {
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             }
 
 
@@ -1897,7 +1897,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             }
             else
             {
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             }
 
 
@@ -1939,7 +1939,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             sb.Clear();
             sb.AppendLine($"VAR __DS0PrimaryWithSortColumns =");
             sb.Append(tempInnerJoin);
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine($"");
 
             return sb.ToString();
@@ -1957,7 +1957,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                 sb.AppendLine($"{ rtMember.RollupTargetColumn},");
                 sb.AppendLine($"[{rtMember.RollupColumnName}],");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine($"),");
             sb.AppendLine($"__DS0CoreTableByDM{rt.Index}");
             sb.AppendLine($"),");
@@ -1976,7 +1976,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             sb.Clear();
             sb.AppendLine($"VAR __DS0PrimaryWithSortColumns =");
             sb.Append(tempInnerJoin);
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine($"");
 
 
@@ -2003,7 +2003,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             {
                 sb.AppendLine($"{rm.RollupTargetColumn},");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine($")");
 
             return sb.ToString();
@@ -2022,7 +2022,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                 sb.AppendLine($"{rm.RollupTargetColumn},");
                 sb.AppendLine($"1,");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
 
             sb.AppendLine($")");
 
@@ -2045,7 +2045,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                 sb.AppendLine($"{rm.RollupTargetColumn},");
                 sb.AppendLine($"ASC,");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
 
             sb.AppendLine($")");
             sb.AppendLine($")");
@@ -2376,7 +2376,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             {
                 sb.AppendLine($"{name},");
             }
-            sb.Remove(sb.Length - 3, 3);
+            sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             sb.AppendLine($")");
             sb.AppendLine($"),");
 
@@ -2434,7 +2434,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                     sb.AppendLine($"{member.RollupTargetColumn} ASC,");
                 }
 
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
                 sb.AppendLine(Constants.NEWLINE);
             }
 
@@ -2549,7 +2549,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                 {
                     sb.AppendLine("[ColumnIndex],");
                 }
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             }
 
 
@@ -2601,7 +2601,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
 
                     }
                 }
-                sb.Remove(sb.Length - 3, 3);
+                sb.Remove(sb.Length - (1 + Environment.NewLine.Length), 1 + Environment.NewLine.Length);
             }
 
             return sb.ToString();
