@@ -46,6 +46,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
         private QueryResultCacheType _cachePolicy;
         private FilterGroup _filterGroup;
         private string _customerID;
+        private bool _switchToFullText;
         private ObservableCollection<Report> _reports;
 
         #region XmlIgnore
@@ -224,6 +225,28 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
                 {
                     _customerID = value;
                     RaisePropertyChanged("CustomerID");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks a filter that searches by full text; the provider finds these filters by this
+        /// attribute of the stored XML.
+        /// </summary>
+        [XmlAttribute(AttributeName = "SwitchToFullText")]
+        public bool SwitchToFullText
+        {
+            get
+            {
+                return _switchToFullText;
+            }
+
+            set
+            {
+                if (_switchToFullText != value)
+                {
+                    _switchToFullText = value;
+                    RaisePropertyChanged("SwitchToFullText");
                 }
             }
         }
