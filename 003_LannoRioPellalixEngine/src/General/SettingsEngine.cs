@@ -3,6 +3,7 @@ namespace LannoRio.Pellalix.Engine.General
     #region Usings
     using Microsoft.Extensions.Logging;
     using global::Pellalix.Common;
+    using global::Pellalix.Common.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
