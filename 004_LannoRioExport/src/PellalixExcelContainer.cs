@@ -114,12 +114,13 @@ namespace LannoRio.Export
 
         private void CreateReports()
         {
+            ExcelEngine.CreateReports(SkipHeaders);
         }
 
         public bool Save(string FileName)
         {
             // FileMode.Create overwrites an existing file.
-            FileStream fStream = new FileStream(FileName, FileMode.Create);
+            using FileStream fStream = new FileStream(FileName, FileMode.Create);
             return Save(fStream);
         }
 
