@@ -191,7 +191,7 @@ public class ExportTests
         {
             ReportDefinition = report,
             ReportQueryResult = result,
-            QueryFilters = new List<PellalixExcelFilter> { new PellalixExcelFilter { FilterCaption = "Year", FilterMembers = new List<string> { "2024", "2025" } } },
+            QueryFilters = new List<PellalixExcelFilter> { new PellalixExcelFilter { FilterCaption = "[[Year]]", FilterMembers = new List<string> { "2024", "2025" } } },
         };
     }
 
