@@ -2484,9 +2484,9 @@ namespace LannoRio.Pellalix.Engine.Query.State
             bool isRange = element.UniqueName.Contains(":");
             bool isComposed = element.UniqueName.Contains(",");
 
-            // The branch depends on the item-wide IsRange, which is computed from CP, not on this
-            // tuple's own text. When this tuple has no ':', start and end both stay empty.
-            if (IsRange)
+            // The branch depends on this tuple's own text, so a range YTD still resolves to
+            // start:end while CP is a single day.
+            if (isRange)
             {
                 string start = element.UniqueName.Contains(":") ? GetDateValue(element.UniqueName.Split(':')[0]) : "";
                 string end = element.UniqueName.Contains(":") ? GetDateValue(element.UniqueName.Split(':')[1]) : "";
