@@ -500,7 +500,7 @@ namespace LannoRio.Pellalix.Engine.Providers
         /// </summary>
         public QueryResult ExecuteSql(string QueryGUID, string Query, QueryConnection queryCon, int executionTimeout = 0, int maxRows = 0)
         {
-            QueryResult queryResult = new QueryResult();
+            QueryResult queryResult = new QueryResult { ExecutionStatus = ExecutionStatus.UnspecifiedError };
 			System.Data.DataTable queryTable = null;
 			Stopwatch totalWatch = new Stopwatch();
 			Stopwatch connectionWatch = new Stopwatch();
