@@ -100,7 +100,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 			AdomdConnection conn = null;
 			CellSet cs = null;
 
-			var queryResult = new LannoRio.Pellalix.Engine.Result.QueryResult();
+			var queryResult = new LannoRio.Pellalix.Engine.Result.QueryResult { ExecutionStatus = global::Pellalix.Common.Logging.ExecutionStatus.NotExecuted };
 
 			var stpExecution = new Stopwatch();
 			var stpConnOpening = new Stopwatch();
