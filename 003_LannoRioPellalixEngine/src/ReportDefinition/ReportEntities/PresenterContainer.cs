@@ -1,4 +1,5 @@
 using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Query.Definition;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Pellalix.Common;
@@ -12,7 +13,13 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
     /// <summary>
     /// Base of a saved element that lays out presenters: its regions on a grid of rows and
     /// columns, with a background. Changes inside the lists are raised under the list's name.
+    /// XmlInclude lets XmlSerializer accept the query definition types where a derived class
+    /// (Report.Query) declares their base type.
     /// </summary>
+    [XmlInclude(typeof(DatabaseQueryDefinition))]
+    [XmlInclude(typeof(QueryDefinition))]
+    [XmlInclude(typeof(DaxQueryDefinition))]
+    [XmlInclude(typeof(AppInsightsQueryDefinition))]
     public class PresenterContainer : VersionControlElement
     {
         private ObservableCollectionEx<ReportRegion> _regions = null;

@@ -1,0 +1,182 @@
+using System.Data;
+using LannoRio.Pellalix.Engine.ElementDependencies;
+using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
+using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
+using LannoRio.Pellalix.Engine.ReportDefinition.Helpers;
+using LannoRio.Pellalix.Engine.ReportDefinition.Image;
+using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
+using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
+using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
+using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
+using LannoRio.Pellalix.Engine.Result;
+using Pellalix.Common;
+using Xunit;
+
+namespace Pellalix.Tests;
+
+/// <summary>
+/// The report definition model: XML round trips, element dependencies, HTML templates and text
+/// presenter macros. Element dependencies keep a static translation cache, so its tests live in
+/// this one class.
+/// </summary>
+public class ReportModelTests
+{
+    private static Report SalesReport()
+    {
+        var table = new TablePresenter { Caption = "Sales table" };
+        table.TableColumnDefinitions.Add(new TableColumnDefinition { Caption = "Sales", FormatString = "#,0" });
+        table.TableColumnDefinitions.Add(new TableColumnDefinition { Caption = "Cost" });
+        table.ClickActions.Add(new ReportClickAction { ActionType = ReportClickActionType.ReportContainerLink, Caption = "Details", ReportContainerId = "rc-details" });
+        var chart = new ChartPresenter { Caption = "Sales chart" };
+        chart.Series.Add(new ChartSeries { ChartType = PellalixChartType.Bar });
+
+        var report = new Report { ID = "r-sales", Name = "Sales", Caption = "Sales report", Query = new QueryDefinition { ID = "q-sales", Name = "Sales query", CubeName = "Sales" } };
+        // XmlSerializer reads a missing list as an empty one.
+        report.RowRepeaters = new List<object>();
+        report.Regions.Add(new ReportRegion { ID = "reg-1", Row = 0, Presenter = table });
+        report.Regions.Add(new ReportRegion { ID = "reg-2", Row = 1, Presenter = chart });
+        report.FilterAssociations.Add(new FilterAssociation { FilterID = "f-region", Name = "Region", Caption = "Region", AllowMultiple = true });
+        report.ContextFilterAssociations.Add(new ContextFilterAssociation { ContextFilterID = "cf-1", Caption = "Customer" });
+        return report;
+    }
+
+    [Fact]
+    public void DefinitionsGoToXmlAndBack()
+    {
+        string reportXml = Helper.SerializeToString(SalesReport());
+        Report report = Helper.DeserializeFromString(reportXml);
+        Assert.Equal(reportXml, Helper.SerializeToString(report));
+        var table = Assert.IsType<TablePresenter>(report.Regions[0].Presenter);
+        Assert.Equal(new[] { "Sales", "Cost" }, table.TableColumnDefinitions.Select(x => x.Caption));
+        Assert.Equal("rc-details", table.ClickActions.Single().ReportContainerId);
+        Assert.IsType<ChartPresenter>(report.Regions[1].Presenter);
+        Assert.True(report.FilterAssociations.Single().AllowMultiple);
+        Assert.Equal("cf-1", report.ContextFilterAssociations.Single().ContextFilterID);
+
+        var container = new ReportContainer { ID = "rc-1", Name = "Overview" };
+        var group = new ReportGroup { Name = "Tabs" };
+        group.ReportLinks.Add(new ReportLink { ReportID = "r-sales", Caption = "Sales", Row = 1, ColumnSpan = 2 });
+        group.ReportLinks.Add(new ReportLink { ReportID = "r-cost", Caption = "Cost" });
+        container.ReportGroups.Add(group);
+        container.FilterAssociations.Add(new FilterAssociation { FilterID = "f-region", Name = "Region" });
+        string containerXml = Helper.SerializeReportContainerToString(container);
+        ReportContainer containerBack = Helper.DeserializeReportContainer(containerXml);
+        Assert.Equal(containerXml, Helper.SerializeReportContainerToString(containerBack));
+        Assert.Equal(new[] { "r-sales", "r-cost" }, containerBack.AllReportLinks.Select(x => x.ReportID));
+        Assert.Equal(2, containerBack.ReportGroups[0].ReportLinks[0].ColumnSpan);
+
+        var filter = new Filter { ID = "f-region", Name = "Region", FilterType = FilterType.Custom, SortOrder = 3, Query = new QueryDefinition { ID = "q-region", CubeName = "Sales" } };
+        string filterXml = Helper.SerializeFilterToString(filter);
+        Filter filterBack = Helper.DeserializeFilterFromString(filterXml);
+        Assert.Equal(filterXml, Helper.SerializeFilterToString(filterBack));
+        Assert.Equal("Sales", Assert.IsType<QueryDefinition>(filterBack.Query).CubeName);
+
+        string menuXml = Helper.SerializeMenuContainerToString(new MenuContainerDefinition());
+        Assert.NotNull(Helper.DeserializeMenuContainer(menuXml));
+        Assert.Null(Helper.DeserializeFromString("<NoReport/>"));
+    }
+
+    [Fact]
+    public void ReportContainerDependenciesListReportsQueriesFiltersAndImages()
+    {
+        var provider = new FakeFrameworkProvider();
+        Report report = SalesReport();
+        var filter = new Filter { ID = "f-region", Name = "Region" };
+        var container = new ReportContainer { ID = "rc-1", Name = "Overview", BackgroundImage = new ReportGraphic { SourceType = GraphicSourceType.Database, Source = "img-logo" } };
+        var group = new ReportGroup { Name = "Tabs" };
+        group.ReportLinks.Add(new ReportLink { ReportID = report.ID, ReportDefinition = report });
+        container.ReportGroups.Add(group);
+        container.FilterAssociations.Add(new FilterAssociation(filter));
+        report.FilterAssociations[0].Filter = filter;
+        var opener = new Report { ID = "r-opener", Name = "Opener" };
+        var text = new TextPresenter();
+        text.ClickActions.Add(new ReportClickAction { ActionType = ReportClickActionType.ReportContainerLink, ReportContainerId = "rc-1" });
+        opener.Regions.Add(new ReportRegion { Presenter = text });
+        provider.ReportContainers.Add(container);
+        provider.Reports.AddRange(new[] { report, opener });
+        provider.Filters.Add(filter);
+        provider.Images.Add(new Image { ID = "img-logo", Name = "Logo" });
+
+        PellalixElementNode node = ElementDependencies.GetNode(provider, "rc-1", PellalixEntityType.ReportContainer);
+
+        Assert.Equal("Overview", node.Name);
+        Assert.Equal(
+            new[] { "Uses Image img-logo", "Uses Report r-sales", "Uses Filter f-region", "UsedBy Report r-opener" },
+            node.Dependencies.Select(x => x.DependencyType + " " + x.Type + " " + x.Id));
+
+        PellalixElementNode tree = ElementDependencies.GetNodeIncludingAllUses(provider, "rc-1", PellalixEntityType.ReportContainer);
+        PellalixElementNode reportNode = tree.Dependencies.Single(x => x.Id == "r-sales");
+        Assert.Equal(
+            new[] { "Filter f-region", "Query q-sales" },
+            reportNode.Dependencies.Select(x => x.Type + " " + x.Id));
+    }
+
+    [Fact]
+    public void HtmlTemplateSubstitutesItsMacros()
+    {
+        var template = new HtmlTemplate { RawHtmlTemplate = "<h1 style=\"font-size:{{TitleSize}}\">{{Title}}</h1><p>{{Title}}</p>" };
+        template.HtmlTemplateMacros.Add(new HtmlTemplateMacro { ID = "Gone", Value = "x" });
+        template.RefreshTemplateMacros();
+
+        Assert.Equal(new[] { "TitleSize:1", "Title:2" }, template.HtmlTemplateMacros.Select(x => x.ID + ":" + x.Occurences));
+        template.HtmlTemplateMacros[0].Value = "14px";
+        Assert.Equal("<h1 style=\"font-size:14px\">{{Title}}</h1><p>{{Title}}</p>", template.UpdateTemplate());
+    }
+
+    [Fact]
+    public void HtmlTemplateMacroParsesAndRebuildsItsCssParts()
+    {
+        var fontSize = new HtmlTemplateMacro { ID = "Size", ValueType = "FontSize", Value = "2em" };
+        Assert.Equal(2, fontSize.FontSize);
+        Assert.Equal("em", fontSize.FontSizeUnit);
+        fontSize.FontSize = 3;
+        Assert.Equal("3em", fontSize.Value);
+
+        var padding = new HtmlTemplateMacro { ID = "Padding", ValueType = "CssSize", Value = "1px 2px 3px 4px" };
+        Assert.Equal(new double[] { 1, 2, 3, 4 }, new[] { padding.CssSizeTop, padding.CssSizeRight, padding.CssSizeBottom, padding.CssSizeLeft });
+        Assert.Equal("px", padding.CssSizeUnit);
+        padding.CssSizeLeft = 8;
+        Assert.Equal("1px 2px 3px 8px", padding.Value);
+
+        var colors = new HtmlTemplateMacro { ID = "Border", ValueType = "Colors", Value = "rgba(1,1,1,1) #fff rgba(3,3,3,1) rgba(4,4,4,1)" };
+        Assert.Equal(new[] { "rgba(1,1,1,1)", "rgba(0,0,0,0)", "rgba(3,3,3,1)", "rgba(4,4,4,1)" }, new[] { colors.ColorsTop, colors.ColorsRight, colors.ColorsBottom, colors.ColorsLeft });
+        colors.ColorsTop = "rgba(9,9,9,1)";
+        Assert.Equal("rgba(9,9,9,1) rgba(0,0,0,0) rgba(3,3,3,1) rgba(4,4,4,1)", colors.Value);
+
+        var shadow = new HtmlTemplateMacro { ID = "Shadow", ValueType = "Shadow", Value = "rgba(0,0,0,0.5) 2px 3px 4px;" };
+        Assert.Equal("rgba(0,0,0,0.5)", shadow.ShadowColor);
+        Assert.Equal(new double[] { 2, 3, 4 }, new[] { shadow.ShadowSize1, shadow.ShadowSize2, shadow.ShadowSize3 });
+        Assert.Equal(0, shadow.FontSize);
+        Assert.Equal("{{Shadow}}", shadow.MacroExpression);
+    }
+
+    [Fact]
+    public void TextPresenterShowsReportPropertiesAndAResultCell()
+    {
+        var table = new DataTable();
+        table.Columns.Add("caption", typeof(string));
+        table.Columns.Add("Sales", typeof(double));
+        table.Columns.Add("Cost", typeof(double));
+        table.Rows.Add("North", 10.0, 4.0);
+        table.Rows.Add("South", 20.0, 7.0);
+        var result = new QueryResult();
+        new SqlResultParser().FillQueryResult(table, ref result);
+        result.ExecutionEnded = new DateTime(2024, 5, 6, 7, 8, 9);
+        var report = new Report { Caption = "Sales report" };
+
+        var caption = new TextPresenter { PropertyElement = ReportPropertyElement.Caption };
+        Assert.Equal("Sales report", CommonFunctions.ResolveTextContents(report, caption, result, null));
+
+        var executed = new TextPresenter { PropertyElement = ReportPropertyElement.ExecutionDate };
+        Assert.Equal(new DateTime(2024, 5, 6, 7, 8, 9).ToString(), CommonFunctions.ResolveTextContents(report, executed, result, null));
+
+        var cell = new TextPresenter { StaticText = "Cost: {VALUE}" };
+        cell.ValueSection.RowSection.SectionIdentificationMode = SectionIdentificationMode.Indexes;
+        cell.ValueSection.RowSection.SectionIdentificationQuery = "1";
+        cell.ValueSection.ColumnSection.SectionIdentificationMode = SectionIdentificationMode.Indexes;
+        cell.ValueSection.ColumnSection.SectionIdentificationQuery = "1";
+        Assert.Equal("Cost: 7", CommonFunctions.ResolveTextContents(report, cell, result, null));
+    }
+}
