@@ -33,6 +33,7 @@ internal class FakeFrameworkProvider : IPellalixFrameworkProvider
     public List<Image> Images { get; } = new();
     public List<SystemColor> SystemColors { get; } = new();
     public List<Translation> Translations { get; } = new();
+    public List<Palette> Palettes { get; } = new();
     public List<Config> Configs { get; } = new();
     public List<string> Calls { get; } = new();
 
@@ -51,7 +52,7 @@ internal class FakeFrameworkProvider : IPellalixFrameworkProvider
     public List<SystemColor> GetSystemColors() => SystemColors;
     public SystemColor GetSystemColor(short SystemColorID) => SystemColors.FirstOrDefault(x => x.ColorID == SystemColorID);
     public List<Translation> GetTranslations() => Translations;
-    public Palette GetPalette(string PaletteID) => null;
+    public Palette GetPalette(string PaletteID) => Palettes.FirstOrDefault(x => x.PaletteID == PaletteID);
     public GlobalVariable GetGlobalVariable(string globalVariableID) => null;
     public TileTemplate GetTileTemplate(string id) => null;
     public ObservableCollection<ReportContainer> GetReportContainersWithFilter(string filterID) =>

@@ -1,4 +1,5 @@
 using System.Data;
+using System.Xml;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -12,6 +13,8 @@ using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common;
+using Pellalix.Common.Configuration;
+using Pellalix.Common.Utilities;
 using Xunit;
 
 namespace Pellalix.Tests;
@@ -79,6 +82,56 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void StoredXmlAnswersTheRepositoryQueries()
+    {
+        // The XPath of the repository's SQL (SQLStatements.2/.3/.18) over the XML it stores.
+        var report = new Report { ID = "r-1" };
+        var table = new TablePresenter();
+        table.TableColumnDefinitions.Add(new TableColumnDefinition { InputDefinitionId = "in-col" });
+        var map = new MapPresenter();
+        map.Layers.Add(new MapPresenterLayer { ID = "layer-1" });
+        foreach (BasePresenter presenter in new BasePresenter[] {
+            table, map, new InputPresenter { InputDefinitionId = "in-1" }, new TextPresenter { TextStyle = "Heading" },
+            new TemplatePresenter { HtmlTemplate = new HtmlTemplate { ID = "html-1" } }, new TilePresenter { TileTemplate = new TileTemplate { ID = "tile-1" } } })
+        {
+            report.Regions.Add(new ReportRegion { Presenter = presenter });
+        }
+        XmlDocument reportXml = Xml(report.Serialize());
+        string Read(string presenterType, string path) =>
+            reportXml.SelectSingleNode($"/Report/Regions/ReportRegion/Presenter[@xsi:type=\"{presenterType}\"]{path}", Namespaces(reportXml))?.Value;
+        Assert.Equal("html-1", Read("TemplatePresenter", "/HtmlTemplate/@ID"));
+        Assert.Equal("tile-1", Read("TilePresenter", "/TileTemplate/@ID"));
+        Assert.Equal("in-col", Read("TablePresenter", "/TableColumnDefinitions/TableColumnDefinition/@InputDefinitionId"));
+        Assert.Equal("in-1", Read("InputPresenter", "/@InputDefinitionId"));
+        Assert.Equal("layer-1", Read("MapPresenter", "/Layers/MapPresenterLayer/@ID"));
+        Assert.Equal("Heading", Read("TextPresenter", "/@TextStyle"));
+
+        var container = new ReportContainer();
+        container.FilterAssociations.Add(new FilterAssociation { FilterID = "f-2", Name = "Region", DependentFilterID = "f-1" });
+        XmlDocument containerXml = Xml(container.Serialize());
+        Assert.Equal("Region", containerXml.SelectSingleNode("/ReportContainer/FilterAssociations/FilterAssociation/@Name").Value);
+        Assert.Equal("f-1", containerXml.SelectSingleNode("/ReportContainer/FilterAssociations/FilterAssociation/@DependentFilterID").Value);
+
+        XmlDocument filterXml = Xml(new Filter { FilterType = FilterType.Custom, SwitchToFullText = true }.Serialize());
+        Assert.Equal("Custom", filterXml.SelectSingleNode("/Filter/@FilterType").Value);
+        Assert.Equal("true", filterXml.SelectSingleNode("/Filter/@SwitchToFullText").Value);
+    }
+
+    private static XmlDocument Xml(string text)
+    {
+        var document = new XmlDocument();
+        document.LoadXml(text);
+        return document;
+    }
+
+    private static XmlNamespaceManager Namespaces(XmlDocument document)
+    {
+        var namespaces = new XmlNamespaceManager(document.NameTable);
+        namespaces.AddNamespace("xsi", "http://www.w3.org/2001/XMLSchema-instance");
+        return namespaces;
+    }
+
+    [Fact]
     public void ReportContainerDependenciesListReportsQueriesFiltersAndImages()
     {
         var provider = new FakeFrameworkProvider();
@@ -114,15 +167,47 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void DependenciesFollowColoursPalettesTranslationsAndCustomFiltersAndStopAtCycles()
+    {
+        var provider = new FakeFrameworkProvider();
+        provider.SystemColors.Add(new SystemColor { ColorID = 12, ColorDescription = "Brand" });
+        provider.Translations.Add(new Translation("[[Title]]", new List<PellalixLanguage>()) { TranslationType = "CUSTOM" });
+        var custom = new Filter { ID = "f-custom", Name = "Custom", FilterType = FilterType.Custom };
+        var datePicker = new Filter { ID = GlobalConstants.DATE_PICKER_FILTER_ID, Name = "Date" };
+        var back = new Report { ID = "r-back", Name = "Back" };
+        var text = new TextPresenter();
+        text.ClickActions.Add(new ReportClickAction { ActionType = ReportClickActionType.ReportContainerLink, ActionArgument = "rc-1" });
+        back.Regions.Add(new ReportRegion { Presenter = text });
+        back.Regions.Add(new ReportRegion { Presenter = new ChartPresenter { SystemPalette = "p-brand" } });
+        provider.Palettes.Add(new Palette { PaletteID = "p-brand", PaletteDescription = "Brand" });
+        var container = new ReportContainer { ID = "rc-1", Name = "Overview", BackgroundColor = "[12]", LoadingOverlayColor = "#FF000000" };
+        container.ReportLinks.Add(new ReportLink { ReportID = back.ID, Caption = "[[Title]]", ReportDefinition = back });
+        container.FilterAssociations.Add(new FilterAssociation(custom));
+        container.FilterAssociations.Add(new FilterAssociation(datePicker));
+        provider.ReportContainers.Add(container);
+        provider.Reports.Add(back);
+        provider.Filters.AddRange(new[] { custom, datePicker });
+
+        PellalixElementNode tree = ElementDependencies.GetNodeIncludingAllUses(provider, "rc-1", PellalixEntityType.ReportContainer);
+
+        Assert.Equal(
+            new[] { "Report r-back", "Filter f-custom CustomFilter", "SystemColor 12", "Translation [[Title]]" },
+            tree.Dependencies.Select(x => (x.Type + " " + x.Id + " " + x.Tag).Trim()));
+        Assert.Equal(new[] { "Palette p-brand" }, tree.Dependencies[0].Dependencies.Select(x => x.Type + " " + x.Id));
+    }
+
+    [Fact]
     public void HtmlTemplateSubstitutesItsMacros()
     {
         var template = new HtmlTemplate { RawHtmlTemplate = "<h1 style=\"font-size:{{TitleSize}}\">{{Title}}</h1><p>{{Title}}</p>" };
         template.HtmlTemplateMacros.Add(new HtmlTemplateMacro { ID = "Gone", Value = "x" });
+        template.HtmlTemplateMacros.Add(new HtmlTemplateMacro { ID = "Title", Value = "Sales" });
         template.RefreshTemplateMacros();
 
-        Assert.Equal(new[] { "TitleSize:1", "Title:2" }, template.HtmlTemplateMacros.Select(x => x.ID + ":" + x.Occurences));
-        template.HtmlTemplateMacros[0].Value = "14px";
-        Assert.Equal("<h1 style=\"font-size:14px\">{{Title}}</h1><p>{{Title}}</p>", template.UpdateTemplate());
+        Assert.Equal(new[] { "Title:2", "TitleSize:1" }, template.HtmlTemplateMacros.Select(x => x.ID + ":" + x.Occurences));
+        Assert.Equal("<h1 style=\"font-size:{{TitleSize}}\">Sales</h1><p>Sales</p>", template.UpdateTemplate());
+        template.HtmlTemplateMacros[1].Value = "14px";
+        Assert.Equal("<h1 style=\"font-size:14px\">Sales</h1><p>Sales</p>", template.UpdateTemplate());
     }
 
     [Fact]
@@ -178,5 +263,11 @@ public class ReportModelTests
         cell.ValueSection.ColumnSection.SectionIdentificationMode = SectionIdentificationMode.Indexes;
         cell.ValueSection.ColumnSection.SectionIdentificationQuery = "1";
         Assert.Equal("Cost: 7", CommonFunctions.ResolveTextContents(report, cell, result, null));
+
+        var member = new TextPresenter();
+        member.ValueSection.SliceType = SliceType.RowMembers;
+        member.ValueSection.RowSection.SectionIdentificationMode = SectionIdentificationMode.Indexes;
+        member.ValueSection.RowSection.SectionIdentificationQuery = "1";
+        Assert.Equal("South", CommonFunctions.ResolveTextContents(report, member, result, null));
     }
 }

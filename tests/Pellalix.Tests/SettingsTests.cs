@@ -2,6 +2,7 @@ using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
+using Pellalix.Common.Utilities;
 using Xunit;
 
 namespace Pellalix.Tests;
@@ -48,5 +49,25 @@ public class SettingsTests
         engine.Clear(ObjectType.TablePresenter, ConfigType.Default, "GLOBAL", "FontSize");
         Assert.False(engine.Exists(ObjectType.TablePresenter, ConfigType.Default, "GLOBAL", "FontSize"));
         Assert.Equal(new[] { "insert FontSize=12", "update FontSize=14", "delete FontSize" }, provider.Calls);
+    }
+
+    [Fact]
+    public void TypedReadsConvertTheStoredTextOrKeepTheFallback()
+    {
+        var column = new TableColumnDefinition { Caption = "Amount", FormatString = "#,0" };
+        var provider = new FakeFrameworkProvider();
+        provider.Configs.Add(Row(ConfigType.Default, ObjectType.TablePresenter, "GLOBAL", "SelectionMode", "Row", "PellalixGridSelectionMode"));
+        provider.Configs.Add(Row(ConfigType.Default, ObjectType.TableColumnDefinition, "Currency", "TableColumnDefinition", column.Serialize(), "TableColumnDefinition"));
+        provider.Configs.Add(Row(ConfigType.Default, ObjectType.TablePresenter, "GLOBAL", "FixedRowHeight", "20"));
+        var engine = new SettingsEngine(provider);
+
+        Assert.Equal(PellalixGridSelectionMode.Row, engine.Get<PellalixGridSelectionMode>(ObjectType.TablePresenter, ConfigType.Default, "GLOBAL", "SelectionMode"));
+        Assert.Equal(PellalixGridSelectionMode.None, engine.Get<PellalixGridSelectionMode>(ObjectType.TablePresenter, ConfigType.Site, "GLOBAL", "SelectionMode"));
+        Assert.Equal("#,0", engine.Get<TableColumnDefinition>(null, null, ObjectType.TableColumnDefinition, "Currency", "TableColumnDefinition").FormatString);
+        Assert.Equal(30, engine.Get(30, 30, ObjectType.TablePresenter, "t-1", "FixedRowHeight"));
+
+        engine.Set<int?>(5, ObjectType.TablePresenter, ConfigType.Site, "t-1", "FontSize");
+        Assert.Equal(5, engine.Get<int?>(ObjectType.TablePresenter, ConfigType.Site, "t-1", "FontSize"));
+        Assert.Equal(5, engine.Get(10, 10, ObjectType.TablePresenter, "t-1", "FontSize"));
     }
 }
