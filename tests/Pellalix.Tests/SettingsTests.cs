@@ -22,20 +22,26 @@ public class SettingsTests
         provider.Configs.Add(Row(ConfigType.Default, ObjectType.Report, "GLOBAL", "BackgroundColor", "#FFEEEEEE"));
         provider.Configs.Add(Row(ConfigType.Site, ObjectType.Report, "r-site", "BackgroundColor", "#FF000000"));
         provider.Configs.Add(Row(ConfigType.Default, ObjectType.CalculatedMember, "Currency", "FormatString", "#,0 kr"));
+        provider.Configs.Add(Row(ConfigType.Default, ObjectType.TablePresenter, "GLOBAL", "RowBackground", "#FFF0F0F0"));
+        provider.Configs.Add(Row(ConfigType.Site, ObjectType.TablePresenter, "t-1", "ShowRowHeaders", "False", "Boolean"));
         var engine = new SettingsEngine(provider);
-        Assert.Equal(3, engine.NumberOfSettings);
+        Assert.Equal(5, engine.NumberOfSettings);
         Assert.Equal("#,0 kr", engine.CalcMemberFormatStrings["Currency"]);
 
         var query = new QueryDefinition();
         var amount = new CalculatedMember { ColumnType = "Currency" };
         query.CalculatedMembers.Add(amount);
         var report = new Report { ID = "r-1", Query = query };
-        report.Regions.Add(new ReportRegion { Presenter = new TablePresenter() });
+        var table = new TablePresenter { ID = "t-1", CellForeground = "#FF111111" };
+        report.Regions.Add(new ReportRegion { Presenter = table });
         report.ApplyConfigs(engine);
         Assert.Equal("#FFEEEEEE", report.BackgroundColor);
+        Assert.Equal("#FFF0F0F0", table.RowBackground);
+        Assert.False(table.ShowRowHeaders);
+        Assert.Equal("#FF111111", table.CellForeground);
         Assert.Equal("#,0 kr", amount.FormatString);
         Assert.True(report.SettingsEngineHasBeenApplied);
-        Assert.Equal(3, report.NumberOfSettingsInSettingsEngine);
+        Assert.Equal(5, report.NumberOfSettingsInSettingsEngine);
 
         var chosen = new Report { ID = "r-site", BackgroundColor = "#FF123456" };
         chosen.ApplyConfigs(engine);

@@ -256,7 +256,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         }
 
         /// <summary>
-        /// Presenters have no settings of their own to apply here.
+        /// The base presenter has no settings of its own; a presenter that has them overrides this.
         /// </summary>
         public virtual void ApplyConfigs(SettingsEngine settingsEngine)
         {

@@ -5,6 +5,8 @@ using System.Xml.Serialization;
 using Pellalix.Common;
 using Pellalix.Common.Collections;
 using Pellalix.Common.Utilities;
+using LannoRio.Pellalix.Engine.General;
+using ObjectType = LannoRio.Pellalix.Engine.General.ObjectType;
 using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
 
 namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
@@ -824,6 +826,49 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             copy.ExcludedRows = ExcludedRows.Clone() as ResultSection;
             copy.ExcludedColumns = ExcludedColumns.Clone() as ResultSection;
             return copy;
+        }
+
+        /// <summary>
+        /// Applies the table settings (ObjectType TablePresenter, keyed by the presenter's ID) under
+        /// the names the designer's table settings use; a value still at a new table's default takes
+        /// the configured one.
+        /// </summary>
+        public override void ApplyConfigs(SettingsEngine settingsEngine)
+        {
+            TablePresenter defaults = new TablePresenter();
+            AlternatingRowBackground = settingsEngine.Get(AlternatingRowBackground, defaults.AlternatingRowBackground, ObjectType.TablePresenter, ID, "AlternatingRowBackground");
+            BorderBrush = settingsEngine.Get(BorderBrush, defaults.BorderBrush, ObjectType.TablePresenter, ID, "BorderBrush");
+            CellForeground = settingsEngine.Get(CellForeground, defaults.CellForeground, ObjectType.TablePresenter, ID, "CellForeground");
+            ColumnHeaderBackground = settingsEngine.Get(ColumnHeaderBackground, defaults.ColumnHeaderBackground, ObjectType.TablePresenter, ID, "ColumnHeaderBackground");
+            GridLinesBrush = settingsEngine.Get(GridLinesBrush, defaults.GridLinesBrush, ObjectType.TablePresenter, ID, "GridLinesBrush");
+            HeaderForeground = settingsEngine.Get(HeaderForeground, defaults.HeaderForeground, ObjectType.TablePresenter, ID, "HeaderForeground");
+            RowBackground = settingsEngine.Get(RowBackground, defaults.RowBackground, ObjectType.TablePresenter, ID, "RowBackground");
+            RowHeaderBackground = settingsEngine.Get(RowHeaderBackground, defaults.RowHeaderBackground, ObjectType.TablePresenter, ID, "RowHeaderBackground");
+            SelectionBackground = settingsEngine.Get(SelectionBackground, defaults.SelectionBackground, ObjectType.TablePresenter, ID, "SelectionBackground");
+            BorderThickness = settingsEngine.Get(BorderThickness, defaults.BorderThickness, ObjectType.TablePresenter, ID, "BorderThickness");
+            CellPadding = settingsEngine.Get(CellPadding, defaults.CellPadding, ObjectType.TablePresenter, ID, "CellPadding");
+            PrintWidth = settingsEngine.Get(PrintWidth, defaults.PrintWidth, ObjectType.TablePresenter, ID, "PrintWidth");
+            ShowColumnHeaders = settingsEngine.Get(ShowColumnHeaders, defaults.ShowColumnHeaders, ObjectType.TablePresenter, ID, "ShowColumnHeaders");
+            ShowRowHeaders = settingsEngine.Get(ShowRowHeaders, defaults.ShowRowHeaders, ObjectType.TablePresenter, ID, "ShowRowHeaders");
+            ShowRowCounter = settingsEngine.Get(ShowRowCounter, defaults.ShowRowCounter, ObjectType.TablePresenter, ID, "ShowRowCounter");
+            SortEnabled = settingsEngine.Get(SortEnabled, defaults.SortEnabled, ObjectType.TablePresenter, ID, "SortEnabled");
+            DrilldownEnabled = settingsEngine.Get(DrilldownEnabled, defaults.DrilldownEnabled, ObjectType.TablePresenter, ID, "DrilldownEnabled");
+            PreventIndent = settingsEngine.Get(PreventIndent, defaults.PreventIndent, ObjectType.TablePresenter, ID, "PreventIndent");
+            AutoHeightRows = settingsEngine.Get(AutoHeightRows, defaults.AutoHeightRows, ObjectType.TablePresenter, ID, "AutoHeightRows");
+            ClickActionIconEnabled = settingsEngine.Get(ClickActionIconEnabled, defaults.ClickActionIconEnabled, ObjectType.TablePresenter, ID, "ClickActionIconEnabled");
+            DisableRowSpan = settingsEngine.Get(DisableRowSpan, defaults.DisableRowSpan, ObjectType.TablePresenter, ID, "DisableRowSpan");
+            EnableRowGrouping = settingsEngine.Get(EnableRowGrouping, defaults.EnableRowGrouping, ObjectType.TablePresenter, ID, "EnableRowGrouping");
+            EnableColumnMenus = settingsEngine.Get(EnableColumnMenus, defaults.EnableColumnMenus, ObjectType.TablePresenter, ID, "EnableColumnMenus");
+            EnableColumnFilters = settingsEngine.Get(EnableColumnFilters, defaults.EnableColumnFilters, ObjectType.TablePresenter, ID, "EnableColumnFilters");
+            FontSize = settingsEngine.Get(FontSize, defaults.FontSize, ObjectType.TablePresenter, ID, "FontSize");
+            RowHeaderFontSize = settingsEngine.Get(RowHeaderFontSize, defaults.RowHeaderFontSize, ObjectType.TablePresenter, ID, "RowHeaderFontSize");
+            ColumnHeaderFontSize = settingsEngine.Get(ColumnHeaderFontSize, defaults.ColumnHeaderFontSize, ObjectType.TablePresenter, ID, "ColumnHeaderFontSize");
+            FixedRowHeight = settingsEngine.Get(FixedRowHeight, defaults.FixedRowHeight, ObjectType.TablePresenter, ID, "FixedRowHeight");
+            NumberOfVisibleColumnHeaderLevels = settingsEngine.Get(NumberOfVisibleColumnHeaderLevels, defaults.NumberOfVisibleColumnHeaderLevels, ObjectType.TablePresenter, ID, "NumberOfVisibleColumnHeaderLevels");
+            GridLinesVisibility = settingsEngine.Get(GridLinesVisibility, defaults.GridLinesVisibility, ObjectType.TablePresenter, ID, "GridLinesVisibility");
+            SelectionMode = settingsEngine.Get(SelectionMode, defaults.SelectionMode, ObjectType.TablePresenter, ID, "SelectionMode");
+            AlternativeAxesMode = settingsEngine.Get(AlternativeAxesMode, defaults.AlternativeAxesMode, ObjectType.TablePresenter, ID, "AlternativeAxesMode");
+            EnableClickActionAnywhereOnRow = settingsEngine.Get(EnableClickActionAnywhereOnRow, defaults.EnableClickActionAnywhereOnRow, ObjectType.TablePresenter, ID, "EnableClickActionAnywhereOnRowControl");
         }
 
         public override object Copy()
