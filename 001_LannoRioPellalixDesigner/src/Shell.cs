@@ -4,52 +4,33 @@ using GalaSoft.MvvmLight.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using LannoRio.Pellalix.Designer.CommonControls;
-using LannoRio.Pellalix.Designer.Export;
-using LannoRio.Pellalix.Designer.Igniters;
 using LannoRio.Pellalix.Designer.Modules;
 using LannoRio.Pellalix.Designer.Modules.Administration;
-using LannoRio.Pellalix.Designer.Modules.DataSources;
-using LannoRio.Pellalix.Designer.Modules.DataSources.Sql;
-using LannoRio.Pellalix.Designer.Modules.DataSources.Xhttp;
 using LannoRio.Pellalix.Designer.Modules.FilterBuilder;
 using LannoRio.Pellalix.Designer.Modules.Folders;
-using LannoRio.Pellalix.Designer.Modules.FolderTree;
 using LannoRio.Pellalix.Designer.Modules.Images;
 using LannoRio.Pellalix.Designer.Modules.MenuBuilder;
 using LannoRio.Pellalix.Designer.Modules.Menus;
-using LannoRio.Pellalix.Designer.Modules.ParamEditor;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder;
 using LannoRio.Pellalix.Designer.Modules.RoleBuilder;
 using LannoRio.Pellalix.Designer.Modules.Roles;
-using LannoRio.Pellalix.Designer.Modules.StartPage;
 using LannoRio.Pellalix.Designer.Modules.TemplateGroupBuilder;
 using LannoRio.Pellalix.Designer.Modules.TemplateGroup.ViewModels;
 using LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder;
 using LannoRio.Pellalix.Designer.Modules.Translations;
 using LannoRio.Pellalix.Designer.Modules.Translations.ViewModels;
-using LannoRio.Pellalix.Designer.Providers;
-using LannoRio.Pellalix.Engine.Events;
-using LannoRio.Pellalix.Engine.Exceptions;
 using LannoRio.Pellalix.Engine.General;
-using Pellalix.Common.Authentication;
-using LannoRio.Pellalix.Engine.IO;
-using LannoRio.Pellalix.Engine.Query.Constants;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Query.Helpers;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Image;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup;
-using LannoRio.Pellalix.Engine.Scripts.Ast;
 using Pellalix.Common;
 using Pellalix.Common.Configuration;
-using Pellalix.Common.Constants;
-using Pellalix.Export.Entities;
-using Pellalix.Export.Providers.Excel;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -58,11 +39,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ChartView;
-using Telerik.Windows.Controls.Docking;
-using CodeEditor = Pellalix.Designer.CodeEditor;
-using ModuleLoader = LannoRio.Pellalix.Designer.Igniters.ModuleLoader; using Margin = Telerik.Windows.Documents.Layout.Model.Measurements.Margin; using LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder; using LannoRio.Pellalix.Engine.ReportDefinition.Resources.CodeGeneration; using LannoRio.Pellalix.Designer.Modules.Triggers; using LannoRio.Pellalix.Designer.Modules.QueryBuilder.Diagram;
-using LannoRio.Pellalix.Designer.Modules.TemplateGroup.Factories;
+using LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder;
 using Pellalix.Designer.Modules.DaxQueryBuilderV2;
 
 
@@ -677,7 +654,7 @@ namespace LannoRio.Pellalix.Designer
             // returned none. In that case the delete is refused without asking.
             if (usage == null) return false;
 
-            UserInfoDialogResult? result;
+            bool? result;
 
             if (usage.Count > 0)
             {

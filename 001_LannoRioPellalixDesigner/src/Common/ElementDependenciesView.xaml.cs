@@ -3,6 +3,7 @@ using Pellalix.Common;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.ReportDefinition.TemplateGroup;
 using System.Transactions;
+using System.Windows;
 
 namespace LannoRio.Pellalix.Designer.Common
 {

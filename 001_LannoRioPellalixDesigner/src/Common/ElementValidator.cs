@@ -1,4 +1,5 @@
 using LannoRio.Pellalix.Engine.Providers.Database;
+using System.Windows;
 
 namespace LannoRio.Pellalix.Designer.Common
 {

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using System.Windows.Media;
 using System.Windows.Controls;

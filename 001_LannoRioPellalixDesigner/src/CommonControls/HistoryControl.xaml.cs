@@ -1,7 +1,7 @@
 using Pellalix.Common;
 using LannoRio.Pellalix.Designer.Common;
-using LannoRio.Pellalix.Designer.Common.Messages;
 using LannoRio.Pellalix.Engine.Messages;
+using UserControlMessages = LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -36,6 +36,20 @@ namespace LannoRio.Pellalix.Designer.CommonControls
             }
         }
 
+        public object Entity
+        {
+            get { return GetValue(EntityProperty); }
+            set { SetValue(EntityProperty, value); }
+        }
+        public static readonly DependencyProperty EntityProperty = DependencyProperty.Register("Entity", typeof(object), typeof(PellalixUpDownControl));
+
+        public string SettingName
+        {
+            get { return (string)GetValue(SettingNameProperty); }
+            set { SetValue(SettingNameProperty, value); }
+        }
+        public static readonly DependencyProperty SettingNameProperty = DependencyProperty.Register("SettingName", typeof(string), typeof(PellalixUpDownControl));
+
         public PellalixUpDownControl()
         {
             this.InitializeComponent();

@@ -28,7 +28,7 @@ namespace LannoRio.Pellalix.Designer.CommonControls
                                     "QueryType",
                                     typeof(QueryType),
                                     typeof(QueryCustomizer),
-                                    new PropertyMetadata(QueryType.MultidimensionalExpression, QueryTypeChangedCallback));
+                                    new PropertyMetadata(QueryType.MDX, QueryTypeChangedCallback));
 
         public LannoRio.Pellalix.Engine.Schemas.Database.QueryType QueryType { get => (QueryType)GetValue(QueryTypeProperty); set => SetValue(QueryTypeProperty, value); }
         private static void QueryTypeChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -55,7 +55,7 @@ namespace LannoRio.Pellalix.Designer.CommonControls
         /// </summary>
         private void SetQueryTypeDependencies()
         {
-            if (QueryType == QueryType.MultidimensionalExpression)
+            if (QueryType == QueryType.MDX)
             {
                 cbUseThisForAll.Content = "Use this for all MDX Queries";
                 cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.AnalysisServices);
@@ -66,12 +66,12 @@ namespace LannoRio.Pellalix.Designer.CommonControls
                 cbUseThisForAll.Content = "Use this for all SQL Queries";
                 cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.DatabaseEngine);
             }
-            if (QueryType == QueryType.ApplicationInsights)
+            if (QueryType == QueryType.AppInsight)
             {
                 cbUseThisForAll.Content = "Use this for all AppInsight Queries";
                 cboConnections.ItemsSource = (Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.AppInsights);
             }
-            if (QueryType == QueryType.MultidimensionalDAX)
+            if (QueryType == QueryType.DAX)
             {
                 cbUseThisForAll.Content = "Use this for all DAX Queries";
                 // DAX lists the same Analysis Services connections as MDX; only the caption

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
-using LannoRio.Pellalix.Designer.Abstract.General.Settings;
 using LannoRio.Pellalix.Engine.ReportDefinition.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -87,7 +86,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 cboIdentificationMode.Items.Add(SectionIdentificationMode.Hierarchy);
                 }
 
-            cboHierarchy.ItemsSource = Utilities.EnumToList<Common.ReportGridLengthType>();
+            cboHierarchy.ItemsSource = Utilities.EnumToList<ReportGridLengthType>();
 
             // The default mode is set before the SelectionChanged handler is attached, so the
             // handler does not run here. That is why the hierarchy box is disabled by hand.
@@ -109,7 +108,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 PopulateHierarchyComboBox();
                 }
             // The width editor starts at one star share (Star, size 1).
-            ucWidths.DataContext = new TableColumnDefinition { SizeDefinition = new LayoutSize { Type = Common.ReportGridLengthType.Star, Size = 1 } };
+            ucWidths.DataContext = new TableColumnDefinition { SizeDefinition = new LayoutSize { Type = ReportGridLengthType.Star, Size = 1 } };
             
             }
 
@@ -144,7 +143,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             List<string> hierarchies = new List<string>();
             if (AlternativeAxesCase)
                 {
-                var qResult = General.ColumnDefinitions.GetQueryResult(AlternativeColumnAxisId);
+                var qResult = ColumnDefinitions.GetQueryResult(AlternativeColumnAxisId);
                 foreach (QueryHierarchy ch in qResult.ColumnHierarchies)
                     {
                     AddHierarchy(hierarchies, ch.UniqueName);
@@ -316,7 +315,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
             if (ucWidths.cboSizeType.SelectedItem != null)
                 {
-                tcd.SizeDefinition.Type = (Common.ReportGridLengthType)ucWidths.cboSizeType.SelectedItem;
+                tcd.SizeDefinition.Type = (ReportGridLengthType)ucWidths.cboSizeType.SelectedItem;
                 }
             double strSize;
             if (!String.IsNullOrEmpty(ucWidths.tbWidth.Text))
@@ -332,7 +331,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 tcd.SizeDefinitionApp = new LayoutSize();
                 if (ucWidths.cboAppSizeType.SelectedItem != null)
                     {
-                    tcd.SizeDefinitionApp.Type = (Common.ReportGridLengthType)ucWidths.cboAppSizeType.SelectedItem;
+                    tcd.SizeDefinitionApp.Type = (ReportGridLengthType)ucWidths.cboAppSizeType.SelectedItem;
                     }
                 if (!String.IsNullOrEmpty(ucWidths.tbAppWidth.Text))
                     {
@@ -398,11 +397,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
             if (columnAxes != null && columnAxes.Count > 0)
                 {
-                CreateColumns(General.ColumnDefinitions.GetQueryResult(AlternativeColumnAxisId));
+                CreateColumns(ColumnDefinitions.GetQueryResult(AlternativeColumnAxisId));
                 }
             else
                 {
-                CreateColumns(General.ColumnDefinitions.GetQueryResult(string.Empty));
+                CreateColumns(ColumnDefinitions.GetQueryResult(string.Empty));
                 }
 
             }

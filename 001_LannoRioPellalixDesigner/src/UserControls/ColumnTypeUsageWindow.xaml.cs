@@ -5,7 +5,6 @@ using System.Windows.Input;
 
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Query.Shared;
 
 namespace LannoRio.Pellalix.Designer.UserControls {
     /// <summary>

@@ -8,14 +8,11 @@ using System.Windows.Input;
 using Pellalix.Common;
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Common;
-using LannoRio.Pellalix.Designer.Framework.ViewModels;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Messages;
 using LannoRio.Pellalix.Engine;
 using Pellalix.Designer.Providers.PellalixService;
 using LannoRio.Pellalix.Designer.Modules.CompareFrameworks;
-using LannoRio.Pellalix.Designer.Extensions.Helpers;
-using LannoRio.Pellalix.Utils;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder;
 using LannoRio.Pellalix.Engine.Messages;
+using UserControlMessages = LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.General;
 
 namespace LannoRio.Pellalix.Designer.UserControls

@@ -6,6 +6,7 @@ using LannoRio.Pellalix.Designer.Modules.Folders.UserControls;
 using LannoRio.Pellalix.Engine.Schemas.OLAP;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using Telerik.Windows.DragDrop;
+using DragEventArgs = Telerik.Windows.DragDrop.DragEventArgs;
 using LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.General;

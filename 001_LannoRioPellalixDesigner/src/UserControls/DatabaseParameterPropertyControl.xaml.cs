@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using Telerik.Windows.DragDrop;
+using DragEventArgs = Telerik.Windows.DragDrop.DragEventArgs;
 using Pellalix.Common.Olap;
 
 namespace LannoRio.Pellalix.Designer.UserControls

@@ -15,11 +15,8 @@ using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using Pellalix.Common.Olap;
 using LannoRio.Pellalix.Engine.Providers.Database;
-using Pellalix.Common.Connections;
-using LannoRio.Pellalix.Engine.XElements;
 using LannoRio.Pellalix.Engine.Messages;
 using Pellalix.Common;
-using LannoRio.Pellalix.Engine.Utility;
 using LannoRio.Pellalix.Designer.Modules.Folders.UserControls;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls;
 
@@ -443,15 +440,15 @@ namespace LannoRio.Pellalix.Designer.UserControls
         // The filter and image slider submenus are rebuilt each time the menu opens, from the
         // enclosing builder's view model. ContextMenu_Closed clears them again so items do not
         // pile up.
-        this.miInsertCustomFilter.BuildCustomFilterMenu(CustomFilterValueMenu_Click, parentControl.DataContext as DatabaseQueryBuilderViewModel);
-        this.miInsertImageSlider.BuildImageSliderRowPropertiesMenu(ImageSliderRowPropertiesValueMenu_Click, parentControl.DataContext as DatabaseQueryBuilderViewModel);
+        ExpressionControl.BuildCustomFilterMenu(this.miInsertCustomFilter, CustomFilterValueMenu_Click, parentControl.DataContext as DatabaseQueryBuilderViewModel);
+        ExpressionControl.BuildImageSliderRowPropertiesMenu(this.miInsertImageSlider, ImageSliderRowPropertiesValueMenu_Click, parentControl.DataContext as DatabaseQueryBuilderViewModel);
       }
     }
 
     private void ContextMenu_Closed(object sender, RoutedEventArgs e)
     {
-      this.miInsertCustomFilter.ResetMenu();
-      this.miInsertImageSlider.ResetMenu();
+      ExpressionControl.ResetMenu(this.miInsertCustomFilter);
+      ExpressionControl.ResetMenu(this.miInsertImageSlider);
     }
 
     private void CustomFilterValueMenu_Click(object sender, RoutedEventArgs e)
@@ -472,7 +469,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         }
         // get the value from the menu item and create the syntax to be inserted into the query
         string table, column, defaultValue, alias, textToInsert;
-        menuItem.ParseMenuItem(out table, out column, out defaultValue, out alias, out textToInsert);
+        ExpressionControl.ParseMenuItem(menuItem, out table, out column, out defaultValue, out alias, out textToInsert);
 
         var query = this.DataContext as DatabaseQueryDefinition;
         if (query == null)

@@ -251,7 +251,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             // below visits only that node.
             nodes.Add((Application.Current as App).MainShell.PellalixClient.GetNode(rq));
             foreach (var element in nodes)
-                foreach (var child in element.Dependencies.Where(x => x.Type == Engine.PellalixEntityType.ReportContainer && x.DependencyType == Engine.ElementDependencies.DependencyType.Uses))
+                foreach (var child in element.Dependencies.Where(x => x.Type == global::Pellalix.Common.PellalixEntityType.ReportContainer && x.DependencyType == Engine.ElementDependencies.DependencyType.Uses))
                 {
                     var uibinding = SetAllowMultipleInReportContainerFilterAssociations(child, filterID, allowMultiple);
                     rval.Add(new Tuple<string, string, bool>(child.Id, child.Name, uibinding));
@@ -326,7 +326,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             var nodes = new global::Pellalix.Common.Collections.ObservableCollectionEx<Engine.ElementDependencies.PellalixElementNode>();
             nodes.Add((Application.Current as App).MainShell.PellalixClient.GetNode(rq));
             foreach (var element in nodes)
-                foreach (var child in element.Dependencies.Where(x => x.Type == Engine.PellalixEntityType.ReportContainer && x.DependencyType == Engine.ElementDependencies.DependencyType.Uses))
+                foreach (var child in element.Dependencies.Where(x => x.Type == global::Pellalix.Common.PellalixEntityType.ReportContainer && x.DependencyType == Engine.ElementDependencies.DependencyType.Uses))
                 {
                     // Each container is updated in its own provider call, so an exception part way
                     // through leaves earlier containers already changed.

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
 using LannoRio.Pellalix.Designer.Modules.FilterBuilder;
 using LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites;
 using LannoRio.Pellalix.Engine.Schemas;

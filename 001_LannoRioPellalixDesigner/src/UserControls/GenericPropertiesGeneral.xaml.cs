@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using LannoRio.Pellalix.Engine.ReportDefinition.Utilities;
 using Pellalix.Common.Utilities;
 
 namespace LannoRio.Pellalix.Designer.UserControls

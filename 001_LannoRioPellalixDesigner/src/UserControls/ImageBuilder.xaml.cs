@@ -1,27 +1,17 @@
 using System;
 using System.Windows;
-using LannoRio.Pellalix.Engine.ReportDefinition.Report;
-using Pellalix.Common.SSASCubeIntellisense;
 using System.Linq;
 using System.Windows.Controls;
-using LannoRio.Pellalix.Engine.ReportDefinition.Properties.ReportPropertyTypeConverters;
 using LannoRio.Pellalix.Designer.CommonControls;
 using Pellalix.Common;
 using System.Windows.Input;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Designer.Modules.FilterBuilder;
-using LannoRio.Pellalix.Engine.ReportDefinition.Properties.ReportPropertyTypes;
-using Pellalix.Common.ViewModelCache.Designer;
-using Pellalix.Common.Entity.Settings;
-using LannoRio.Pellalix.Engine.ReportDefinition.Properties.Sort;
-using LannoRio.Pellalix.Engine.ReportDefinition.Label;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
-using Pellalix.Common.Entity.MirroredEntities;
 using LannoRio.Pellalix.Engine;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
 using LannoRio.Pellalix.Engine.ReportDefinition.Image;
-using LannoRio.Pellalix.Engine.ReportDefinition.Properties.ReportPropertyEditors;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {
@@ -50,7 +40,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 // Disables every control before the information dialog appears, so nothing is
                 // editable while it is open.
-                Shell.DisableAllControls(this, enable: false);
+                Shell.DisableAllControls(this, isEnabled: false);
                 new UserInfoDialog("You do not have access to edit SystemElements!", "SystemElement", UserDialogTypes.UserInformation, UserInfoDialogButton.OK);
             }
         }

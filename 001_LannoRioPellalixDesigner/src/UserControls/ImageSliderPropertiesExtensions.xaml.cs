@@ -2,10 +2,7 @@ using Telerik.Windows.Controls;
 using LannoRio.Pellalix.Engine.ReportDefinition;
 using System.Windows;
 using System.Windows.Controls;
-using LannoRio.Pellalix.Designer.Modules.ReportBuilder.WindowsAndDialogs;
-using LannoRio.Pellalix.Engine.ExpressionEvaluation.Nodes;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.Utilities;
 
 namespace LannoRio.Pellalix.Designer.UserControls;
 

@@ -5,14 +5,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Telerik.Windows.Controls.Primitives;
-using LannoRio.Pellalix.Designer.Windows.DialogWindow;
-using LannoRio.Pellalix.Engine.Engine;
 using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common.Utilities;
+using InputType = LannoRio.Pellalix.Engine.ReportDefinition.Presenters.InputType;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Data;
 using LannoRio.Pellalix.Designer.ValueConverters;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.Result;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
-using LannoRio.Pellalix.Designer.Modules.ReportBuilder.UserControls.PropertyViews;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 
 namespace LannoRio.Pellalix.Designer.UserControls

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using Pellalix.Common.Utilities;
-using LannoRio.Pellalix.Designer.Controls.DocumentTabs;
 using System;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;

@@ -1,7 +1,6 @@
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
-using LannoRio.Pellalix.Designer.Modules.ReportBuilder.UserControls.PropertyViews;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using System;
 using System.Collections.Generic;

@@ -26,6 +26,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
             set { SetValue(QueryColumnsProperty, value); }
         }
 
+        public static readonly DependencyProperty SelectedQueryColumnProperty = DependencyProperty.Register("SelectedQueryColumn", typeof(string), typeof(QueryColumnSelector), new PropertyMetadata(default));
+        public string SelectedQueryColumn
+        {
+            get { return (string)GetValue(SelectedQueryColumnProperty); }
+            set { SetValue(SelectedQueryColumnProperty, value); }
+        }
+
         /// <summary>
         /// a event whenever a new value has been selected
         /// </summary>

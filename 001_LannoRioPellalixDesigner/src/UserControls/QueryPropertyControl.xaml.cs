@@ -18,9 +18,7 @@ using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using System.Windows.Input;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Designer.Modules.QueryBuilder.QueryDefinitionInspector;
 using System.Data;
-using LannoRio.Pellalix.Designer.Modules.Dashboard.Widgets.TimeBasedManager.UserControlsAndSelectors;
 using Telerik.Windows.DragDrop;
 using LannoRio.Pellalix.Engine.General;
 using Pellalix.Common.Collections;
@@ -454,7 +452,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 viewModel.CustomLineFormatFlag = new LannoRio.Pellalix.Engine.Query.Definition.CalculatedMember()
                 {
-                    Name = SpecialMembersHelper.GetUniqueName(SpecialMembers.CustomLineFormat),
+                    Name = SpecialMembersHelper.GetUniqueName(SpecialMembers.CustomLineFormatFlag),
                     Caption = "Custom line format",
                     Expression = txtUnderlineExpression.Text,
                     ImageKey = "CalculatedMeasure",

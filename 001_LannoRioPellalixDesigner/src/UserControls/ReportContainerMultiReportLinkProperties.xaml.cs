@@ -3,12 +3,8 @@ using System.Windows.Controls;
 using LannoRio.Pellalix.Engine;
 using LannoRio.Pellalix.Engine.ReportDefinition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
-using LannoRio.Pellalix.Engine.ReportDefinition.Fields;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities.Style;
-using LannoRio.Pellalix.SharedUtilities;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Media;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {

@@ -16,7 +16,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             InitializeComponent();
             // The combo lists every ReportingElementType value, and index 0 preselects the first
             // one so the box is never empty.
-            cboElementType.ItemsSource = Utilities.EnumToList<Common.ReportingElementType>();
+            cboElementType.ItemsSource = Utilities.EnumToList<global::Pellalix.Common.ReportingElementType>();
             cboElementType.SelectedIndex = 0;
             
         }

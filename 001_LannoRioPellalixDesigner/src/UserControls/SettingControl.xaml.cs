@@ -4,6 +4,7 @@ using Pellalix.Common;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using ObjectType = LannoRio.Pellalix.Engine.General.ObjectType;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {

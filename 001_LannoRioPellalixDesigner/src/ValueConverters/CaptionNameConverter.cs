@@ -4,7 +4,6 @@ using Pellalix.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
 using LannoRio.Pellalix.Engine.ReportDefinition.Menu;
-using LannoRio.Pellalix.Engine.General.Caching;
 
 namespace LannoRio.Pellalix.Designer.ValueConverters
 {

@@ -4,7 +4,6 @@ using Pellalix.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
-using LannoRio.Pellalix.Engine.ReportDefinition.QueryEntities;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
 
 namespace LannoRio.Pellalix.Designer.Modules.Administration
 {

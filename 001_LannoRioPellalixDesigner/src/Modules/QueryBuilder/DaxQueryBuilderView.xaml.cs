@@ -3,7 +3,6 @@ using System.Windows;
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Languages;
 using LannoRio.Pellalix.Engine.Query.Definition;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder;

@@ -4,11 +4,10 @@ using GalaSoft.MvvmLight.Messaging;
 
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.Messages;
-using LannoRio.Pellalix.Engine.Messages.QueryBuilderView;
+using UserControlMessages = LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.Query.State;
-using LannoRio.Pellalix.Engine.Query.State.MDX;
 
 using System.Windows;
 

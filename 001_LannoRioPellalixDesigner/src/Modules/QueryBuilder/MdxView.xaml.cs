@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
-using LannoRio.Pellalix.Engine.Enums;
 using LannoRio.Pellalix.Engine.Messages;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Query.Definition;

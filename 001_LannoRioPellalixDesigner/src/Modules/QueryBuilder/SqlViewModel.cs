@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Messages;
+using UserControlMessages = LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query;
 using LannoRio.Pellalix.Engine.Query.Definition;

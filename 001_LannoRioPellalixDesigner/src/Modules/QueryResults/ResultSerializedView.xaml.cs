@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Data.ExportToExcel;
 using Telerik.Windows.Controls.GridView;
-using LannoRio.Pellalix.Export;
 using LannoRio.Pellalix.Engine.Messages;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryResults

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.Command;
 using LannoRio.Pellalix.Designer.Modules.Roles;
-using LannoRio.Pellalix.Engine.Designer;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using System.Windows;
 using System.Windows.Controls;

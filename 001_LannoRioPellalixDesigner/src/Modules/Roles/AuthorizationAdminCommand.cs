@@ -1,5 +1,3 @@
-using LannoRio.Pellalix.Engine.Designer;
-using LannoRio.Pellalix.Engine.ReportDefinition.Roles;
 using System;
 using System.Windows.Input;
 

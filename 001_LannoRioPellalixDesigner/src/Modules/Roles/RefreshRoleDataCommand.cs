@@ -1,11 +1,8 @@
 using LannoRio.Pellalix.Designer.CommonControls;
-using LannoRio.Pellalix.Engine.Designer;
 using LannoRio.Pellalix.Engine.Messages;
-using LannoRio.Pellalix.Engine.Metadata;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using System;
 using System.Windows.Input;
-using LannoRio.Pellalix.Engine.ReportDefinition.Roles;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.Roles

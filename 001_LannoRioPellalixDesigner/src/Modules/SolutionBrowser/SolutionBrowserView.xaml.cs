@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Designer.UserControls;
-using LannoRio.Pellalix.Engine.Security;
 using LannoRio.Pellalix.Engine.Providers;
 using Telerik.Windows.Controls;
 

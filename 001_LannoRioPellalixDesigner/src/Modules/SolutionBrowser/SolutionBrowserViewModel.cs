@@ -1,14 +1,10 @@
 using GalaSoft.MvvmLight.Command;
-using LannoRio.Pellalix.Designer.Common.Logging;
 using LannoRio.Pellalix.Designer.Designer;
 using LannoRio.Pellalix.Designer.Modules.Folders;
 using LannoRio.Pellalix.Designer.UserControls;
 using LannoRio.Pellalix.Engine;
-using LannoRio.Pellalix.Engine.Data;
-using LannoRio.Pellalix.Engine.Designer;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Messages;
-using LannoRio.Pellalix.Engine.Metadata;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Serilog;
 using Serilog.Context;

@@ -13,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Pellalix.Common.Configuration;
 using Pellalix.Common.Olap;
-using LannoRio.Pellalix.Designer.ObjectModel.Forms;
 using System.Text;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls

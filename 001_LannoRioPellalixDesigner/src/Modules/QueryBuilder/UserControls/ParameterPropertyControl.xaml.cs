@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.DragDrop;
-using LannoRio.Pellalix.Engine.Data;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using Pellalix.Common.Olap;
 using DragEventArgs = Telerik.Windows.DragDrop.DragEventArgs;

@@ -61,7 +61,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             }
             if (control != null && control.DataContext is SpecialMember)
             {
-                if ((control.DataContext as SpecialMember).Id == SpecialMemberField.AchievLabel)
+                if ((control.DataContext as SpecialMember).Id == SpecialMembers.AchievLabel)
                 {
                     (control.DataContext as SpecialMember).Content = QueryBuilderViewModel.ConvertFromReadableDocType(control.ReadableContent);
                 }
@@ -372,7 +372,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             }
             if (DataContext is SpecialMember)
             {
-                if ((DataContext as SpecialMember).Id == SpecialMemberField.AchievLabel)
+                if ((DataContext as SpecialMember).Id == SpecialMembers.AchievLabel)
                 {
                     ReadableContent = QueryBuilderViewModel.MakeReadableDocType((DataContext as SpecialMember).Content);
                 }
@@ -393,7 +393,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             {
                 var specialMember = SpecialMembersHelper.GetSpecialMemberForUniqueName((element as DaxDefinitionQueryMeasure).ColumnName);
 
-                return specialMember != null && specialMember.Id == SpecialMemberField.AchievLabel;
+                return specialMember != null && specialMember.Id == SpecialMembers.AchievLabel;
             }
 
             return false;

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using LannoRio.Pellalix.Designer;
 using LannoRio.Pellalix.Engine.Messages;
+using UserControlMessages = LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Designer.CommonControls;
 
 namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
