@@ -66,9 +66,9 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public AmChartSeriesPropertiesData()
     {
       this.InitializeComponent();
-      // Default is left out of the offered match types, so a series criterion can only be set to
+      // None is left out of the offered match types, so a series criterion can only be set to
       // one of the explicit modes.
-      this.MatchTypes = global::Pellalix.Common.Utilities.Utilities.EnumToList<SectionIdentificationMode>().Where<SectionIdentificationMode>((Func<SectionIdentificationMode, bool>) (x => x != SectionIdentificationMode.Default)).ToList<SectionIdentificationMode>();
+      this.MatchTypes = global::Pellalix.Common.Utilities.Utilities.EnumToList<SectionIdentificationMode>().Where<SectionIdentificationMode>((Func<SectionIdentificationMode, bool>) (x => x != SectionIdentificationMode.None)).ToList<SectionIdentificationMode>();
       // Set here too because the callback only fires on a change, and DefaultSeriesMode starts at
       // false without one.
       this.NotDefaultSeriesMode = !this.DefaultSeriesMode;

@@ -96,7 +96,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             cboIdentificationMode.SelectionChanged += new SelectionChangedEventHandler(cboIdentificationMode_SelectionChanged);
             if (Query != null)
                 {
-                ColumnAxes = Query.AlternativeAxes.Where(x => x.ValidFor == ValidAxisType.COLUMN).ToList();
+                ColumnAxes = Query.AlternativeAxes.Where(x => x.ValidFor == ValidAxisType.Columns).ToList();
                 if (AlternativeAxesCase)
                     {
                     cboAxes.Visibility = Visibility.Visible;
@@ -393,7 +393,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             List<AlternativeAxis> columnAxes = null;
             if (Presenter.ReportDefinitionReference.Query != null && Presenter.ReportDefinitionReference.Query.IsMDXQuery)
                 {
-                columnAxes = (Presenter.ReportDefinitionReference.Query as QueryDefinition).AlternativeAxes.Where(x => x.ValidFor == ValidAxisType.COLUMN).ToList();
+                columnAxes = (Presenter.ReportDefinitionReference.Query as QueryDefinition).AlternativeAxes.Where(x => x.ValidFor == ValidAxisType.Columns).ToList();
                 }
 
             if (columnAxes != null && columnAxes.Count > 0)

@@ -93,8 +93,8 @@ public partial class ClickActionCommon : UserControl
             // Holds only when exactly one type was added and one removed, going from Query to URL
             // or from URL to Query.
             if (e.AddedItems.Count == 1 && e.AddedItems[0] is ReportClickActionType && (ReportClickActionType)e.AddedItems[0] == ReportClickActionType.Query &&
-                e.RemovedItems.Count == 1 && e.RemovedItems[0] is ReportClickActionType && (ReportClickActionType)e.RemovedItems[0] == ReportClickActionType.URL ||
-                e.AddedItems.Count == 1 && e.AddedItems[0] is ReportClickActionType && (ReportClickActionType)e.AddedItems[0] == ReportClickActionType.URL &&
+                e.RemovedItems.Count == 1 && e.RemovedItems[0] is ReportClickActionType && (ReportClickActionType)e.RemovedItems[0] == ReportClickActionType.ExternalUrl ||
+                e.AddedItems.Count == 1 && e.AddedItems[0] is ReportClickActionType && (ReportClickActionType)e.AddedItems[0] == ReportClickActionType.ExternalUrl &&
                 e.RemovedItems.Count == 1 && e.RemovedItems[0] is ReportClickActionType && (ReportClickActionType)e.RemovedItems[0] == ReportClickActionType.Query)
             {
                 // No need to override the content parameter values.

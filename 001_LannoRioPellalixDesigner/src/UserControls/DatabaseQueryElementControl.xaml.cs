@@ -51,13 +51,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
             else
             {
-                // Every other type gets all directions except DontUse, so DontUse cannot be picked
+                // Every other type gets all directions except None, so None cannot be picked
                 // here.
                 List<OrderByDirection> directions = Utilities.EnumToList<OrderByDirection>();
                 List<OrderByDirection> modDirections = new List<OrderByDirection>();
                 foreach (var dir in directions)
                 {
-                    if (dir != OrderByDirection.DontUse)
+                    if (dir != OrderByDirection.None)
                         modDirections.Add(dir);
                 }
 

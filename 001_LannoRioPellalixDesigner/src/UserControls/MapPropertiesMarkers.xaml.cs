@@ -121,12 +121,12 @@ namespace LannoRio.Pellalix.Designer.UserControls
             switch (presenter.MapIcon)
             {
                 case MapIconTypes.FontAwesome:
-                    // Unlike the Image case, the result of this call is not written to the
+                    // Unlike the Database case, the result of this call is not written to the
                     // presenter here.
                     ReportGraphicProperties.OpenImageFromFontAwesome();
                     break;
 
-                case MapIconTypes.Image:
+                case MapIconTypes.Database:
                     var result = ReportGraphicProperties.DoOpenImageFromDB();
                     // A null result leaves the current icon unchanged.
                     if (result == null) return;

@@ -13,7 +13,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         #region properties
 
         /// <summary>
-        /// Defaults to OpenResport, so a window opened without a choice creates that action type.
+        /// Defaults to ReportLink, so a window opened without a choice creates that action type.
         /// </summary>
         public static readonly DependencyProperty ClickActionTypeProperty =
             DependencyProperty.Register
@@ -21,7 +21,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 "ClickActionType",
                 typeof(ReportClickActionType),
                 typeof(NewClickAction),
-                new PropertyMetadata(ReportClickActionType.OpenResport)
+                new PropertyMetadata(ReportClickActionType.ReportLink)
             );
 
         public ReportClickActionType ClickActionType
@@ -90,23 +90,22 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             switch (this.ClickActionType)
             {
-                case ReportClickActionType.NA:
+                case ReportClickActionType.None:
                     this.tbTypeExplanation.Text = "No action type";
                     break;
-                // Matches the enum member as it is spelled.
-                case ReportClickActionType.OpenResport:
+                case ReportClickActionType.ReportLink:
                     this.tbTypeExplanation.Text = "Opens a popup window containing a ReportContainer. The popup will not affect the underlying ReportContainer.";
                     break;
-                case ReportClickActionType.NavigateToReport:
+                case ReportClickActionType.ReportContainerLink:
                     this.tbTypeExplanation.Text = "Navigate to a new ReportContainer. The underlying ReportContainer will be replaced with the new one.";
                     break;
-                case ReportClickActionType.NavigateToURL:
+                case ReportClickActionType.ExternalUrl:
                     this.tbTypeExplanation.Text = "Navigate to a provided URL in new window.";
                     break;
-                case ReportClickActionType.NavigateToMenuItem:
+                case ReportClickActionType.EmulateMenuItemClick:
                     this.tbTypeExplanation.Text = "This action is similar to 'Navigate to ReportContainer' but will take a menu-item as an argument instead of a ReportContainer. The menu-item will also be highlighted as the selected item in the main menu.";
                     break;
-                case ReportClickActionType.RefreshCurrentReport:
+                case ReportClickActionType.RefreshReport:
                     this.tbTypeExplanation.Text = "Refresh the current report. Same action as the built-in refresh button in the report header.";
                     break;
                 case ReportClickActionType.AddAsFilter:
@@ -115,10 +114,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 case ReportClickActionType.ExportToExcel:
                     this.tbTypeExplanation.Text = "Create an Excel-export-file based on the report's query without presenting it in a tablepresenter up front.";
                     break;
-                case ReportClickActionType.SendContextFilters:
+                case ReportClickActionType.InContainerNavigation:
                     this.tbTypeExplanation.Text = "Send all contextfilters defined on the report to the other reports of the current ReportContainer without navigating away.";
                     break;
-                case ReportClickActionType.Followers:
+                case ReportClickActionType.OpenFollowerMaintenance:
                     this.tbTypeExplanation.Text = "Open the Followers maintenance popup window.";
                     break;
                 case ReportClickActionType.DeleteTask:
@@ -133,7 +132,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 case ReportClickActionType.DeleteTaskActorAction:
                     this.tbTypeExplanation.Text = "Delete a Pellalix Operations 'TaskActorAction'-item. The identification of the TaskActorAction is provided by the data-context.";
                     break;
-                case ReportClickActionType.DeleteAction:
+                case ReportClickActionType.DeleteTaskAction:
                     this.tbTypeExplanation.Text = "Delete a Pellalix Operations 'Action'. The identification of the Action is provided by the data-context.";
                     break;
                 case ReportClickActionType.NavigateToOperations:

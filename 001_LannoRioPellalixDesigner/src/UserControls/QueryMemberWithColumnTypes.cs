@@ -15,9 +15,9 @@ namespace LannoRio.Pellalix.Designer.UserControls
         private string originalColumnType;
         private int hashCode;
         /// <summary>
-        /// Starts as Unknown until a source type is assigned.
+        /// Starts as None until a source type is assigned.
         /// </summary>
-        private Engine.Query.Definition.ElementSourceType sourceType = Engine.Query.Definition.ElementSourceType.Unknown;
+        private Engine.Query.Definition.ElementSourceType sourceType = Engine.Query.Definition.ElementSourceType.None;
 
         public string QueryDefinitionId
         {

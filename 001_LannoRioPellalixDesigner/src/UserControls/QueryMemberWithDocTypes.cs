@@ -13,9 +13,9 @@ namespace LannoRio.Pellalix.Designer.UserControls
         private string queryDefinitionName;
         private string memberName;
         /// <summary>
-        /// A new row reports __N_A__ until a source type is assigned.
+        /// A new row reports None until a source type is assigned.
         /// </summary>
-        private ElementSourceType sourceType = ElementSourceType.__N_A__;
+        private ElementSourceType sourceType = ElementSourceType.None;
         private string docTypeId;
         private string originalDocTypeId;
         private int hashCode;

@@ -41,7 +41,7 @@ public partial class ReportAutoRefreshProperties : UserControl
             return;
         }
 
-        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.OnLoaded;
+        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.WhenReportLoads;
     }
 
     private void rbOnLoaded_Unchecked_1(object sender, RoutedEventArgs e)
@@ -58,7 +58,7 @@ public partial class ReportAutoRefreshProperties : UserControl
             return;
         }
 
-        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.OnNextInterval;
+        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.OnNextWholeHour;
     }
 
     private void rbOnNextInterval_Unchecked_1(object sender, RoutedEventArgs e)
@@ -75,7 +75,7 @@ public partial class ReportAutoRefreshProperties : UserControl
             return;
         }
 
-        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.At;
+        report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.AtProvidedTime;
     }
 
     private void rbAt_Unchecked_1(object sender, RoutedEventArgs e)

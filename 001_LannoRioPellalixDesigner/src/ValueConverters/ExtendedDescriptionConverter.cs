@@ -35,12 +35,12 @@ namespace LannoRio.Pellalix.Designer.ValueConverters
       sb.Append( "Description = " + item.Description);
       // The entity type decides the cast, so EntityType must agree with the concrete class or the
       // cast yields null.
-      if( item.EntityType == EntityType.FilterEntity)
+      if( item.EntityType == PellalixEntityType.Filter)
       {
         sb.AppendLine();
         sb.Append( $"Caching policy = {(((item as Filter))).CachePolicy}");
       }
-      else if( item.EntityType == EntityType.Report)
+      else if( item.EntityType == PellalixEntityType.Report)
       {
         sb.AppendLine();
         sb.Append( $"Caching policy = {(((item as Report))).CachePolicy}");

@@ -7,6 +7,9 @@ namespace Pellalix.Common.Configuration
     {
         Server = 10,
         Client = 20,
+        User = 30,
+        UserConfiguration = 40,
+        DesignServer = 50,
         UpdateWinUsers = 90,
     }
 }

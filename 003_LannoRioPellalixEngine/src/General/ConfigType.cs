@@ -9,6 +9,7 @@ namespace LannoRio.Pellalix.Engine.General
     {
         Undefined = 0,
         Default = 1,
-        Site = 2
+        Site = 2,
+        EditorConfig = 3
     }
 }

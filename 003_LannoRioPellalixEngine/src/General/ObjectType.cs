@@ -11,6 +11,8 @@ namespace LannoRio.Pellalix.Engine.General
         TablePresenter = 3,
         TableColumnDefinition = 4,
         CalculatedMember = 5,
-        TextStyle = 6
+        TextStyle = 6,
+        Glass = 7,
+        ReportColumn = 8
     }
 }

@@ -18,6 +18,8 @@ namespace LannoRio.Pellalix.Engine.General
             All = 0,
             Config = 10,
             DatePicker = 20,
+            Misc = 30,
+            ServerSettings = 40,
         }
 
         #endregion

@@ -79,7 +79,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         /// </summary>
         private bool ValidateDelete(QueryDefinitionBaseElement element)
         {
-            if (element.SourceType == ElementSourceType.PARAMETER)
+            if (element.SourceType == ElementSourceType.Parameter)
             {
                 var viewModel = DataContext as AppInsightsQueryBuilderViewModel;
 
@@ -127,7 +127,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
                 // Selecting a property or parameter element expands the PARAMETERS group. Nothing
                 // happens if that group is missing or its container has not been generated yet.
-                if (newSelectedElement.SourceType == ElementSourceType.APPINSIGHTSPROPERTY || newSelectedElement.SourceType == ElementSourceType.PARAMETER)
+                if (newSelectedElement.SourceType == ElementSourceType.APPINSIGHTSPROPERTY || newSelectedElement.SourceType == ElementSourceType.Parameter)
                 {
                     var parent = viewModel.QueryStructureElements.Where(e => e.Type == AppInsightsQueryStructureElement.AppInsightsQueryStructureType.PARAMETERS).FirstOrDefault();
 

@@ -82,6 +82,10 @@ public enum ElementSourceType
     ParameterDefinition=85,
     KPIMember = 90,
     CustomFilter = 100,
+    DatePicker = 110,
+    Olap = 120,
+    DAXQuery = 130,
+    APPINSIGHTSPROPERTY = 140,
     /// <summary>
     /// None uses 999 so it stays clear of the real source kinds, which are numbered in steps of 5
     /// and 10.

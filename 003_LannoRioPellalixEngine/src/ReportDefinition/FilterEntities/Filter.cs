@@ -1,6 +1,7 @@
 namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
 {
     using global::Pellalix.Common;
+    using global::Pellalix.Common.Collections;
     using MongoDB.Bson.Serialization.Attributes;
     using Newtonsoft.Json;
     using LannoRio.Pellalix.Engine.General;
@@ -47,6 +48,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
         private FilterGroup _filterGroup;
         private string _customerID;
         private bool _switchToFullText;
+        private CustomFilterProperties _customFilterProperties;
+        private ObservableCollectionEx<DynamicProperty> _dynamicProperties;
         private ObservableCollection<Report> _reports;
 
         #region XmlIgnore
@@ -249,6 +252,68 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
                     RaisePropertyChanged("SwitchToFullText");
                 }
             }
+        }
+
+        /// <summary>
+        /// Created on first read, so a filter stored without it still answers.
+        /// </summary>
+        [XmlElement("CustomFilterProperties")]
+        public CustomFilterProperties CustomFilterProperties
+        {
+            get
+            {
+                if (_customFilterProperties == null)
+                {
+                    _customFilterProperties = new CustomFilterProperties();
+                }
+                return _customFilterProperties;
+            }
+
+            set
+            {
+                if (_customFilterProperties != value)
+                {
+                    _customFilterProperties = value;
+                    RaisePropertyChanged("CustomFilterProperties");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Created on first read; a change of an item is raised as a change of DynamicProperties.
+        /// </summary>
+        [XmlArray("DynamicProperties")]
+        public ObservableCollectionEx<DynamicProperty> DynamicProperties
+        {
+            get
+            {
+                if (_dynamicProperties == null)
+                {
+                    _dynamicProperties = new ObservableCollectionEx<DynamicProperty>();
+                    _dynamicProperties.CollectionChanged += _dynamicProperties_CollectionChanged;
+                    _dynamicProperties.PropertyChanged += _dynamicProperties_PropertyChanged;
+                }
+                return _dynamicProperties;
+            }
+
+            set
+            {
+                if (_dynamicProperties != value)
+                {
+                    _dynamicProperties = value;
+                    RaisePropertyChanged("DynamicProperties");
+                }
+            }
+        }
+
+        private void _dynamicProperties_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("DynamicProperties");
+        }
+
+        private void _dynamicProperties_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            RaisePropertyChanged("DynamicProperties");
         }
         #endregion
 

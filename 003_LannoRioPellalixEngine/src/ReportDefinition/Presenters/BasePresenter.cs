@@ -26,6 +26,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         private string _foreground = string.Empty;
         private string _background = string.Empty;
         private ObservableCollectionEx<ReportClickAction> _clickActions;
+        private ObservableCollectionEx<DynamicProperty> _dynamicProperties;
         private CopyableObjectType _copyType;
 
         public BasePresenter()
@@ -178,6 +179,42 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             RaisePropertyChanged("ClickActions");
         }
 
+        [XmlArray("DynamicProperties")]
+        public ObservableCollectionEx<DynamicProperty> DynamicProperties
+        {
+            get
+            {
+                // Created on first read, like ClickActions.
+                if (_dynamicProperties == null)
+                {
+                    _dynamicProperties = new ObservableCollectionEx<DynamicProperty>();
+                    _dynamicProperties.CollectionChanged += _dynamicProperties_CollectionChanged;
+                    _dynamicProperties.PropertyChanged += _dynamicProperties_PropertyChanged;
+                }
+                return _dynamicProperties;
+            }
+            set
+            {
+                if (_dynamicProperties != value)
+                {
+                    _dynamicProperties = value;
+                    _dynamicProperties.CollectionChanged += _dynamicProperties_CollectionChanged;
+                    _dynamicProperties.PropertyChanged += _dynamicProperties_PropertyChanged;
+                    RaisePropertyChanged("DynamicProperties");
+                }
+            }
+        }
+
+        private void _dynamicProperties_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("DynamicProperties");
+        }
+
+        private void _dynamicProperties_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            RaisePropertyChanged("DynamicProperties");
+        }
+
         /// <summary>
         /// Not serialized; each presenter sets it in its constructor.
         /// </summary>
@@ -220,8 +257,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         public bool BelongsToTileTemplate { get; set; }
 
         /// <summary>
-        /// Memberwise copy with its own collection of cloned click actions. Other reference members
-        /// are shared until a subclass replaces them.
+        /// Memberwise copy with its own collections of cloned click actions and dynamic properties.
+        /// Other reference members are shared until a subclass replaces them.
         /// </summary>
         public virtual object Clone()
         {
@@ -236,6 +273,11 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             foreach (var action in ClickActions)
             {
                 copy.ClickActions.Add(action.Clone() as ReportClickAction);
+            }
+            copy.DynamicProperties = new ObservableCollectionEx<DynamicProperty>();
+            foreach (var property in DynamicProperties)
+            {
+                copy.DynamicProperties.Add(new DynamicProperty { Name = property.Name, Caption = property.Caption, Value = property.Value });
             }
             return copy;
         }

@@ -10,6 +10,7 @@ public enum AlternativeAxesMode
     PopupRowsAndColumns = 5,
     HorizontalButtonRow = 10,
     HorizontalAndVerticalButtonRow = 20,
+    ForceEnable = 30,
 }
 
 public enum AxisYType
@@ -123,7 +124,8 @@ public enum MissingValuesHandling
 {
     Gap = 10,
     Interpolate = 20,
-    Zero = 30
+    Zero = 30,
+    ValueRefToAxis = 40
 }
 public enum OperationsComponentType
 {
@@ -316,6 +318,7 @@ public enum PellalixGridSelectionMode
 {
     Cell = 10,
     Row = 20,
+    Extended = 30,
 
     None = 99
 }

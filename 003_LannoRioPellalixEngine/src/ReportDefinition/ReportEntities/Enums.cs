@@ -123,7 +123,8 @@ public enum HtmlTemplateType
     /// stored XML depends on these numbers.
     /// </summary>
     [XmlEnum("10")]System = 10,
-    [XmlEnum("20")]Local = 20
+    [XmlEnum("20")]Local = 20,
+    [XmlEnum("30")]ReportMainTemplate = 30
 }
 
 /// <summary>
@@ -169,7 +170,9 @@ public enum OperationsPopupContent
     Checklist=40,
     Survey=50,
     WeekPlan=70,
-    PictureReport=500
+    PictureReport=500,
+    SubmitForm=510,
+    View=520
 
 }
 
@@ -187,7 +190,20 @@ public enum OperationsTemplateType
     DirectTask=80,
     Deviation=90,
     Learning=100,
-    MysteryShopper=110
+    MysteryShopper=110,
+    Default=120,
+    Cards=130,
+    BusinessProcesses=140,
+    BusinessProcessesTimer=150,
+    BusinessProcessesHtml=160,
+    Gallery=170,
+    Document_History=200,
+    Document_Metadata_Search=210,
+    Document_File_Summary=220,
+    Document_Form_View=230,
+    Document_Folder=240,
+    Document_Gallery=250,
+    Document_Gallery_Detail=260
 }
 
 public enum PageOrientation

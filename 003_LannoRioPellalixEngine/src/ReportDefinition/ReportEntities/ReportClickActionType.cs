@@ -74,4 +74,6 @@ public enum ReportClickActionType
     OpenFeed = 310,
     [Description("Input: Add Record")]
     InputAddRecord = 320,
+    Query = 330,
+    OPERATIONS = 340,
 }

@@ -39,6 +39,9 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
     [XmlInclude(typeof(InputPresenter))]
     [XmlInclude(typeof(TilePresenter))]
     [XmlInclude(typeof(MapPresenter))]
+    [XmlInclude(typeof(OperationsPresenter))]
+    [XmlInclude(typeof(RadialProgressPresenter))]
+    [XmlInclude(typeof(LinearProgressPresenter))]
     public class ReportRegion : INotifyPropertyChanged, ICopyableObject
     {
         private CopyableObjectType _copyType;

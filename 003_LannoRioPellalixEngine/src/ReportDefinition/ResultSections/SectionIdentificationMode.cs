@@ -9,6 +9,12 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ResultSections
         Indexes = 10,
         Tuples = 20,
         Members = 30,
-        Levels = 40
+        Levels = 40,
+        Column = 50,
+        Row = 60,
+        QueryMember = 70,
+        Hierarchy = 80,
+        PrefixColumn = 90,
+        WildCards = 100
     }
 }

@@ -1,0 +1,17 @@
+using System;
+using LannoRio.Pellalix.Engine.Query.Definition;
+using GalaSoft.MvvmLight.Messaging;
+
+namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
+{
+    /// <summary>
+    /// A DAX query definition has changed.
+    /// </summary>
+    public static class DaxQueryChangedMessage
+    {
+        public static void Register(object recipient, Action<DaxQueryDefinition> action)
+        {
+            Messenger.Default.Register(recipient, MessageTypes.DaxQueryChanged, action);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using GalaSoft.MvvmLight.Messaging;
+
+namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
+{
+    /// <summary>
+    /// A new element was added.
+    /// </summary>
+    public static class NewElementAddedMessage
+    {
+        public static void Send(AddDeleteSaveElementPayload payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.NewElementAdded);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using GalaSoft.MvvmLight.Messaging;
+
+namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
+{
+    /// <summary>
+    /// Asks the shell to delete an element.
+    /// </summary>
+    public static class RequestDeleteElementMessage
+    {
+        public static void Send(ActionOnElementPayload payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.RequestDeleteElement);
+        }
+    }
+}

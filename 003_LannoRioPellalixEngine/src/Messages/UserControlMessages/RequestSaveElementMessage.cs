@@ -1,0 +1,15 @@
+using GalaSoft.MvvmLight.Messaging;
+
+namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
+{
+    /// <summary>
+    /// Asks the shell to save an element.
+    /// </summary>
+    public static class RequestSaveElementMessage
+    {
+        public static void Send(ActionOnElementPayload payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.RequestSaveElement);
+        }
+    }
+}
