@@ -101,6 +101,14 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
         [JsonIgnore]
         [BsonIgnore]
         public List<Report> RemovedReports { get; set; } = new List<Report>();
+
+        /// <summary>
+        /// True for a generated system filter, one of FilterType System.
+        /// </summary>
+        [XmlIgnore]
+        [JsonIgnore]
+        [BsonIgnore]
+        public bool IsSystemFilter { get { return _filterType == FilterType.System; } }
         #endregion
         #region Xml
         [XmlAttribute(AttributeName = "FilterType")]
