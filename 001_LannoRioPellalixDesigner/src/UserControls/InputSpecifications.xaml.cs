@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;

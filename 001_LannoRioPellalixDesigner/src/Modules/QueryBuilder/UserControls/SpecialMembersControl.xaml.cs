@@ -87,7 +87,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
             // In case of DocTypes in Tiles special member the example code depends on the query definition.
             // 
             string exampleCode = _this.SelectedSpecialMember.ExampleCode;
-            if (_this.SelectedSpecialMember.Id.Equals(SpecialMembers.ListDocumentTypesInTiles))
+            if (_this.SelectedSpecialMember.Id.Equals(SpecialMembers.DocTypeId))
             {
                 exampleCode = SpecialMembersHelper.GetExampleCodeForDocTypesInTiles(_this.QueryDefinition);
             }

@@ -61,7 +61,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             }
             if (control != null && control.DataContext is SpecialMember)
             {
-                if ((control.DataContext as SpecialMember).Id == SpecialMembers.AchievLabel)
+                if ((control.DataContext as SpecialMember).Id == SpecialMembers.DocTypeId)
                 {
                     (control.DataContext as SpecialMember).Content = QueryBuilderViewModel.ConvertFromReadableDocType(control.ReadableContent);
                 }
@@ -372,7 +372,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             }
             if (DataContext is SpecialMember)
             {
-                if ((DataContext as SpecialMember).Id == SpecialMembers.AchievLabel)
+                if ((DataContext as SpecialMember).Id == SpecialMembers.DocTypeId)
                 {
                     ReadableContent = QueryBuilderViewModel.MakeReadableDocType((DataContext as SpecialMember).Content);
                 }
@@ -384,7 +384,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
         }
 
         /// <summary>
-        /// Only special query measures whose ColumnName resolves to the AchievLabel special member
+        /// Only special query measures whose ColumnName resolves to the DocTypeId special member
         /// count; an unresolved name returns false.
         /// </summary>
         public static bool IsDaxQueryMemberDocTypeIdMember(DaxDefinitionQueryMemberBase element)
@@ -393,7 +393,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             {
                 var specialMember = SpecialMembersHelper.GetSpecialMemberForUniqueName((element as DaxDefinitionQueryMeasure).ColumnName);
 
-                return specialMember != null && specialMember.Id == SpecialMembers.AchievLabel;
+                return specialMember != null && specialMember.Id == SpecialMembers.DocTypeId;
             }
 
             return false;
