@@ -302,5 +302,17 @@ namespace LannoRio.Pellalix.Designer
             Messenger.Default.Unregister(this);
         }
         #endregion
+
+        #region Queries
+        #endregion
+
+        #region Reports and tile templates
+        #endregion
+
+        #region Report containers, filters, menus, roles and images
+        #endregion
+
+        #region Administration and tools
+        #endregion
     }
 }
