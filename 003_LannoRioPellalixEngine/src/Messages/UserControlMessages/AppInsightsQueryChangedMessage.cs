@@ -13,5 +13,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, MessageTypes.AppInsightsQueryChanged, action);
         }
+
+        public static void Send(AppInsightsQueryDefinition payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.AppInsightsQueryChanged);
+        }
     }
 }

@@ -13,5 +13,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, MessageTypes.DatabaseQueryChanged, action);
         }
+
+        public static void Send(DatabaseQueryDefinition payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.DatabaseQueryChanged);
+        }
     }
 }

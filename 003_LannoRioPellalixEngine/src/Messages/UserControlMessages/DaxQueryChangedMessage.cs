@@ -13,5 +13,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, MessageTypes.DaxQueryChanged, action);
         }
+
+        public static void Send(DaxQueryDefinition payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.DaxQueryChanged);
+        }
     }
 }

@@ -12,5 +12,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, action);
         }
+
+        public static void Send(DaxQueryExecutedPayload payload)
+        {
+            Messenger.Default.Send(payload);
+        }
     }
 }

@@ -13,5 +13,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, MessageTypes.QueryChanged, action);
         }
+
+        public static void Send(QueryDefinition payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.QueryChanged);
+        }
     }
 }

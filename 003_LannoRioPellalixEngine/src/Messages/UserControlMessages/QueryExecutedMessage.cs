@@ -12,5 +12,10 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
         {
             Messenger.Default.Register(recipient, MessageTypes.QueryExecuted, action);
         }
+
+        public static void Send(QueryExecutedPayload payload)
+        {
+            Messenger.Default.Send(payload, MessageTypes.QueryExecuted);
+        }
     }
 }

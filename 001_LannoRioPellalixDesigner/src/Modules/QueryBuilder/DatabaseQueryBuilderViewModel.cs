@@ -1,0 +1,255 @@
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using LannoRio.Pellalix.Designer.Common;
+using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
+using LannoRio.Pellalix.Engine.Providers;
+using LannoRio.Pellalix.Engine.Providers.Database;
+using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.Query.State;
+using LannoRio.Pellalix.Engine.Result;
+using Pellalix.Common;
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+
+namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
+{
+    /// <summary>
+    /// View model of the SQL query editor: the query definition, its structure tree, the element
+    /// being edited and the last result. The query runs on its database connection through
+    /// BaseSqlProvider; every change marks the definition dirty and is announced through
+    /// DatabaseQueryChangedMessage, so the SQL pane shows the new text.
+    /// </summary>
+    public class DatabaseQueryBuilderViewModel : BaseViewModel, IDisposable
+    {
+        #region private
+        private DatabaseQueryDefinition _queryDefinition;
+        private QueryResult _queryResult;
+        private object _selectedElement;
+        private ObservableCollection<DatabaseQueryStructureElement> _queryStructureElements;
+        #endregion
+
+        public DatabaseQueryBuilderViewModel(DatabaseQueryDefinition queryDefinition, FrameworkDbProvider provider)
+        {
+            FrameworkDbProvider = provider;
+            ExecuteQueryCommand = new RelayCommand(ExecuteQuery);
+            QueryDefinition = queryDefinition;
+        }
+
+        #region ViewModel-Properties
+        public override string ID
+        {
+            get { return QueryDefinition?.ID; }
+        }
+
+        public override IPellalixBaseElement PellalixBaseElement
+        {
+            get { return QueryDefinition; }
+        }
+
+        public DatabaseQueryDefinition QueryDefinition
+        {
+            get { return _queryDefinition; }
+            set
+            {
+                if (_queryDefinition != value)
+                {
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+
+                    _queryDefinition = value;
+
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
+
+                    _queryStructureElements = null;
+                    RaisePropertyChanged("QueryDefinition");
+                    RaisePropertyChanged("QueryStructureElements");
+                    DatabaseQueryChangedMessage.Send(_queryDefinition);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The result of the last run; null until the query has run.
+        /// </summary>
+        public QueryResult QueryResult
+        {
+            get { return _queryResult; }
+            set
+            {
+                if (_queryResult != value)
+                {
+                    _queryResult = value;
+                    RaisePropertyChanged("QueryResult");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The nodes of the structure tree, built from the definition on first read.
+        /// </summary>
+        public ObservableCollection<DatabaseQueryStructureElement> QueryStructureElements
+        {
+            get
+            {
+                if (_queryStructureElements == null && QueryDefinition != null)
+                {
+                    _queryStructureElements = new ObservableCollection<DatabaseQueryStructureElement>()
+                    {
+                        CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType.PROPERTIES, "Properties", null),
+                        CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType.PARAMETERS, "Parameters", QueryDefinition.Parameters),
+                        CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType.WHERE, "Where", QueryDefinition.WhereClauses),
+                        CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType.ORDERBY, "Order by", QueryDefinition.OrderBy),
+                        CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType.GROUPBY, "Group by", QueryDefinition.GroupBy)
+                    };
+                }
+                return _queryStructureElements;
+            }
+        }
+
+        /// <summary>
+        /// The tree node or query element being edited. "SelectedElementChanging" is raised before
+        /// the change, so a focused editor can hand its text to the old element first.
+        /// </summary>
+        public object SelectedElement
+        {
+            get { return _selectedElement; }
+            set
+            {
+                if (_selectedElement != value)
+                {
+                    RaisePropertyChanged("SelectedElementChanging");
+
+                    if (_selectedElement is INotifyPropertyChanged oldElement)
+                        oldElement.PropertyChanged -= SelectedElement_PropertyChanged;
+
+                    _selectedElement = value;
+
+                    if (_selectedElement is INotifyPropertyChanged newElement)
+                        newElement.PropertyChanged += SelectedElement_PropertyChanged;
+
+                    RaisePropertyChanged("SelectedElement");
+                }
+            }
+        }
+
+        /// <summary>
+        /// System elements stay read-only unless the shell allows editing them.
+        /// </summary>
+        public bool IsSystemElementAndReadOnly
+        {
+            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
+        }
+
+        public RelayCommand ExecuteQueryCommand { get; private set; }
+        #endregion
+
+        #region public Methods
+        /// <summary>
+        /// Builds the SQL through the engine's QueryState, with the global variables, and runs it
+        /// on the query's connection; the result goes to the result panes through
+        /// QueryExecutedMessage.
+        /// </summary>
+        public void ExecuteQuery()
+        {
+            if (QueryDefinition.Connection == null)
+            {
+                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
+                return;
+            }
+
+            UIServices.SetBusyState();
+            try
+            {
+                BaseSqlProvider provider = new BaseSqlProvider(QueryDefinition.Connection, (Application.Current as App).MainShell.SqlQuery);
+                QueryState state = new QueryState(QueryDefinition);
+                if (FrameworkDbProvider != null)
+                    state.GlobalVariables = FrameworkDbProvider.GetGlobalVariables();
+
+                QueryResult = provider.ExecuteSql(state.Sql, QueryDefinition.Connection);
+                QueryExecutedMessage.Send(new QueryExecutedPayload { QueryState = state, QueryResult = QueryResult, QueryDefinitionID = QueryDefinition.ID });
+            }
+            catch (Exception ex)
+            {
+                new UserInfoDialog(ex, "The query could not run.", "Query failed");
+            }
+        }
+
+        /// <summary>
+        /// Records the default of a hybrid filter inserted into an expression, so the query can
+        /// run before the filter has a value.
+        /// </summary>
+        public void AddCustomFilterDefaultIfNeeded(string filterID, string filterName, string filterDefault, string value, string customFilterExpression)
+        {
+            CustomFilterDefault customFilterDefault = QueryBuilderViewModel.CreateCustomFilterDefaultIfNeeded(QueryDefinition, filterID, filterName, filterDefault, value, customFilterExpression);
+            if (customFilterDefault != null)
+                QueryDefinition.CustomFilterDefaults.Add(customFilterDefault);
+        }
+
+        public void Dispose()
+        {
+            SelectedElement = null;
+            if (_queryDefinition != null)
+                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+            Cleanup();
+        }
+
+        public override void Cleanup()
+        {
+            Messenger.Default.Unregister(this);
+        }
+        #endregion
+
+        #region private Methods
+        private DatabaseQueryStructureElement CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType type, string caption, IList definitionList)
+        {
+            DatabaseQueryStructureElement element = new DatabaseQueryStructureElement() { ID = type.ToString(), Caption = caption, Type = type, ViewModel = this };
+            if (definitionList != null)
+            {
+                foreach (object item in definitionList)
+                    element.Items.Add(item);
+
+                element.Items.CollectionChanged += (sender, e) =>
+                {
+                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
+                    MarkQueryChanged();
+                };
+            }
+            return element;
+        }
+
+        private void MarkQueryChanged()
+        {
+            if (!QueryDefinition.IsDirty)
+                QueryDefinition.IsDirty = true;
+            DatabaseQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
+                return;
+
+            DatabaseQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        /// <summary>
+        /// Parameters and clauses do not mark the definition dirty, so an edit of the selected one
+        /// does it here.
+        /// </summary>
+        private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (sender is DatabaseQueryStructureElement)
+                return;
+
+            MarkQueryChanged();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,282 @@
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using LannoRio.Pellalix.Designer.Common;
+using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
+using LannoRio.Pellalix.Engine.Providers.Database;
+using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.Query.State.Dax;
+using LannoRio.Pellalix.Engine.Result;
+using Pellalix.Common;
+using Pellalix.Common.Olap;
+using Pellalix.Designer.Providers;
+using System;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+
+namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
+{
+    /// <summary>
+    /// View model of the first DAX query editor: the query definition, its structure tree, the
+    /// element being edited and the last result. The DAX the engine's DaxState builds runs on the
+    /// query's Analysis Services connection through the Pellalix server (SSASProviderApi); every
+    /// change marks the definition dirty and is announced through DaxQueryChangedMessage, so the
+    /// DAX pane shows the new text.
+    /// </summary>
+    public class DaxQueryBuilderViewModel : BaseViewModel, IDisposable
+    {
+        #region private
+        private DaxQueryDefinition _queryDefinition;
+        private QueryResult _queryResult;
+        private object _selectedElement;
+        private ObservableCollection<QueryConnection> _connections;
+        private ObservableCollection<DaxQueryStructureElement> _queryStructureElements;
+        #endregion
+
+        public DaxQueryBuilderViewModel(DaxQueryDefinition queryDefinition, FrameworkDbProvider provider)
+        {
+            FrameworkDbProvider = provider;
+            ExecuteQueryCommand = new RelayCommand(ExecuteQuery);
+            QueryDefinition = queryDefinition;
+        }
+
+        #region ViewModel-Properties
+        public override string ID
+        {
+            get { return QueryDefinition?.ID; }
+        }
+
+        public override IPellalixBaseElement PellalixBaseElement
+        {
+            get { return QueryDefinition; }
+        }
+
+        public DaxQueryDefinition QueryDefinition
+        {
+            get { return _queryDefinition; }
+            set
+            {
+                if (_queryDefinition != value)
+                {
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+
+                    _queryDefinition = value;
+
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
+
+                    _queryStructureElements = null;
+                    RaisePropertyChanged("QueryDefinition");
+                    RaisePropertyChanged("QueryStructureElements");
+                    DaxQueryChangedMessage.Send(_queryDefinition);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The result of the last run; null until the query has run.
+        /// </summary>
+        public QueryResult QueryResult
+        {
+            get { return _queryResult; }
+            set
+            {
+                if (_queryResult != value)
+                {
+                    _queryResult = value;
+                    RaisePropertyChanged("QueryResult");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Analysis Services connections of the framework, which a DAX query can run on.
+        /// </summary>
+        public ObservableCollection<QueryConnection> Connections
+        {
+            get
+            {
+                if (_connections == null)
+                {
+                    _connections = new ObservableCollection<QueryConnection>((Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.AnalysisServices));
+                }
+                return _connections;
+            }
+        }
+
+        /// <summary>
+        /// The nodes of the structure tree, built from the definition on first read.
+        /// </summary>
+        public ObservableCollection<DaxQueryStructureElement> QueryStructureElements
+        {
+            get
+            {
+                if (_queryStructureElements == null && QueryDefinition != null)
+                {
+                    _queryStructureElements = new ObservableCollection<DaxQueryStructureElement>()
+                    {
+                        CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType.PARAMETERS, "Parameters", QueryDefinition.Parameters),
+                        CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType.VARIABLES, "Variables", QueryDefinition.Variables),
+                        CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType.TABLES, "Tables", QueryDefinition.QueryTables),
+                        CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType.MEASURES, "Measures", QueryDefinition.QueryMeasures),
+                        CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType.FILTERS, "Filters", QueryDefinition.Filters)
+                    };
+                }
+                return _queryStructureElements;
+            }
+        }
+
+        /// <summary>
+        /// The tree node or query element being edited. "SelectedElementChanging" is raised before
+        /// the change, so a focused editor can hand its text to the old element first.
+        /// </summary>
+        public object SelectedElement
+        {
+            get { return _selectedElement; }
+            set
+            {
+                if (_selectedElement != value)
+                {
+                    RaisePropertyChanged("SelectedElementChanging");
+
+                    if (_selectedElement is INotifyPropertyChanged oldElement)
+                        oldElement.PropertyChanged -= SelectedElement_PropertyChanged;
+
+                    _selectedElement = value;
+
+                    if (_selectedElement is INotifyPropertyChanged newElement)
+                        newElement.PropertyChanged += SelectedElement_PropertyChanged;
+
+                    RaisePropertyChanged("SelectedElement");
+                }
+            }
+        }
+
+        /// <summary>
+        /// System elements stay read-only unless the shell allows editing them.
+        /// </summary>
+        public bool IsSystemElementAndReadOnly
+        {
+            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
+        }
+
+        public RelayCommand ExecuteQueryCommand { get; private set; }
+        #endregion
+
+        #region public Methods
+        /// <summary>
+        /// Builds the DAX through the engine's DaxState and runs it on the query's Analysis
+        /// Services connection; the result goes to the result panes through
+        /// DaxQueryExecutedMessage.
+        /// </summary>
+        public void ExecuteQuery()
+        {
+            QueryResult result = RunDaxQuery(QueryDefinition, FrameworkDbProvider, out DaxState state);
+            if (result != null)
+            {
+                QueryResult = result;
+                DaxQueryExecutedMessage.Send(new DaxQueryExecutedPayload { DaxQueryState = state, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
+            }
+        }
+
+        /// <summary>
+        /// Runs the DAX of the query; null, after telling the user why, when it could not run.
+        /// </summary>
+        internal static QueryResult RunDaxQuery(DaxQueryDefinition queryDefinition, FrameworkDbProvider frameworkDbProvider, out DaxState state)
+        {
+            state = null;
+            Shell shell = (Application.Current as App).MainShell;
+            if (queryDefinition.Connection == null)
+            {
+                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
+                return null;
+            }
+            if (shell.PellalixClient == null)
+            {
+                new UserInfoDialog("No Pellalix server is set, so the query cannot run on Analysis Services.", "No server", UserDialogTypes.UserInformation);
+                return null;
+            }
+
+            UIServices.SetBusyState();
+            try
+            {
+                SSASProviderApi provider = new SSASProviderApi(queryDefinition.Connection, shell.PellalixClient);
+                state = new DaxState(queryDefinition);
+                if (frameworkDbProvider != null)
+                    state.GlobalVariables = frameworkDbProvider.GetGlobalVariables();
+
+                return provider.ExecuteDax(state);
+            }
+            catch (Exception ex)
+            {
+                new UserInfoDialog(ex, "The query could not run.", "Query failed");
+                return null;
+            }
+        }
+
+        public void Dispose()
+        {
+            SelectedElement = null;
+            if (_queryDefinition != null)
+                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+            Cleanup();
+        }
+
+        public override void Cleanup()
+        {
+            Messenger.Default.Unregister(this);
+        }
+        #endregion
+
+        #region private Methods
+        private DaxQueryStructureElement CreateStructureElement(DaxQueryStructureElement.DaxQueryStructureType type, string caption, IList definitionList)
+        {
+            DaxQueryStructureElement element = new DaxQueryStructureElement() { ID = type.ToString(), Caption = caption, Type = type, ViewModel = this };
+            if (definitionList != null)
+            {
+                foreach (object item in definitionList)
+                    element.Items.Add(item);
+
+                element.Items.CollectionChanged += (sender, e) =>
+                {
+                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
+                    MarkQueryChanged();
+                };
+            }
+            return element;
+        }
+
+        private void MarkQueryChanged()
+        {
+            if (!QueryDefinition.IsDirty)
+                QueryDefinition.IsDirty = true;
+            DaxQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
+                return;
+
+            DaxQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        /// <summary>
+        /// Not every member list marks the definition dirty, so an edit of the selected element
+        /// does it here.
+        /// </summary>
+        private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (sender is DaxQueryStructureElement)
+                return;
+
+            MarkQueryChanged();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,185 @@
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using LannoRio.Pellalix.Designer;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
+using LannoRio.Pellalix.Engine.Providers.Database;
+using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.Query.State.Dax;
+using LannoRio.Pellalix.Engine.Result;
+using Pellalix.Common;
+using Pellalix.Common.Olap;
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+
+namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
+{
+    /// <summary>
+    /// View model of the DAX query editor: the query definition, whose query members, filters and
+    /// axes the property controls edit, and the last result. The DAX the engine's DaxState builds
+    /// runs on the query's Analysis Services connection through the Pellalix server; every change
+    /// of the definition is announced through DaxQueryChangedMessage, so the DAX pane shows the
+    /// new text.
+    /// </summary>
+    public class DaxQueryBuilderViewModelV2 : BaseViewModel, IDisposable
+    {
+        #region private
+        private DaxQueryDefinition _queryDefinition;
+        private QueryResult _queryResult;
+        private ObservableCollection<QueryConnection> _connections;
+        #endregion
+
+        public DaxQueryBuilderViewModelV2(DaxQueryDefinition queryDefinition, FrameworkDbProvider provider)
+        {
+            FrameworkDbProvider = provider;
+            ExecuteQueryCommand = new RelayCommand(ExecuteQuery);
+            QueryDefinition = queryDefinition;
+        }
+
+        #region ViewModel-Properties
+        public override string ID
+        {
+            get { return QueryDefinition?.ID; }
+        }
+
+        public override IPellalixBaseElement PellalixBaseElement
+        {
+            get { return QueryDefinition; }
+        }
+
+        public DaxQueryDefinition QueryDefinition
+        {
+            get { return _queryDefinition; }
+            set
+            {
+                if (_queryDefinition != value)
+                {
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+
+                    _queryDefinition = value;
+
+                    if (_queryDefinition != null)
+                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
+
+                    RaisePropertyChanged("QueryDefinition");
+                    DaxQueryChangedMessage.Send(_queryDefinition);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The result of the last run; null until the query has run.
+        /// </summary>
+        public QueryResult QueryResult
+        {
+            get { return _queryResult; }
+            set
+            {
+                if (_queryResult != value)
+                {
+                    _queryResult = value;
+                    RaisePropertyChanged("QueryResult");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Analysis Services connections of the framework, which a DAX query can run on.
+        /// </summary>
+        public ObservableCollection<QueryConnection> Connections
+        {
+            get
+            {
+                if (_connections == null)
+                {
+                    _connections = new ObservableCollection<QueryConnection>((Application.Current as App).MainShell.Connections.Where(x => x.ServerType == ServerTypes.AnalysisServices));
+                }
+                return _connections;
+            }
+        }
+
+        /// <summary>
+        /// System elements stay read-only unless the shell allows editing them.
+        /// </summary>
+        public bool IsSystemElementAndReadOnly
+        {
+            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
+        }
+
+        public RelayCommand ExecuteQueryCommand { get; private set; }
+        #endregion
+
+        #region public Methods
+        /// <summary>
+        /// Builds the DAX through the engine's DaxState and runs it on the query's Analysis
+        /// Services connection; the result goes to the result panes through
+        /// DaxQueryExecutedMessage.
+        /// </summary>
+        public void ExecuteQuery()
+        {
+            QueryResult result = DaxQueryBuilderViewModel.RunDaxQuery(QueryDefinition, FrameworkDbProvider, out DaxState state);
+            if (result != null)
+            {
+                QueryResult = result;
+                DaxQueryExecutedMessage.Send(new DaxQueryExecutedPayload { DaxQueryState = state, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
+            }
+        }
+
+        /// <summary>
+        /// Records the default of a hybrid filter inserted into an expression, so the query can
+        /// run before the filter has a value.
+        /// </summary>
+        public void AddCustomFilterDefaultIfNeeded(string filterID, string filterName, string filterDefault, string value, string customFilterExpression)
+        {
+            CustomFilterDefault customFilterDefault = QueryBuilderViewModel.CreateCustomFilterDefaultIfNeeded(QueryDefinition, filterID, filterName, filterDefault, value, customFilterExpression);
+            if (customFilterDefault != null)
+                QueryDefinition.AddNewElement(customFilterDefault, DaxQueryStructureArea.CustomFilters);
+        }
+
+        /// <summary>
+        /// Turns a value of the query into a query measure defined in the query itself: the new
+        /// measure starts as the value's own expression, joins the query members and becomes the
+        /// origin of the value.
+        /// </summary>
+        public void ConvertMeasureToQueryMeasureAndAddToQueryMembers(DaxDefinitionValue value)
+        {
+            if (value == null || IsSystemElementAndReadOnly)
+                return;
+
+            DaxDefinitionQueryMeasure queryMeasure = DaxQueryDefinition.DaxDefinitionQueryMeasureFromValue(value);
+            queryMeasure.Content = value.DaxName;
+            QueryDefinition.QueryMembers.Add(queryMeasure);
+
+            value.OriginQueryMeasure = queryMeasure;
+            value.Origin = OriginType.QueryMeasure;
+        }
+
+        public void Dispose()
+        {
+            if (_queryDefinition != null)
+                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
+            Cleanup();
+        }
+
+        public override void Cleanup()
+        {
+            Messenger.Default.Unregister(this);
+        }
+        #endregion
+
+        #region private Methods
+        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
+                return;
+
+            DaxQueryChangedMessage.Send(QueryDefinition);
+        }
+        #endregion
+    }
+}
