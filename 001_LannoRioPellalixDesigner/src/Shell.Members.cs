@@ -1,5 +1,7 @@
 using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
+using LannoRio.Pellalix.Designer.Modules.SolutionBrowser;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -241,6 +243,25 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Panes
+        private SolutionBrowserView _solutionBrowserView;
+        private SolutionBrowserViewModel _solutionBrowserViewModel;
+
+        /// <summary>
+        /// The solution browser's view model; null when the browser is not shown.
+        /// </summary>
+        public SolutionBrowserViewModel SolutionBrowser
+        {
+            get { return _solutionBrowserViewModel; }
+        }
+
+        public MdxViewModel MdxViewModel { get; private set; }
+
+        public SqlViewModel SqlViewModel { get; private set; }
+
+        public KqlViewModel KqlViewModel { get; private set; }
+
+        public DaxViewModel DaxViewModel { get; private set; }
+
         /// <summary>
         /// Set while an element is deleted and replaced by its own code, which asks nothing.
         /// </summary>

@@ -5,6 +5,7 @@ using LannoRio.Pellalix.Designer.UserControls;
 using LannoRio.Pellalix.Engine;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Serilog;
 using Serilog.Context;
@@ -35,7 +36,11 @@ namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
 
         public void Initialize()
         {
-
+            NewElementAddedMessage.Register(this, OnNewElementAdded);
+            ElementCaptionChangedMessage.Register(this, OnElementChanged);
+            ElementNameChangedMessage.Register(this, OnElementChanged);
+            ElementDescriptionChangedMessage.Register(this, OnElementChanged);
+            ElementStatusChangedMessage.Register(this, OnElementChanged);
         }
 
         #region Properties
@@ -156,6 +161,33 @@ namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
 
 
 
+
+        /// <summary>
+        /// A saved new element appears in its folder.
+        /// </summary>
+        private void OnNewElementAdded(AddDeleteSaveElementPayload payload)
+        {
+            if (payload.ObjectToHandle != null)
+            {
+                FoldersViewModel.AddElement(payload.ObjectToHandle);
+            }
+        }
+
+        /// <summary>
+        /// The browser holds its own copy of each element: an edit of an open element is copied to it.
+        /// </summary>
+        private void OnElementChanged(AddDeleteSaveElementPayload payload)
+        {
+            IPellalixBaseElement element = payload.ObjectToHandle == null ? null : FoldersViewModel.GetElement(payload.ObjectToHandle.ID);
+            if (element == null || element == payload.ObjectToHandle)
+            {
+                return;
+            }
+            element.Caption = payload.ObjectToHandle.Caption;
+            element.Name = payload.ObjectToHandle.Name;
+            element.Description = payload.ObjectToHandle.Description;
+            element.Status = payload.ObjectToHandle.Status;
+        }
 
         /// <summary>
         /// Goes through the FoldersViewModel property, so the folder view model is created on
