@@ -48,6 +48,13 @@ namespace LannoRio.Pellalix.Designer
 
         private ILogger log = Logging.LoggerFactory.CreateLogger<Shell>();
         private List<IPellalixBaseElement> _recentObjects = new List<IPellalixBaseElement>();
+        private SettingsEngine _settingsEngine;
+        private IEnumerable<QueryConnection> _connections;
+        private ObservableCollection<DocType> _docTypes;
+        private List<SystemColor> _systemColors;
+        private ObservableCollection<ColumnType> _columnTypes;
+        private List<Palette> _palettes;
+        private ObservableCollection<InputDefinition> _inputDefinitions;
 
         public Shell()
         {
@@ -69,20 +76,12 @@ namespace LannoRio.Pellalix.Designer
 
             SqlQuery = new SqlQuery();
             CurrentProvider = new FrameworkDbProvider(connection, SqlQuery, Environment.UserName);
-            SettingsEngine = new SettingsEngine(CurrentProvider);
 
             string serverUrl = ConfigurationFile.GetSetting(Source.Server, "LannoRio.Pellalix.Server.LastUsedServer");
             if (!string.IsNullOrEmpty(serverUrl))
             {
                 PellalixClient = new PellalixClient(serverUrl);
             }
-
-            Connections = CurrentProvider.GetConnections(ServerTypes.Default);
-            DocTypes = CurrentProvider.GetDocTypes();
-            SystemColors = CurrentProvider.GetSystemColors();
-            ColumnTypes = CurrentProvider.GetColumnTypes();
-            Palettes = CurrentProvider.GetPalettes();
-            InputDefinitions = CurrentProvider.GetInputDefinitions(false);
         }
 
         #region Framework
@@ -93,7 +92,13 @@ namespace LannoRio.Pellalix.Designer
 
         public ISqlQuery SqlQuery { get; private set; }
 
-        public SettingsEngine SettingsEngine { get; private set; }
+        /// <summary>
+        /// The framework's settings, read on first use.
+        /// </summary>
+        public SettingsEngine SettingsEngine
+        {
+            get { return _settingsEngine ?? (_settingsEngine = new SettingsEngine(CurrentProvider)); }
+        }
 
         /// <summary>
         /// The client of the Pellalix server last connected to; null when the settings name none.
@@ -110,24 +115,44 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public bool AllowEditSystemElements { get; set; }
 
-        public IEnumerable<QueryConnection> Connections { get; private set; }
+        // The framework's lists, each read from the provider on first use, so that the window
+        // opens before the framework database is reached.
+        public IEnumerable<QueryConnection> Connections
+        {
+            get { return _connections ?? (_connections = CurrentProvider.GetConnections(ServerTypes.Default)); }
+        }
 
-        public ObservableCollection<DocType> DocTypes { get; private set; }
+        public ObservableCollection<DocType> DocTypes
+        {
+            get { return _docTypes ?? (_docTypes = CurrentProvider.GetDocTypes()); }
+        }
 
-        public List<SystemColor> SystemColors { get; private set; }
+        public List<SystemColor> SystemColors
+        {
+            get { return _systemColors ?? (_systemColors = CurrentProvider.GetSystemColors()); }
+        }
 
-        public ObservableCollection<ColumnType> ColumnTypes { get; private set; }
+        public ObservableCollection<ColumnType> ColumnTypes
+        {
+            get { return _columnTypes ?? (_columnTypes = CurrentProvider.GetColumnTypes()); }
+        }
 
-        public List<Palette> Palettes { get; private set; }
+        public List<Palette> Palettes
+        {
+            get { return _palettes ?? (_palettes = CurrentProvider.GetPalettes()); }
+        }
 
-        public ObservableCollection<InputDefinition> InputDefinitions { get; private set; }
+        public ObservableCollection<InputDefinition> InputDefinitions
+        {
+            get { return _inputDefinitions ?? (_inputDefinitions = CurrentProvider.GetInputDefinitions(false)); }
+        }
 
         /// <summary>
-        /// Reads the doc types again, after one was added.
+        /// The doc types are read again on next use, after one was added.
         /// </summary>
         public void ClearDocTypes()
         {
-            DocTypes = CurrentProvider.GetDocTypes();
+            _docTypes = null;
         }
 
         public bool GetFromSettingsEngine<T>(ObjectType objectType, ConfigType configType, string evalTag, string settingsKey, out T result)
