@@ -3,6 +3,8 @@ using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Designer.Modules.SolutionBrowser;
 using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
@@ -234,13 +236,26 @@ namespace LannoRio.Pellalix.Designer
 
         /// <summary>
         /// Runs the provider's save; a refused or failed save is shown with the provider's message.
+        /// The provider leaves the element's state as it was, so a saved element is marked stored
+        /// and clean here, and a new one is announced to the solution browser.
         /// </summary>
         private bool DoSave(IPellalixBaseElement element, Func<bool> save)
         {
             try
             {
+                VersionControlElement versionControlElement = element as VersionControlElement;
+                bool isNew = versionControlElement != null && versionControlElement.IsNew;
                 if (save())
                 {
+                    if (versionControlElement != null)
+                    {
+                        versionControlElement.IsNew = false;
+                    }
+                    element.IsDirty = false;
+                    if (isNew)
+                    {
+                        NewElementAddedMessage.Send(new AddDeleteSaveElementPayload { ObjectToHandle = element });
+                    }
                     return true;
                 }
                 new UserInfoDialog("Could not save '" + element.Name + "'." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Save failed", UserDialogTypes.UserError);
