@@ -1,3 +1,4 @@
+using System;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
@@ -7,6 +8,11 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
     /// </summary>
     public static class ClosePane
     {
+        public static void Register(object recipient, Action<object> action)
+        {
+            Messenger.Default.Register(recipient, MessageTypes.ClosePane, action);
+        }
+
         public static void Send(object payload)
         {
             Messenger.Default.Send(payload, MessageTypes.ClosePane);

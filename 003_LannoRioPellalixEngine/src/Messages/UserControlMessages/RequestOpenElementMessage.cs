@@ -1,3 +1,4 @@
+using System;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
@@ -7,6 +8,11 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
     /// </summary>
     public static class RequestOpenElementMessage
     {
+        public static void Register(object recipient, Action<ActionOnElementPayload> action)
+        {
+            Messenger.Default.Register(recipient, MessageTypes.RequestOpenElement, action);
+        }
+
         public static void Send(ActionOnElementPayload payload)
         {
             Messenger.Default.Send(payload, MessageTypes.RequestOpenElement);

@@ -1,3 +1,4 @@
+using System;
 using GalaSoft.MvvmLight.Messaging;
 
 namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
@@ -7,6 +8,11 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
     /// </summary>
     public static class RestoreFromHistory
     {
+        public static void Register(object recipient, Action<RestoreFromHistoryPayload> action)
+        {
+            Messenger.Default.Register(recipient, MessageTypes.RestoreFromHistory, action);
+        }
+
         public static void Send(RestoreFromHistoryPayload payload)
         {
             Messenger.Default.Send(payload, MessageTypes.RestoreFromHistory);

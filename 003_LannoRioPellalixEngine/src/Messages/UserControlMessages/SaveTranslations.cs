@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using LannoRio.Pellalix.Engine.General;
 using GalaSoft.MvvmLight.Messaging;
@@ -9,6 +10,11 @@ namespace LannoRio.Pellalix.Engine.Messages.UserControlMessages
     /// </summary>
     public static class SaveTranslations
     {
+        public static void Register(object recipient, Action<ObservableCollection<Translation>> action)
+        {
+            Messenger.Default.Register(recipient, MessageTypes.SaveTranslations, action);
+        }
+
         public static void Send(ObservableCollection<Translation> payload)
         {
             Messenger.Default.Send(payload, MessageTypes.SaveTranslations);
