@@ -77,7 +77,8 @@ namespace LannoRio.Pellalix.Designer.Modules.Folders
         }
 
         /// <summary>
-        /// Puts an element into the tree under its folder, or at the top when its folder is unknown.
+        /// Puts an element into the tree under its folder; one outside the known folders appears
+        /// when the tree is read again.
         /// </summary>
         public void AddElement(IPellalixBaseElement element)
         {
@@ -85,10 +86,6 @@ namespace LannoRio.Pellalix.Designer.Modules.Folders
             if (folder != null)
             {
                 folder.AddChildren(element);
-            }
-            else if (RootElements != null && !_rootElements.Any(x => x.ID == element.ID))
-            {
-                _rootElements.Add(element);
             }
         }
 
@@ -133,17 +130,18 @@ namespace LannoRio.Pellalix.Designer.Modules.Folders
             foreach (IPellalixBaseElement element in elements)
             {
                 PellalixFolder folder = element as PellalixFolder;
-                if (folder != null && folder.ParentFolder != null)
+                PellalixFolder parent = folder != null ? folder.ParentFolder : GetFolder(element.Folder);
+                if (parent == null)
                 {
-                    folder.ParentFolder.AddFolder(folder);
+                    _rootElements.Add(element);
                 }
                 else if (folder != null)
                 {
-                    _rootElements.Add(folder);
+                    parent.AddFolder(folder);
                 }
                 else
                 {
-                    AddElement(element);
+                    parent.AddChildren(element);
                 }
             }
         }
