@@ -313,6 +313,53 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Administration and tools
+        private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
+
+        /// <summary>
+        /// The framework's translations, read on first use; the Translations pane edits this same
+        /// instance, and the converters show captions through it.
+        /// </summary>
+        public Modules.Translations.ViewModels.TranslationsViewModel TranslationHandler
+        {
+            get
+            {
+                if (_translationHandler == null)
+                {
+                    _translationHandler = new Modules.Translations.ViewModels.TranslationsViewModel(CurrentProvider);
+                }
+                return _translationHandler;
+            }
+        }
+
+        /// <summary>
+        /// Opens the Translations pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenTranslations()
+        {
+            Modules.Translations.TranslationsView view = paneGroupDocumentHost.Items.OfType<Modules.Translations.TranslationsView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Translations.TranslationsView(TranslationHandler));
+        }
+
+        /// <summary>
+        /// Saves the new and changed translations; true when all of them were saved.
+        /// </summary>
+        public bool DoSaveTranslations(Modules.Translations.ViewModels.TranslationsViewModel viewModel)
+        {
+            bool saved = true;
+            foreach (Translation translation in viewModel.Translations.Where(x => x.IsNew || x.IsDirty).ToList())
+            {
+                if (!DoSave(translation, () => viewModel.SaveTranslation(translation)))
+                {
+                    saved = false;
+                }
+            }
+            return saved;
+        }
         #endregion
     }
 }
