@@ -418,7 +418,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         /// <summary>
-        /// Shows the doc type IDs in the text as their names.
+        /// Shows the quoted doc type IDs in the text as their quoted names; the expression of the
+        /// DocTypeId special member holds the IDs as quoted strings.
         /// </summary>
         public static string MakeReadableDocType(string content)
         {
@@ -428,14 +429,14 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             foreach (DocType docType in (Application.Current as App).MainShell.DocTypes)
             {
                 if (!String.IsNullOrEmpty(docType.ID))
-                    content = content.Replace(docType.ID, docType.Name);
+                    content = content.Replace("'" + docType.ID + "'", "'" + docType.Name + "'");
             }
             return content;
         }
 
         /// <summary>
-        /// Turns the quoted doc type names in the text back into their IDs, the reverse of
-        /// MakeReadableDocType; names are inserted quoted, so only quoted names are replaced.
+        /// Turns the quoted doc type names in the text back into their quoted IDs, the reverse of
+        /// MakeReadableDocType.
         /// </summary>
         public static string ConvertFromReadableDocType(string content)
         {
