@@ -313,6 +313,49 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Administration and tools
+        /// <summary>
+        /// Opens the Administration pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenAdministration()
+        {
+            Modules.Administration.AdministrationView view = paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Administration.AdministrationView(new Modules.Administration.AdministrationViewModel(CurrentProvider)));
+        }
+
+        /// <summary>
+        /// Selects the global variables tab of the Administration pane, opening the pane first.
+        /// </summary>
+        public void SelectGlobalSettings()
+        {
+            SelectAdministrationTab(view => view.tabItemGlobalVariables);
+        }
+
+        public void SelectFilterGroups()
+        {
+            SelectAdministrationTab(view => view.tabItemFilterGroups);
+        }
+
+        public void SelectInputDefinitions()
+        {
+            SelectAdministrationTab(view => view.tabItemInputDefinitions);
+        }
+
+        private void SelectAdministrationTab(Func<Modules.Administration.AdministrationView, TabItem> tab)
+        {
+            DoOpenAdministration();
+            tab(paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().First()).IsSelected = true;
+        }
+
+        public bool DoSaveAdministration(Modules.Administration.AdministrationViewModel viewModel)
+        {
+            return viewModel.Save();
+        }
+
         private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
 
         /// <summary>
