@@ -1,6 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
+using LannoRio.Pellalix.Designer.Modules.SolutionBrowser;
 using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
@@ -46,6 +50,13 @@ namespace LannoRio.Pellalix.Designer
 
         private ILogger log = Logging.LoggerFactory.CreateLogger<Shell>();
         private List<IPellalixBaseElement> _recentObjects = new List<IPellalixBaseElement>();
+        private SettingsEngine _settingsEngine;
+        private IEnumerable<QueryConnection> _connections;
+        private ObservableCollection<DocType> _docTypes;
+        private List<SystemColor> _systemColors;
+        private ObservableCollection<ColumnType> _columnTypes;
+        private List<Palette> _palettes;
+        private ObservableCollection<InputDefinition> _inputDefinitions;
 
         public Shell()
         {
@@ -67,20 +78,12 @@ namespace LannoRio.Pellalix.Designer
 
             SqlQuery = new SqlQuery();
             CurrentProvider = new FrameworkDbProvider(connection, SqlQuery, Environment.UserName);
-            SettingsEngine = new SettingsEngine(CurrentProvider);
 
             string serverUrl = ConfigurationFile.GetSetting(Source.Server, "LannoRio.Pellalix.Server.LastUsedServer");
             if (!string.IsNullOrEmpty(serverUrl))
             {
                 PellalixClient = new PellalixClient(serverUrl);
             }
-
-            Connections = CurrentProvider.GetConnections(ServerTypes.Default);
-            DocTypes = CurrentProvider.GetDocTypes();
-            SystemColors = CurrentProvider.GetSystemColors();
-            ColumnTypes = CurrentProvider.GetColumnTypes();
-            Palettes = CurrentProvider.GetPalettes();
-            InputDefinitions = CurrentProvider.GetInputDefinitions(false);
         }
 
         #region Framework
@@ -91,7 +94,13 @@ namespace LannoRio.Pellalix.Designer
 
         public ISqlQuery SqlQuery { get; private set; }
 
-        public SettingsEngine SettingsEngine { get; private set; }
+        /// <summary>
+        /// The framework's settings, read on first use.
+        /// </summary>
+        public SettingsEngine SettingsEngine
+        {
+            get { return _settingsEngine ?? (_settingsEngine = new SettingsEngine(CurrentProvider)); }
+        }
 
         /// <summary>
         /// The client of the Pellalix server last connected to; null when the settings name none.
@@ -108,24 +117,44 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public bool AllowEditSystemElements { get; set; }
 
-        public IEnumerable<QueryConnection> Connections { get; private set; }
+        // The framework's lists, each read from the provider on first use, so that the window
+        // opens before the framework database is reached.
+        public IEnumerable<QueryConnection> Connections
+        {
+            get { return _connections ?? (_connections = CurrentProvider.GetConnections(ServerTypes.Default)); }
+        }
 
-        public ObservableCollection<DocType> DocTypes { get; private set; }
+        public ObservableCollection<DocType> DocTypes
+        {
+            get { return _docTypes ?? (_docTypes = CurrentProvider.GetDocTypes()); }
+        }
 
-        public List<SystemColor> SystemColors { get; private set; }
+        public List<SystemColor> SystemColors
+        {
+            get { return _systemColors ?? (_systemColors = CurrentProvider.GetSystemColors()); }
+        }
 
-        public ObservableCollection<ColumnType> ColumnTypes { get; private set; }
+        public ObservableCollection<ColumnType> ColumnTypes
+        {
+            get { return _columnTypes ?? (_columnTypes = CurrentProvider.GetColumnTypes()); }
+        }
 
-        public List<Palette> Palettes { get; private set; }
+        public List<Palette> Palettes
+        {
+            get { return _palettes ?? (_palettes = CurrentProvider.GetPalettes()); }
+        }
 
-        public ObservableCollection<InputDefinition> InputDefinitions { get; private set; }
+        public ObservableCollection<InputDefinition> InputDefinitions
+        {
+            get { return _inputDefinitions ?? (_inputDefinitions = CurrentProvider.GetInputDefinitions(false)); }
+        }
 
         /// <summary>
-        /// Reads the doc types again, after one was added.
+        /// The doc types are read again on next use, after one was added.
         /// </summary>
         public void ClearDocTypes()
         {
-            DocTypes = CurrentProvider.GetDocTypes();
+            _docTypes = null;
         }
 
         public bool GetFromSettingsEngine<T>(ObjectType objectType, ConfigType configType, string evalTag, string settingsKey, out T result)
@@ -207,13 +236,26 @@ namespace LannoRio.Pellalix.Designer
 
         /// <summary>
         /// Runs the provider's save; a refused or failed save is shown with the provider's message.
+        /// The provider leaves the element's state as it was, so a saved element is marked stored
+        /// and clean here, and a new one is announced to the solution browser.
         /// </summary>
         private bool DoSave(IPellalixBaseElement element, Func<bool> save)
         {
             try
             {
+                VersionControlElement versionControlElement = element as VersionControlElement;
+                bool isNew = versionControlElement != null && versionControlElement.IsNew;
                 if (save())
                 {
+                    if (versionControlElement != null)
+                    {
+                        versionControlElement.IsNew = false;
+                    }
+                    element.IsDirty = false;
+                    if (isNew)
+                    {
+                        NewElementAddedMessage.Send(new AddDeleteSaveElementPayload { ObjectToHandle = element });
+                    }
                     return true;
                 }
                 new UserInfoDialog("Could not save '" + element.Name + "'." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Save failed", UserDialogTypes.UserError);
@@ -241,6 +283,25 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Panes
+        private SolutionBrowserView _solutionBrowserView;
+        private SolutionBrowserViewModel _solutionBrowserViewModel;
+
+        /// <summary>
+        /// The solution browser's view model; null when the browser is not shown.
+        /// </summary>
+        public SolutionBrowserViewModel SolutionBrowser
+        {
+            get { return _solutionBrowserViewModel; }
+        }
+
+        public MdxViewModel MdxViewModel { get; private set; }
+
+        public SqlViewModel SqlViewModel { get; private set; }
+
+        public KqlViewModel KqlViewModel { get; private set; }
+
+        public DaxViewModel DaxViewModel { get; private set; }
+
         /// <summary>
         /// Set while an element is deleted and replaced by its own code, which asks nothing.
         /// </summary>

@@ -270,9 +270,9 @@ namespace LannoRio.Pellalix.Designer.UserControls
                     {
                         SetString((this.ValueFrameworkElement as TextBox).Text, this.SettingName);
                     }
-                    if (this.ValueFrameworkElement is Designer.CommonControls.TranslationControl)
+                    if (this.ValueFrameworkElement is CommonControls.TranslationControl)
                     {
-                        SetString((this.ValueFrameworkElement as Designer.CommonControls.TranslationControl).Text, this.SettingName);
+                        SetString((this.ValueFrameworkElement as CommonControls.TranslationControl).Text, this.SettingName);
                     }
                     break;
                 case "StringFromComboBox":

@@ -88,7 +88,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
             // dirty with Deleted status. Unsaved ones are simply taken out.
             if (!selectedTemplate.IsNew)
             {
-                Designer.CommonControls.UserInfoDialog infoDialog = new Designer.CommonControls.UserInfoDialog("Deleting a Html Template can create problems if there are reports using this template in your solution. Are you sure you want to delete this Html Template?", "Confirm delete", UserDialogTypes.UserWarning, UserInfoDialogButton.YesNo);
+                UserInfoDialog infoDialog = new UserInfoDialog("Deleting a Html Template can create problems if there are reports using this template in your solution. Are you sure you want to delete this Html Template?", "Confirm delete", UserDialogTypes.UserWarning, UserInfoDialogButton.YesNo);
                 switch (infoDialog.MessageBoxResult)
                 {
                     case UserInfoDialogResult.Yes:
