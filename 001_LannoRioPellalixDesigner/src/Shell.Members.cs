@@ -417,6 +417,40 @@ namespace LannoRio.Pellalix.Designer
             return viewModel.Save();
         }
 
+        public void DoOpenTemplateGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            TemplateGroup templateGroup = CurrentProvider.GetTemplateGroup(id);
+            if (templateGroup == null)
+            {
+                new UserInfoDialog("The template group with ID '" + id + "' was not found.", "Open template group", UserDialogTypes.UserExclamation);
+                return;
+            }
+            OpenTemplateGroupPane(templateGroup, activate);
+        }
+
+        /// <summary>
+        /// Opens a new template group, in the framework's default folder for template groups.
+        /// </summary>
+        public void CreateNewTemplateGroup(object sender)
+        {
+            TemplateGroup templateGroup = new TemplateGroup();
+            templateGroup.InitializeNewTemplateGroup();
+            templateGroup.Folder = CurrentProvider.GetDefaultFolderForTemplateGroup()?.ID;
+            OpenTemplateGroupPane(templateGroup, true);
+        }
+
+        private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
+        {
+            Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel viewModel = new Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel(CurrentProvider);
+            viewModel.OpenTemplateGroup(templateGroup);
+            OpenDocumentPane(new Modules.TemplateGroupBuilder.TemplateGroupBuilderView(viewModel), activate);
+        }
+
         private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
 
         /// <summary>
