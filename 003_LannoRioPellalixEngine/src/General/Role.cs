@@ -20,6 +20,12 @@ namespace LannoRio.Pellalix.Engine.General
         private string _roleType;
         public string RoleType { get { return _roleType; } set { if (_roleType != value) { _roleType = value; RaisePropertyChanged("RoleType"); } } }
 
+        private bool _isDirty;
+        /// <summary>
+        /// Set by the designer while the role's authorization data has unsaved changes.
+        /// </summary>
+        public bool IsDirty { get { return _isDirty; } set { if (_isDirty != value) { _isDirty = value; RaisePropertyChanged("IsDirty"); } } }
+
         /// <summary>
         /// Protected so derived roles can raise notifications for their own properties; the null
         /// check covers the case of no subscribers.
