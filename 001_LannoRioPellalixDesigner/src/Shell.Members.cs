@@ -497,6 +497,7 @@ namespace LannoRio.Pellalix.Designer
             image.InitializeNewImage();
             Modules.Images.ImageBuilderViewModel viewModel = new Modules.Images.ImageBuilderViewModel(CurrentProvider, image);
             viewModel.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            viewModel.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Image);
             OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
         }
 
@@ -504,6 +505,7 @@ namespace LannoRio.Pellalix.Designer
         {
             MenuGroup menuGroup = new MenuGroup();
             menuGroup.InitializeNewMenuGroup();
+            menuGroup.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.MenuGroup)?.ID;
             OpenDocumentPane(new Modules.MenuBuilder.MenuBuilderView(new Modules.MenuBuilder.MenuBuilderViewModel(CurrentProvider, GetAuthorizationServiceProvider(), menuGroup)));
         }
 
@@ -513,6 +515,7 @@ namespace LannoRio.Pellalix.Designer
             reportContainer.Caption = "<<New Report Container>>";
             reportContainer.Name = "<<New Report Container>>";
             reportContainer.IsNew = true;
+            reportContainer.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.ReportContainer)?.ID;
             OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)));
         }
 
