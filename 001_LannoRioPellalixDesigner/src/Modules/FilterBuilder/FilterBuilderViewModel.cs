@@ -14,6 +14,7 @@ using Pellalix.Designer.Providers.PellalixService;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -78,6 +79,11 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
                 }
             }
 
+            /// <summary>
+            /// Shown by the grid's radio button column alone, which keeps a single default through
+            /// UndefaultOthers, so it is kept out of the generated columns.
+            /// </summary>
+            [Browsable(false)]
             public bool IsDefault
             {
                 get { return Property.Name == DefaultLevelPropertyName; }
