@@ -444,6 +444,20 @@ namespace LannoRio.Pellalix.Designer
             OpenTemplateGroupPane(templateGroup, true);
         }
 
+        /// <summary>
+        /// Opens the Compare frameworks pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenCompareFrameworks()
+        {
+            Modules.CompareFrameworks.CompareFrameworksView view = paneGroupDocumentHost.Items.OfType<Modules.CompareFrameworks.CompareFrameworksView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.CompareFrameworks.CompareFrameworksView(new Modules.CompareFrameworks.CompareFrameworksViewModel(CurrentProvider)));
+        }
+
         private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
         {
             Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel viewModel = new Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel(CurrentProvider);

@@ -54,6 +54,16 @@ namespace Pellalix.Designer.Providers.PellalixService
         }
 
         /// <summary>
+        /// The connection string of the server's framework database, through which the designer
+        /// reaches that framework directly, as it does its own (e.g. to compare the two); null when
+        /// the server gives none.
+        /// </summary>
+        public string FrameworkConnectionString
+        {
+            get { return Info.FrameworkConnectionString; }
+        }
+
+        /// <summary>
         /// The server-side counterpart of ElementDependencies.GetNode; the returned tree gets its
         /// Parent links back, which are not sent.
         /// </summary>
@@ -111,6 +121,7 @@ namespace Pellalix.Designer.Providers.PellalixService
             public string ProdUrl { get; set; }
             public bool IsDevSite { get; set; }
             public string AuthorizationServiceUrl { get; set; }
+            public string FrameworkConnectionString { get; set; }
         }
     }
 }
