@@ -220,6 +220,25 @@ public class ProviderTests
     }
 
     [Fact]
+    public void ComparedElementsAreMissingNewestOrEqualAsTheirRowsMatch()
+    {
+        DateTime older = new DateTime(2024, 1, 1), newer = new DateTime(2024, 2, 1);
+        object[] Row(string id, DateTime date) => new object[] { "Report", id, id, null, 1, null, null, date, date, date, "anna" };
+        FakeSqlQuery Framework(params object[][] rows) => new FakeSqlQuery
+        {
+            Answer = s => s == "SELECT * FROM dbo.vPellalix_FolderStructure_Ext1"
+                ? Table("EntityType, FolderID, FolderCaption, ParentFolder, Level, FolderSortOrder, ContentName, LastDate, CreatedDate, UpdatedDate, UpdatedBy", rows)
+                : null
+        };
+
+        var elements = Provider(Framework(Row("only-here", older), Row("newer-there", older), Row("same", older)))
+            .GetCompareFrameworksElements(Provider(Framework(Row("only-there", older), Row("newer-there", newer), Row("same", older))));
+
+        Assert.Equal(new[] { PellalixBaseElementStatus.MissingDB2, PellalixBaseElementStatus.MissingDB1, PellalixBaseElementStatus.NewestDB2, PellalixBaseElementStatus.Equal },
+            new[] { "only-here", "only-there", "newer-there", "same" }.Select(id => elements.Single(x => x.ID == id).Status));
+    }
+
+    [Fact]
     public async Task SqlQuerySendsNoActivityRecordsWhenThereAreNone()
     {
         // No connection is opened for an empty batch, so even a missing connection does not fail.

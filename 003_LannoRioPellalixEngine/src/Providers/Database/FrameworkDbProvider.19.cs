@@ -650,15 +650,15 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         {
             switch (statusCode)
             {
-                case "<-": // Only in 1
+                case "++": // Only in 1
                     return PellalixBaseElementStatus.MissingDB2;
-                case "->": // Only in 2
+                case "--": // Only in 2
                     return PellalixBaseElementStatus.MissingDB1;
                 case "==": // In both
                     return PellalixBaseElementStatus.Equal;
-                case "++": // 1 has more recent version
+                case "<-": // 1 has more recent version
                     return PellalixBaseElementStatus.NewestDB1;
-                case "--": // 2 has more recent version
+                case "->": // 2 has more recent version
                     return PellalixBaseElementStatus.NewestDB2;
                 default: // Nothing returned?
                     return PellalixBaseElementStatus.Unknown;
