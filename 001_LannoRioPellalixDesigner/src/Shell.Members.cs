@@ -371,9 +371,256 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Report containers, filters, menus, roles and images
+        public void DoOpenReportContainer(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            ReportContainer reportContainer = CurrentProvider.GetReportContainer(id);
+            if (reportContainer == null)
+            {
+                new UserInfoDialog("The report container with ID '" + id + "' was not found.", "Report container not found", UserDialogTypes.UserError);
+                return;
+            }
+            // Reading sets properties, which marks the element dirty.
+            reportContainer.IsDirty = false;
+            OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)), activate);
+        }
+
+        public void DoOpenContextFilter(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            ContextFilter contextFilter = CurrentProvider.GetContextFilter(id);
+            if (contextFilter == null)
+            {
+                new UserInfoDialog("The context filter with ID '" + id + "' was not found.", "Context filter not found", UserDialogTypes.UserError);
+                return;
+            }
+            contextFilter.IsDirty = false;
+            OpenDocumentPane(new Modules.ContextFilterBuilder.ContextFilterBuilderView(new Modules.ContextFilterBuilder.ContextFilterBuilderViewModel(CurrentProvider, contextFilter)), activate);
+        }
+
+        public void DoOpenMenuGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            MenuGroup menuGroup = CurrentProvider.GetMenuGroup(id);
+            if (menuGroup == null)
+            {
+                new UserInfoDialog("The menu with ID '" + id + "' was not found.", "Menu not found", UserDialogTypes.UserError);
+                return;
+            }
+            menuGroup.IsDirty = false;
+            OpenDocumentPane(new Modules.MenuBuilder.MenuBuilderView(new Modules.MenuBuilder.MenuBuilderViewModel(CurrentProvider, GetAuthorizationServiceProvider(), menuGroup)), activate);
+        }
+
+        public void DoOpenImage(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            Image image = CurrentProvider.GetImage(id);
+            if (image == null)
+            {
+                new UserInfoDialog("The image with ID '" + id + "' was not found.", "Image not found", UserDialogTypes.UserError);
+                return;
+            }
+            image.IsDirty = false;
+            OpenDocumentPane(new Modules.Images.ImageBuilderView(new Modules.Images.ImageBuilderViewModel(CurrentProvider, image)), activate);
+        }
+
+        /// <summary>
+        /// Roles are kept by the authorization service of the Pellalix server, so a role opens only
+        /// while the designer is connected to one; its data is read once the pane is open.
+        /// </summary>
+        public void DoOpenRole(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider authorizationServiceProvider = GetAuthorizationServiceProvider();
+            if (authorizationServiceProvider == null)
+            {
+                new UserInfoDialog("Roles are kept by the authorization service of a Pellalix server, and the designer is connected to none.", "No authorization service", UserDialogTypes.UserError);
+                return;
+            }
+
+            Role role = authorizationServiceProvider.GetRoles()?.FirstOrDefault(x => x.RoleId == id);
+            if (role == null)
+            {
+                new UserInfoDialog("The role '" + id + "' was not found.", "Role not found", UserDialogTypes.UserError);
+                return;
+            }
+            Modules.Roles.RoleBuilderViewModel viewModel = new Modules.Roles.RoleBuilderViewModel(CurrentProvider, authorizationServiceProvider, role);
+            OpenDocumentPane(new Modules.RoleBuilder.RoleBuilderView(viewModel), activate);
+            _ = viewModel.GetRoleDataAsync();
+        }
+
+        /// <summary>
+        /// A new image needs its picture, so the file is asked for first; a cancelled dialog or a
+        /// file of unknown type creates nothing.
+        /// </summary>
+        public void CreateNewImage(object sender)
+        {
+            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.CheckPathExists = true;
+            openFileDialog.DefaultExt = ".png";
+            openFileDialog.Title = "Select image to upload";
+            openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG|All files (*.*)|*.*";
+            if (openFileDialog.ShowDialog() != true || string.IsNullOrEmpty(openFileDialog.FileName))
+            {
+                return;
+            }
+
+            Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider contentTypeProvider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
+            if (!contentTypeProvider.TryGetContentType(openFileDialog.FileName, out string contentType))
+            {
+                new UserInfoDialog("The type of '" + openFileDialog.SafeFileName + "' is not known.", "Unknown image type", UserDialogTypes.UserError);
+                return;
+            }
+
+            Image image = new Image();
+            image.InitializeNewImage();
+            Modules.Images.ImageBuilderViewModel viewModel = new Modules.Images.ImageBuilderViewModel(CurrentProvider, image);
+            viewModel.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            viewModel.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Image);
+            OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
+        }
+
+        public void CreateNewMenuGroup(object sender)
+        {
+            MenuGroup menuGroup = new MenuGroup();
+            menuGroup.InitializeNewMenuGroup();
+            menuGroup.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.MenuGroup)?.ID;
+            OpenDocumentPane(new Modules.MenuBuilder.MenuBuilderView(new Modules.MenuBuilder.MenuBuilderViewModel(CurrentProvider, GetAuthorizationServiceProvider(), menuGroup)));
+        }
+
+        public void CreateNewReportContainer(object sender)
+        {
+            ReportContainer reportContainer = new ReportContainer();
+            reportContainer.Caption = "<<New Report Container>>";
+            reportContainer.Name = "<<New Report Container>>";
+            reportContainer.IsNew = true;
+            reportContainer.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.ReportContainer)?.ID;
+            OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)));
+        }
+
+        /// <summary>
+        /// The authorization service of the Pellalix server; null when the designer is connected to
+        /// no server.
+        /// </summary>
+        private global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider GetAuthorizationServiceProvider()
+        {
+            return PellalixClient == null ? null : new global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider(PellalixClient);
+        }
         #endregion
 
         #region Administration and tools
+        /// <summary>
+        /// Opens the Administration pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenAdministration()
+        {
+            Modules.Administration.AdministrationView view = paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Administration.AdministrationView(new Modules.Administration.AdministrationViewModel(CurrentProvider)));
+        }
+
+        /// <summary>
+        /// Selects the global variables tab of the Administration pane, opening the pane first.
+        /// </summary>
+        public void SelectGlobalSettings()
+        {
+            SelectAdministrationTab(view => view.tabItemGlobalVariables);
+        }
+
+        public void SelectFilterGroups()
+        {
+            SelectAdministrationTab(view => view.tabItemFilterGroups);
+        }
+
+        public void SelectInputDefinitions()
+        {
+            SelectAdministrationTab(view => view.tabItemInputDefinitions);
+        }
+
+        private void SelectAdministrationTab(Func<Modules.Administration.AdministrationView, TabItem> tab)
+        {
+            DoOpenAdministration();
+            tab(paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().First()).IsSelected = true;
+        }
+
+        public bool DoSaveAdministration(Modules.Administration.AdministrationViewModel viewModel)
+        {
+            return viewModel.Save();
+        }
+
+        public void DoOpenTemplateGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            TemplateGroup templateGroup = CurrentProvider.GetTemplateGroup(id);
+            if (templateGroup == null)
+            {
+                new UserInfoDialog("The template group with ID '" + id + "' was not found.", "Open template group", UserDialogTypes.UserExclamation);
+                return;
+            }
+            OpenTemplateGroupPane(templateGroup, activate);
+        }
+
+        /// <summary>
+        /// Opens a new template group, in the framework's default folder for template groups.
+        /// </summary>
+        public void CreateNewTemplateGroup(object sender)
+        {
+            TemplateGroup templateGroup = new TemplateGroup();
+            templateGroup.InitializeNewTemplateGroup();
+            templateGroup.Folder = CurrentProvider.GetDefaultFolderForTemplateGroup()?.ID;
+            OpenTemplateGroupPane(templateGroup, true);
+        }
+
+        /// <summary>
+        /// Opens the Compare frameworks pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenCompareFrameworks()
+        {
+            Modules.CompareFrameworks.CompareFrameworksView view = paneGroupDocumentHost.Items.OfType<Modules.CompareFrameworks.CompareFrameworksView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.CompareFrameworks.CompareFrameworksView(new Modules.CompareFrameworks.CompareFrameworksViewModel(CurrentProvider)));
+        }
+
+        private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
+        {
+            Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel viewModel = new Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel(CurrentProvider);
+            viewModel.OpenTemplateGroup(templateGroup);
+            OpenDocumentPane(new Modules.TemplateGroupBuilder.TemplateGroupBuilderView(viewModel), activate);
+        }
+
         private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
 
         /// <summary>

@@ -1,7 +1,5 @@
-using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Engine.General;
-using LannoRio.Pellalix.Engine.Messages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Pellalix.Common.Configuration;
 using System;
@@ -14,7 +12,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Translations.ViewModels
     /// <summary>
     /// The framework's translations in its languages. One instance is the shell's TranslationHandler:
     /// the converters read its Translations, the Translations pane edits them, and translations edited
-    /// elsewhere (TranslationWindow) are saved through it when the SaveTranslations message comes.
+    /// elsewhere (TranslationWindow, sent with the SaveTranslations message) are saved through it.
     /// </summary>
     public class TranslationsViewModel : BaseViewModel
     {
@@ -31,8 +29,6 @@ namespace LannoRio.Pellalix.Designer.Modules.Translations.ViewModels
             this.FrameworkDbProvider = provider;
             Languages = provider.GetLanguages();
             RefreshTranslations();
-
-            Messenger.Default.Register<ObservableCollection<Translation>>(this, MessageTypes.SaveTranslations, SaveTranslations);
         }
 
         /// <summary>
@@ -115,10 +111,11 @@ namespace LannoRio.Pellalix.Designer.Modules.Translations.ViewModels
         }
 
         /// <summary>
-        /// Saves the translations edited outside the pane and puts them in the list in place of the
-        /// ones read before, so that the converters show the new texts at once.
+        /// Saves the translations edited outside the pane (the payload of the SaveTranslations
+        /// message) and puts them in the list in place of the ones read before, so that the
+        /// converters show the new texts at once.
         /// </summary>
-        private void SaveTranslations(ObservableCollection<Translation> translations)
+        public void SaveTranslations(ObservableCollection<Translation> translations)
         {
             foreach (Translation translation in translations)
             {
