@@ -365,6 +365,124 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Queries
+        /// <summary>
+        /// Opens the MDX query in its editor, or selects its pane when it is open already.
+        /// </summary>
+        public void DoOpenMdxQuery(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            QueryDefinition query = GetQueryToOpen<QueryDefinition>(id);
+            if (query != null)
+            {
+                OpenDocumentPane(new QueryBuilderView(new QueryBuilderViewModel(query, CurrentProvider)), activate);
+            }
+        }
+
+        public void DoOpenSqlQuery(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            DatabaseQueryDefinition query = GetQueryToOpen<DatabaseQueryDefinition>(id);
+            if (query != null)
+            {
+                OpenDocumentPane(new DatabaseQueryBuilderView(new DatabaseQueryBuilderViewModel(query, CurrentProvider)), activate);
+            }
+        }
+
+        /// <summary>
+        /// A stored DAX query opens in the second DAX editor: the engine builds the DAX from the
+        /// axes and query members that editor edits.
+        /// </summary>
+        public void DoOpenDaxQuery(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            DaxQueryDefinition query = GetQueryToOpen<DaxQueryDefinition>(id);
+            if (query != null)
+            {
+                OpenDocumentPane(new global::Pellalix.Designer.Modules.DaxQueryBuilderV2.DaxQueryBuilderViewV2(new global::Pellalix.Designer.Modules.DaxQueryBuilderV2.DaxQueryBuilderViewModelV2(query, CurrentProvider)), activate);
+            }
+        }
+
+        public void DoOpenAppInsightsQuery(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            AppInsightsQueryDefinition query = GetQueryToOpen<AppInsightsQueryDefinition>(id);
+            if (query != null)
+            {
+                OpenDocumentPane(new AppInsightsQueryBuilderView(new AppInsightsQueryBuilderViewModel(query, CurrentProvider)), activate);
+            }
+        }
+
+        /// <summary>
+        /// A new MDX query in the default query folder, on the default Analysis Services
+        /// connection.
+        /// </summary>
+        public void CreateNewQuery(object sender)
+        {
+            QueryDefinition query = new QueryDefinition();
+            query.InitializeNewQuery();
+            SetNewQueryFolderAndConnection(query, PellalixEntityType.Query, ServerTypes.AnalysisServices);
+            OpenDocumentPane(new QueryBuilderView(new QueryBuilderViewModel(query, CurrentProvider)));
+        }
+
+        /// <summary>
+        /// A new SQL query in the default SQL query folder, on the default database connection.
+        /// </summary>
+        public void CreateNewSqlQuery(object sender)
+        {
+            DatabaseQueryDefinition query = new DatabaseQueryDefinition();
+            query.InitializeNewQuery();
+            SetNewQueryFolderAndConnection(query, PellalixEntityType.DatabaseQuery, ServerTypes.DatabaseEngine);
+            OpenDocumentPane(new DatabaseQueryBuilderView(new DatabaseQueryBuilderViewModel(query, CurrentProvider)));
+        }
+
+        private void SetNewQueryFolderAndConnection(CommonQueryDefinition query, PellalixEntityType entityType, ServerTypes serverType)
+        {
+            PellalixFolder folder = SolutionBrowser?.GetDefaultFolder(entityType);
+            if (folder != null)
+            {
+                query.Folder = folder.ID;
+            }
+            query.Connection = Connections.FirstOrDefault(x => x.ServerType == serverType && x.IsDefault);
+        }
+
+        /// <summary>
+        /// The stored query with this ID, connected to its connection; null, after telling the
+        /// user, when there is no such query of this type.
+        /// </summary>
+        private T GetQueryToOpen<T>(string id) where T : CommonQueryDefinition
+        {
+            T query = null;
+            try
+            {
+                query = CurrentProvider.GetQuery(id, Connections) as T;
+            }
+            catch (Exception ex)
+            {
+                log.LogError(ex, "Could not read query " + id);
+            }
+
+            if (query == null)
+            {
+                new UserInfoDialog("The query with ID '" + id + "' could not be found.", "Query not found", UserDialogTypes.UserInformation);
+            }
+            return query;
+        }
         #endregion
 
         #region Reports and tile templates
