@@ -241,6 +241,7 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
             ISqlQuery sqlQuery = (Application.Current as App).MainShell.SqlQuery;
             try
             {
+                LoadConnection(query);
                 QueryResult = await Task.Run(() => GetQueryResult(query, pellalixClient, sqlQuery));
             }
             catch (Exception ex)
@@ -257,6 +258,7 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         {
             try
             {
+                LoadConnection(FilterDefinition.Query);
                 QueryResult = GetQueryResult(FilterDefinition.Query, (Application.Current as App).MainShell.PellalixClient, (Application.Current as App).MainShell.SqlQuery);
             }
             catch (Exception ex)
@@ -267,21 +269,24 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         }
 
         /// <summary>
+        /// A query set on the filter without its connection gets it from the framework.
+        /// </summary>
+        private void LoadConnection(CommonQueryDefinition queryDefinition)
+        {
+            if (queryDefinition != null && queryDefinition.Connection == null && !string.IsNullOrEmpty(queryDefinition.ConnectionID))
+            {
+                queryDefinition.Connection = FrameworkDbProvider.GetConnection(queryDefinition.ConnectionID);
+            }
+        }
+
+        /// <summary>
         /// Runs an Analysis Services query as MDX through the server and a database query as SQL
         /// with the framework's global variables; null for a filter without a query or
         /// connection, or for another server type.
         /// </summary>
         private QueryResult GetQueryResult(CommonQueryDefinition queryDefinition, PellalixClient pellalixClient, ISqlQuery sqlQuery)
         {
-            if (queryDefinition == null)
-            {
-                return null;
-            }
-            if (queryDefinition.Connection == null && !string.IsNullOrEmpty(queryDefinition.ConnectionID))
-            {
-                queryDefinition.Connection = FrameworkDbProvider.GetConnection(queryDefinition.ConnectionID);
-            }
-            if (queryDefinition.Connection == null)
+            if (queryDefinition == null || queryDefinition.Connection == null)
             {
                 return null;
             }
