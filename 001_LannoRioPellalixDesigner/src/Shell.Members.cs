@@ -389,6 +389,26 @@ namespace LannoRio.Pellalix.Designer
             OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)), activate);
         }
 
+        /// <summary>
+        /// The filter is read with its query's connection, so that its query can run.
+        /// </summary>
+        public void DoOpenFilter(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            Filter filter = CurrentProvider.GetFilter(id, true);
+            if (filter == null)
+            {
+                new UserInfoDialog("The filter with ID '" + id + "' was not found.", "Filter not found", UserDialogTypes.UserError);
+                return;
+            }
+            filter.IsDirty = false;
+            OpenDocumentPane(new Modules.FilterBuilder.FilterBuilderView(new Modules.FilterBuilder.FilterBuilderViewModel(CurrentProvider, filter)), activate);
+        }
+
         public void DoOpenContextFilter(object sender, string id, bool activate)
         {
             if (SelectOpenPane(id))
@@ -501,6 +521,16 @@ namespace LannoRio.Pellalix.Designer
             OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
         }
 
+        public void CreateNewFilter(object sender)
+        {
+            Filter filter = new Filter();
+            filter.Caption = "<<New Filter>>";
+            filter.Name = "<<New Filter>>";
+            filter.IsNew = true;
+            filter.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Filter)?.ID;
+            OpenDocumentPane(new Modules.FilterBuilder.FilterBuilderView(new Modules.FilterBuilder.FilterBuilderViewModel(CurrentProvider, filter)));
+        }
+
         public void CreateNewMenuGroup(object sender)
         {
             MenuGroup menuGroup = new MenuGroup();
@@ -530,6 +560,83 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Administration and tools
+        /// <summary>
+        /// Opens the Administration pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenAdministration()
+        {
+            Modules.Administration.AdministrationView view = paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Administration.AdministrationView(new Modules.Administration.AdministrationViewModel(CurrentProvider)));
+        }
+
+        /// <summary>
+        /// Selects the global variables tab of the Administration pane, opening the pane first.
+        /// </summary>
+        public void SelectGlobalSettings()
+        {
+            SelectAdministrationTab(view => view.tabItemGlobalVariables);
+        }
+
+        public void SelectFilterGroups()
+        {
+            SelectAdministrationTab(view => view.tabItemFilterGroups);
+        }
+
+        public void SelectInputDefinitions()
+        {
+            SelectAdministrationTab(view => view.tabItemInputDefinitions);
+        }
+
+        private void SelectAdministrationTab(Func<Modules.Administration.AdministrationView, TabItem> tab)
+        {
+            DoOpenAdministration();
+            tab(paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().First()).IsSelected = true;
+        }
+
+        public bool DoSaveAdministration(Modules.Administration.AdministrationViewModel viewModel)
+        {
+            return viewModel.Save();
+        }
+
+        public void DoOpenTemplateGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            TemplateGroup templateGroup = CurrentProvider.GetTemplateGroup(id);
+            if (templateGroup == null)
+            {
+                new UserInfoDialog("The template group with ID '" + id + "' was not found.", "Open template group", UserDialogTypes.UserExclamation);
+                return;
+            }
+            OpenTemplateGroupPane(templateGroup, activate);
+        }
+
+        /// <summary>
+        /// Opens a new template group, in the framework's default folder for template groups.
+        /// </summary>
+        public void CreateNewTemplateGroup(object sender)
+        {
+            TemplateGroup templateGroup = new TemplateGroup();
+            templateGroup.InitializeNewTemplateGroup();
+            templateGroup.Folder = CurrentProvider.GetDefaultFolderForTemplateGroup()?.ID;
+            OpenTemplateGroupPane(templateGroup, true);
+        }
+
+        private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
+        {
+            Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel viewModel = new Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel(CurrentProvider);
+            viewModel.OpenTemplateGroup(templateGroup);
+            OpenDocumentPane(new Modules.TemplateGroupBuilder.TemplateGroupBuilderView(viewModel), activate);
+        }
+
         private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
 
         /// <summary>
