@@ -1,6 +1,7 @@
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using Pellalix.Common;
+using System.ComponentModel;
 using System.Windows;
 
 namespace LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder
@@ -15,7 +16,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder
         public ContextFilterBuilderViewModel(FrameworkDbProvider provider, ContextFilter contextFilter)
         {
             FrameworkDbProvider = provider;
-            _contextFilterDefinition = contextFilter;
+            ContextFilterDefinition = contextFilter;
         }
 
         public ContextFilter ContextFilterDefinition
@@ -25,10 +26,20 @@ namespace LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder
             {
                 if (_contextFilterDefinition != value)
                 {
+                    if (_contextFilterDefinition != null)
+                    {
+                        _contextFilterDefinition.PropertyChanged -= ContextFilterDefinition_PropertyChanged;
+                    }
                     _contextFilterDefinition = value;
+                    _contextFilterDefinition.PropertyChanged += ContextFilterDefinition_PropertyChanged;
                     RaisePropertyChanged("ContextFilterDefinition");
                 }
             }
+        }
+
+        private void ContextFilterDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ElementChangedMessages.Send(ContextFilterDefinition, e.PropertyName);
         }
 
         public override string ID

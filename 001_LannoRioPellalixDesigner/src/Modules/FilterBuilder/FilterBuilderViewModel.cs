@@ -119,7 +119,12 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
             {
                 if (_filterDefinition != value)
                 {
+                    if (_filterDefinition != null)
+                    {
+                        _filterDefinition.PropertyChanged -= FilterDefinition_PropertyChanged;
+                    }
                     _filterDefinition = value;
+                    _filterDefinition.PropertyChanged += FilterDefinition_PropertyChanged;
                     CustomFilterProperties = new CustomFilterPropertiesViewModel(value);
                     FullTextSearchLevelNames = new ObservableCollection<FullTextSearchLevelName>(value.DynamicProperties
                         .Where(x => x.Name == FullTextSearchLevelName.LevelPropertyName || x.Name == FullTextSearchLevelName.DefaultLevelPropertyName)
@@ -127,6 +132,11 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
                     RaisePropertyChanged("FilterDefinition");
                 }
             }
+        }
+
+        private void FilterDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ElementChangedMessages.Send(FilterDefinition, e.PropertyName);
         }
 
         public override string ID

@@ -1,6 +1,7 @@
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Pellalix.Common;
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Windows;
 using Image = LannoRio.Pellalix.Engine.ReportDefinition.Image.Image;
@@ -19,7 +20,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
         public ImageBuilderViewModel(FrameworkDbProvider provider, Image image)
         {
             FrameworkDbProvider = provider;
-            _imageDefinition = image;
+            ImageDefinition = image;
         }
 
         public Image ImageDefinition
@@ -29,11 +30,21 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
             {
                 if (_imageDefinition != value)
                 {
+                    if (_imageDefinition != null)
+                    {
+                        _imageDefinition.PropertyChanged -= ImageDefinition_PropertyChanged;
+                    }
                     _imageDefinition = value;
+                    _imageDefinition.PropertyChanged += ImageDefinition_PropertyChanged;
                     RaisePropertyChanged("ImageDefinition");
                     RaisePropertyChanged("ID");
                 }
             }
+        }
+
+        private void ImageDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ElementChangedMessages.Send(ImageDefinition, e.PropertyName);
         }
 
         public override string ID

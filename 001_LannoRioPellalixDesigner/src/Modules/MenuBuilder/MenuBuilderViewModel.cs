@@ -6,6 +6,7 @@ using Pellalix.Designer.Providers.AuthorizationService;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -31,6 +32,7 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
             FrameworkDbProvider = provider;
             _authorizationServiceProvider = authorizationServiceProvider;
             _menuDefinition = menuGroup;
+            _menuDefinition.PropertyChanged += MenuDefinition_PropertyChanged;
 
             if (_authorizationServiceProvider != null)
             {
@@ -45,6 +47,11 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
         public MenuGroup MenuDefinition
         {
             get { return _menuDefinition; }
+        }
+
+        private void MenuDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ElementChangedMessages.Send(MenuDefinition, e.PropertyName);
         }
 
         public override string ID

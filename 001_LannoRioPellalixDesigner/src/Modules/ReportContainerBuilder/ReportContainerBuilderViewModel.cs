@@ -4,6 +4,7 @@ using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -22,7 +23,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
         public ReportContainerBuilderViewModel(FrameworkDbProvider provider, ReportContainer reportContainer)
         {
             FrameworkDbProvider = provider;
-            _reportContainerDefinition = reportContainer;
+            ReportContainerDefinition = reportContainer;
         }
 
         public ReportContainer ReportContainerDefinition
@@ -32,11 +33,21 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
             {
                 if (_reportContainerDefinition != value)
                 {
+                    if (_reportContainerDefinition != null)
+                    {
+                        _reportContainerDefinition.PropertyChanged -= ReportContainerDefinition_PropertyChanged;
+                    }
                     _reportContainerDefinition = value;
+                    _reportContainerDefinition.PropertyChanged += ReportContainerDefinition_PropertyChanged;
                     RaisePropertyChanged("ReportContainerDefinition");
                     RaisePropertyChanged("FileName");
                 }
             }
+        }
+
+        private void ReportContainerDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ElementChangedMessages.Send(ReportContainerDefinition, e.PropertyName);
         }
 
         public override string ID
