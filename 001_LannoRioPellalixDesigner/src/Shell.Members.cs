@@ -507,6 +507,26 @@ namespace LannoRio.Pellalix.Designer
             OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)), activate);
         }
 
+        /// <summary>
+        /// The filter is read with its query's connection, so that its query can run.
+        /// </summary>
+        public void DoOpenFilter(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            Filter filter = CurrentProvider.GetFilter(id, true);
+            if (filter == null)
+            {
+                new UserInfoDialog("The filter with ID '" + id + "' was not found.", "Filter not found", UserDialogTypes.UserError);
+                return;
+            }
+            filter.IsDirty = false;
+            OpenDocumentPane(new Modules.FilterBuilder.FilterBuilderView(new Modules.FilterBuilder.FilterBuilderViewModel(CurrentProvider, filter)), activate);
+        }
+
         public void DoOpenContextFilter(object sender, string id, bool activate)
         {
             if (SelectOpenPane(id))
@@ -617,6 +637,16 @@ namespace LannoRio.Pellalix.Designer
             viewModel.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
             viewModel.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Image);
             OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
+        }
+
+        public void CreateNewFilter(object sender)
+        {
+            Filter filter = new Filter();
+            filter.Caption = "<<New Filter>>";
+            filter.Name = "<<New Filter>>";
+            filter.IsNew = true;
+            filter.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Filter)?.ID;
+            OpenDocumentPane(new Modules.FilterBuilder.FilterBuilderView(new Modules.FilterBuilder.FilterBuilderViewModel(CurrentProvider, filter)));
         }
 
         public void CreateNewMenuGroup(object sender)
