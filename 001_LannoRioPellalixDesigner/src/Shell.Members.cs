@@ -307,6 +307,70 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Reports and tile templates
+        /// <summary>
+        /// Opens the report with this ID in its editor, or selects its editor when it is open.
+        /// </summary>
+        public void DoOpenReport(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+            Report report = CurrentProvider.GetReport(id);
+            if (report == null)
+            {
+                new UserInfoDialog("The report with ID '" + id + "' was not found.", "Open report", UserDialogTypes.UserInformation);
+                return;
+            }
+            OpenDocumentPane(new Modules.ReportBuilder.ReportBuilderView(new Modules.ReportBuilder.ReportBuilderViewModel(CurrentProvider, report)), activate);
+        }
+
+        /// <summary>
+        /// Opens the tile template with this ID in its editor, or selects its editor when it is
+        /// open.
+        /// </summary>
+        public void DoOpenTileTemplate(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+            TileTemplate tileTemplate = CurrentProvider.GetTileTemplate(id);
+            if (tileTemplate == null)
+            {
+                new UserInfoDialog("The tile template with ID '" + id + "' was not found.", "Open tile template", UserDialogTypes.UserInformation);
+                return;
+            }
+            OpenDocumentPane(new Modules.TileTemplateBuilder.TileTemplateBuilderView(new Modules.TileTemplateBuilder.TileTemplateBuilderViewModel(CurrentProvider, tileTemplate)), activate);
+        }
+
+        /// <summary>
+        /// Opens a new, unsaved report in its editor.
+        /// </summary>
+        public void CreateNewReport(object sender)
+        {
+            Report report = new Report();
+            report.InitializeNewPresenterContainer();
+            OpenDocumentPane(new Modules.ReportBuilder.ReportBuilderView(new Modules.ReportBuilder.ReportBuilderViewModel(CurrentProvider, report)));
+        }
+
+        /// <summary>
+        /// The builder of the open report with this ID; null when it is not open.
+        /// </summary>
+        public Modules.ReportBuilder.ReportBuilderViewModel GetReportBuilderViewModel(string reportId)
+        {
+            return paneGroupDocumentHost.Items.OfType<RadPane>().Select(x => x.DataContext as Modules.ReportBuilder.ReportBuilderViewModel).FirstOrDefault(x => x != null && x.ReportDefinition.ID == reportId);
+        }
+
+        /// <summary>
+        /// The report edited in the selected editor pane; null when that pane edits no report.
+        /// </summary>
+        public static Report GetReport()
+        {
+            Shell shell = (Application.Current as App)?.MainShell;
+            Modules.ReportBuilder.ReportBuilderViewModel viewModel = (shell?.paneGroupDocumentHost.SelectedItem as RadPane)?.DataContext as Modules.ReportBuilder.ReportBuilderViewModel;
+            return viewModel?.ReportDefinition;
+        }
         #endregion
 
         #region Report containers, filters, menus, roles and images

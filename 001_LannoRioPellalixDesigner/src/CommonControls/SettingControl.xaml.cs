@@ -11,11 +11,12 @@ using ObjectType = LannoRio.Pellalix.Engine.General.ObjectType;
 namespace LannoRio.Pellalix.Designer.CommonControls
 {
     /// <summary>
-    /// Interaction logic for SettingControl.xaml. Wraps the editor of one setting (its content: a
+    /// Wraps the editor of one setting (its content: a
     /// CheckBox, TextBox or ComboBox) with Set and Clear buttons that store or remove the setting's
     /// global editor default, as UserControls.SettingControl does. A CheckBox follows IsChecked; a
     /// TextBox or ComboBox edits the property SettingName of Entity. The object type of the setting
-    /// is the one named like the type of Entity (e.g. TablePresenter).
+    /// is the one named like the type of Entity (e.g. TablePresenter). It has no XAML of its own, so
+    /// that the editor given as its content may carry a name in the XAML that uses it.
     /// </summary>
     public partial class SettingControl : ContentControl
     {
@@ -58,7 +59,40 @@ namespace LannoRio.Pellalix.Designer.CommonControls
 
         public SettingControl()
         {
-            InitializeComponent();
+            Template = CreateTemplate();
+        }
+
+        /// <summary>
+        /// The setting's name on the left, the Set and Clear buttons on the right, the editor
+        /// between them.
+        /// </summary>
+        private ControlTemplate CreateTemplate()
+        {
+            FrameworkElementFactory panel = new FrameworkElementFactory(typeof(DockPanel));
+            panel.SetValue(MarginProperty, new Thickness(2));
+
+            FrameworkElementFactory name = new FrameworkElementFactory(typeof(TextBlock));
+            name.SetValue(DockPanel.DockProperty, Dock.Left);
+            name.SetValue(MinWidthProperty, 150.0);
+            name.SetValue(VerticalAlignmentProperty, VerticalAlignment.Center);
+            name.SetBinding(TextBlock.TextProperty, new Binding("SettingName") { RelativeSource = RelativeSource.TemplatedParent });
+            panel.AppendChild(name);
+            panel.AppendChild(CreateButton("Clear", "Clear the default", btnClearSettingAsDefault_Click));
+            panel.AppendChild(CreateButton("Set", "Set the current value as default", btnSetSettingAsDefault_Click));
+            panel.AppendChild(new FrameworkElementFactory(typeof(ContentPresenter)));
+
+            return new ControlTemplate(typeof(SettingControl)) { VisualTree = panel };
+        }
+
+        private static FrameworkElementFactory CreateButton(string content, string toolTip, RoutedEventHandler click)
+        {
+            FrameworkElementFactory button = new FrameworkElementFactory(typeof(Button));
+            button.SetValue(DockPanel.DockProperty, Dock.Right);
+            button.SetValue(MarginProperty, new Thickness(2, 0, 2, 0));
+            button.SetValue(ContentProperty, content);
+            button.SetValue(ToolTipProperty, toolTip);
+            button.AddHandler(ButtonBase.ClickEvent, click);
+            return button;
         }
 
         /// <summary>

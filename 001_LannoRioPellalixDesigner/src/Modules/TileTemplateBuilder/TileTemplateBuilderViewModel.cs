@@ -1,0 +1,126 @@
+using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
+using LannoRio.Pellalix.Engine.Providers.Database;
+using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
+using Pellalix.Common;
+using System;
+
+namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
+{
+    /// <summary>
+    /// Editor view model of one tile template. The template has no query of its own: it is
+    /// previewed with the data of a report that uses it, the ReportDefinitionReference.
+    /// </summary>
+    public class TileTemplateBuilderViewModel : PresenterContainerBuilderViewModel
+    {
+        private TileTemplate _tileTemplateDefinition;
+        private Report _reportDefinitionReference;
+        private string _dirtyReason = String.Empty;
+
+        public TileTemplateBuilderViewModel(FrameworkDbProvider provider, TileTemplate tileTemplate) : base(provider)
+        {
+            _tileTemplateDefinition = tileTemplate;
+        }
+
+        public TileTemplate TileTemplateDefinition
+        {
+            get { return _tileTemplateDefinition; }
+            set
+            {
+                if (_tileTemplateDefinition != value)
+                {
+                    _tileTemplateDefinition = value;
+                    RaisePropertyChanged("TileTemplateDefinition");
+                    RaisePropertyChanged("PresenterContainer");
+                }
+            }
+        }
+
+        public override PresenterContainer PresenterContainer
+        {
+            get { return TileTemplateDefinition; }
+        }
+
+        public override Report DataReport
+        {
+            get { return ReportDefinitionReference; }
+        }
+
+        /// <summary>
+        /// The report the template is previewed with. A new report drops the old result and is
+        /// handed to the template's presenters.
+        /// </summary>
+        public Report ReportDefinitionReference
+        {
+            get { return _reportDefinitionReference; }
+            set
+            {
+                if (_reportDefinitionReference != value)
+                {
+                    _reportDefinitionReference = value;
+                    QueryResult = null;
+                    SetPresenterReferences();
+                    RaisePropertyChanged("ReportDefinitionReference");
+                    RaisePropertyChanged("Query");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Why the designer changed the template rather than the user; empty when it did not.
+        /// Giving a reason marks the template dirty.
+        /// </summary>
+        public string DirtyReason
+        {
+            get { return _dirtyReason; }
+            set
+            {
+                if (_dirtyReason != value)
+                {
+                    _dirtyReason = value;
+                    if (!string.IsNullOrEmpty(_dirtyReason))
+                    {
+                        TileTemplateDefinition.IsDirty = true;
+                    }
+                    RaisePropertyChanged("DirtyReason");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Drops the background image or the preview report when it is the deleted element.
+        /// </summary>
+        public void DeleteElementReference(PellalixEntityType type, string id)
+        {
+            if (ReportDefinitionReference != null && ReportDefinitionReference.ID == id)
+            {
+                ReportDefinitionReference = null;
+            }
+            if (IsDatabaseImage(TileTemplateDefinition.BackgroundImage, id))
+            {
+                TileTemplateDefinition.BackgroundImage = null;
+                DirtyReason = "Removed the references to the deleted " + type + " with ID '" + id + "'";
+            }
+        }
+
+        /// <summary>
+        /// Points the background image or the preview report with this ID at element instead.
+        /// </summary>
+        public void ChangeElementReference(string id, IPellalixBaseElement element)
+        {
+            if (ReportDefinitionReference != null && ReportDefinitionReference.ID == id && element is Report)
+            {
+                ReportDefinitionReference = element as Report;
+            }
+            if (IsDatabaseImage(TileTemplateDefinition.BackgroundImage, id))
+            {
+                TileTemplateDefinition.BackgroundImage.Source = element.ID;
+                DirtyReason = "Replaced the references to '" + id + "' with " + element.EntityType + " '" + element.Name + "' (" + element.ID + ")";
+            }
+        }
+
+        private static bool IsDatabaseImage(ReportGraphic graphic, string id)
+        {
+            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
+        }
+    }
+}

@@ -1,0 +1,293 @@
+using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
+using LannoRio.Pellalix.Designer.Modules.ReportBuilder.General;
+using LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder;
+using LannoRio.Pellalix.Engine.ReportDefinition.Common;
+using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
+using LannoRio.Pellalix.Engine.Result;
+using Pellalix.Common;
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace LannoRio.Pellalix.Designer.UserControls
+{
+    /// <summary>
+    /// The editor of a presenter container, a report or a tile template, whose DataContext is its
+    /// PresenterContainerBuilderViewModel: the structure tree (properties, query, columns, rows,
+    /// layers of regions), the property editor of the selected node, a preview of the layout grid
+    /// and the result of the query.
+    /// </summary>
+    public partial class ReportBuilder : UserControl
+    {
+        private PresenterContainerBuilderViewModel _viewModel;
+
+        public ReportBuilder()
+        {
+            InitializeComponent();
+        }
+
+        private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
+            _viewModel = DataContext as PresenterContainerBuilderViewModel;
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged += ViewModel_PropertyChanged;
+                if (_viewModel.IsSystemElementAndReadOnly)
+                {
+                    ccProperties.IsEnabled = false;
+                }
+            }
+            BuildPreview();
+            ShowResult();
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "PresenterContainer")
+            {
+                BuildPreview();
+            }
+            else if (e.PropertyName == "QueryResult")
+            {
+                ShowResult();
+            }
+        }
+
+        /// <summary>
+        /// Shows the editor of the selected node; a selected row or column is also highlighted in
+        /// the preview.
+        /// </summary>
+        private void tvReport_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            SetSelected(e.OldValue, false);
+            SetSelected(e.NewValue, true);
+            ccProperties.Content = CreateEditor(e.NewValue);
+        }
+
+        private static void SetSelected(object item, bool selected)
+        {
+            if (item is RowDef)
+            {
+                (item as RowDef).IsSelected = selected;
+            }
+            if (item is ColDef)
+            {
+                (item as ColDef).IsSelected = selected;
+            }
+        }
+
+        private FrameworkElement CreateEditor(object item)
+        {
+            if (_viewModel == null || item == null)
+            {
+                return null;
+            }
+            if (item is RowDef || item is ColDef)
+            {
+                return new ColDefProperties { DataContext = item };
+            }
+            if (item is Layer)
+            {
+                StackPanel panel = new StackPanel();
+                panel.Children.Add(new LayerProperties { DataContext = item });
+                panel.Children.Add(new MoveElementControl { Layer = item as Layer, ViewModel = _viewModel });
+                return panel;
+            }
+            if (item is ReportRegion)
+            {
+                ReportRegion region = item as ReportRegion;
+                TabControl tabs = new TabControl();
+                tabs.Items.Add(new TabItem { Header = "Presenter", Content = new ContentControl { Content = region.Presenter } });
+                tabs.Items.Add(new TabItem { Header = "Base", Content = new PresenterBaseProperties { DataContext = region.Presenter } });
+                return tabs;
+            }
+
+            ReportStructureElement element = item as ReportStructureElement;
+            if (element == null)
+            {
+                return null;
+            }
+            Report report = _viewModel.PresenterContainer as Report;
+            switch (element.Type)
+            {
+                case ReportStructureElement.ReportStructureType.PROPERTIES:
+                    return new GeneralProperties { DataContext = _viewModel.PresenterContainer };
+                case ReportStructureElement.ReportStructureType.QUERY:
+                    return new GeneralProperties { DataContext = _viewModel.Query };
+                case ReportStructureElement.ReportStructureType.COLUMNS:
+                case ReportStructureElement.ReportStructureType.ROWS:
+                    return CreateNumberOfItemsEditor(element);
+                case ReportStructureElement.ReportStructureType.PRINTPROPERTIES:
+                    return report == null ? null : new PrintProperties { DataContext = report.PrintProperties };
+                case ReportStructureElement.ReportStructureType.AUTOREFRESH:
+                    return report == null ? null : new ReportAutoRefreshProperties { DataContext = report };
+                case ReportStructureElement.ReportStructureType.DATEPICKER:
+                    return report == null ? null : new DatePickerProperties { DataContext = report.DatePickerProperties };
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// The number of columns or rows; each step up appends one, each step down drops the last.
+        /// </summary>
+        private static FrameworkElement CreateNumberOfItemsEditor(ReportStructureElement element)
+        {
+            StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
+            panel.Children.Add(new TextBlock { Text = "Number of " + element.Caption.ToLower() + ":", Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center });
+            TextBox textBox = new TextBox { MinWidth = 50, Margin = new Thickness(3), DataContext = element };
+            textBox.SetBinding(TextBox.TextProperty, new Binding("NoOfItems"));
+            panel.Children.Add(textBox);
+            return panel;
+        }
+
+        /// <summary>
+        /// Lays the container's columns and rows out as a grid with their sizes, each cell a
+        /// ReportPreviewElement, and puts the regions of the visible layers over the cells.
+        /// </summary>
+        private void BuildPreview()
+        {
+            grdPreview.Children.Clear();
+            grdPreview.ColumnDefinitions.Clear();
+            grdPreview.RowDefinitions.Clear();
+            if (_viewModel == null || _viewModel.PresenterContainer == null)
+            {
+                return;
+            }
+
+            PresenterContainer container = _viewModel.PresenterContainer;
+            foreach (ColDef column in container.Columns)
+            {
+                grdPreview.ColumnDefinitions.Add(new ColumnDefinition { Width = ToGridLength(column.Size) });
+            }
+            foreach (RowDef row in container.Rows)
+            {
+                grdPreview.RowDefinitions.Add(new RowDefinition { Height = ToGridLength(row.Size) });
+            }
+            for (int r = 0; r < container.Rows.Count; r++)
+            {
+                for (int c = 0; c < container.Columns.Count; c++)
+                {
+                    ReportPreviewElement cell = new ReportPreviewElement { Row = container.Rows[r], Column = container.Columns[c] };
+                    Grid.SetRow(cell, r);
+                    Grid.SetColumn(cell, c);
+                    grdPreview.Children.Add(cell);
+                }
+            }
+
+            ReportStructureElement regions = _viewModel.StructureElements.FirstOrDefault(x => x.Type == ReportStructureElement.ReportStructureType.REGIONS);
+            if (regions == null || container.Rows.Count == 0 || container.Columns.Count == 0)
+            {
+                return;
+            }
+            foreach (Layer layer in regions.Items.OfType<Layer>())
+            {
+                layer.PropertyChanged -= Layer_PropertyChanged;
+                layer.PropertyChanged += Layer_PropertyChanged;
+                if (!layer.IsVisibleInPreview)
+                {
+                    continue;
+                }
+                foreach (ReportRegion region in layer.Items)
+                {
+                    Border border = new Border { BorderBrush = System.Windows.Media.Brushes.Gray, BorderThickness = new Thickness(1), Margin = new Thickness(2) };
+                    border.Child = new TextBlock { Text = region.Caption, Margin = new Thickness(3) };
+                    int row = Math.Min(Math.Max(region.Row, 0), container.Rows.Count - 1);
+                    int column = Math.Min(Math.Max(region.Column, 0), container.Columns.Count - 1);
+                    Grid.SetRow(border, row);
+                    Grid.SetColumn(border, column);
+                    Grid.SetRowSpan(border, Math.Max(region.RowSpan, 1));
+                    Grid.SetColumnSpan(border, Math.Max(region.ColumnSpan, 1));
+                    grdPreview.Children.Add(border);
+                }
+            }
+        }
+
+        private void Layer_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsVisibleInPreview" || e.PropertyName == "Items")
+            {
+                BuildPreview();
+            }
+        }
+
+        /// <summary>
+        /// Pixel sizes are absolute and Auto sizes to the content; every other size is a share of
+        /// the space, one share when no size is given.
+        /// </summary>
+        private static GridLength ToGridLength(LayoutSize size)
+        {
+            if (size == null)
+            {
+                return new GridLength(1, GridUnitType.Star);
+            }
+            switch (size.Type)
+            {
+                case ReportGridLengthType.Pixel:
+                    return new GridLength(size.Size);
+                case ReportGridLengthType.Auto:
+                    return GridLength.Auto;
+                default:
+                    return new GridLength(size.Size > 0 ? size.Size : 1, GridUnitType.Star);
+            }
+        }
+
+        /// <summary>
+        /// One grid column for each row hierarchy (the member captions) and one for each result
+        /// column (the formatted values).
+        /// </summary>
+        private void ShowResult()
+        {
+            dgResult.Columns.Clear();
+            dgResult.ItemsSource = null;
+            QueryResult result = _viewModel?.QueryResult;
+            if (result == null)
+            {
+                txtResultInfo.Text = string.Empty;
+                return;
+            }
+
+            for (int i = 0; i < result.RowHierarchies.Count; i++)
+            {
+                dgResult.Columns.Add(new DataGridTextColumn { Header = result.RowHierarchies[i].Caption, Binding = new Binding("[r" + i + "]") });
+            }
+            for (int i = 0; i < result.Columns.Count; i++)
+            {
+                dgResult.Columns.Add(new DataGridTextColumn { Header = result.Columns[i].Caption, Binding = new Binding("[c" + i + "]") });
+            }
+            dgResult.ItemsSource = result.ToDynamicObjects();
+            txtResultInfo.Text = result.Rows.Count + " rows, " + result.Columns.Count + " columns (" + result.ExecutionEnded + ")";
+        }
+
+        /// <summary>
+        /// Runs the report's query. A tile template runs the query of the report it is previewed
+        /// with, on that report's open editor when there is one.
+        /// </summary>
+        private void btnExecute_Click(object sender, RoutedEventArgs e)
+        {
+            if (_viewModel is ReportBuilderViewModel)
+            {
+                (_viewModel as ReportBuilderViewModel).DoExecuteQuery(-1);
+            }
+            else if (_viewModel is TileTemplateBuilderViewModel)
+            {
+                TileTemplateBuilderViewModel tileTemplateViewModel = _viewModel as TileTemplateBuilderViewModel;
+                if (tileTemplateViewModel.ReportDefinitionReference == null)
+                {
+                    return;
+                }
+                ReportBuilderViewModel reportViewModel = (Application.Current as App).MainShell.GetReportBuilderViewModel(tileTemplateViewModel.ReportDefinitionReference.ID)
+                    ?? new ReportBuilderViewModel(tileTemplateViewModel.FrameworkDbProvider, tileTemplateViewModel.ReportDefinitionReference);
+                reportViewModel.DoExecuteQuery(-1);
+                tileTemplateViewModel.QueryResult = reportViewModel.QueryResult;
+            }
+        }
+    }
+}
