@@ -2,6 +2,7 @@ using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder.General;
 using LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder;
 using LannoRio.Pellalix.Engine.ReportDefinition.Common;
+using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common;
@@ -106,6 +107,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 TabControl tabs = new TabControl();
                 tabs.Items.Add(new TabItem { Header = "Presenter", Content = new ContentControl { Content = region.Presenter } });
                 tabs.Items.Add(new TabItem { Header = "Base", Content = new PresenterBaseProperties { DataContext = region.Presenter } });
+                if (region.Presenter != null)
+                {
+                    tabs.Items.Add(new TabItem { Header = "Click actions", Content = CreateClickActionsEditor(region.Presenter) });
+                }
                 return tabs;
             }
 
@@ -133,6 +138,51 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// The click actions of a presenter: a new one is made in NewClickActionWindow, the
+        /// selected one is edited in ClickActionWindow or removed.
+        /// </summary>
+        private FrameworkElement CreateClickActionsEditor(BasePresenter presenter)
+        {
+            ListBox lbClickActions = new ListBox { DisplayMemberPath = "Caption", ItemsSource = presenter.ClickActions, Margin = new Thickness(3), MinHeight = 100 };
+            Button btnAdd = new Button { Content = "New", Margin = new Thickness(3) };
+            Button btnEdit = new Button { Content = "Edit", Margin = new Thickness(3) };
+            Button btnRemove = new Button { Content = "Remove", Margin = new Thickness(3) };
+            btnAdd.Click += (sender, e) =>
+            {
+                NewClickActionWindow window = new NewClickActionWindow(_viewModel.DataReport, _viewModel.Query, _viewModel.QueryResult) { Owner = Window.GetWindow(this) };
+                window.ShowDialog();
+                if (window.DialogResult == true && window.ClickAction != null)
+                {
+                    presenter.ClickActions.Add(window.ClickAction);
+                }
+            };
+            btnEdit.Click += (sender, e) =>
+            {
+                if (lbClickActions.SelectedItem is ReportClickAction)
+                {
+                    new ClickActionWindow(lbClickActions.SelectedItem as ReportClickAction, _viewModel) { Owner = Window.GetWindow(this) }.ShowDialog();
+                }
+            };
+            btnRemove.Click += (sender, e) =>
+            {
+                if (lbClickActions.SelectedItem is ReportClickAction)
+                {
+                    presenter.ClickActions.Remove(lbClickActions.SelectedItem as ReportClickAction);
+                }
+            };
+
+            StackPanel buttons = new StackPanel { Orientation = Orientation.Horizontal };
+            buttons.Children.Add(btnAdd);
+            buttons.Children.Add(btnEdit);
+            buttons.Children.Add(btnRemove);
+            DockPanel panel = new DockPanel();
+            DockPanel.SetDock(buttons, Dock.Top);
+            panel.Children.Add(buttons);
+            panel.Children.Add(lbClickActions);
+            return panel;
         }
 
         /// <summary>
