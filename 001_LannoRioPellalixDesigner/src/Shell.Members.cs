@@ -1,6 +1,10 @@
 using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
+using LannoRio.Pellalix.Designer.Modules.SolutionBrowser;
 using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
@@ -46,6 +50,13 @@ namespace LannoRio.Pellalix.Designer
 
         private ILogger log = Logging.LoggerFactory.CreateLogger<Shell>();
         private List<IPellalixBaseElement> _recentObjects = new List<IPellalixBaseElement>();
+        private SettingsEngine _settingsEngine;
+        private IEnumerable<QueryConnection> _connections;
+        private ObservableCollection<DocType> _docTypes;
+        private List<SystemColor> _systemColors;
+        private ObservableCollection<ColumnType> _columnTypes;
+        private List<Palette> _palettes;
+        private ObservableCollection<InputDefinition> _inputDefinitions;
 
         public Shell()
         {
@@ -67,20 +78,12 @@ namespace LannoRio.Pellalix.Designer
 
             SqlQuery = new SqlQuery();
             CurrentProvider = new FrameworkDbProvider(connection, SqlQuery, Environment.UserName);
-            SettingsEngine = new SettingsEngine(CurrentProvider);
 
             string serverUrl = ConfigurationFile.GetSetting(Source.Server, "LannoRio.Pellalix.Server.LastUsedServer");
             if (!string.IsNullOrEmpty(serverUrl))
             {
                 PellalixClient = new PellalixClient(serverUrl);
             }
-
-            Connections = CurrentProvider.GetConnections(ServerTypes.Default);
-            DocTypes = CurrentProvider.GetDocTypes();
-            SystemColors = CurrentProvider.GetSystemColors();
-            ColumnTypes = CurrentProvider.GetColumnTypes();
-            Palettes = CurrentProvider.GetPalettes();
-            InputDefinitions = CurrentProvider.GetInputDefinitions(false);
         }
 
         #region Framework
@@ -91,7 +94,13 @@ namespace LannoRio.Pellalix.Designer
 
         public ISqlQuery SqlQuery { get; private set; }
 
-        public SettingsEngine SettingsEngine { get; private set; }
+        /// <summary>
+        /// The framework's settings, read on first use.
+        /// </summary>
+        public SettingsEngine SettingsEngine
+        {
+            get { return _settingsEngine ?? (_settingsEngine = new SettingsEngine(CurrentProvider)); }
+        }
 
         /// <summary>
         /// The client of the Pellalix server last connected to; null when the settings name none.
@@ -108,24 +117,44 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public bool AllowEditSystemElements { get; set; }
 
-        public IEnumerable<QueryConnection> Connections { get; private set; }
+        // The framework's lists, each read from the provider on first use, so that the window
+        // opens before the framework database is reached.
+        public IEnumerable<QueryConnection> Connections
+        {
+            get { return _connections ?? (_connections = CurrentProvider.GetConnections(ServerTypes.Default)); }
+        }
 
-        public ObservableCollection<DocType> DocTypes { get; private set; }
+        public ObservableCollection<DocType> DocTypes
+        {
+            get { return _docTypes ?? (_docTypes = CurrentProvider.GetDocTypes()); }
+        }
 
-        public List<SystemColor> SystemColors { get; private set; }
+        public List<SystemColor> SystemColors
+        {
+            get { return _systemColors ?? (_systemColors = CurrentProvider.GetSystemColors()); }
+        }
 
-        public ObservableCollection<ColumnType> ColumnTypes { get; private set; }
+        public ObservableCollection<ColumnType> ColumnTypes
+        {
+            get { return _columnTypes ?? (_columnTypes = CurrentProvider.GetColumnTypes()); }
+        }
 
-        public List<Palette> Palettes { get; private set; }
+        public List<Palette> Palettes
+        {
+            get { return _palettes ?? (_palettes = CurrentProvider.GetPalettes()); }
+        }
 
-        public ObservableCollection<InputDefinition> InputDefinitions { get; private set; }
+        public ObservableCollection<InputDefinition> InputDefinitions
+        {
+            get { return _inputDefinitions ?? (_inputDefinitions = CurrentProvider.GetInputDefinitions(false)); }
+        }
 
         /// <summary>
-        /// Reads the doc types again, after one was added.
+        /// The doc types are read again on next use, after one was added.
         /// </summary>
         public void ClearDocTypes()
         {
-            DocTypes = CurrentProvider.GetDocTypes();
+            _docTypes = null;
         }
 
         public bool GetFromSettingsEngine<T>(ObjectType objectType, ConfigType configType, string evalTag, string settingsKey, out T result)
@@ -207,13 +236,26 @@ namespace LannoRio.Pellalix.Designer
 
         /// <summary>
         /// Runs the provider's save; a refused or failed save is shown with the provider's message.
+        /// The provider leaves the element's state as it was, so a saved element is marked stored
+        /// and clean here, and a new one is announced to the solution browser.
         /// </summary>
         private bool DoSave(IPellalixBaseElement element, Func<bool> save)
         {
             try
             {
+                VersionControlElement versionControlElement = element as VersionControlElement;
+                bool isNew = versionControlElement != null && versionControlElement.IsNew;
                 if (save())
                 {
+                    if (versionControlElement != null)
+                    {
+                        versionControlElement.IsNew = false;
+                    }
+                    element.IsDirty = false;
+                    if (isNew)
+                    {
+                        NewElementAddedMessage.Send(new AddDeleteSaveElementPayload { ObjectToHandle = element });
+                    }
                     return true;
                 }
                 new UserInfoDialog("Could not save '" + element.Name + "'." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Save failed", UserDialogTypes.UserError);
@@ -241,6 +283,25 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Panes
+        private SolutionBrowserView _solutionBrowserView;
+        private SolutionBrowserViewModel _solutionBrowserViewModel;
+
+        /// <summary>
+        /// The solution browser's view model; null when the browser is not shown.
+        /// </summary>
+        public SolutionBrowserViewModel SolutionBrowser
+        {
+            get { return _solutionBrowserViewModel; }
+        }
+
+        public MdxViewModel MdxViewModel { get; private set; }
+
+        public SqlViewModel SqlViewModel { get; private set; }
+
+        public KqlViewModel KqlViewModel { get; private set; }
+
+        public DaxViewModel DaxViewModel { get; private set; }
+
         /// <summary>
         /// Set while an element is deleted and replaced by its own code, which asks nothing.
         /// </summary>
@@ -374,9 +435,289 @@ namespace LannoRio.Pellalix.Designer
         #endregion
 
         #region Report containers, filters, menus, roles and images
+        public void DoOpenReportContainer(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            ReportContainer reportContainer = CurrentProvider.GetReportContainer(id);
+            if (reportContainer == null)
+            {
+                new UserInfoDialog("The report container with ID '" + id + "' was not found.", "Report container not found", UserDialogTypes.UserError);
+                return;
+            }
+            // Reading sets properties, which marks the element dirty.
+            reportContainer.IsDirty = false;
+            OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)), activate);
+        }
+
+        public void DoOpenContextFilter(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            ContextFilter contextFilter = CurrentProvider.GetContextFilter(id);
+            if (contextFilter == null)
+            {
+                new UserInfoDialog("The context filter with ID '" + id + "' was not found.", "Context filter not found", UserDialogTypes.UserError);
+                return;
+            }
+            contextFilter.IsDirty = false;
+            OpenDocumentPane(new Modules.ContextFilterBuilder.ContextFilterBuilderView(new Modules.ContextFilterBuilder.ContextFilterBuilderViewModel(CurrentProvider, contextFilter)), activate);
+        }
+
+        public void DoOpenMenuGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            MenuGroup menuGroup = CurrentProvider.GetMenuGroup(id);
+            if (menuGroup == null)
+            {
+                new UserInfoDialog("The menu with ID '" + id + "' was not found.", "Menu not found", UserDialogTypes.UserError);
+                return;
+            }
+            menuGroup.IsDirty = false;
+            OpenDocumentPane(new Modules.MenuBuilder.MenuBuilderView(new Modules.MenuBuilder.MenuBuilderViewModel(CurrentProvider, GetAuthorizationServiceProvider(), menuGroup)), activate);
+        }
+
+        public void DoOpenImage(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            Image image = CurrentProvider.GetImage(id);
+            if (image == null)
+            {
+                new UserInfoDialog("The image with ID '" + id + "' was not found.", "Image not found", UserDialogTypes.UserError);
+                return;
+            }
+            image.IsDirty = false;
+            OpenDocumentPane(new Modules.Images.ImageBuilderView(new Modules.Images.ImageBuilderViewModel(CurrentProvider, image)), activate);
+        }
+
+        /// <summary>
+        /// Roles are kept by the authorization service of the Pellalix server, so a role opens only
+        /// while the designer is connected to one; its data is read once the pane is open.
+        /// </summary>
+        public void DoOpenRole(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider authorizationServiceProvider = GetAuthorizationServiceProvider();
+            if (authorizationServiceProvider == null)
+            {
+                new UserInfoDialog("Roles are kept by the authorization service of a Pellalix server, and the designer is connected to none.", "No authorization service", UserDialogTypes.UserError);
+                return;
+            }
+
+            Role role = authorizationServiceProvider.GetRoles()?.FirstOrDefault(x => x.RoleId == id);
+            if (role == null)
+            {
+                new UserInfoDialog("The role '" + id + "' was not found.", "Role not found", UserDialogTypes.UserError);
+                return;
+            }
+            Modules.Roles.RoleBuilderViewModel viewModel = new Modules.Roles.RoleBuilderViewModel(CurrentProvider, authorizationServiceProvider, role);
+            OpenDocumentPane(new Modules.RoleBuilder.RoleBuilderView(viewModel), activate);
+            _ = viewModel.GetRoleDataAsync();
+        }
+
+        /// <summary>
+        /// A new image needs its picture, so the file is asked for first; a cancelled dialog or a
+        /// file of unknown type creates nothing.
+        /// </summary>
+        public void CreateNewImage(object sender)
+        {
+            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.CheckPathExists = true;
+            openFileDialog.DefaultExt = ".png";
+            openFileDialog.Title = "Select image to upload";
+            openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG|All files (*.*)|*.*";
+            if (openFileDialog.ShowDialog() != true || string.IsNullOrEmpty(openFileDialog.FileName))
+            {
+                return;
+            }
+
+            Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider contentTypeProvider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
+            if (!contentTypeProvider.TryGetContentType(openFileDialog.FileName, out string contentType))
+            {
+                new UserInfoDialog("The type of '" + openFileDialog.SafeFileName + "' is not known.", "Unknown image type", UserDialogTypes.UserError);
+                return;
+            }
+
+            Image image = new Image();
+            image.InitializeNewImage();
+            Modules.Images.ImageBuilderViewModel viewModel = new Modules.Images.ImageBuilderViewModel(CurrentProvider, image);
+            viewModel.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            viewModel.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Image);
+            OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
+        }
+
+        public void CreateNewMenuGroup(object sender)
+        {
+            MenuGroup menuGroup = new MenuGroup();
+            menuGroup.InitializeNewMenuGroup();
+            menuGroup.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.MenuGroup)?.ID;
+            OpenDocumentPane(new Modules.MenuBuilder.MenuBuilderView(new Modules.MenuBuilder.MenuBuilderViewModel(CurrentProvider, GetAuthorizationServiceProvider(), menuGroup)));
+        }
+
+        public void CreateNewReportContainer(object sender)
+        {
+            ReportContainer reportContainer = new ReportContainer();
+            reportContainer.Caption = "<<New Report Container>>";
+            reportContainer.Name = "<<New Report Container>>";
+            reportContainer.IsNew = true;
+            reportContainer.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.ReportContainer)?.ID;
+            OpenDocumentPane(new Modules.ReportContainerBuilder.ReportContainerBuilderView(new Modules.ReportContainerBuilder.ReportContainerBuilderViewModel(CurrentProvider, reportContainer)));
+        }
+
+        /// <summary>
+        /// The authorization service of the Pellalix server; null when the designer is connected to
+        /// no server.
+        /// </summary>
+        private global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider GetAuthorizationServiceProvider()
+        {
+            return PellalixClient == null ? null : new global::Pellalix.Designer.Providers.AuthorizationService.AuthorizationServiceProvider(PellalixClient);
+        }
         #endregion
 
         #region Administration and tools
+        /// <summary>
+        /// Opens the Administration pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenAdministration()
+        {
+            Modules.Administration.AdministrationView view = paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Administration.AdministrationView(new Modules.Administration.AdministrationViewModel(CurrentProvider)));
+        }
+
+        /// <summary>
+        /// Selects the global variables tab of the Administration pane, opening the pane first.
+        /// </summary>
+        public void SelectGlobalSettings()
+        {
+            SelectAdministrationTab(view => view.tabItemGlobalVariables);
+        }
+
+        public void SelectFilterGroups()
+        {
+            SelectAdministrationTab(view => view.tabItemFilterGroups);
+        }
+
+        public void SelectInputDefinitions()
+        {
+            SelectAdministrationTab(view => view.tabItemInputDefinitions);
+        }
+
+        private void SelectAdministrationTab(Func<Modules.Administration.AdministrationView, TabItem> tab)
+        {
+            DoOpenAdministration();
+            tab(paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().First()).IsSelected = true;
+        }
+
+        public bool DoSaveAdministration(Modules.Administration.AdministrationViewModel viewModel)
+        {
+            return viewModel.Save();
+        }
+
+        public void DoOpenTemplateGroup(object sender, string id, bool activate)
+        {
+            if (SelectOpenPane(id))
+            {
+                return;
+            }
+
+            TemplateGroup templateGroup = CurrentProvider.GetTemplateGroup(id);
+            if (templateGroup == null)
+            {
+                new UserInfoDialog("The template group with ID '" + id + "' was not found.", "Open template group", UserDialogTypes.UserExclamation);
+                return;
+            }
+            OpenTemplateGroupPane(templateGroup, activate);
+        }
+
+        /// <summary>
+        /// Opens a new template group, in the framework's default folder for template groups.
+        /// </summary>
+        public void CreateNewTemplateGroup(object sender)
+        {
+            TemplateGroup templateGroup = new TemplateGroup();
+            templateGroup.InitializeNewTemplateGroup();
+            templateGroup.Folder = CurrentProvider.GetDefaultFolderForTemplateGroup()?.ID;
+            OpenTemplateGroupPane(templateGroup, true);
+        }
+
+        private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
+        {
+            Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel viewModel = new Modules.TemplateGroup.ViewModels.TemplateGroupBuilderViewModel(CurrentProvider);
+            viewModel.OpenTemplateGroup(templateGroup);
+            OpenDocumentPane(new Modules.TemplateGroupBuilder.TemplateGroupBuilderView(viewModel), activate);
+        }
+
+        private Modules.Translations.ViewModels.TranslationsViewModel _translationHandler;
+
+        /// <summary>
+        /// The framework's translations, read on first use; the Translations pane edits this same
+        /// instance, and the converters show captions through it.
+        /// </summary>
+        public Modules.Translations.ViewModels.TranslationsViewModel TranslationHandler
+        {
+            get
+            {
+                if (_translationHandler == null)
+                {
+                    _translationHandler = new Modules.Translations.ViewModels.TranslationsViewModel(CurrentProvider);
+                }
+                return _translationHandler;
+            }
+        }
+
+        /// <summary>
+        /// Opens the Translations pane, or selects it when it is open.
+        /// </summary>
+        public void DoOpenTranslations()
+        {
+            Modules.Translations.TranslationsView view = paneGroupDocumentHost.Items.OfType<Modules.Translations.TranslationsView>().FirstOrDefault();
+            if (view != null)
+            {
+                view.IsSelected = true;
+                return;
+            }
+            OpenDocumentPane(new Modules.Translations.TranslationsView(TranslationHandler));
+        }
+
+        /// <summary>
+        /// Saves the new and changed translations; true when all of them were saved.
+        /// </summary>
+        public bool DoSaveTranslations(Modules.Translations.ViewModels.TranslationsViewModel viewModel)
+        {
+            bool saved = true;
+            foreach (Translation translation in viewModel.Translations.Where(x => x.IsNew || x.IsDirty).ToList())
+            {
+                if (!DoSave(translation, () => viewModel.SaveTranslation(translation)))
+                {
+                    saved = false;
+                }
+            }
+            return saved;
+        }
         #endregion
     }
 }

@@ -107,6 +107,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 TabControl tabs = new TabControl();
                 tabs.Items.Add(new TabItem { Header = "Presenter", Content = new ContentControl { Content = region.Presenter } });
                 tabs.Items.Add(new TabItem { Header = "Base", Content = new PresenterBaseProperties { DataContext = region.Presenter } });
+                tabs.Items.Add(new TabItem { Header = "Visibility", Content = new PresenterVisibilityRulesProperties { DataContext = region } });
                 if (region.Presenter != null)
                 {
                     tabs.Items.Add(new TabItem { Header = "Click actions", Content = CreateClickActionsEditor(region.Presenter) });

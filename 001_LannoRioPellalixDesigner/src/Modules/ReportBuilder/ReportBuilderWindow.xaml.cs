@@ -49,7 +49,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         {
             // Does nothing unless the DataContext is a TileTemplateBuilderViewModel that
             // references a report definition.
-            LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel vm = this.DataContext as Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel;
+            LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel vm = this.DataContext as LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel;
             if (vm != null && vm.ReportDefinitionReference != null)
             {
                 // The query runs on the shell's report builder view model for that report ID, and
