@@ -369,7 +369,8 @@ namespace LannoRio.Pellalix.Designer
 
         #region Reports and tile templates
         /// <summary>
-        /// Opens the report with this ID in its editor, or selects its editor when it is open.
+        /// Opens the report with this ID in its editor, or selects its editor when it is open. The
+        /// report is read with its query's connection, so that its query can run.
         /// </summary>
         public void DoOpenReport(object sender, string id, bool activate)
         {
@@ -377,12 +378,14 @@ namespace LannoRio.Pellalix.Designer
             {
                 return;
             }
-            Report report = CurrentProvider.GetReport(id);
+            Report report = CurrentProvider.GetReport(id, true);
             if (report == null)
             {
-                new UserInfoDialog("The report with ID '" + id + "' was not found.", "Open report", UserDialogTypes.UserInformation);
+                new UserInfoDialog("The report with ID '" + id + "' was not found.", "Report not found", UserDialogTypes.UserError);
                 return;
             }
+            // Reading sets properties, which marks the element dirty.
+            report.IsDirty = false;
             OpenDocumentPane(new Modules.ReportBuilder.ReportBuilderView(new Modules.ReportBuilder.ReportBuilderViewModel(CurrentProvider, report)), activate);
         }
 
@@ -399,9 +402,10 @@ namespace LannoRio.Pellalix.Designer
             TileTemplate tileTemplate = CurrentProvider.GetTileTemplate(id);
             if (tileTemplate == null)
             {
-                new UserInfoDialog("The tile template with ID '" + id + "' was not found.", "Open tile template", UserDialogTypes.UserInformation);
+                new UserInfoDialog("The tile template with ID '" + id + "' was not found.", "Tile template not found", UserDialogTypes.UserError);
                 return;
             }
+            tileTemplate.IsDirty = false;
             OpenDocumentPane(new Modules.TileTemplateBuilder.TileTemplateBuilderView(new Modules.TileTemplateBuilder.TileTemplateBuilderViewModel(CurrentProvider, tileTemplate)), activate);
         }
 
@@ -412,6 +416,7 @@ namespace LannoRio.Pellalix.Designer
         {
             Report report = new Report();
             report.InitializeNewPresenterContainer();
+            report.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Report)?.ID;
             OpenDocumentPane(new Modules.ReportBuilder.ReportBuilderView(new Modules.ReportBuilder.ReportBuilderViewModel(CurrentProvider, report)));
         }
 

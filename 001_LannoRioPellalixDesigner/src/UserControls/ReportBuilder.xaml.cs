@@ -1,6 +1,8 @@
+using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Designer.Modules.ReportBuilder.General;
 using LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder;
+using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.ReportDefinition.Common;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
@@ -35,11 +37,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                _viewModel.PresenterContainer.PropertyChanged -= PresenterContainer_PropertyChanged;
             }
             _viewModel = DataContext as PresenterContainerBuilderViewModel;
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged += ViewModel_PropertyChanged;
+                _viewModel.PresenterContainer.PropertyChanged += PresenterContainer_PropertyChanged;
                 if (_viewModel.IsSystemElementAndReadOnly)
                 {
                     ccProperties.IsEnabled = false;
@@ -58,6 +62,17 @@ namespace LannoRio.Pellalix.Designer.UserControls
             else if (e.PropertyName == "QueryResult")
             {
                 ShowResult();
+            }
+        }
+
+        /// <summary>
+        /// Moved or resized regions, rows and columns change the preview.
+        /// </summary>
+        private void PresenterContainer_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Regions" || e.PropertyName == "Rows" || e.PropertyName == "Columns")
+            {
+                BuildPreview();
             }
         }
 
@@ -96,22 +111,37 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
             if (item is Layer)
             {
+                Layer layer = item as Layer;
                 StackPanel panel = new StackPanel();
-                panel.Children.Add(new LayerProperties { DataContext = item });
-                panel.Children.Add(new MoveElementControl { Layer = item as Layer, ViewModel = _viewModel });
+                panel.Children.Add(new LayerProperties { DataContext = layer });
+                panel.Children.Add(new MoveElementControl { Layer = layer, ViewModel = _viewModel });
+                ComboBox cboPresenterTypes = new ComboBox { ItemsSource = PresenterContainerBuilderViewModel.PresenterTypes, DisplayMemberPath = "Name", MinWidth = 150, Margin = new Thickness(3) };
+                Button btnAddRegion = new Button { Content = "New region", Margin = new Thickness(3) };
+                btnAddRegion.Click += (sender, e) =>
+                {
+                    if (cboPresenterTypes.SelectedItem is Type)
+                    {
+                        _viewModel.AddRegion(layer, cboPresenterTypes.SelectedItem as Type);
+                    }
+                };
+                panel.Children.Add(CreateRow(new TextBlock { Text = "Presenter:", Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center }, cboPresenterTypes, btnAddRegion));
                 return panel;
             }
             if (item is ReportRegion)
             {
                 ReportRegion region = item as ReportRegion;
                 TabControl tabs = new TabControl();
+                tabs.Items.Add(new TabItem { Header = "Region", Content = CreateRegionEditor(region) });
+                if (region.Presenter == null || region.Presenter.ReportDefinitionReference == null)
+                {
+                    // The presenter editors read the report the presenter takes its data from; a
+                    // tile template has one only once the report it is previewed with is chosen.
+                    return tabs;
+                }
                 tabs.Items.Add(new TabItem { Header = "Presenter", Content = new ContentControl { Content = region.Presenter } });
                 tabs.Items.Add(new TabItem { Header = "Base", Content = new PresenterBaseProperties { DataContext = region.Presenter } });
                 tabs.Items.Add(new TabItem { Header = "Visibility", Content = new PresenterVisibilityRulesProperties { DataContext = region } });
-                if (region.Presenter != null)
-                {
-                    tabs.Items.Add(new TabItem { Header = "Click actions", Content = CreateClickActionsEditor(region.Presenter) });
-                }
+                tabs.Items.Add(new TabItem { Header = "Click actions", Content = CreateClickActionsEditor(region.Presenter) });
                 return tabs;
             }
 
@@ -126,7 +156,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 case ReportStructureElement.ReportStructureType.PROPERTIES:
                     return new GeneralProperties { DataContext = _viewModel.PresenterContainer };
                 case ReportStructureElement.ReportStructureType.QUERY:
-                    return new GeneralProperties { DataContext = _viewModel.Query };
+                    return CreateQueryEditor();
+                case ReportStructureElement.ReportStructureType.REGIONS:
+                    Button btnAddLayer = new Button { Content = "New layer", Margin = new Thickness(3), HorizontalAlignment = HorizontalAlignment.Left };
+                    btnAddLayer.Click += (sender, e) => _viewModel.AddLayer();
+                    return btnAddLayer;
                 case ReportStructureElement.ReportStructureType.COLUMNS:
                 case ReportStructureElement.ReportStructureType.ROWS:
                     return CreateNumberOfItemsEditor(element);
@@ -139,6 +173,31 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 default:
                     return null;
             }
+        }
+
+        /// <summary>
+        /// The report's query; a query dragged from the solution browser and dropped here becomes
+        /// the report's query.
+        /// </summary>
+        private FrameworkElement CreateQueryEditor()
+        {
+            StackPanel panel = new StackPanel { AllowDrop = _viewModel is ReportBuilderViewModel, Background = System.Windows.Media.Brushes.Transparent };
+            GeneralProperties properties = new GeneralProperties { DataContext = _viewModel.Query, IsEnabled = false };
+            panel.Children.Add(properties);
+            if (panel.AllowDrop)
+            {
+                panel.Children.Add(new TextBlock { Text = "Drop a query from the solution browser here to use it.", Margin = new Thickness(3) });
+                panel.Drop += (sender, e) =>
+                {
+                    CommonQueryDefinition query = (e.Data.GetData("DraggedData") as DragRequest)?.Item as CommonQueryDefinition;
+                    if (query != null)
+                    {
+                        (_viewModel as ReportBuilderViewModel).SetQuery(query.ID);
+                        properties.DataContext = _viewModel.Query;
+                    }
+                };
+            }
+            return panel;
         }
 
         /// <summary>
@@ -191,11 +250,43 @@ namespace LannoRio.Pellalix.Designer.UserControls
         /// </summary>
         private static FrameworkElement CreateNumberOfItemsEditor(ReportStructureElement element)
         {
+            return CreateField("Number of " + element.Caption.ToLower() + ":", element, "NoOfItems");
+        }
+
+        /// <summary>
+        /// The caption of a region and the cells it covers; the region can be removed here.
+        /// </summary>
+        private FrameworkElement CreateRegionEditor(ReportRegion region)
+        {
+            StackPanel panel = new StackPanel();
+            panel.Children.Add(CreateField("Caption:", region, "Caption"));
+            panel.Children.Add(CreateField("Row:", region, "Row"));
+            panel.Children.Add(CreateField("Column:", region, "Column"));
+            panel.Children.Add(CreateField("Row span:", region, "RowSpan"));
+            panel.Children.Add(CreateField("Column span:", region, "ColumnSpan"));
+            Button btnRemove = new Button { Content = "Remove region", Margin = new Thickness(3), HorizontalAlignment = HorizontalAlignment.Left };
+            btnRemove.Click += (sender, e) => _viewModel.RemoveRegion(region);
+            panel.Children.Add(btnRemove);
+            return panel;
+        }
+
+        /// <summary>
+        /// A label and a text box bound to the property path of source.
+        /// </summary>
+        private static FrameworkElement CreateField(string label, object source, string path)
+        {
+            TextBox textBox = new TextBox { MinWidth = 150, Margin = new Thickness(3) };
+            textBox.SetBinding(TextBox.TextProperty, new Binding(path) { Source = source });
+            return CreateRow(new TextBlock { Text = label, MinWidth = 120, Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center }, textBox);
+        }
+
+        private static FrameworkElement CreateRow(params UIElement[] elements)
+        {
             StackPanel panel = new StackPanel { Orientation = Orientation.Horizontal };
-            panel.Children.Add(new TextBlock { Text = "Number of " + element.Caption.ToLower() + ":", Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center });
-            TextBox textBox = new TextBox { MinWidth = 50, Margin = new Thickness(3), DataContext = element };
-            textBox.SetBinding(TextBox.TextProperty, new Binding("NoOfItems"));
-            panel.Children.Add(textBox);
+            foreach (UIElement element in elements)
+            {
+                panel.Children.Add(element);
+            }
             return panel;
         }
 

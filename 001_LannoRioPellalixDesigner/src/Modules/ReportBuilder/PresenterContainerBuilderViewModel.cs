@@ -1,8 +1,11 @@
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common;
+using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
@@ -103,6 +106,56 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         {
             PresenterContainer.RaisePropertyChanged("Regions");
             RaisePropertyChanged("PresenterContainer");
+        }
+
+        /// <summary>
+        /// The presenter classes a new region can show.
+        /// </summary>
+        public static List<Type> PresenterTypes
+        {
+            get { return typeof(BasePresenter).Assembly.GetTypes().Where(x => x.IsSubclassOf(typeof(BasePresenter)) && !x.IsAbstract && x.GetConstructor(Type.EmptyTypes) != null).OrderBy(x => x.Name).ToList(); }
+        }
+
+        /// <summary>
+        /// Adds an empty layer numbered after the last one.
+        /// </summary>
+        public Layer AddLayer()
+        {
+            ReportStructureElement regions = StructureElements.First(x => x.Type == ReportStructureElement.ReportStructureType.REGIONS);
+            int layerNo = regions.Items.OfType<Layer>().Select(x => x.LayerNo + 1).DefaultIfEmpty(0).Max();
+            Layer layer = new Layer { LayerNo = layerNo, Report = PresenterContainer };
+            regions.Items.Add(layer);
+            return layer;
+        }
+
+        /// <summary>
+        /// Adds a region with a new presenter of presenterType to the layer, and so to the
+        /// container, in its first row and column.
+        /// </summary>
+        public ReportRegion AddRegion(Layer layer, Type presenterType)
+        {
+            BasePresenter presenter = (BasePresenter)Activator.CreateInstance(presenterType);
+            presenter.ReportDefinitionReference = DataReport;
+            presenter.BelongsToTileTemplate = PresenterContainer is TileTemplate;
+            ReportRegion region = new ReportRegion { Caption = presenterType.Name, Presenter = presenter };
+            region.ResetLayerNo(layer.LayerNo);
+            region.ResetLayerCaption(layer.Caption);
+            layer.Items.Add(region);
+            RaiseReportDefinitionChanged();
+            return region;
+        }
+
+        /// <summary>
+        /// Removes the region from its layer and so from the container.
+        /// </summary>
+        public void RemoveRegion(ReportRegion region)
+        {
+            ReportStructureElement regions = StructureElements.First(x => x.Type == ReportStructureElement.ReportStructureType.REGIONS);
+            foreach (Layer layer in regions.Items.OfType<Layer>().Where(x => x.Items.Contains(region)))
+            {
+                layer.Items.Remove(region);
+            }
+            RaiseReportDefinitionChanged();
         }
 
         /// <summary>

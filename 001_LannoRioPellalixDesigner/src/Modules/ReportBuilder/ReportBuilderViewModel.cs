@@ -80,6 +80,23 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         }
 
         /// <summary>
+        /// Makes the query with this ID, read with its connection, the report's query; the result
+        /// of the old query is dropped.
+        /// </summary>
+        public void SetQuery(string queryId)
+        {
+            CommonQueryDefinition query = FrameworkDbProvider.GetQuery(queryId, (Application.Current as App).MainShell.Connections);
+            if (query == null)
+            {
+                return;
+            }
+            ReportDefinition.Query = query;
+            ReportDefinition.QueryID = query.ID;
+            QueryResult = null;
+            RaisePropertyChanged("Query");
+        }
+
+        /// <summary>
         /// Runs the report's query and makes its result the QueryResult. maxRows limits the rows of
         /// a SQL result; zero or less takes them all. A failure is shown and keeps the old result.
         /// </summary>

@@ -32,7 +32,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
             if (vm != null && cboReports.SelectedItem is KeyValuePair<string, string>)
             {
                 KeyValuePair<string, string> report = (KeyValuePair<string, string>)cboReports.SelectedItem;
-                vm.ReportDefinitionReference = vm.FrameworkDbProvider.GetReport(report.Key);
+                vm.ReportDefinitionReference = vm.FrameworkDbProvider.GetReport(report.Key, true);
             }
         }
 
