@@ -44,10 +44,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 _viewModel.PropertyChanged += ViewModel_PropertyChanged;
                 _viewModel.PresenterContainer.PropertyChanged += PresenterContainer_PropertyChanged;
-                if (_viewModel.IsSystemElementAndReadOnly)
-                {
-                    ccProperties.IsEnabled = false;
-                }
+                ccProperties.IsEnabled = !_viewModel.IsSystemElementAndReadOnly;
             }
             BuildPreview();
             ShowResult();
@@ -246,11 +243,23 @@ namespace LannoRio.Pellalix.Designer.UserControls
         }
 
         /// <summary>
-        /// The number of columns or rows; each step up appends one, each step down drops the last.
+        /// The number of columns or rows, one more appended or the last one dropped at a time.
         /// </summary>
         private static FrameworkElement CreateNumberOfItemsEditor(ReportStructureElement element)
         {
-            return CreateField("Number of " + element.Caption.ToLower() + ":", element, "NoOfItems");
+            TextBlock txtCount = new TextBlock { MinWidth = 30, Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center };
+            txtCount.SetBinding(TextBlock.TextProperty, new Binding("NoOfItems") { Source = element, Mode = BindingMode.OneWay });
+            Button btnAdd = new Button { Content = "Add", Margin = new Thickness(3) };
+            btnAdd.Click += (sender, e) => element.NoOfItems = element.NoOfItems + 1;
+            Button btnRemove = new Button { Content = "Remove last", Margin = new Thickness(3) };
+            btnRemove.Click += (sender, e) =>
+            {
+                if (element.NoOfItems > 0)
+                {
+                    element.NoOfItems = element.NoOfItems - 1;
+                }
+            };
+            return CreateRow(new TextBlock { Text = "Number of " + element.Caption.ToLower() + ":", Margin = new Thickness(3), VerticalAlignment = VerticalAlignment.Center }, txtCount, btnAdd, btnRemove);
         }
 
         /// <summary>
