@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {
@@ -31,6 +32,36 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             get { return (string)GetValue(SelectedQueryColumnProperty); }
             set { SetValue(SelectedQueryColumnProperty, value); }
+        }
+
+        /// <summary>
+        /// the style of the text box; the text box still hides when HideTextBox is set
+        /// </summary>
+        public static readonly DependencyProperty TextBoxStyleProperty = DependencyProperty.Register("TextBoxStyle", typeof(Style), typeof(QueryColumnSelector), new PropertyMetadata(null, TextBoxStyleChanged));
+        public Style TextBoxStyle
+        {
+            get { return (Style)GetValue(TextBoxStyleProperty); }
+            set { SetValue(TextBoxStyleProperty, value); }
+        }
+
+        private static void TextBoxStyleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var selector = (QueryColumnSelector)d;
+            var style = new Style(typeof(TextBox), selector.TextBoxStyle);
+            var hide = new DataTrigger { Binding = new Binding("HideTextBox") { Source = selector }, Value = true };
+            hide.Setters.Add(new Setter(VisibilityProperty, Visibility.Collapsed));
+            style.Triggers.Add(hide);
+            selector.tbColumn.Style = style;
+        }
+
+        /// <summary>
+        /// the style of the combo box
+        /// </summary>
+        public static readonly DependencyProperty ComboBoxStyleProperty = DependencyProperty.Register("ComboBoxStyle", typeof(Style), typeof(QueryColumnSelector), new PropertyMetadata(null, (d, e) => ((QueryColumnSelector)d).cboColumns.Style = (Style)e.NewValue));
+        public Style ComboBoxStyle
+        {
+            get { return (Style)GetValue(ComboBoxStyleProperty); }
+            set { SetValue(ComboBoxStyleProperty, value); }
         }
 
         /// <summary>
