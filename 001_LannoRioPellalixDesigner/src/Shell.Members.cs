@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.Folders;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Designer.Modules.SolutionBrowser;
 using LannoRio.Pellalix.Engine.General;
@@ -84,6 +85,10 @@ namespace LannoRio.Pellalix.Designer
             {
                 PellalixClient = new PellalixClient(serverUrl);
             }
+
+            Title = Title + " - " + GetDataSourceFromConnectionString(connectionString);
+            RegisterMessages();
+            CreateInitialShell();
         }
 
         #region Framework
@@ -235,35 +240,172 @@ namespace LannoRio.Pellalix.Designer
         }
 
         /// <summary>
-        /// Runs the provider's save; a refused or failed save is shown with the provider's message.
-        /// The provider leaves the element's state as it was, so a saved element is marked stored
-        /// and clean here, and a new one is announced to the solution browser.
+        /// Runs the provider's save. The provider leaves the element's state as it was, so a saved
+        /// element is marked stored and clean here, and a new one is announced to the solution
+        /// browser.
         /// </summary>
         private bool DoSave(IPellalixBaseElement element, Func<bool> save)
         {
+            VersionControlElement versionControlElement = element as VersionControlElement;
+            bool isNew = versionControlElement != null && versionControlElement.IsNew;
+            if (!RunProviderAction(element, save, "save"))
+            {
+                return false;
+            }
+
+            if (versionControlElement != null)
+            {
+                versionControlElement.IsNew = false;
+            }
+            element.IsDirty = false;
+            if (isNew)
+            {
+                NewElementAddedMessage.Send(new AddDeleteSaveElementPayload { ObjectToHandle = element });
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Saves every open editor whose element has changes; a pane that edits no single element
+        /// is always saved.
+        /// </summary>
+        private void PerformSave()
+        {
+            foreach (RadPane pane in paneGroupDocumentHost.Items.OfType<RadPane>().ToList())
+            {
+                IPellalixBaseElement element = (pane.DataContext as BaseViewModel)?.PellalixBaseElement;
+                if (element == null || element.IsDirty)
+                {
+                    SavePane(pane);
+                }
+            }
+        }
+
+        public bool SaveSelectedPane()
+        {
+            return SavePane(paneGroupDocumentHost.SelectedPane);
+        }
+
+        /// <summary>
+        /// Saves the pane's element as a new element under the name the user enters; the pane then
+        /// edits the copy. When the save fails, the element keeps its ID and name.
+        /// </summary>
+        private void SaveAsPane(object thePane)
+        {
+            VersionControlElement element = ((thePane as RadPane)?.DataContext as BaseViewModel)?.PellalixBaseElement as VersionControlElement;
+            if (element == null)
+            {
+                return;
+            }
+
+            EnterTextWindow window = new EnterTextWindow("Save as", "Name of the new " + FoldersViewModel.GetRealEntityType((IPellalixBaseElement)element) + ":");
+            if (window.ShowDialog() != true || string.IsNullOrWhiteSpace(window.EnteredText))
+            {
+                return;
+            }
+
+            string id = element.ID;
+            string name = element.Name;
+            bool isNew = element.IsNew;
+            element.ID = Guid.NewGuid().ToString();
+            element.Name = window.EnteredText;
+            element.IsNew = true;
+            if (!SavePane(thePane))
+            {
+                element.ID = id;
+                element.Name = name;
+                element.IsNew = isNew;
+            }
+        }
+
+        public bool DoDeleteReport(Report report)
+        {
+            return DoDelete(report, () => CurrentProvider.DeleteReport(report));
+        }
+
+        public bool DoDeleteTileTemplate(TileTemplate tileTemplate)
+        {
+            return DoDelete(tileTemplate, () => CurrentProvider.DeleteTileTemplate(tileTemplate));
+        }
+
+        public bool DoDeleteQuery(QueryDefinition query)
+        {
+            return DoDelete(query, () => CurrentProvider.DeleteQuery(query));
+        }
+
+        public bool DoDeleteSqlQuery(DatabaseQueryDefinition query)
+        {
+            return DoDelete(query, () => CurrentProvider.DeleteQuery(query));
+        }
+
+        public bool DoDeleteAppInsightsQuery(AppInsightsQueryDefinition query)
+        {
+            return DoDelete(query, () => CurrentProvider.DeleteQuery(query));
+        }
+
+        public bool DoDeleteDaxQuery(DaxQueryDefinition query)
+        {
+            return DoDelete(query, () => CurrentProvider.DeleteQuery(query));
+        }
+
+        public bool DoDeleteFilter(Filter filter)
+        {
+            return DoDelete(filter, () => CurrentProvider.DeleteFilter(filter));
+        }
+
+        public bool DoDeleteImage(Image image)
+        {
+            return DoDelete(image, () => CurrentProvider.DeleteImage(image));
+        }
+
+        public bool DoDeleteMenuGroup(MenuGroup menuGroup)
+        {
+            return DoDelete(menuGroup, () => CurrentProvider.DeleteMenuGroup(menuGroup));
+        }
+
+        public bool DoDeleteReportContainer(ReportContainer reportContainer)
+        {
+            return DoDelete(reportContainer, () => CurrentProvider.DeleteReportContainer(reportContainer));
+        }
+
+        public bool DoDeleteTemplateGroup(TemplateGroup templateGroup)
+        {
+            return DoDelete(templateGroup, () => CurrentProvider.DeleteTemplateGroup(templateGroup));
+        }
+
+        /// <summary>
+        /// Asks first (AskDelete), then runs the provider's delete; a deleted element leaves the
+        /// solution browser.
+        /// </summary>
+        private bool DoDelete(IPellalixBaseElement element, Func<bool> delete)
+        {
+            if (!AskDelete(element) || !RunProviderAction(element, delete, "delete"))
+            {
+                return false;
+            }
+
+            _solutionBrowserViewModel?.FoldersViewModel.GetFolder(element.Folder)?.RemoveChildren(element);
+            return true;
+        }
+
+        /// <summary>
+        /// Runs a provider call on an element; a refused or failed call is shown with the
+        /// provider's message.
+        /// </summary>
+        private bool RunProviderAction(IPellalixBaseElement element, Func<bool> action, string verb)
+        {
             try
             {
-                VersionControlElement versionControlElement = element as VersionControlElement;
-                bool isNew = versionControlElement != null && versionControlElement.IsNew;
-                if (save())
+                if (action())
                 {
-                    if (versionControlElement != null)
-                    {
-                        versionControlElement.IsNew = false;
-                    }
-                    element.IsDirty = false;
-                    if (isNew)
-                    {
-                        NewElementAddedMessage.Send(new AddDeleteSaveElementPayload { ObjectToHandle = element });
-                    }
                     return true;
                 }
-                new UserInfoDialog("Could not save '" + element.Name + "'." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Save failed", UserDialogTypes.UserError);
+                new UserInfoDialog("Could not " + verb + " '" + element.Name + "'." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Could not " + verb, UserDialogTypes.UserError);
             }
             catch (Exception ex)
             {
-                log.LogError(ex, "Could not save " + element.ID);
-                new UserInfoDialog(ex, "Could not save '" + element.Name + "'", "Save failed");
+                log.LogError(ex, "Could not " + verb + " " + element.ID);
+                new UserInfoDialog(ex, "Could not " + verb + " '" + element.Name + "'", "Could not " + verb);
             }
             return false;
         }
@@ -337,13 +479,21 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         private bool SelectOpenPane(string id)
         {
-            RadPane pane = paneGroupDocumentHost.Items.OfType<RadPane>().FirstOrDefault(x => x.DataContext is BaseViewModel && !string.IsNullOrEmpty(id) && (x.DataContext as BaseViewModel).ID == id);
+            RadPane pane = FindOpenPane(id);
             if (pane == null)
             {
                 return false;
             }
             pane.IsSelected = true;
             return true;
+        }
+
+        /// <summary>
+        /// The open pane whose view model edits the element with this ID; null when none does.
+        /// </summary>
+        private RadPane FindOpenPane(string id)
+        {
+            return paneGroupDocumentHost.Items.OfType<RadPane>().FirstOrDefault(x => x.DataContext is BaseViewModel && !string.IsNullOrEmpty(id) && (x.DataContext as BaseViewModel).ID == id);
         }
 
         /// <summary>
@@ -361,6 +511,223 @@ namespace LannoRio.Pellalix.Designer
         public void Cleanup()
         {
             Messenger.Default.Unregister(this);
+        }
+        #endregion
+
+        #region Messages and menus
+        /// <summary>
+        /// The panes ask the shell, through these messages, to open, save, delete or close an
+        /// element, to show an error, to save translations and to restore from history.
+        /// </summary>
+        private void RegisterMessages()
+        {
+            RequestOpenElementMessage.Register(this, OnRequestOpenElement);
+            RequestSaveElementMessage.Register(this, OnRequestSaveElement);
+            RequestDeleteElementMessage.Register(this, OnRequestDeleteElement);
+            ClosePane.Register(this, OnClosePane);
+            RaiseErrorMessage.Register(this, exception => new UserInfoDialog(exception));
+            SaveTranslations.Register(this, translations => TranslationHandler.SaveTranslations(translations));
+            RestoreFromHistory.Register(this, payload => Restore(payload, false));
+            RestoreCopyFromHistory.Register(this, payload => Restore(payload, true));
+        }
+
+        /// <summary>
+        /// Opens the element in its editor; an element given only by ID and type is read by the
+        /// editor's DoOpen method.
+        /// </summary>
+        private void OnRequestOpenElement(ActionOnElementPayload payload)
+        {
+            string id = payload.ObjectToHandle != null ? payload.ObjectToHandle.ID : payload.ID;
+            DoOpen(payload.ObjectToHandle != null ? FoldersViewModel.GetRealEntityType(payload.ObjectToHandle) : payload.Type, id, payload.Source);
+        }
+
+        private void DoOpen(PellalixEntityType entityType, string id, object sender)
+        {
+            switch (entityType)
+            {
+                case PellalixEntityType.Report:
+                    DoOpenReport(sender, id, true);
+                    break;
+                case PellalixEntityType.TileTemplate:
+                    DoOpenTileTemplate(sender, id, true);
+                    break;
+                case PellalixEntityType.Query:
+                    DoOpenMdxQuery(sender, id, true);
+                    break;
+                case PellalixEntityType.DatabaseQuery:
+                    DoOpenSqlQuery(sender, id, true);
+                    break;
+                case PellalixEntityType.AppInsightsQuery:
+                    DoOpenAppInsightsQuery(sender, id, true);
+                    break;
+                case PellalixEntityType.DaxQuery:
+                    DoOpenDaxQuery(sender, id, true);
+                    break;
+                case PellalixEntityType.Filter:
+                case PellalixEntityType.DateFilter:
+                case PellalixEntityType.ParameterFilter:
+                    DoOpenFilter(sender, id, true);
+                    break;
+                case PellalixEntityType.ContextFilter:
+                    DoOpenContextFilter(sender, id, true);
+                    break;
+                case PellalixEntityType.Image:
+                    DoOpenImage(sender, id, true);
+                    break;
+                case PellalixEntityType.Menu:
+                case PellalixEntityType.MenuGroup:
+                    DoOpenMenuGroup(sender, id, true);
+                    break;
+                case PellalixEntityType.ReportContainer:
+                    DoOpenReportContainer(sender, id, true);
+                    break;
+                case PellalixEntityType.TemplateGroup:
+                    DoOpenTemplateGroup(sender, id, true);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Saves the element through the pane that edits it.
+        /// </summary>
+        private void OnRequestSaveElement(ActionOnElementPayload payload)
+        {
+            RadPane pane = FindOpenPane(payload.ObjectToHandle != null ? payload.ObjectToHandle.ID : payload.ID);
+            if (pane != null)
+            {
+                SavePane(pane);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the element itself, which need not be the one its pane edits (an image that got a
+        /// new ID is deleted under its old one).
+        /// </summary>
+        private void OnRequestDeleteElement(ActionOnElementPayload payload)
+        {
+            switch (payload.ObjectToHandle)
+            {
+                case Report report:
+                    DoDeleteReport(report);
+                    break;
+                case TileTemplate tileTemplate:
+                    DoDeleteTileTemplate(tileTemplate);
+                    break;
+                case QueryDefinition query:
+                    DoDeleteQuery(query);
+                    break;
+                case DatabaseQueryDefinition sqlQuery:
+                    DoDeleteSqlQuery(sqlQuery);
+                    break;
+                case AppInsightsQueryDefinition appInsightsQuery:
+                    DoDeleteAppInsightsQuery(appInsightsQuery);
+                    break;
+                case DaxQueryDefinition daxQuery:
+                    DoDeleteDaxQuery(daxQuery);
+                    break;
+                case Filter filter:
+                    DoDeleteFilter(filter);
+                    break;
+                case Image image:
+                    DoDeleteImage(image);
+                    break;
+                case MenuGroup menuGroup:
+                    DoDeleteMenuGroup(menuGroup);
+                    break;
+                case ReportContainer reportContainer:
+                    DoDeleteReportContainer(reportContainer);
+                    break;
+                case TemplateGroup templateGroup:
+                    DoDeleteTemplateGroup(templateGroup);
+                    break;
+            }
+        }
+
+        private void OnClosePane(object pane)
+        {
+            RadPane radPane = pane as RadPane;
+            if (radPane != null && paneGroupDocumentHost.Items.Contains(radPane))
+            {
+                paneGroupDocumentHost.RemovePane(radPane);
+            }
+        }
+
+        /// <summary>
+        /// Restores the revision of the history entry, which the engine does for queries and
+        /// template groups: in place, after which the element's pane is opened again, or as a copy,
+        /// which is opened beside it.
+        /// </summary>
+        private void Restore(RestoreFromHistoryPayload payload, bool asCopy)
+        {
+            string id = (payload.ViewModel as BaseViewModel)?.ID ?? payload.History.Id;
+            bool isQuery = payload.ElementType == PellalixEntityType.Query || payload.ElementType == PellalixEntityType.DatabaseQuery || payload.ElementType == PellalixEntityType.AppInsightsQuery || payload.ElementType == PellalixEntityType.DaxQuery;
+            if (!isQuery && payload.ElementType != PellalixEntityType.TemplateGroup)
+            {
+                new UserInfoDialog("Restoring from history is not possible for a " + payload.ElementType + ".", "Restore from history", UserDialogTypes.UserInformation);
+                return;
+            }
+
+            string restoredId;
+            if (asCopy)
+            {
+                restoredId = isQuery ? CurrentProvider.RestoreQueryCopyFromHistory(id, payload.History.RevisionDate) : CurrentProvider.RestoreTemplateGroupCopyFromHistory(id, payload.History.RevisionDate);
+            }
+            else
+            {
+                bool restored = isQuery ? CurrentProvider.RestoreQueryFromHistory(id, payload.History.RevisionDate) : CurrentProvider.RestoreTemplateGroupFromHistory(id, payload.History.RevisionDate);
+                restoredId = restored ? id : null;
+                if (restored)
+                {
+                    OnClosePane(FindOpenPane(id));
+                }
+            }
+
+            if (string.IsNullOrEmpty(restoredId))
+            {
+                new UserInfoDialog("Could not restore the revision." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Restore from history", UserDialogTypes.UserError);
+                return;
+            }
+            DoOpen(payload.ElementType, restoredId, null);
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            CloseApplication();
+        }
+
+        private void mnuExit_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void mnuDelete_Click(object sender, RoutedEventArgs e)
+        {
+            DeletePane(paneGroupDocumentHost.SelectedPane);
+        }
+
+        private void mnuNewTemplateGroup_Click(object sender, RoutedEventArgs e)
+        {
+            CreateNewTemplateGroup(null);
+        }
+
+        private void mnuAdministration_Click(object sender, RoutedEventArgs e)
+        {
+            DoOpenAdministration();
+        }
+
+        private void mnuTranslations_Click(object sender, RoutedEventArgs e)
+        {
+            DoOpenTranslations();
+        }
+
+        private void mnuCompareFrameworks_Click(object sender, RoutedEventArgs e)
+        {
+            DoOpenCompareFrameworks();
+        }
+
+        private void mnuSolutionBrowser_Click(object sender, RoutedEventArgs e)
+        {
+            ShowSolutionBrowser();
         }
         #endregion
 
