@@ -653,14 +653,16 @@ namespace LannoRio.Pellalix.Designer
         }
 
         /// <summary>
-        /// Restores the revision of the history entry, which the engine does for queries and
-        /// template groups: in place, after which the element's pane is opened again, or as a copy,
-        /// which is opened beside it.
+        /// Restores the revision of the history entry, which the engine keeps for queries (of every
+        /// kind, as Query) and template groups: in place, after which the element's pane is opened
+        /// again, or as a copy, which is opened beside it, in the editor of the element's kind.
         /// </summary>
         private void Restore(RestoreFromHistoryPayload payload, bool asCopy)
         {
-            string id = (payload.ViewModel as BaseViewModel)?.ID ?? payload.History.Id;
-            bool isQuery = payload.ElementType == PellalixEntityType.Query || payload.ElementType == PellalixEntityType.DatabaseQuery || payload.ElementType == PellalixEntityType.AppInsightsQuery || payload.ElementType == PellalixEntityType.DaxQuery;
+            BaseViewModel viewModel = payload.ViewModel as BaseViewModel;
+            string id = viewModel?.ID ?? payload.History.Id;
+            PellalixEntityType entityType = viewModel?.PellalixBaseElement != null ? FoldersViewModel.GetRealEntityType(viewModel.PellalixBaseElement) : payload.ElementType;
+            bool isQuery = payload.ElementType == PellalixEntityType.Query;
             if (!isQuery && payload.ElementType != PellalixEntityType.TemplateGroup)
             {
                 new UserInfoDialog("Restoring from history is not possible for a " + payload.ElementType + ".", "Restore from history", UserDialogTypes.UserInformation);
@@ -687,7 +689,7 @@ namespace LannoRio.Pellalix.Designer
                 new UserInfoDialog("Could not restore the revision." + Environment.NewLine + CurrentProvider.SQLErrorMessage, "Restore from history", UserDialogTypes.UserError);
                 return;
             }
-            DoOpen(payload.ElementType, restoredId, null);
+            DoOpen(entityType, restoredId, null);
         }
 
         private void Window_Closed(object sender, EventArgs e)
