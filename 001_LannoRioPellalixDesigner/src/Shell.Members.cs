@@ -1174,13 +1174,14 @@ namespace LannoRio.Pellalix.Designer
         }
 
         /// <summary>
-        /// Opens a new template group, in the framework's default folder for template groups.
+        /// Opens a new template group without a folder: its first save puts it in the Public folder
+        /// under the default folder for template groups, or in that folder itself
+        /// (FrameworkDbProvider.SaveTemplateGroup).
         /// </summary>
         public void CreateNewTemplateGroup(object sender)
         {
             TemplateGroup templateGroup = new TemplateGroup();
             templateGroup.InitializeNewTemplateGroup();
-            templateGroup.Folder = CurrentProvider.GetDefaultFolderForTemplateGroup()?.ID;
             OpenTemplateGroupPane(templateGroup, true);
         }
 
