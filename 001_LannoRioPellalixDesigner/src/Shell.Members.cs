@@ -1119,10 +1119,8 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public void DoOpenAdministration()
         {
-            Modules.Administration.AdministrationView view = paneGroupDocumentHost.Items.OfType<Modules.Administration.AdministrationView>().FirstOrDefault();
-            if (view != null)
+            if (SelectOpenPane<Modules.Administration.AdministrationView>())
             {
-                view.IsSelected = true;
                 return;
             }
             OpenDocumentPane(new Modules.Administration.AdministrationView(new Modules.Administration.AdministrationViewModel(CurrentProvider)));
@@ -1190,13 +1188,25 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public void DoOpenCompareFrameworks()
         {
-            Modules.CompareFrameworks.CompareFrameworksView view = paneGroupDocumentHost.Items.OfType<Modules.CompareFrameworks.CompareFrameworksView>().FirstOrDefault();
-            if (view != null)
+            if (SelectOpenPane<Modules.CompareFrameworks.CompareFrameworksView>())
             {
-                view.IsSelected = true;
                 return;
             }
             OpenDocumentPane(new Modules.CompareFrameworks.CompareFrameworksView(new Modules.CompareFrameworks.CompareFrameworksViewModel(CurrentProvider)));
+        }
+
+        /// <summary>
+        /// Selects the open pane of this type (the tools open one pane each); false when none is open.
+        /// </summary>
+        private bool SelectOpenPane<T>() where T : RadPane
+        {
+            T pane = paneGroupDocumentHost.Items.OfType<T>().FirstOrDefault();
+            if (pane == null)
+            {
+                return false;
+            }
+            pane.IsSelected = true;
+            return true;
         }
 
         private void OpenTemplateGroupPane(TemplateGroup templateGroup, bool activate)
@@ -1229,10 +1239,8 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public void DoOpenTranslations()
         {
-            Modules.Translations.TranslationsView view = paneGroupDocumentHost.Items.OfType<Modules.Translations.TranslationsView>().FirstOrDefault();
-            if (view != null)
+            if (SelectOpenPane<Modules.Translations.TranslationsView>())
             {
-                view.IsSelected = true;
                 return;
             }
             OpenDocumentPane(new Modules.Translations.TranslationsView(TranslationHandler));
