@@ -391,29 +391,17 @@ namespace LannoRio.Pellalix.Designer.UserControls
         }
 
         /// <summary>
-        /// One grid column for each row hierarchy (the member captions) and one for each result
-        /// column (the formatted values).
+        /// The result in the grid, with its number of rows and columns.
         /// </summary>
         private void ShowResult()
         {
-            dgResult.Columns.Clear();
-            dgResult.ItemsSource = null;
             QueryResult result = _viewModel?.QueryResult;
+            queryResultsGrid.QueryResult = result;
             if (result == null)
             {
                 txtResultInfo.Text = string.Empty;
                 return;
             }
-
-            for (int i = 0; i < result.RowHierarchies.Count; i++)
-            {
-                dgResult.Columns.Add(new DataGridTextColumn { Header = result.RowHierarchies[i].Caption, Binding = new Binding("[r" + i + "]") });
-            }
-            for (int i = 0; i < result.Columns.Count; i++)
-            {
-                dgResult.Columns.Add(new DataGridTextColumn { Header = result.Columns[i].Caption, Binding = new Binding("[c" + i + "]") });
-            }
-            dgResult.ItemsSource = result.ToDynamicObjects();
             txtResultInfo.Text = result.Rows.Count + " rows, " + result.Columns.Count + " columns (" + result.ExecutionEnded + ")";
         }
 
