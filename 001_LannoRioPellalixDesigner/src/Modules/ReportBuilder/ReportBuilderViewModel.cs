@@ -27,7 +27,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
     {
         private ILogger log = Logging.LoggerFactory.CreateLogger<ReportBuilderViewModel>();
         private Report _reportDefinition;
-        private string _dirtyReason = String.Empty;
 
         public ReportBuilderViewModel(FrameworkDbProvider provider, Report report) : base(provider)
         {
@@ -56,27 +55,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         public override Report DataReport
         {
             get { return ReportDefinition; }
-        }
-
-        /// <summary>
-        /// Why the designer changed the report rather than the user; empty when it did not. Giving
-        /// a reason marks the report dirty, so the change is saved.
-        /// </summary>
-        public string DirtyReason
-        {
-            get { return _dirtyReason; }
-            set
-            {
-                if (_dirtyReason != value)
-                {
-                    _dirtyReason = value;
-                    if (!string.IsNullOrEmpty(_dirtyReason))
-                    {
-                        ReportDefinition.IsDirty = true;
-                    }
-                    RaisePropertyChanged("DirtyReason");
-                }
-            }
         }
 
         /// <summary>
@@ -260,11 +238,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
             {
                 DirtyReason = "Replaced the references to '" + id + "' with " + element.EntityType + " '" + element.Name + "' (" + element.ID + ")";
             }
-        }
-
-        private static bool IsDatabaseImage(ReportGraphic graphic, string id)
-        {
-            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }

@@ -2,7 +2,6 @@ using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
-using System;
 
 namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
 {
@@ -14,7 +13,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
     {
         private TileTemplate _tileTemplateDefinition;
         private Report _reportDefinitionReference;
-        private string _dirtyReason = String.Empty;
 
         public TileTemplateBuilderViewModel(FrameworkDbProvider provider, TileTemplate tileTemplate) : base(provider)
         {
@@ -66,27 +64,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
         }
 
         /// <summary>
-        /// Why the designer changed the template rather than the user; empty when it did not.
-        /// Giving a reason marks the template dirty.
-        /// </summary>
-        public string DirtyReason
-        {
-            get { return _dirtyReason; }
-            set
-            {
-                if (_dirtyReason != value)
-                {
-                    _dirtyReason = value;
-                    if (!string.IsNullOrEmpty(_dirtyReason))
-                    {
-                        TileTemplateDefinition.IsDirty = true;
-                    }
-                    RaisePropertyChanged("DirtyReason");
-                }
-            }
-        }
-
-        /// <summary>
         /// Drops the background image or the preview report when it is the deleted element.
         /// </summary>
         public void DeleteElementReference(PellalixEntityType type, string id)
@@ -116,11 +93,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                 TileTemplateDefinition.BackgroundImage.Source = element.ID;
                 DirtyReason = "Replaced the references to '" + id + "' with " + element.EntityType + " '" + element.Name + "' (" + element.ID + ")";
             }
-        }
-
-        private static bool IsDatabaseImage(ReportGraphic graphic, string id)
-        {
-            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }
