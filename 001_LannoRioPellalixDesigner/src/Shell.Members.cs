@@ -918,9 +918,7 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public static Report GetReport()
         {
-            Shell shell = (Application.Current as App)?.MainShell;
-            Modules.ReportBuilder.ReportBuilderViewModel viewModel = (shell?.paneGroupDocumentHost.SelectedItem as RadPane)?.DataContext as Modules.ReportBuilder.ReportBuilderViewModel;
-            return viewModel?.ReportDefinition;
+            return Modules.ReportBuilder.General.ColumnDefinitions.GetReportBuilderViewModel()?.ReportDefinition;
         }
         #endregion
 

@@ -1,9 +1,9 @@
 using LannoRio.Pellalix.Designer.UserControls;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
-using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using LannoRio.Pellalix.Engine.Result;
 using System.Windows;
 using System.Windows.Controls;
+using Telerik.Windows.Controls;
 
 namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder.General
 {
@@ -25,12 +25,8 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder.General
         /// </summary>
         public static ReportBuilderViewModel GetReportBuilderViewModel()
         {
-            Report report = Shell.GetReport();
-            if (report == null)
-            {
-                return null;
-            }
-            return (Application.Current as App).MainShell.GetReportBuilderViewModel(report.ID);
+            Shell shell = (Application.Current as App)?.MainShell;
+            return (shell?.paneGroupDocumentHost.SelectedItem as RadPane)?.DataContext as ReportBuilderViewModel;
         }
 
         /// <summary>
