@@ -89,7 +89,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 OnQueryResultChanged();
             }
-            else if (e.PropertyName == "Query" || e.PropertyName == "ReportDefinition" || e.PropertyName == "ReportDefinitionReference")
+            else if (e.PropertyName == "Query")
             {
                 OnQueryChanged();
             }

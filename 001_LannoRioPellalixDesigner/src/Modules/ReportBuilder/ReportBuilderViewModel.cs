@@ -26,7 +26,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
     public class ReportBuilderViewModel : PresenterContainerBuilderViewModel
     {
         private ILogger log = Logging.LoggerFactory.CreateLogger<ReportBuilderViewModel>();
-        private Report _reportDefinition;
+        private readonly Report _reportDefinition;
 
         public ReportBuilderViewModel(FrameworkDbProvider provider, Report report) : base(provider)
         {
@@ -36,15 +36,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         public Report ReportDefinition
         {
             get { return _reportDefinition; }
-            set
-            {
-                if (_reportDefinition != value)
-                {
-                    _reportDefinition = value;
-                    RaisePropertyChanged("ReportDefinition");
-                    RaisePropertyChanged("PresenterContainer");
-                }
-            }
         }
 
         public override PresenterContainer PresenterContainer

@@ -11,7 +11,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
     /// </summary>
     public class TileTemplateBuilderViewModel : PresenterContainerBuilderViewModel
     {
-        private TileTemplate _tileTemplateDefinition;
+        private readonly TileTemplate _tileTemplateDefinition;
         private Report _reportDefinitionReference;
 
         public TileTemplateBuilderViewModel(FrameworkDbProvider provider, TileTemplate tileTemplate) : base(provider)
@@ -22,15 +22,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
         public TileTemplate TileTemplateDefinition
         {
             get { return _tileTemplateDefinition; }
-            set
-            {
-                if (_tileTemplateDefinition != value)
-                {
-                    _tileTemplateDefinition = value;
-                    RaisePropertyChanged("TileTemplateDefinition");
-                    RaisePropertyChanged("PresenterContainer");
-                }
-            }
         }
 
         public override PresenterContainer PresenterContainer
