@@ -2,7 +2,6 @@ using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
-using System;
 
 namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
 {
@@ -12,9 +11,8 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
     /// </summary>
     public class TileTemplateBuilderViewModel : PresenterContainerBuilderViewModel
     {
-        private TileTemplate _tileTemplateDefinition;
+        private readonly TileTemplate _tileTemplateDefinition;
         private Report _reportDefinitionReference;
-        private string _dirtyReason = String.Empty;
 
         public TileTemplateBuilderViewModel(FrameworkDbProvider provider, TileTemplate tileTemplate) : base(provider)
         {
@@ -24,15 +22,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
         public TileTemplate TileTemplateDefinition
         {
             get { return _tileTemplateDefinition; }
-            set
-            {
-                if (_tileTemplateDefinition != value)
-                {
-                    _tileTemplateDefinition = value;
-                    RaisePropertyChanged("TileTemplateDefinition");
-                    RaisePropertyChanged("PresenterContainer");
-                }
-            }
         }
 
         public override PresenterContainer PresenterContainer
@@ -61,27 +50,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                     SetPresenterReferences();
                     RaisePropertyChanged("ReportDefinitionReference");
                     RaisePropertyChanged("Query");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Why the designer changed the template rather than the user; empty when it did not.
-        /// Giving a reason marks the template dirty.
-        /// </summary>
-        public string DirtyReason
-        {
-            get { return _dirtyReason; }
-            set
-            {
-                if (_dirtyReason != value)
-                {
-                    _dirtyReason = value;
-                    if (!string.IsNullOrEmpty(_dirtyReason))
-                    {
-                        TileTemplateDefinition.IsDirty = true;
-                    }
-                    RaisePropertyChanged("DirtyReason");
                 }
             }
         }
@@ -116,11 +84,6 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                 TileTemplateDefinition.BackgroundImage.Source = element.ID;
                 DirtyReason = "Replaced the references to '" + id + "' with " + element.EntityType + " '" + element.Name + "' (" + element.ID + ")";
             }
-        }
-
-        private static bool IsDatabaseImage(ReportGraphic graphic, string id)
-        {
-            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }
