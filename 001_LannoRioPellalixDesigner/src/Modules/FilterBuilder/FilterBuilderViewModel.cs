@@ -150,15 +150,6 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         }
 
         /// <summary>
-        /// True only when the filter is a system element and the main shell does not allow editing
-        /// system elements.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return FilterDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
-        }
-
-        /// <summary>
         /// The result of the filter's query, from the last ExecuteQuery or ExecuteQuerySynchronized.
         /// </summary>
         public QueryResult QueryResult

@@ -15,7 +15,6 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
     public class ImageBuilderViewModel : BaseViewModel
     {
         private Image _imageDefinition;
-        private PellalixFolder _folder;
 
         public ImageBuilderViewModel(FrameworkDbProvider provider, Image image)
         {
@@ -58,20 +57,15 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
         }
 
         /// <summary>
-        /// The folder chosen for the image; the image itself keeps only the folder's ID.
+        /// The folder chosen for the image; the image keeps the folder's ID.
         /// </summary>
         public PellalixFolder Folder
         {
-            get { return _folder; }
             set
             {
-                if (_folder != value)
+                if (value != null && ImageDefinition.Folder != value.ID)
                 {
-                    _folder = value;
-                    if (value != null)
-                    {
-                        ImageDefinition.Folder = value.ID;
-                    }
+                    ImageDefinition.Folder = value.ID;
                     RaisePropertyChanged("Folder");
                 }
             }
