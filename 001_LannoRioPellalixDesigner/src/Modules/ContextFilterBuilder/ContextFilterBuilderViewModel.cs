@@ -16,25 +16,13 @@ namespace LannoRio.Pellalix.Designer.Modules.ContextFilterBuilder
         public ContextFilterBuilderViewModel(FrameworkDbProvider provider, ContextFilter contextFilter)
         {
             FrameworkDbProvider = provider;
-            ContextFilterDefinition = contextFilter;
+            _contextFilterDefinition = contextFilter;
+            _contextFilterDefinition.PropertyChanged += ContextFilterDefinition_PropertyChanged;
         }
 
         public ContextFilter ContextFilterDefinition
         {
             get { return _contextFilterDefinition; }
-            set
-            {
-                if (_contextFilterDefinition != value)
-                {
-                    if (_contextFilterDefinition != null)
-                    {
-                        _contextFilterDefinition.PropertyChanged -= ContextFilterDefinition_PropertyChanged;
-                    }
-                    _contextFilterDefinition = value;
-                    _contextFilterDefinition.PropertyChanged += ContextFilterDefinition_PropertyChanged;
-                    RaisePropertyChanged("ContextFilterDefinition");
-                }
-            }
         }
 
         private void ContextFilterDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)

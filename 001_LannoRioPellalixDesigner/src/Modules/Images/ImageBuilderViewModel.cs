@@ -19,26 +19,13 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
         public ImageBuilderViewModel(FrameworkDbProvider provider, Image image)
         {
             FrameworkDbProvider = provider;
-            ImageDefinition = image;
+            _imageDefinition = image;
+            _imageDefinition.PropertyChanged += ImageDefinition_PropertyChanged;
         }
 
         public Image ImageDefinition
         {
             get { return _imageDefinition; }
-            set
-            {
-                if (_imageDefinition != value)
-                {
-                    if (_imageDefinition != null)
-                    {
-                        _imageDefinition.PropertyChanged -= ImageDefinition_PropertyChanged;
-                    }
-                    _imageDefinition = value;
-                    _imageDefinition.PropertyChanged += ImageDefinition_PropertyChanged;
-                    RaisePropertyChanged("ImageDefinition");
-                    RaisePropertyChanged("ID");
-                }
-            }
         }
 
         private void ImageDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)

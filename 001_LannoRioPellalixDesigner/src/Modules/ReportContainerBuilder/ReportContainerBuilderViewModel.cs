@@ -23,26 +23,13 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
         public ReportContainerBuilderViewModel(FrameworkDbProvider provider, ReportContainer reportContainer)
         {
             FrameworkDbProvider = provider;
-            ReportContainerDefinition = reportContainer;
+            _reportContainerDefinition = reportContainer;
+            _reportContainerDefinition.PropertyChanged += ReportContainerDefinition_PropertyChanged;
         }
 
         public ReportContainer ReportContainerDefinition
         {
             get { return _reportContainerDefinition; }
-            set
-            {
-                if (_reportContainerDefinition != value)
-                {
-                    if (_reportContainerDefinition != null)
-                    {
-                        _reportContainerDefinition.PropertyChanged -= ReportContainerDefinition_PropertyChanged;
-                    }
-                    _reportContainerDefinition = value;
-                    _reportContainerDefinition.PropertyChanged += ReportContainerDefinition_PropertyChanged;
-                    RaisePropertyChanged("ReportContainerDefinition");
-                    RaisePropertyChanged("FileName");
-                }
-            }
         }
 
         private void ReportContainerDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
