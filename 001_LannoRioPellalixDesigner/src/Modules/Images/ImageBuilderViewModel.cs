@@ -79,7 +79,6 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
             {
                 ImageDefinition.Name = Path.GetFileNameWithoutExtension(safeFileName);
             }
-            RaisePropertyChanged("ImageDefinition");
         }
 
         /// <summary>

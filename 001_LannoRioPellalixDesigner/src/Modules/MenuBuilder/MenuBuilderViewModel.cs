@@ -169,17 +169,13 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
         }
 
         /// <summary>
-        /// Called once the menu and its roles are saved: no change is left pending and the
-        /// messages are cleared.
+        /// Called once the menu and its roles are saved (HandleMenuAuthorization has marked every
+        /// change applied): the messages are cleared.
         /// </summary>
         public void ClearMenuAuthorizationData()
         {
             foreach (MenuRoleViewModel menuRoles in MenuRoles)
             {
-                foreach (MenuRoleViewModel.RoleAssignment change in menuRoles.ChangedRoles)
-                {
-                    change.WasAssigned = change.IsAssigned;
-                }
                 menuRoles.AuthorizationMessage = string.Empty;
             }
             TotalAuthorizationMessage = string.Empty;
