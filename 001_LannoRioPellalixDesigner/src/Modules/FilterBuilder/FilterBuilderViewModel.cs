@@ -242,7 +242,6 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
             ISqlQuery sqlQuery = (Application.Current as App).MainShell.SqlQuery;
             try
             {
-                LoadConnection(query);
                 QueryResult = await Task.Run(() => GetQueryResult(query, pellalixClient, sqlQuery));
             }
             catch (Exception ex)
@@ -259,24 +258,12 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         {
             try
             {
-                LoadConnection(FilterDefinition.Query);
                 QueryResult = GetQueryResult(FilterDefinition.Query, (Application.Current as App).MainShell.PellalixClient, (Application.Current as App).MainShell.SqlQuery);
             }
             catch (Exception ex)
             {
                 QueryResult = null;
                 RaiseErrorMessage.Send(ex);
-            }
-        }
-
-        /// <summary>
-        /// A query set on the filter without its connection gets it from the framework.
-        /// </summary>
-        private void LoadConnection(CommonQueryDefinition queryDefinition)
-        {
-            if (queryDefinition != null && queryDefinition.Connection == null && !string.IsNullOrEmpty(queryDefinition.ConnectionID))
-            {
-                queryDefinition.Connection = FrameworkDbProvider.GetConnection(queryDefinition.ConnectionID);
             }
         }
 
