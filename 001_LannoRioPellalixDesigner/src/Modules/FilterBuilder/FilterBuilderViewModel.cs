@@ -150,15 +150,6 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         }
 
         /// <summary>
-        /// True only when the filter is a system element and the main shell does not allow editing
-        /// system elements.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return FilterDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
-        }
-
-        /// <summary>
         /// The result of the filter's query, from the last ExecuteQuery or ExecuteQuerySynchronized.
         /// </summary>
         public QueryResult QueryResult
@@ -251,7 +242,6 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
             ISqlQuery sqlQuery = (Application.Current as App).MainShell.SqlQuery;
             try
             {
-                LoadConnection(query);
                 QueryResult = await Task.Run(() => GetQueryResult(query, pellalixClient, sqlQuery));
             }
             catch (Exception ex)
@@ -268,24 +258,12 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         {
             try
             {
-                LoadConnection(FilterDefinition.Query);
                 QueryResult = GetQueryResult(FilterDefinition.Query, (Application.Current as App).MainShell.PellalixClient, (Application.Current as App).MainShell.SqlQuery);
             }
             catch (Exception ex)
             {
                 QueryResult = null;
                 RaiseErrorMessage.Send(ex);
-            }
-        }
-
-        /// <summary>
-        /// A query set on the filter without its connection gets it from the framework.
-        /// </summary>
-        private void LoadConnection(CommonQueryDefinition queryDefinition)
-        {
-            if (queryDefinition != null && queryDefinition.Connection == null && !string.IsNullOrEmpty(queryDefinition.ConnectionID))
-            {
-                queryDefinition.Connection = FrameworkDbProvider.GetConnection(queryDefinition.ConnectionID);
             }
         }
 

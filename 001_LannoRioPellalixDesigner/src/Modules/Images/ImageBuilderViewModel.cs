@@ -15,31 +15,17 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
     public class ImageBuilderViewModel : BaseViewModel
     {
         private Image _imageDefinition;
-        private PellalixFolder _folder;
 
         public ImageBuilderViewModel(FrameworkDbProvider provider, Image image)
         {
             FrameworkDbProvider = provider;
-            ImageDefinition = image;
+            _imageDefinition = image;
+            _imageDefinition.PropertyChanged += ImageDefinition_PropertyChanged;
         }
 
         public Image ImageDefinition
         {
             get { return _imageDefinition; }
-            set
-            {
-                if (_imageDefinition != value)
-                {
-                    if (_imageDefinition != null)
-                    {
-                        _imageDefinition.PropertyChanged -= ImageDefinition_PropertyChanged;
-                    }
-                    _imageDefinition = value;
-                    _imageDefinition.PropertyChanged += ImageDefinition_PropertyChanged;
-                    RaisePropertyChanged("ImageDefinition");
-                    RaisePropertyChanged("ID");
-                }
-            }
         }
 
         private void ImageDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -58,20 +44,15 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
         }
 
         /// <summary>
-        /// The folder chosen for the image; the image itself keeps only the folder's ID.
+        /// The folder chosen for the image; the image keeps the folder's ID.
         /// </summary>
         public PellalixFolder Folder
         {
-            get { return _folder; }
             set
             {
-                if (_folder != value)
+                if (value != null && ImageDefinition.Folder != value.ID)
                 {
-                    _folder = value;
-                    if (value != null)
-                    {
-                        ImageDefinition.Folder = value.ID;
-                    }
+                    ImageDefinition.Folder = value.ID;
                     RaisePropertyChanged("Folder");
                 }
             }
@@ -98,7 +79,6 @@ namespace LannoRio.Pellalix.Designer.Modules.Images
             {
                 ImageDefinition.Name = Path.GetFileNameWithoutExtension(safeFileName);
             }
-            RaisePropertyChanged("ImageDefinition");
         }
 
         /// <summary>
