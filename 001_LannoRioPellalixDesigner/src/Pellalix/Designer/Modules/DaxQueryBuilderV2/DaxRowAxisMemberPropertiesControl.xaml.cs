@@ -46,7 +46,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
                 return;
 
             DaxDefinitionColumn column = new DaxDefinitionColumn() { TableName = "<Table name...>", ColumnName = "<Column name...>", Included = true };
-            column.DaxName = DaxHelperFunctions.EnsureSingleQuotes(column.TableName) + DaxHelperFunctions.EnsureSquareBrackets(column.ColumnName);
+            column.DaxName = DaxHelperFunctions.CreateDaxName(column.TableName, column.ColumnName);
             rowAxis.Elements.Add(column);
             lbRows.SelectedItem = column;
         }
@@ -69,7 +69,7 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             DaxDefinitionColumn column = lbRows.SelectedItem as DaxDefinitionColumn;
             if (column != null)
             {
-                column.DaxName = DaxHelperFunctions.EnsureSingleQuotes(column.TableName) + DaxHelperFunctions.EnsureSquareBrackets(column.ColumnName);
+                column.DaxName = DaxHelperFunctions.CreateDaxName(column.TableName, column.ColumnName);
             }
         }
     }
