@@ -14,10 +14,10 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
     /// <summary>
     /// View model of the Application Insights query editor: the query definition and its
-    /// structure tree. Every change marks the definition dirty and is announced through
-    /// AppInsightsQueryChangedMessage, so the KQL pane shows the KQL the engine builds. Neither the
-    /// engine nor the designer's providers run KQL, so the query is not run here and QueryResult
-    /// stays empty.
+    /// structure tree. The definition marks itself dirty on every change, which is announced
+    /// through AppInsightsQueryChangedMessage, so the KQL pane shows the KQL the engine builds.
+    /// Neither the engine nor the designer's providers run KQL, so the query is not run here and
+    /// QueryResult stays empty.
     /// </summary>
     public class AppInsightsQueryBuilderViewModel : BaseViewModel, IDisposable
     {
@@ -126,13 +126,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 foreach (object item in definitionList)
                     element.Items.Add(item);
 
-                element.Items.CollectionChanged += (sender, e) =>
-                {
-                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
-                    if (!QueryDefinition.IsDirty)
-                        QueryDefinition.IsDirty = true;
-                    AppInsightsQueryChangedMessage.Send(QueryDefinition);
-                };
+                element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
         }

@@ -22,8 +22,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// <summary>
     /// View model of the SQL query editor: the query definition, its structure tree, the element
     /// being edited and the last result. The query runs on its database connection through
-    /// BaseSqlProvider; every change marks the definition dirty and is announced through
-    /// DatabaseQueryChangedMessage, so the SQL pane shows the new text.
+    /// BaseSqlProvider; the definition marks itself dirty on every change of its parameters and
+    /// clauses, and each change is announced through DatabaseQueryChangedMessage, so the SQL pane
+    /// shows the new text.
     /// </summary>
     public class DatabaseQueryBuilderViewModel : BaseViewModel, IDisposable
     {
@@ -125,15 +126,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 if (_selectedElement != value)
                 {
                     RaisePropertyChanged("SelectedElementChanging");
-
-                    if (_selectedElement is INotifyPropertyChanged oldElement)
-                        oldElement.PropertyChanged -= SelectedElement_PropertyChanged;
-
                     _selectedElement = value;
-
-                    if (_selectedElement is INotifyPropertyChanged newElement)
-                        newElement.PropertyChanged += SelectedElement_PropertyChanged;
-
                     RaisePropertyChanged("SelectedElement");
                 }
             }
@@ -194,7 +187,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         public void Dispose()
         {
-            SelectedElement = null;
             if (_queryDefinition != null)
                 _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
             Cleanup();
@@ -215,20 +207,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 foreach (object item in definitionList)
                     element.Items.Add(item);
 
-                element.Items.CollectionChanged += (sender, e) =>
-                {
-                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
-                    MarkQueryChanged();
-                };
+                element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
-        }
-
-        private void MarkQueryChanged()
-        {
-            if (!QueryDefinition.IsDirty)
-                QueryDefinition.IsDirty = true;
-            DatabaseQueryChangedMessage.Send(QueryDefinition);
         }
 
         private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -237,18 +218,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 return;
 
             DatabaseQueryChangedMessage.Send(QueryDefinition);
-        }
-
-        /// <summary>
-        /// Parameters and clauses do not mark the definition dirty, so an edit of the selected one
-        /// does it here.
-        /// </summary>
-        private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (sender is DatabaseQueryStructureElement)
-                return;
-
-            MarkQueryChanged();
         }
         #endregion
     }

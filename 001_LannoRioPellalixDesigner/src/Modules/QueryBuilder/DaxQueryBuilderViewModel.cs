@@ -23,9 +23,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// <summary>
     /// View model of the first DAX query editor: the query definition, its structure tree, the
     /// element being edited and the last result. The DAX the engine's DaxState builds runs on the
-    /// query's Analysis Services connection through the Pellalix server (SSASProviderApi); every
-    /// change marks the definition dirty and is announced through DaxQueryChangedMessage, so the
-    /// DAX pane shows the new text.
+    /// query's Analysis Services connection through the Pellalix server (SSASProviderApi); the
+    /// definition marks itself dirty on every change of its member lists, and each change is
+    /// announced through DaxQueryChangedMessage, so the DAX pane shows the new text.
     /// </summary>
     public class DaxQueryBuilderViewModel : BaseViewModel, IDisposable
     {
@@ -143,15 +143,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 if (_selectedElement != value)
                 {
                     RaisePropertyChanged("SelectedElementChanging");
-
-                    if (_selectedElement is INotifyPropertyChanged oldElement)
-                        oldElement.PropertyChanged -= SelectedElement_PropertyChanged;
-
                     _selectedElement = value;
-
-                    if (_selectedElement is INotifyPropertyChanged newElement)
-                        newElement.PropertyChanged += SelectedElement_PropertyChanged;
-
                     RaisePropertyChanged("SelectedElement");
                 }
             }
@@ -221,7 +213,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         public void Dispose()
         {
-            SelectedElement = null;
             if (_queryDefinition != null)
                 _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
             Cleanup();
@@ -242,20 +233,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 foreach (object item in definitionList)
                     element.Items.Add(item);
 
-                element.Items.CollectionChanged += (sender, e) =>
-                {
-                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
-                    MarkQueryChanged();
-                };
+                element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
-        }
-
-        private void MarkQueryChanged()
-        {
-            if (!QueryDefinition.IsDirty)
-                QueryDefinition.IsDirty = true;
-            DaxQueryChangedMessage.Send(QueryDefinition);
         }
 
         private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -264,18 +244,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 return;
 
             DaxQueryChangedMessage.Send(QueryDefinition);
-        }
-
-        /// <summary>
-        /// Not every member list marks the definition dirty, so an edit of the selected element
-        /// does it here.
-        /// </summary>
-        private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (sender is DaxQueryStructureElement)
-                return;
-
-            MarkQueryChanged();
         }
         #endregion
     }
