@@ -201,7 +201,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         #region private Methods
         private DatabaseQueryStructureElement CreateStructureElement(DatabaseQueryStructureElement.DatabaseQueryStructureType type, string caption, IList definitionList)
         {
-            DatabaseQueryStructureElement element = new DatabaseQueryStructureElement() { ID = type.ToString(), Caption = caption, Type = type, ViewModel = this };
+            DatabaseQueryStructureElement element = new DatabaseQueryStructureElement() { Caption = caption, Type = type, ViewModel = this };
             if (definitionList != null)
             {
                 foreach (object item in definitionList)

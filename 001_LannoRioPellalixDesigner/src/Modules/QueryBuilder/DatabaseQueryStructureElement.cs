@@ -26,9 +26,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         #region private
         private ObservableCollection<object> _items;
-        private string _id = String.Empty;
         private string _caption = String.Empty;
-        private string _imageKey = String.Empty;
         #endregion
 
         public DatabaseQueryStructureElement()
@@ -43,22 +41,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         public DatabaseQueryBuilderViewModel ViewModel { get; set; }
 
         #region ViewModel-Properties
-        public string ID
-        {
-            get
-            {
-                return _id;
-            }
-            set
-            {
-                if (_id != value)
-                {
-                    _id = value;
-                    RaisePropertyChanged("ID");
-                }
-            }
-        }
-
         public string Caption
         {
             get
@@ -71,22 +53,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 {
                     _caption = value;
                     RaisePropertyChanged("Caption");
-                }
-            }
-        }
-
-        public string ImageKey
-        {
-            get
-            {
-                return _imageKey;
-            }
-            set
-            {
-                if (_imageKey != value)
-                {
-                    _imageKey = value;
-                    RaisePropertyChanged("ImageKey");
                 }
             }
         }

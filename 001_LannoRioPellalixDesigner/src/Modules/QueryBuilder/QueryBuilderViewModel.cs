@@ -159,15 +159,15 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 {
                     _queryStructureElements = new ObservableCollection<QueryStructureElement>()
                     {
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.PROPERTIES, "Properties", "QueryProperties", null),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.PARAMETERS, "Parameters", "Parameter_32", QueryDefinition.Parameters),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.CALCULATEDMEMBERS, "Calculated members", "CalculatedMeasure", QueryDefinition.CalculatedMembers),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.MEASURES, "Measures", "Measure", QueryDefinition.Measures),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.COLUMNS, "Columns", "Columns", QueryDefinition.XAxis.Elements),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.ROWS, "Rows", "Rows", QueryDefinition.YAxis.Elements),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.FILTERS, "Filters", "Filter", QueryDefinition.FilterAxis.Elements),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.DESIGNTIMEFILTERS, "Design-time filters", "Filter", QueryDefinition.DesigntimeFilterAxis.Elements),
-                        CreateStructureElement(QueryStructureElement.QueryStructureType.CUSTOMFILTERS, "Hybrid filters", "Custom_Filter_16", QueryDefinition.CustomFilterDefaults)
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.PROPERTIES, "Properties", null),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.PARAMETERS, "Parameters", QueryDefinition.Parameters),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.CALCULATEDMEMBERS, "Calculated members", QueryDefinition.CalculatedMembers),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.MEASURES, "Measures", QueryDefinition.Measures),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.COLUMNS, "Columns", QueryDefinition.XAxis.Elements),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.ROWS, "Rows", QueryDefinition.YAxis.Elements),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.FILTERS, "Filters", QueryDefinition.FilterAxis.Elements),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.DESIGNTIMEFILTERS, "Design-time filters", QueryDefinition.DesigntimeFilterAxis.Elements),
+                        CreateStructureElement(QueryStructureElement.QueryStructureType.CUSTOMFILTERS, "Hybrid filters", QueryDefinition.CustomFilterDefaults)
                     };
                 }
                 return _queryStructureElements;
@@ -514,9 +514,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         /// A node whose Items start as the definition list and write every later change back to
         /// it; PROPERTIES has no list.
         /// </summary>
-        private QueryStructureElement CreateStructureElement(QueryStructureElement.QueryStructureType type, string caption, string imageKey, IList definitionList)
+        private QueryStructureElement CreateStructureElement(QueryStructureElement.QueryStructureType type, string caption, IList definitionList)
         {
-            QueryStructureElement element = new QueryStructureElement() { ID = type.ToString(), Caption = caption, ImageKey = imageKey, Type = type, ViewModel = this };
+            QueryStructureElement element = new QueryStructureElement() { Caption = caption, Type = type, ViewModel = this };
             if (definitionList != null)
             {
                 foreach (object item in definitionList)

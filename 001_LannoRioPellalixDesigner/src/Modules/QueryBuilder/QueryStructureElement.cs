@@ -31,9 +31,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         #region private
         private ObservableCollection<object> _items;
-        private string _id = String.Empty;
         private string _caption = String.Empty;
-        private string _imageKey = String.Empty;
         #endregion
 
         public QueryStructureElement()
@@ -48,22 +46,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         public QueryBuilderViewModel ViewModel { get; set; }
 
         #region ViewModel-Properties
-        public string ID
-        {
-            get
-            {
-                return _id;
-            }
-            set
-            {
-                if (_id != value)
-                {
-                    _id = value;
-                    RaisePropertyChanged("ID");
-                }
-            }
-        }
-
         public string Caption
         {
             get
@@ -76,22 +58,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 {
                     _caption = value;
                     RaisePropertyChanged("Caption");
-                }
-            }
-        }
-
-        public string ImageKey
-        {
-            get
-            {
-                return _imageKey;
-            }
-            set
-            {
-                if (_imageKey != value)
-                {
-                    _imageKey = value;
-                    RaisePropertyChanged("ImageKey");
                 }
             }
         }
