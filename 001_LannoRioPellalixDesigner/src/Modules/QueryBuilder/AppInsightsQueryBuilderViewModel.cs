@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -109,11 +108,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             if (_queryDefinition != null)
                 _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
             Cleanup();
-        }
-
-        public override void Cleanup()
-        {
-            Messenger.Default.Unregister(this);
         }
         #endregion
 

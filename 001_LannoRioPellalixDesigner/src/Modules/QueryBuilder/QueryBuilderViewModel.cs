@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Engine.General;
@@ -395,11 +394,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 _queryDefinition.QueryProperties.PropertyChanged -= QueryDefinition_PropertyChanged;
             }
             Cleanup();
-        }
-
-        public override void Cleanup()
-        {
-            Messenger.Default.Unregister(this);
         }
         #endregion
 

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Designer;
 using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Engine.Messages;
@@ -164,11 +163,6 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             if (_queryDefinition != null)
                 _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
             Cleanup();
-        }
-
-        public override void Cleanup()
-        {
-            Messenger.Default.Unregister(this);
         }
         #endregion
 
