@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Messaging;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -14,10 +13,10 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
     /// <summary>
     /// View model of the Application Insights query editor: the query definition and its
-    /// structure tree. Every change marks the definition dirty and is announced through
-    /// AppInsightsQueryChangedMessage, so the KQL pane shows the KQL the engine builds. Neither the
-    /// engine nor the designer's providers run KQL, so the query is not run here and QueryResult
-    /// stays empty.
+    /// structure tree. The definition marks itself dirty on every change, which is announced
+    /// through AppInsightsQueryChangedMessage, so the KQL pane shows the KQL the engine builds.
+    /// Neither the engine nor the designer's providers run KQL, so the query is not run here and
+    /// QueryResult stays empty.
     /// </summary>
     public class AppInsightsQueryBuilderViewModel : BaseViewModel, IDisposable
     {
@@ -110,11 +109,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
             Cleanup();
         }
-
-        public override void Cleanup()
-        {
-            Messenger.Default.Unregister(this);
-        }
         #endregion
 
         #region private Methods
@@ -126,13 +120,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 foreach (object item in definitionList)
                     element.Items.Add(item);
 
-                element.Items.CollectionChanged += (sender, e) =>
-                {
-                    QueryBuilderViewModel.WriteItemsToList(e, definitionList);
-                    if (!QueryDefinition.IsDirty)
-                        QueryDefinition.IsDirty = true;
-                    AppInsightsQueryChangedMessage.Send(QueryDefinition);
-                };
+                element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
         }
