@@ -727,6 +727,19 @@ namespace LannoRio.Pellalix.Designer
             DoOpenTranslations();
         }
 
+        /// <summary>
+        /// Roles live in the authorization service, not in the framework's folders, so the role to
+        /// open is asked for by its ID.
+        /// </summary>
+        private void mnuRole_Click(object sender, RoutedEventArgs e)
+        {
+            EnterTextWindow window = new EnterTextWindow("Open role", "Role ID:");
+            if (window.ShowDialog() == true && !string.IsNullOrWhiteSpace(window.EnteredText))
+            {
+                DoOpenRole(null, window.EnteredText, true);
+            }
+        }
+
         private void mnuCompareFrameworks_Click(object sender, RoutedEventArgs e)
         {
             DoOpenCompareFrameworks();
