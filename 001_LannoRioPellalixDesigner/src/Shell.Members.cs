@@ -392,7 +392,7 @@ namespace LannoRio.Pellalix.Designer
         /// Runs a provider call on an element; a refused or failed call is shown with the
         /// provider's message.
         /// </summary>
-        private bool RunProviderAction(IPellalixBaseElement element, Func<bool> action, string verb)
+        internal bool RunProviderAction(IPellalixBaseElement element, Func<bool> action, string verb)
         {
             try
             {

@@ -582,24 +582,12 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
         }
 
         /// <summary>
-        /// Runs one save or delete of the provider; a refused or failed one is shown with the
-        /// provider's message.
+        /// Runs one save or delete of the provider, as the shell runs its own; a refused or failed
+        /// one is shown with the provider's message.
         /// </summary>
         private bool SaveElement(IPellalixBaseElement element, Func<bool> save)
         {
-            try
-            {
-                if (save())
-                {
-                    return true;
-                }
-                new UserInfoDialog("Could not save '" + element.Caption + "'." + Environment.NewLine + FrameworkDbProvider.SQLErrorMessage, "Save failed", UserDialogTypes.UserError);
-            }
-            catch (Exception ex)
-            {
-                new UserInfoDialog(ex, "Could not save '" + element.Caption + "'", "Save failed");
-            }
-            return false;
+            return (Application.Current as App).MainShell.RunProviderAction(element, save, "save");
         }
         #endregion
     }
