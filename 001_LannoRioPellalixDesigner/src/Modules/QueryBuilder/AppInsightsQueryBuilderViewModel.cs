@@ -1,13 +1,8 @@
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using LannoRio.Pellalix.Engine.Result;
-using Pellalix.Common;
-using System;
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
-using System.Windows;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
@@ -18,10 +13,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// Neither the engine nor the designer's providers run KQL, so the query is not run here and
     /// QueryResult stays empty.
     /// </summary>
-    public class AppInsightsQueryBuilderViewModel : BaseViewModel, IDisposable
+    public class AppInsightsQueryBuilderViewModel : QueryEditorViewModel<AppInsightsQueryDefinition>
     {
         #region private
-        private AppInsightsQueryDefinition _queryDefinition;
         private ObservableCollection<AppInsightsQueryStructureElement> _queryStructureElements;
         #endregion
 
@@ -32,47 +26,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         #region ViewModel-Properties
-        public override string ID
-        {
-            get { return QueryDefinition?.ID; }
-        }
-
-        public override IPellalixBaseElement PellalixBaseElement
-        {
-            get { return QueryDefinition; }
-        }
-
-        public AppInsightsQueryDefinition QueryDefinition
-        {
-            get { return _queryDefinition; }
-            set
-            {
-                if (_queryDefinition != value)
-                {
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-
-                    _queryDefinition = value;
-
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
-
-                    _queryStructureElements = null;
-                    RaisePropertyChanged("QueryDefinition");
-                    RaisePropertyChanged("QueryStructureElements");
-                    AppInsightsQueryChangedMessage.Send(_queryDefinition);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Always null: the query is not run in the designer.
-        /// </summary>
-        public QueryResult QueryResult
-        {
-            get { return null; }
-        }
-
         /// <summary>
         /// The nodes of the structure tree, built from the definition on first read.
         /// </summary>
@@ -92,22 +45,18 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 return _queryStructureElements;
             }
         }
-
-        /// <summary>
-        /// System elements stay read-only unless the shell allows editing them.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
-        }
         #endregion
 
-        #region public Methods
-        public void Dispose()
+        #region protected Methods
+        protected override void SendQueryChangedMessage()
         {
-            if (_queryDefinition != null)
-                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-            Cleanup();
+            AppInsightsQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        protected override bool ResetQueryStructureElements()
+        {
+            _queryStructureElements = null;
+            return true;
         }
         #endregion
 
@@ -123,14 +72,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
-        }
-
-        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
-                return;
-
-            AppInsightsQueryChangedMessage.Send(QueryDefinition);
         }
         #endregion
     }

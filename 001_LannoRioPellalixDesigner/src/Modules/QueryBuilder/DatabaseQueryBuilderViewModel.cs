@@ -8,11 +8,9 @@ using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.Result;
-using Pellalix.Common;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -25,11 +23,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// clauses, and each change is announced through DatabaseQueryChangedMessage, so the SQL pane
     /// shows the new text.
     /// </summary>
-    public class DatabaseQueryBuilderViewModel : BaseViewModel, IDisposable
+    public class DatabaseQueryBuilderViewModel : QueryEditorViewModel<DatabaseQueryDefinition>
     {
         #region private
-        private DatabaseQueryDefinition _queryDefinition;
-        private QueryResult _queryResult;
         private object _selectedElement;
         private ObservableCollection<DatabaseQueryStructureElement> _queryStructureElements;
         #endregion
@@ -42,55 +38,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         #region ViewModel-Properties
-        public override string ID
-        {
-            get { return QueryDefinition?.ID; }
-        }
-
-        public override IPellalixBaseElement PellalixBaseElement
-        {
-            get { return QueryDefinition; }
-        }
-
-        public DatabaseQueryDefinition QueryDefinition
-        {
-            get { return _queryDefinition; }
-            set
-            {
-                if (_queryDefinition != value)
-                {
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-
-                    _queryDefinition = value;
-
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
-
-                    _queryStructureElements = null;
-                    RaisePropertyChanged("QueryDefinition");
-                    RaisePropertyChanged("QueryStructureElements");
-                    DatabaseQueryChangedMessage.Send(_queryDefinition);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The result of the last run; null until the query has run.
-        /// </summary>
-        public QueryResult QueryResult
-        {
-            get { return _queryResult; }
-            set
-            {
-                if (_queryResult != value)
-                {
-                    _queryResult = value;
-                    RaisePropertyChanged("QueryResult");
-                }
-            }
-        }
-
         /// <summary>
         /// The nodes of the structure tree, built from the definition on first read.
         /// </summary>
@@ -129,14 +76,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                     RaisePropertyChanged("SelectedElement");
                 }
             }
-        }
-
-        /// <summary>
-        /// System elements stay read-only unless the shell allows editing them.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
         }
 
         public RelayCommand ExecuteQueryCommand { get; private set; }
@@ -183,12 +122,18 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             if (customFilterDefault != null)
                 QueryDefinition.CustomFilterDefaults.Add(customFilterDefault);
         }
+        #endregion
 
-        public void Dispose()
+        #region protected Methods
+        protected override void SendQueryChangedMessage()
         {
-            if (_queryDefinition != null)
-                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-            Cleanup();
+            DatabaseQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        protected override bool ResetQueryStructureElements()
+        {
+            _queryStructureElements = null;
+            return true;
         }
         #endregion
 
@@ -204,14 +149,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
-        }
-
-        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
-                return;
-
-            DatabaseQueryChangedMessage.Send(QueryDefinition);
         }
         #endregion
     }

@@ -13,7 +13,6 @@ using Pellalix.Designer.Providers;
 using System;
 using System.Collections;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -26,11 +25,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// definition marks itself dirty on every change of its member lists, and each change is
     /// announced through DaxQueryChangedMessage, so the DAX pane shows the new text.
     /// </summary>
-    public class DaxQueryBuilderViewModel : BaseViewModel, IDisposable
+    public class DaxQueryBuilderViewModel : QueryEditorViewModel<DaxQueryDefinition>
     {
         #region private
-        private DaxQueryDefinition _queryDefinition;
-        private QueryResult _queryResult;
         private object _selectedElement;
         private ObservableCollection<QueryConnection> _connections;
         private ObservableCollection<DaxQueryStructureElement> _queryStructureElements;
@@ -44,55 +41,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         #region ViewModel-Properties
-        public override string ID
-        {
-            get { return QueryDefinition?.ID; }
-        }
-
-        public override IPellalixBaseElement PellalixBaseElement
-        {
-            get { return QueryDefinition; }
-        }
-
-        public DaxQueryDefinition QueryDefinition
-        {
-            get { return _queryDefinition; }
-            set
-            {
-                if (_queryDefinition != value)
-                {
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-
-                    _queryDefinition = value;
-
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
-
-                    _queryStructureElements = null;
-                    RaisePropertyChanged("QueryDefinition");
-                    RaisePropertyChanged("QueryStructureElements");
-                    DaxQueryChangedMessage.Send(_queryDefinition);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The result of the last run; null until the query has run.
-        /// </summary>
-        public QueryResult QueryResult
-        {
-            get { return _queryResult; }
-            set
-            {
-                if (_queryResult != value)
-                {
-                    _queryResult = value;
-                    RaisePropertyChanged("QueryResult");
-                }
-            }
-        }
-
         /// <summary>
         /// The Analysis Services connections of the framework, which a DAX query can run on.
         /// </summary>
@@ -148,14 +96,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             }
         }
 
-        /// <summary>
-        /// System elements stay read-only unless the shell allows editing them.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
-        }
-
         public RelayCommand ExecuteQueryCommand { get; private set; }
         #endregion
 
@@ -209,12 +149,18 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 return null;
             }
         }
+        #endregion
 
-        public void Dispose()
+        #region protected Methods
+        protected override void SendQueryChangedMessage()
         {
-            if (_queryDefinition != null)
-                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-            Cleanup();
+            DaxQueryChangedMessage.Send(QueryDefinition);
+        }
+
+        protected override bool ResetQueryStructureElements()
+        {
+            _queryStructureElements = null;
+            return true;
         }
         #endregion
 
@@ -230,14 +176,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 element.Items.CollectionChanged += (sender, e) => QueryBuilderViewModel.WriteItemsToList(e, definitionList);
             }
             return element;
-        }
-
-        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
-                return;
-
-            DaxQueryChangedMessage.Send(QueryDefinition);
         }
         #endregion
     }

@@ -30,11 +30,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
     /// server (SSASProviderApi); every change marks the definition dirty and is announced through
     /// QueryChangedMessage, so the MDX pane shows the new text.
     /// </summary>
-    public class QueryBuilderViewModel : BaseViewModel, IDisposable
+    public class QueryBuilderViewModel : QueryEditorViewModel<QueryDefinition>
     {
         #region private
-        private QueryDefinition _queryDefinition;
-        private QueryResult _queryResult;
         private object _selectedElement;
         private string _fileName = String.Empty;
         private ObservableCollection<QueryConnection> _connections;
@@ -49,61 +47,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         #region ViewModel-Properties
-        public override string ID
-        {
-            get { return QueryDefinition?.ID; }
-        }
-
-        public override IPellalixBaseElement PellalixBaseElement
-        {
-            get { return QueryDefinition; }
-        }
-
-        public QueryDefinition QueryDefinition
-        {
-            get { return _queryDefinition; }
-            set
-            {
-                if (_queryDefinition != value)
-                {
-                    if (_queryDefinition != null)
-                    {
-                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-                        _queryDefinition.QueryProperties.PropertyChanged -= QueryDefinition_PropertyChanged;
-                    }
-
-                    _queryDefinition = value;
-
-                    if (_queryDefinition != null)
-                    {
-                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
-                        _queryDefinition.QueryProperties.PropertyChanged += QueryDefinition_PropertyChanged;
-                    }
-
-                    _queryStructureElements = null;
-                    RaisePropertyChanged("QueryDefinition");
-                    RaisePropertyChanged("QueryStructureElements");
-                    QueryChangedMessage.Send(_queryDefinition);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The result of the last run; null until the query has run.
-        /// </summary>
-        public QueryResult QueryResult
-        {
-            get { return _queryResult; }
-            set
-            {
-                if (_queryResult != value)
-                {
-                    _queryResult = value;
-                    RaisePropertyChanged("QueryResult");
-                }
-            }
-        }
-
         public string FileName
         {
             get { return _fileName; }
@@ -282,14 +225,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             }
         }
 
-        /// <summary>
-        /// System elements stay read-only unless the shell allows editing them.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
-        }
-
         public RelayCommand ExecuteQueryCommand { get; private set; }
         #endregion
 
@@ -385,15 +320,10 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             MarkQueryChanged();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             SelectedElement = null;
-            if (_queryDefinition != null)
-            {
-                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-                _queryDefinition.QueryProperties.PropertyChanged -= QueryDefinition_PropertyChanged;
-            }
-            Cleanup();
+            base.Dispose();
         }
         #endregion
 
@@ -503,6 +433,31 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
         #endregion
 
+        #region protected Methods
+        protected override void SendQueryChangedMessage()
+        {
+            QueryChangedMessage.Send(QueryDefinition);
+        }
+
+        protected override bool ResetQueryStructureElements()
+        {
+            _queryStructureElements = null;
+            return true;
+        }
+
+        protected override void AddQueryDefinitionHandlers(QueryDefinition queryDefinition)
+        {
+            base.AddQueryDefinitionHandlers(queryDefinition);
+            queryDefinition.QueryProperties.PropertyChanged += QueryProperties_PropertyChanged;
+        }
+
+        protected override void RemoveQueryDefinitionHandlers(QueryDefinition queryDefinition)
+        {
+            base.RemoveQueryDefinitionHandlers(queryDefinition);
+            queryDefinition.QueryProperties.PropertyChanged -= QueryProperties_PropertyChanged;
+        }
+        #endregion
+
         #region private Methods
         /// <summary>
         /// A node whose Items start as the definition list and write every later change back to
@@ -548,16 +503,16 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             QueryChangedMessage.Send(QueryDefinition);
         }
 
-        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        /// <summary>
+        /// QueryProperties does not mark the definition dirty itself, so a change of it does it
+        /// here.
+        /// </summary>
+        private void QueryProperties_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
                 return;
 
-            // QueryProperties does not mark the definition dirty itself.
-            if (sender is QueryProperties && !QueryDefinition.IsDirty)
-                QueryDefinition.IsDirty = true;
-
-            QueryChangedMessage.Send(QueryDefinition);
+            MarkQueryChanged();
         }
 
         /// <summary>

@@ -9,9 +9,7 @@ using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common;
 using Pellalix.Common.Olap;
-using System;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 
@@ -24,11 +22,9 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
     /// of the definition is announced through DaxQueryChangedMessage, so the DAX pane shows the
     /// new text.
     /// </summary>
-    public class DaxQueryBuilderViewModelV2 : BaseViewModel, IDisposable
+    public class DaxQueryBuilderViewModelV2 : QueryEditorViewModel<DaxQueryDefinition>
     {
         #region private
-        private DaxQueryDefinition _queryDefinition;
-        private QueryResult _queryResult;
         private ObservableCollection<QueryConnection> _connections;
         #endregion
 
@@ -40,53 +36,6 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
         }
 
         #region ViewModel-Properties
-        public override string ID
-        {
-            get { return QueryDefinition?.ID; }
-        }
-
-        public override IPellalixBaseElement PellalixBaseElement
-        {
-            get { return QueryDefinition; }
-        }
-
-        public DaxQueryDefinition QueryDefinition
-        {
-            get { return _queryDefinition; }
-            set
-            {
-                if (_queryDefinition != value)
-                {
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-
-                    _queryDefinition = value;
-
-                    if (_queryDefinition != null)
-                        _queryDefinition.PropertyChanged += QueryDefinition_PropertyChanged;
-
-                    RaisePropertyChanged("QueryDefinition");
-                    DaxQueryChangedMessage.Send(_queryDefinition);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The result of the last run; null until the query has run.
-        /// </summary>
-        public QueryResult QueryResult
-        {
-            get { return _queryResult; }
-            set
-            {
-                if (_queryResult != value)
-                {
-                    _queryResult = value;
-                    RaisePropertyChanged("QueryResult");
-                }
-            }
-        }
-
         /// <summary>
         /// The Analysis Services connections of the framework, which a DAX query can run on.
         /// </summary>
@@ -100,14 +49,6 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
                 }
                 return _connections;
             }
-        }
-
-        /// <summary>
-        /// System elements stay read-only unless the shell allows editing them.
-        /// </summary>
-        public bool IsSystemElementAndReadOnly
-        {
-            get { return QueryDefinition.IsSystemElement && !(Application.Current as App).MainShell.AllowEditSystemElements; }
         }
 
         public RelayCommand ExecuteQueryCommand { get; private set; }
@@ -157,21 +98,11 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
             value.OriginQueryMeasure = queryMeasure;
             value.Origin = OriginType.QueryMeasure;
         }
-
-        public void Dispose()
-        {
-            if (_queryDefinition != null)
-                _queryDefinition.PropertyChanged -= QueryDefinition_PropertyChanged;
-            Cleanup();
-        }
         #endregion
 
-        #region private Methods
-        private void QueryDefinition_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        #region protected Methods
+        protected override void SendQueryChangedMessage()
         {
-            if (e.PropertyName == "IsDirty" || e.PropertyName == "Status")
-                return;
-
             DaxQueryChangedMessage.Send(QueryDefinition);
         }
         #endregion
