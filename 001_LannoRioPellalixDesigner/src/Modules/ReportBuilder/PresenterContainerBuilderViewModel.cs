@@ -233,10 +233,11 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
             {
                 ID = columns ? "COLUMNS" : "ROWS",
                 Caption = columns ? "Columns" : "Rows",
-                Type = columns ? ReportStructureElement.ReportStructureType.COLUMNS : ReportStructureElement.ReportStructureType.ROWS,
-                ItemType = itemType
+                Type = columns ? ReportStructureElement.ReportStructureType.COLUMNS : ReportStructureElement.ReportStructureType.ROWS
             };
+            // Items first: its setter records the count, and with ItemType set it would add one more.
             element.Items = columns ? new ObservableCollection<object>(PresenterContainer.Columns) : new ObservableCollection<object>(PresenterContainer.Rows);
+            element.ItemType = itemType;
             element.Items.CollectionChanged += (sender, e) =>
             {
                 if (e.Action == NotifyCollectionChangedAction.Add)
