@@ -82,6 +82,39 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void TableAndMapEditorFieldsGoToXmlAndBack()
+    {
+        Report report = SalesReport();
+        var table = (TablePresenter)report.Regions[0].Presenter;
+        table.SelectRowOnStartup = true;
+        table.SelectRowOnUpdate = true;
+        table.Columns = "Sales, Cost";
+        table.ColumnsHtml = "<td>{C0F}</td>";
+        var map = new MapPresenter
+        {
+            MarkerSizeDynamic = true, MarkerSizeFixedSize = MapPresenterMarkerSizes.Thirty, MarkerSizeDynamicColumn = "[Measures].[Sales]",
+            MarkerColorDynamic = true, MarkerColorDynamicColumn = "[Measures].[Cost]",
+            MarkerShapeDynamic = true, MarkerShapeFixed = true, MarkerShapeDynamicColumn = "[Shop].[Kind]"
+        };
+        map.MarkerColor.StartColor = "#FF0000";
+        map.ExcludedRows.SectionIdentificationQuery = "0;2";
+        report.Regions.Add(new ReportRegion { ID = "reg-3", Row = 2, Presenter = map });
+
+        string reportXml = Helper.SerializeToString(report);
+        Report back = Helper.DeserializeFromString(reportXml);
+        Assert.Equal(reportXml, Helper.SerializeToString(back));
+        var tableBack = Assert.IsType<TablePresenter>(back.Regions[0].Presenter);
+        Assert.True(tableBack.SelectRowOnStartup && tableBack.SelectRowOnUpdate);
+        Assert.Equal(("Sales, Cost", "<td>{C0F}</td>"), (tableBack.Columns, tableBack.ColumnsHtml));
+        var mapBack = Assert.IsType<MapPresenter>(back.Regions[2].Presenter);
+        Assert.True(mapBack.MarkerSizeDynamic && mapBack.MarkerColorDynamic && mapBack.MarkerShapeDynamic && mapBack.MarkerShapeFixed);
+        Assert.Equal(MapPresenterMarkerSizes.Thirty, mapBack.MarkerSizeFixedSize);
+        Assert.Equal(new[] { "[Measures].[Sales]", "[Measures].[Cost]", "[Shop].[Kind]" }, new[] { mapBack.MarkerSizeDynamicColumn, mapBack.MarkerColorDynamicColumn, mapBack.MarkerShapeDynamicColumn });
+        Assert.Equal("#FF0000", mapBack.MarkerColor.StartColor);
+        Assert.Equal("0;2", mapBack.ExcludedRows.SectionIdentificationQuery);
+    }
+
+    [Fact]
     public void StoredXmlAnswersTheRepositoryQueries()
     {
         // The XPath of the repository's SQL (SQLStatements.2/.3/.18) over the XML it stores.

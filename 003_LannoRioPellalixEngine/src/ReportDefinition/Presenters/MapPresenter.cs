@@ -8,6 +8,7 @@ using MongoDB.Bson.Serialization.Attributes;
 using Pellalix.Common;
 using Pellalix.Common.Collections;
 using Pellalix.Common.Utilities;
+using LannoRio.Pellalix.Engine.ReportDefinition.ResultSections;
 using LannoRio.Pellalix.Engine.Result;
 
 namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
@@ -27,6 +28,16 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         private string _markerShapeFixedIcon = string.Empty;
         private ObservableCollection<string> _includedTooltipTuples;
         private QueryResult _queryResult;
+        private bool _markerSizeDynamic;
+        private MapPresenterMarkerSizes _markerSizeFixedSize = MapPresenterMarkerSizes.Ten;
+        private string _markerSizeDynamicColumn = string.Empty;
+        private bool _markerColorDynamic;
+        private PellalixSimpleGradientBrush _markerColor;
+        private string _markerColorDynamicColumn = string.Empty;
+        private bool _markerShapeDynamic;
+        private bool _markerShapeFixed;
+        private string _markerShapeDynamicColumn = string.Empty;
+        private ResultSection _excludedRowsSection;
 
         public MapPresenter()
         {
@@ -167,6 +178,203 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
                     RaisePropertyChanged("MarkerShapeFixedIcon");
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether the marker size comes from MarkerSizeDynamicColumn instead of MarkerSizeFixedSize.
+        /// </summary>
+        [XmlAttribute("MarkerSizeDynamic")]
+        public bool MarkerSizeDynamic
+        {
+            get { return _markerSizeDynamic; }
+            set
+            {
+                if (_markerSizeDynamic != value)
+                {
+                    _markerSizeDynamic = value;
+                    RaisePropertyChanged("MarkerSizeDynamic");
+                }
+            }
+        }
+
+        [XmlAttribute("MarkerSizeFixedSize")]
+        public MapPresenterMarkerSizes MarkerSizeFixedSize
+        {
+            get { return _markerSizeFixedSize; }
+            set
+            {
+                if (_markerSizeFixedSize != value)
+                {
+                    _markerSizeFixedSize = value;
+                    RaisePropertyChanged("MarkerSizeFixedSize");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The unique name of the query column that gives the marker size.
+        /// </summary>
+        [XmlAttribute("MarkerSizeDynamicColumn")]
+        public string MarkerSizeDynamicColumn
+        {
+            get { return _markerSizeDynamicColumn; }
+            set
+            {
+                if (_markerSizeDynamicColumn != value)
+                {
+                    _markerSizeDynamicColumn = value;
+                    RaisePropertyChanged("MarkerSizeDynamicColumn");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the marker colour comes from MarkerColorDynamicColumn instead of MarkerColor.
+        /// </summary>
+        [XmlAttribute("MarkerColorDynamic")]
+        public bool MarkerColorDynamic
+        {
+            get { return _markerColorDynamic; }
+            set
+            {
+                if (_markerColorDynamic != value)
+                {
+                    _markerColorDynamic = value;
+                    RaisePropertyChanged("MarkerColorDynamic");
+                }
+            }
+        }
+
+        [XmlElement("MarkerColor")]
+        public PellalixSimpleGradientBrush MarkerColor
+        {
+            get
+            {
+                if (_markerColor == null)
+                {
+                    // Built on first read, so that the designer's colour picker has a brush to edit.
+                    _markerColor = new PellalixSimpleGradientBrush();
+                    _markerColor.PropertyChanged += _markerColor_PropertyChanged;
+                }
+                return _markerColor;
+            }
+            set
+            {
+                if (_markerColor != value)
+                {
+                    _markerColor = value;
+                    if (_markerColor != null)
+                    {
+                        _markerColor.PropertyChanged += _markerColor_PropertyChanged;
+                    }
+                    RaisePropertyChanged("MarkerColor");
+                }
+            }
+        }
+
+        private void _markerColor_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("MarkerColor");
+        }
+
+        /// <summary>
+        /// The unique name of the query column that gives the marker colour.
+        /// </summary>
+        [XmlAttribute("MarkerColorDynamicColumn")]
+        public string MarkerColorDynamicColumn
+        {
+            get { return _markerColorDynamicColumn; }
+            set
+            {
+                if (_markerColorDynamicColumn != value)
+                {
+                    _markerColorDynamicColumn = value;
+                    RaisePropertyChanged("MarkerColorDynamicColumn");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the marker shape comes from MarkerShapeDynamicColumn.
+        /// </summary>
+        [XmlAttribute("MarkerShapeDynamic")]
+        public bool MarkerShapeDynamic
+        {
+            get { return _markerShapeDynamic; }
+            set
+            {
+                if (_markerShapeDynamic != value)
+                {
+                    _markerShapeDynamic = value;
+                    RaisePropertyChanged("MarkerShapeDynamic");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the marker shows MarkerShapeFixedIcon.
+        /// </summary>
+        [XmlAttribute("MarkerShapeFixed")]
+        public bool MarkerShapeFixed
+        {
+            get { return _markerShapeFixed; }
+            set
+            {
+                if (_markerShapeFixed != value)
+                {
+                    _markerShapeFixed = value;
+                    RaisePropertyChanged("MarkerShapeFixed");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The unique name of the query column that gives the marker shape.
+        /// </summary>
+        [XmlAttribute("MarkerShapeDynamicColumn")]
+        public string MarkerShapeDynamicColumn
+        {
+            get { return _markerShapeDynamicColumn; }
+            set
+            {
+                if (_markerShapeDynamicColumn != value)
+                {
+                    _markerShapeDynamicColumn = value;
+                    RaisePropertyChanged("MarkerShapeDynamicColumn");
+                }
+            }
+        }
+
+        [XmlElement("ExcludedRows")]
+        public ResultSection ExcludedRows
+        {
+            get
+            {
+                if (_excludedRowsSection == null)
+                {
+                    _excludedRowsSection = new ResultSection() { Source = SectionSource.Row, SectionIdentificationMode = SectionIdentificationMode.Indexes };
+                }
+                return _excludedRowsSection;
+            }
+            set
+            {
+                if (_excludedRowsSection != value)
+                {
+                    _excludedRowsSection = value;
+                    _excludedRowsSection.PropertyChanged += _excludedRowsSection_PropertyChanged;
+                    // The source is forced to Row, as on the table and chart presenters.
+                    if (_excludedRowsSection.Source != SectionSource.Row)
+                    {
+                        _excludedRowsSection.Source = SectionSource.Row;
+                    }
+                    RaisePropertyChanged("ExcludedRows");
+                }
+            }
+        }
+
+        private void _excludedRowsSection_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            RaisePropertyChanged("ExcludedRows");
         }
 
         /// <summary>

@@ -61,6 +61,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         private string _printWidth = string.Empty;
         private PellalixGridLinesVisibility _gridLinesVisibility = PellalixGridLinesVisibility.All;
         private PellalixGridSelectionMode _selectionMode = PellalixGridSelectionMode.Row;
+        private bool _selectRowOnStartup;
+        private bool _selectRowOnUpdate;
+        private string _columns = string.Empty;
+        private string _columnsHtml = string.Empty;
         private int? _numberOfVisibleColumnHeaderLevels;
         private AlternativeAxesMode _alternativeAxesMode = AlternativeAxesMode.PopUp;
 
@@ -769,6 +773,68 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
                 {
                     _selectionMode = value;
                     RaisePropertyChanged("SelectionMode");
+                }
+            }
+        }
+
+        [XmlAttribute("SelectRowOnStartup")]
+        public bool SelectRowOnStartup
+        {
+            get { return _selectRowOnStartup; }
+            set
+            {
+                if (_selectRowOnStartup != value)
+                {
+                    _selectRowOnStartup = value;
+                    RaisePropertyChanged("SelectRowOnStartup");
+                }
+            }
+        }
+
+        [XmlAttribute("SelectRowOnUpdate")]
+        public bool SelectRowOnUpdate
+        {
+            get { return _selectRowOnUpdate; }
+            set
+            {
+                if (_selectRowOnUpdate != value)
+                {
+                    _selectRowOnUpdate = value;
+                    RaisePropertyChanged("SelectRowOnUpdate");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The expand columns, as text.
+        /// </summary>
+        [XmlAttribute("Columns")]
+        public string Columns
+        {
+            get { return _columns; }
+            set
+            {
+                if (_columns != value)
+                {
+                    _columns = value;
+                    RaisePropertyChanged("Columns");
+                }
+            }
+        }
+
+        /// <summary>
+        /// The query based columns, as HTML; when not empty they overwrite the expand columns.
+        /// </summary>
+        [XmlAttribute("ColumnsHtml")]
+        public string ColumnsHtml
+        {
+            get { return _columnsHtml; }
+            set
+            {
+                if (_columnsHtml != value)
+                {
+                    _columnsHtml = value;
+                    RaisePropertyChanged("ColumnsHtml");
                 }
             }
         }
