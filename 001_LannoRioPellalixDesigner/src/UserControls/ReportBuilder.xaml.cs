@@ -417,15 +417,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
             else if (_viewModel is TileTemplateBuilderViewModel)
             {
-                TileTemplateBuilderViewModel tileTemplateViewModel = _viewModel as TileTemplateBuilderViewModel;
-                if (tileTemplateViewModel.ReportDefinitionReference == null)
-                {
-                    return;
-                }
-                ReportBuilderViewModel reportViewModel = (Application.Current as App).MainShell.GetReportBuilderViewModel(tileTemplateViewModel.ReportDefinitionReference.ID)
-                    ?? new ReportBuilderViewModel(tileTemplateViewModel.FrameworkDbProvider, tileTemplateViewModel.ReportDefinitionReference);
-                reportViewModel.DoExecuteQuery(-1);
-                tileTemplateViewModel.QueryResult = reportViewModel.QueryResult;
+                (_viewModel as TileTemplateBuilderViewModel).DoExecuteQuery();
             }
         }
     }

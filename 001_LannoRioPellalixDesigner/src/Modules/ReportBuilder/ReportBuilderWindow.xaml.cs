@@ -48,18 +48,12 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         public void DoExecute()
         {
             // Does nothing unless the DataContext is a TileTemplateBuilderViewModel that
-            // references a report definition.
+            // references a report definition; its query runs on that report's builder, and the
+            // result is copied back into the tile view model.
             LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel vm = this.DataContext as LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder.TileTemplateBuilderViewModel;
-            if (vm != null && vm.ReportDefinitionReference != null)
+            if (vm != null)
             {
-                // The query runs on the shell's report builder view model for that report ID, and
-                // its result is copied back into the tile view model.
-                LannoRio.Pellalix.Designer.Modules.ReportBuilder.ReportBuilderViewModel rbvm = (Application.Current as App).MainShell.GetReportBuilderViewModel(vm.ReportDefinitionReference.ID);
-                if (rbvm != null)
-                {
-                    rbvm.DoExecuteQuery(-1);
-                    vm.QueryResult = rbvm.QueryResult;
-                }
+                vm.DoExecuteQuery();
             }
         }
 

@@ -2,6 +2,7 @@ using LannoRio.Pellalix.Designer.Modules.ReportBuilder;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
+using System.Windows;
 
 namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
 {
@@ -51,6 +52,34 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                     RaisePropertyChanged("ReportDefinitionReference");
                     RaisePropertyChanged("Query");
                 }
+            }
+        }
+
+        /// <summary>
+        /// The builder of the report the template is previewed with: that report's open editor
+        /// when there is one, else a new builder of it; null without a report.
+        /// </summary>
+        public ReportBuilderViewModel GetReportBuilderViewModel()
+        {
+            if (ReportDefinitionReference == null)
+            {
+                return null;
+            }
+            return (Application.Current as App).MainShell.GetReportBuilderViewModel(ReportDefinitionReference.ID)
+                ?? new ReportBuilderViewModel(FrameworkDbProvider, ReportDefinitionReference);
+        }
+
+        /// <summary>
+        /// Runs the query of the report the template is previewed with, on that report's builder,
+        /// and takes its result.
+        /// </summary>
+        public void DoExecuteQuery()
+        {
+            ReportBuilderViewModel reportViewModel = GetReportBuilderViewModel();
+            if (reportViewModel != null)
+            {
+                reportViewModel.DoExecuteQuery(-1);
+                QueryResult = reportViewModel.QueryResult;
             }
         }
 

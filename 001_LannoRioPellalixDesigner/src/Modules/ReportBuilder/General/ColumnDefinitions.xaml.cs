@@ -1,3 +1,4 @@
+using LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder;
 using LannoRio.Pellalix.Designer.UserControls;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.Result;
@@ -20,13 +21,14 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder.General
         }
 
         /// <summary>
-        /// The builder of the report in the selected editor pane; null when that pane edits no
-        /// report.
+        /// The builder of the report in the selected editor pane, or of the report a tile
+        /// template in that pane is previewed with; null when there is no such report.
         /// </summary>
         public static ReportBuilderViewModel GetReportBuilderViewModel()
         {
             Shell shell = (Application.Current as App)?.MainShell;
-            return (shell?.paneGroupDocumentHost.SelectedItem as RadPane)?.DataContext as ReportBuilderViewModel;
+            object viewModel = (shell?.paneGroupDocumentHost.SelectedItem as RadPane)?.DataContext;
+            return viewModel as ReportBuilderViewModel ?? (viewModel as TileTemplateBuilderViewModel)?.GetReportBuilderViewModel();
         }
 
         /// <summary>
