@@ -1,3 +1,4 @@
+using LannoRio.Pellalix.Designer.Modules.Folders;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using Pellalix.Common;
@@ -297,7 +298,10 @@ namespace LannoRio.Pellalix.Designer.Modules.CompareFrameworks
             int withDependencies = 0;
             foreach (IPellalixBaseElement element in CheckedList.Where(x => x.IsChecked && !(x is PellalixFolder) && x.Status != CompareFrameworkElementStatus.MissingDB1).ToList())
             {
-                PellalixElementNode node = ElementDependencies.GetNodeIncludingAllUses(FrameworkDbProvider, element.ID, element.EntityType);
+                PellalixElementNode node = ElementDependencies.GetNodeIncludingAllUses(FrameworkDbProvider, element.ID, FoldersViewModel.GetRealEntityType(element));
+                // Menu groups and template groups have no node: they use no compared elements.
+                if (node == null)
+                    continue;
                 HashSet<string> usedIds = new HashSet<string>(PellalixElementNode.GetFlattenedList(node).Keys.Where(x => x != node).Select(x => x.Id));
 
                 ObservableCollectionEx<IPellalixBaseElement> dependencies = new ObservableCollectionEx<IPellalixBaseElement>();

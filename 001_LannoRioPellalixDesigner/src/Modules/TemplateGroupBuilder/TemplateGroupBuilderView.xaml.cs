@@ -1,5 +1,6 @@
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.Folders;
 using LannoRio.Pellalix.Designer.Modules.TemplateGroup.ViewModels;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
@@ -61,7 +62,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TemplateGroupBuilder
                 return;
 
             UIServices.SetBusyState();
-            vm.Root = ElementDependencies.GetNodeIncludingAllUses(vm.FrameworkDbProvider, element.ID, element.EntityType, true);
+            vm.Root = ElementDependencies.GetNodeIncludingAllUses(vm.FrameworkDbProvider, element.ID, FoldersViewModel.GetRealEntityType(element), true);
             e.Handled = true;
         }
 
