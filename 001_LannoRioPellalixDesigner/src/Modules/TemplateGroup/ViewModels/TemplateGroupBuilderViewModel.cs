@@ -174,11 +174,12 @@ namespace LannoRio.Pellalix.Designer.Modules.TemplateGroup.ViewModels
         }
 
         /// <summary>
-        /// Throws when Folder is null, for example while the main shell is inactive.
+        /// Null when Folder is null: for a new group, which its first save places, or while the
+        /// main shell is inactive.
         /// </summary>
         public string FolderCaption
         {
-            get { return Folder.Caption; }
+            get { return Folder?.Caption; }
         }
 
         public string LastSavedBy
