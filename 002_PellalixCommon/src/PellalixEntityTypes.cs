@@ -66,7 +66,6 @@ namespace Pellalix.Common
         VariantQuery = 140,
         SourceQuery = 175,
         ParameterQuery = 180,
-        QueryGenerator = 185,
         QueryDefinition = 190,
         SqlStatement = 195,
         DashboardGauge = 270,

@@ -169,6 +169,28 @@ public class ProviderTests
     }
 
     [Fact]
+    public void ACopyRestoredFromTheHistoryOfASqlQueryKeepsItsKind()
+    {
+        var revision = new DateTime(2024, 3, 4, 5, 6, 7);
+        var stored = new DatabaseQueryDefinition { ID = "q-2", Name = "sales", Expression = "SELECT City FROM Sales" };
+        var sql = new FakeSqlQuery
+        {
+            Answer = s => s.StartsWith("SELECT * FROM QueriesHistory") ? Table("RevisionDate, RevisionBy, IsPublishRevision, QueryXML, FolderID, QueryTypeID",
+                new object[] { revision, "bob", false, StringFunctions.Serialize(stored), "fo-1", "SQL" }) : null
+        };
+
+        string copyId = Provider(sql).RestoreQueryCopyFromHistory("q-2", revision);
+
+        Assert.Contains(sql.Reads, s => s.Contains("FROM QueriesHistory WHERE QueryID = 'q-2'"));
+        string insert = Assert.Single(sql.Writes);
+        Assert.StartsWith("INSERT INTO Queries", insert);
+        var copy = insert.Split("QueryTypeID, '")[1].Split("', FolderID")[0].Deserialize<DatabaseQueryDefinition>();
+        Assert.Equal((copyId, "SELECT City FROM Sales"), (copy.ID, copy.Expression));
+        Assert.StartsWith("sales_Copy_", copy.Name);
+        Assert.Contains($"SELECT '{copyId}', '{copy.Name}', QueryDescription, QueryTypeID,", insert);
+    }
+
+    [Fact]
     public void ExecuteSqlTurnsCaptionAndUniqueNameColumnsIntoRowMembers()
     {
         var sql = new FakeSqlQuery

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Extensions.Logging;
 using Pellalix.Common;
 using Pellalix.Common.Utilities;
@@ -667,7 +668,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // SingleOrDefault throws if more than one history entry has the same ID and exact
                 // revision date. The outer handler turns that into an empty-string result. The
                 // date must match to the tick, so a value rounded to seconds finds nothing.
-                var qh = this.GetHistory(id, PellalixEntityType.QueryGenerator).SingleOrDefault(x => (x.Id == id && x.RevisionDate == revisionDate));
+                var qh = this.GetHistory(id, PellalixEntityType.Query).SingleOrDefault(x => (x.Id == id && x.RevisionDate == revisionDate));
                 if (qh == null)
                 {
                     if (log.IsEnabled(LogLevel.Debug))
@@ -681,21 +682,23 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 }
 
                 var timestamp = DateTime.UtcNow;
-                // The history details are always deserialized as an MDX QueryDefinition whatever
-                // type the original query had. The copy's XML is built from that type.
-                QueryDefinition qd = qh.Details.Deserialize<QueryDefinition>(null);
+                // The copy's XML is the revision's own, of whatever kind the query is (MDX, SQL,
+                // DAX or Application Insights, as the QueryTypeID the insert copies says), with
+                // only its ID and Name attributes changed.
+                XElement qd = XElement.Parse(qh.Details);
                 // The copy gets a fresh GUID so it does not clash with the original row. The same
-                // ID is written into the serialized XML and passed to the insert, so both stay in
-                // step.
-                qd.ID = Guid.NewGuid().ToString();
+                // ID is written into the XML and passed to the insert, so both stay in step.
+                var newId = Guid.NewGuid().ToString();
                 // The name gets a timestamp suffix so copies of the same revision get distinct
                 // names, for example "Sales_Copy_" followed by the current UTC time in the current
                 // culture's default date format.
-                qd.Name = $"{qd.Name}_Copy_{timestamp}";
-                var detailsCopy = qd.Serialize(null);
+                var newName = $"{(string)qd.Attribute("Name")}_Copy_{timestamp}";
+                qd.SetAttributeValue("ID", newId);
+                qd.SetAttributeValue("Name", newName);
+                var detailsCopy = qd.ToString(SaveOptions.DisableFormatting);
 
                 // insert a new record with the xml from the history table, and a new ID.
-                sqlStatement = SQLStatements.RestoreQueryCopyFromHistory(id, revisionDate, detailsCopy, qd.ID, qd.Name, timestamp, this.UserName);
+                sqlStatement = SQLStatements.RestoreQueryCopyFromHistory(id, revisionDate, detailsCopy, newId, newName, timestamp, this.UserName);
                 if (log.IsEnabled(LogLevel.Debug))
                 {
                     log.LogDebug("RestoreQueryCopyFromHistory: sqlStatement is " + sqlStatement);
@@ -705,7 +708,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
                 // execute the insert
                 this.sqlQuery.ExecuteWriteSQL(sqlStatement, this.QueryConnection, true);
-                return qd.ID;
+                return newId;
             }
             catch (Exception ex)
             {
