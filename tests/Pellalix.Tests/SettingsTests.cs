@@ -58,6 +58,24 @@ public class SettingsTests
     }
 
     [Fact]
+    public void EditorDefaultsAreSetReadSetAgainAndCleared()
+    {
+        var provider = new FakeFrameworkProvider();
+        provider.Configs.Add(Row(ConfigType.EditorConfig, ObjectType.TablePresenter, "GLOBAL", "PrintWidth", "800"));
+        var engine = new SettingsEngine(provider);
+        Assert.Equal("800", engine.Get<string>(ObjectType.TablePresenter, ConfigType.EditorConfig, "GLOBAL", "PrintWidth"));
+
+        engine.Set<double?>(12, ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize");
+        Assert.True(engine.Get(ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize", out double? size));
+        Assert.Equal(12, size);
+        engine.Set<double?>(14, ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize");
+        Assert.Equal(14, engine.Get<double?>(ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize"));
+        engine.Clear(ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize");
+        Assert.False(engine.Exists(ObjectType.TablePresenter, ConfigType.EditorConfig, "t-1", "FontSize"));
+        Assert.Equal(new[] { "insert FontSize=12", "update FontSize=14", "delete FontSize" }, provider.Calls);
+    }
+
+    [Fact]
     public void TypedReadsConvertTheStoredTextOrKeepTheFallback()
     {
         var column = new TableColumnDefinition { Caption = "Amount", FormatString = "#,0" };

@@ -12,8 +12,8 @@ namespace LannoRio.Pellalix.Engine.General
 
     /// <summary>
     /// Keeps four in-memory layers of Config rows, split by Type (Default or Site) and by whether
-    /// EvalTag is "GLOBAL" (applies to every item of an ObjectType) or names one item. All lookups
-    /// read these layers, not the database.
+    /// EvalTag is "GLOBAL" (applies to every item of an ObjectType) or names one item, and a fifth
+    /// of the editor defaults (Type EditorConfig). All lookups read these layers, not the database.
     /// </summary>
     public class SettingsEngine
     {
@@ -23,8 +23,8 @@ namespace LannoRio.Pellalix.Engine.General
 
         #region Public properties Int32
         /// <summary>
-        /// Counts every row returned by the last Reload, including rows whose Type is neither
-        /// Default nor Site and so fall into no layer. Set and Clear do not change it.
+        /// Counts every row returned by the last Reload, including rows whose Type is none of
+        /// Default, Site and EditorConfig and so fall into no layer. Set and Clear do not change it.
         /// </summary>
         public int NumberOfSettings { get; set; }
         #endregion
@@ -76,6 +76,11 @@ namespace LannoRio.Pellalix.Engine.General
         /// Caching for Site Individual Configs
         /// </summary>
         private ObservableCollection<Config> SiteIndividualConfigs { get; set; }
+
+        /// <summary>
+        /// Caching for Editor Configs, global and individual
+        /// </summary>
+        private ObservableCollection<Config> EditorConfigs { get; set; }
         #endregion
 
         #region Constructors
@@ -120,11 +125,12 @@ namespace LannoRio.Pellalix.Engine.General
 
                 NumberOfSettings = theConfigs.Count;
 
-                // A row whose Type is neither Default nor Site ends up in none of the four layers.
+                // A row whose Type is none of Default, Site and EditorConfig ends up in no layer.
                 DefaultGlobalConfigs = theConfigs.Where(x => x.Type == ConfigType.Default && x.EvalTag == "GLOBAL").ToObservableCollection();
                 DefaultIndividualConfigs = theConfigs.Where(x => x.Type == ConfigType.Default && x.EvalTag != "GLOBAL").ToObservableCollection();
                 SiteGlobalConfigs = theConfigs.Where(x => x.Type == ConfigType.Site && x.EvalTag == "GLOBAL").ToObservableCollection();
                 SiteIndividualConfigs = theConfigs.Where(x => x.Type == ConfigType.Site && x.EvalTag != "GLOBAL").ToObservableCollection();
+                EditorConfigs = theConfigs.Where(x => x.Type == ConfigType.EditorConfig).ToObservableCollection();
 
                 // Format strings
                 foreach (Config theConfig in theConfigs
@@ -587,8 +593,8 @@ namespace LannoRio.Pellalix.Engine.General
             }
         }
         /// <summary>
-        /// Uses the same four-way split as Reload. A ConfigType other than Default or Site is added
-        /// to no layer.
+        /// Uses the same split as Reload. A ConfigType other than Default, Site or EditorConfig is
+        /// added to no layer.
         /// </summary>
         private void AddConfig(ConfigType configType, string evalTag, Config config)
         {
@@ -607,6 +613,10 @@ namespace LannoRio.Pellalix.Engine.General
             else if (configType == ConfigType.Site && evalTag != "GLOBAL")
             {
                 SiteIndividualConfigs.Add(config);
+            }
+            else if (configType == ConfigType.EditorConfig)
+            {
+                EditorConfigs.Add(config);
             }
         }
         /// <summary>
@@ -637,6 +647,10 @@ namespace LannoRio.Pellalix.Engine.General
                 {
                     SiteIndividualConfigs.Remove(foundSetting);
                 }
+                else if (configType == ConfigType.EditorConfig)
+                {
+                    EditorConfigs.Remove(foundSetting);
+                }
             }
         }
 
@@ -650,7 +664,7 @@ namespace LannoRio.Pellalix.Engine.General
         /// </summary>
         private Config GetConfig(ObjectType objectType, ConfigType configType, string evalTag, string settingsKey)
         {
-            // Given configType and evalTag, at most one of the four branches can match, so this
+            // Given configType and evalTag, at most one of the five branches can match, so this
             // chain acts as a switch. Any other ConfigType returns null.
             Config foundConfig;
             foundConfig =
@@ -679,6 +693,14 @@ namespace LannoRio.Pellalix.Engine.General
                 foundConfig =
                     (configType == ConfigType.Site && evalTag != "GLOBAL")
                     ? SiteIndividualConfigs.SingleOrDefault(x => x.ObjectType == objectType && x.EvalTag == evalTag && x.SettingsKey == settingsKey)!
+                    : null!;
+            }
+
+            if (foundConfig == null)
+            {
+                foundConfig =
+                    (configType == ConfigType.EditorConfig)
+                    ? EditorConfigs.SingleOrDefault(x => x.ObjectType == objectType && x.EvalTag == evalTag && x.SettingsKey == settingsKey)!
                     : null!;
             }
             return foundConfig!;
