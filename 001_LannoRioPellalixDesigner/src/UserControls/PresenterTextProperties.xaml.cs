@@ -1,8 +1,11 @@
+using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using LannoRio.Pellalix.Engine.Result;
 using LannoRio.Pellalix.UserControls;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 
@@ -18,6 +21,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
         public PresenterTextProperties()
         {
             InitializeComponent();
+        }
+
+        private void imgTextStyleUsage_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            new TextStyleUsageWindow((this.DataContext as TextPresenter)?.TextStyle) { Owner = Window.GetWindow(this) }.Show();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.ReportDefinition.Presenters;
 using System;
+using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using InputType = LannoRio.Pellalix.Engine.ReportDefinition.Presenters.InputType;
@@ -39,6 +40,15 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
                 return;
 
             vm.DeleteInputDefinition(vm.SelectedInputDefinition);
+        }
+
+        private void imgInputDefinitionUsage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            AdministrationViewModel vm = this.DataContext as AdministrationViewModel;
+            if (vm == null)
+                return;
+
+            new LannoRio.Pellalix.Designer.UserControls.InputDefinitionUsageWindow(vm.SelectedInputDefinition?.InputID) { Owner = Window.GetWindow(this) }.Show();
         }
 
         /// <summary>

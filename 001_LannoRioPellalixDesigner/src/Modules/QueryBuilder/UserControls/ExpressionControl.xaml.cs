@@ -1001,6 +1001,16 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
             this.SetDocTypesCombo();
         }
 
+        private void imgColumnTypeUsage_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            new LannoRio.Pellalix.Designer.UserControls.ColumnTypeUsageWindow(cboColumnType.SelectedItem as string) { Owner = Window.GetWindow(this) }.Show();
+        }
+
+        private void imgDocTypeUsage_PreviewMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            new LannoRio.Pellalix.Designer.UserControls.DocTypeUsageWindow(cboDocType.SelectedValue as string) { Owner = Window.GetWindow(this) }.Show();
+        }
+
         private void imgInsertTranslation_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // The combo is rebuilt only when Translate reports that it changed something.
