@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Data;
 using LannoRio.Pellalix.Engine.General;
 using Telerik.Windows.Controls;
 
@@ -41,14 +42,28 @@ namespace LannoRio.Pellalix.Designer.CommonControls
             get { return GetValue(EntityProperty); }
             set { SetValue(EntityProperty, value); }
         }
-        public static readonly DependencyProperty EntityProperty = DependencyProperty.Register("Entity", typeof(object), typeof(PellalixUpDownControl));
+        public static readonly DependencyProperty EntityProperty = DependencyProperty.Register("Entity", typeof(object), typeof(PellalixUpDownControl),
+                                                                   new PropertyMetadata(null, OnTargetChanged));
 
         public string SettingName
         {
             get { return (string)GetValue(SettingNameProperty); }
             set { SetValue(SettingNameProperty, value); }
         }
-        public static readonly DependencyProperty SettingNameProperty = DependencyProperty.Register("SettingName", typeof(string), typeof(PellalixUpDownControl));
+        public static readonly DependencyProperty SettingNameProperty = DependencyProperty.Register("SettingName", typeof(string), typeof(PellalixUpDownControl),
+                                                                        new PropertyMetadata(null, OnTargetChanged));
+
+        /// <summary>
+        /// Value is bound to the property SettingName of Entity.
+        /// </summary>
+        private static void OnTargetChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (PellalixUpDownControl)d;
+            if (control.Entity != null && !string.IsNullOrEmpty(control.SettingName))
+            {
+                control.SetBinding(ValueProperty, new Binding(control.SettingName) { Source = control.Entity, Mode = BindingMode.TwoWay });
+            }
+        }
 
         public PellalixUpDownControl()
         {
