@@ -18,7 +18,7 @@ namespace LannoRio.Pellalix.Designer.CommonControls
 		/// <summary>
 		/// Passed with the element ID when loading, marking and cleaning up history.
 		/// </summary>
-		public static readonly DependencyProperty ElementTypeProperty = DependencyProperty.Register("ElementType", typeof(PellalixEntityType), typeof(HistoryControl), new PropertyMetadata(null));
+		public static readonly DependencyProperty ElementTypeProperty = DependencyProperty.Register("ElementType", typeof(PellalixEntityType), typeof(HistoryControl), new PropertyMetadata(PellalixEntityType.Unknown));
 		public PellalixEntityType ElementType
 		{
 			get { return (PellalixEntityType)GetValue(ElementTypeProperty); }
