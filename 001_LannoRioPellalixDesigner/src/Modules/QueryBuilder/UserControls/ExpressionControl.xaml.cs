@@ -100,8 +100,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
         {
             InitializeComponent();
 
-            // The adorner draws the selection highlight of the expression box. It needs the
-            // template parts that are created by InitializeComponent.
+            // The adorner draws the selection highlight of the expression box. Its layer is
+            // the AdornerDecorator around the box in ExpressionControl.xaml.
             var adornerLayer = AdornerLayer.GetAdornerLayer(this.txtExpression);
             adornerLayer.Add(new SelectionHighlightAdorner(this.txtExpression));
 
