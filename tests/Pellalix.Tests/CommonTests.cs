@@ -2,6 +2,7 @@ using Pellalix.Common.Configuration;
 using Pellalix.Common.Models;
 using Pellalix.Common.Security;
 using Pellalix.Common.Utilities;
+using System.Xml;
 using Xunit;
 
 namespace Pellalix.Tests;
@@ -19,6 +20,20 @@ public class CommonTests
 
         Assert.True(ConfigurationFile.UpdateSettingList(Source.Server, "LannoRio.Pellalix.Server.UsedServers", "Server", new List<string> { "a", "b" }));
         Assert.Equal(new[] { "a", "b" }, ConfigurationFile.GetSettingList(Source.Server, "LannoRio.Pellalix.Server.UsedServers"));
+    }
+
+    [Fact]
+    public void ServerHistoryIsSavedToTheSettingsFileAndReadBack()
+    {
+        const string key = "LannoRio.Pellalix.Server.UsedServers";
+        Assert.True(ConfigurationFile.UpdateSettingList(Source.UserConfiguration, key, "Server", new List<string> { "srv1", "srv2" }));
+        Assert.True(ConfigurationFile.WriteConfiguration(Source.UserConfiguration));
+        Assert.Equal(new[] { "srv1", "srv2" }, ConfigurationFile.GetSettingList(Source.UserConfiguration, key));
+
+        var file = new XmlDocument();
+        file.Load(ConfigurationFile.GetConfigurationFilePathAndName(Source.UserConfiguration));
+        var saved = file.SelectNodes("/LannoRio/Pellalix/Server/UsedServers/Server");
+        Assert.Equal(new[] { "srv1", "srv2" }, saved.Cast<XmlNode>().Select(n => n.Attributes["Value"].Value));
     }
 
     [Fact]

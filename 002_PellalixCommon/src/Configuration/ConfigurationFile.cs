@@ -46,11 +46,15 @@ namespace Pellalix.Common.Configuration
             string configurationFilePath = string.Empty;
             string alternativeCommonPath = string.Empty;
 
-            // Only Server and UpdateWinUsers are accepted. Any other Source throws, and the public
+            // Server and UpdateWinUsers are accepted, and User, UserConfiguration and DesignServer,
+            // whose keys are in the Server file. Any other Source throws, and the public
             // callers catch that and turn it into a null or false result.
             switch (source)
             {
                 case Source.Server:
+                case Source.User:
+                case Source.UserConfiguration:
+                case Source.DesignServer:
                 {
                     configurationFilePath = FileLocationHelper.ServerConfigurationFilePath;
 
@@ -326,8 +330,9 @@ namespace Pellalix.Common.Configuration
                 string alternativeCommonPath = string.Empty;
 
                 configurationFilePath = GetConfigurationFilePathAndName(source);
-                // Only Server is ever saved. Any other source throws here and returns false.
-                if (source == Source.Server)
+                // Only the Server file is ever saved (also for the sources whose keys it holds). Any
+                // other source throws here and returns false.
+                if (source == Source.Server || source == Source.User || source == Source.UserConfiguration || source == Source.DesignServer)
                 {
                     if (!WriteAccess(configurationFilePath))
                     {
