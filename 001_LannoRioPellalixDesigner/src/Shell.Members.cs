@@ -744,11 +744,6 @@ namespace LannoRio.Pellalix.Designer
         {
             DoOpenCompareFrameworks();
         }
-
-        private void mnuSolutionBrowser_Click(object sender, RoutedEventArgs e)
-        {
-            ShowSolutionBrowser();
-        }
         #endregion
 
         #region Queries
