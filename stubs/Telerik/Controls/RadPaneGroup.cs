@@ -16,6 +16,18 @@ namespace Telerik.Windows.Controls
             get { return SelectedItem as RadPane; }
         }
 
+        /// <summary>
+        /// Raised when the group's own selected pane changes. The tab control's SelectionChanged
+        /// is a bubbling routed event, which every ComboBox, list or tab inside a pane raises too.
+        /// </summary>
+        public new event SelectionChangedEventHandler SelectionChanged;
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            SelectionChanged?.Invoke(this, e);
+        }
+
         public void RemovePane(RadPane pane)
         {
             Items.Remove(pane);
