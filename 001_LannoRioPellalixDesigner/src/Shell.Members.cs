@@ -353,6 +353,11 @@ namespace LannoRio.Pellalix.Designer
             return DoDelete(filter, () => CurrentProvider.DeleteFilter(filter));
         }
 
+        public bool DoDeleteContextFilter(ContextFilter contextFilter)
+        {
+            return DoDelete(contextFilter, () => CurrentProvider.DeleteContextFilter(contextFilter));
+        }
+
         public bool DoDeleteImage(Image image)
         {
             return DoDelete(image, () => CurrentProvider.DeleteImage(image));
@@ -627,6 +632,9 @@ namespace LannoRio.Pellalix.Designer
                     break;
                 case Filter filter:
                     DoDeleteFilter(filter);
+                    break;
+                case ContextFilter contextFilter:
+                    DoDeleteContextFilter(contextFilter);
                     break;
                 case Image image:
                     DoDeleteImage(image);

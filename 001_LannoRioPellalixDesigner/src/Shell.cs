@@ -435,6 +435,16 @@ namespace LannoRio.Pellalix.Designer
 
                 isDeleted = DoDeleteFilter(viewModel.FilterDefinition);
             }
+            else if (thePane is ContextFilterBuilderView)
+            {
+                ContextFilterBuilderViewModel viewModel = ((ContextFilterBuilderView)thePane).DataContext as ContextFilterBuilderViewModel;
+                if (viewModel == null)
+                {
+                    return;
+                }
+
+                isDeleted = DoDeleteContextFilter(viewModel.ContextFilterDefinition);
+            }
             else if (thePane is ImageBuilderView)
             {
                 ImageBuilderViewModel viewModel = ((ImageBuilderView)thePane).DataContext as ImageBuilderViewModel;
