@@ -90,12 +90,31 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
         }
 
+        /// <summary>
+        /// The dialog edits a copy, so that Cancel or a failed save leaves the folder in the tree
+        /// as it was; a saved caption and default folder are taken over.
+        /// </summary>
         private void miFolderProperties_Click(object sender, RoutedEventArgs e)
         {
             PellalixFolder folder = tvSolution.SelectedItem as PellalixFolder;
-            if (folder != null)
+            PellalixFolder copy = folder == null ? null : folder.Clone() as PellalixFolder;
+            if (copy != null && EditAndSaveFolder(copy))
             {
-                EditAndSaveFolder(folder);
+                folder.Caption = copy.Caption;
+                folder.DefaultFolder = copy.DefaultFolder;
+                folder.IsDirty = false;
+            }
+        }
+
+        /// <summary>
+        /// A right click selects the node under it, so that the context menu acts on that node.
+        /// </summary>
+        private void tvSolution_PreviewMouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            TreeViewItem container = Functions.FindVisualParent<TreeViewItem>(e.OriginalSource as DependencyObject);
+            if (container != null)
+            {
+                container.IsSelected = true;
             }
         }
 
