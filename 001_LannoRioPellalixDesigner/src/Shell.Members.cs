@@ -871,6 +871,11 @@ namespace LannoRio.Pellalix.Designer
             {
                 new UserInfoDialog("The query with ID '" + id + "' could not be found.", "Query not found", UserDialogTypes.UserInformation);
             }
+            else
+            {
+                // Reading sets properties, which marks the element dirty.
+                query.IsDirty = false;
+            }
             return query;
         }
         #endregion
