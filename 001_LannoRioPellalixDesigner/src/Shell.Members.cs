@@ -353,6 +353,11 @@ namespace LannoRio.Pellalix.Designer
             return DoDelete(filter, () => CurrentProvider.DeleteFilter(filter));
         }
 
+        public bool DoDeleteContextFilter(ContextFilter contextFilter)
+        {
+            return DoDelete(contextFilter, () => CurrentProvider.DeleteContextFilter(contextFilter));
+        }
+
         public bool DoDeleteImage(Image image)
         {
             return DoDelete(image, () => CurrentProvider.DeleteImage(image));
@@ -628,6 +633,9 @@ namespace LannoRio.Pellalix.Designer
                 case Filter filter:
                     DoDeleteFilter(filter);
                     break;
+                case ContextFilter contextFilter:
+                    DoDeleteContextFilter(contextFilter);
+                    break;
                 case Image image:
                     DoDeleteImage(image);
                     break;
@@ -743,11 +751,6 @@ namespace LannoRio.Pellalix.Designer
         private void mnuCompareFrameworks_Click(object sender, RoutedEventArgs e)
         {
             DoOpenCompareFrameworks();
-        }
-
-        private void mnuSolutionBrowser_Click(object sender, RoutedEventArgs e)
-        {
-            ShowSolutionBrowser();
         }
         #endregion
 
@@ -867,6 +870,11 @@ namespace LannoRio.Pellalix.Designer
             if (query == null)
             {
                 new UserInfoDialog("The query with ID '" + id + "' could not be found.", "Query not found", UserDialogTypes.UserInformation);
+            }
+            else
+            {
+                // Reading sets properties, which marks the element dirty.
+                query.IsDirty = false;
             }
             return query;
         }
