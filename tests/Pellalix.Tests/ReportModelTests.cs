@@ -82,6 +82,23 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void MultiReportLinkGoesToXmlAndBack()
+    {
+        // As the repository stores a container (SQLStatements.14) and reads it back.
+        var column = new ColDef { Caption = "Year", ValueLines = new() { new ValueLine { Name = "Sales", Label = "Sales 2024" } } };
+        var container = new ReportContainer { ID = "rc-1", MultiReportLink = new MultiReportLink() };
+        container.MultiReportLink.Columns.Add(column);
+        container.MultiReportLink.Rows.Add(new RowDef { Caption = "Region", ValueLines = new() { new ValueLine { Name = "North", Label = "North" } } });
+        string xml = StringFunctions.Serialize(container, null);
+        ReportContainer back = StringFunctions.Deserialize<ReportContainer>(xml);
+        Assert.Equal(xml, StringFunctions.Serialize(back, null));
+        ValueLine line = back.MultiReportLink.Columns.Single().ValueLines.Single();
+        Assert.Equal(("Sales", "Sales 2024"), (line.Name, line.Label));
+        Assert.Equal("North", back.MultiReportLink.Rows.Single().ValueLines.Single().Name);
+        Assert.Null(StringFunctions.Deserialize<ReportContainer>(StringFunctions.Serialize(new ReportContainer(), null)).MultiReportLink);
+    }
+
+    [Fact]
     public void StoredXmlAnswersTheRepositoryQueries()
     {
         // The XPath of the repository's SQL (SQLStatements.2/.3/.18) over the XML it stores.

@@ -31,6 +31,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Containers
         private string _backgroundColor = String.Empty;
         private string _loadingOverlayColor = String.Empty;
         private ReportGraphic _backgroundImage = null;
+        private MultiReportLink _multiReportLink = null;
 
         #region XmlIgnore
         [XmlIgnore]
@@ -202,6 +203,27 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Containers
                 {
                     _backgroundImage = value;
                     RaisePropertyChanged("BackgroundImage");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reports shown together in one place of the container, on a grid of rows and columns;
+        /// null when the container has none.
+        /// </summary>
+        [XmlElement("MultiReportLink")]
+        public MultiReportLink MultiReportLink
+        {
+            get
+            {
+                return _multiReportLink;
+            }
+            set
+            {
+                if (_multiReportLink != value)
+                {
+                    _multiReportLink = value;
+                    RaisePropertyChanged("MultiReportLink");
                 }
             }
         }

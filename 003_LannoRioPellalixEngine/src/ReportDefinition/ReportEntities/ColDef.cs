@@ -1,3 +1,4 @@
+using Pellalix.Common.Collections;
 using LannoRio.Pellalix.Engine.ReportDefinition.Common;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
@@ -14,6 +15,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         private string _caption = string.Empty;
         private LayoutSize _size = new LayoutSize();
         private bool _isSelected;
+        private ObservableCollectionEx<ValueLine> _valueLines;
 
         /// <summary>
         /// XmlSerializer needs a public parameterless constructor.
@@ -34,6 +36,17 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         {
             get { return _size; }
             set { if (_size != value) { _size = value; RaisePropertyChanged("Size"); } }
+        }
+
+        /// <summary>
+        /// The value lines of the column in a multi-report link; null, and left out of the XML,
+        /// until a list is set.
+        /// </summary>
+        [XmlArray("ValueLines")]
+        public ObservableCollectionEx<ValueLine> ValueLines
+        {
+            get { return _valueLines; }
+            set { if (_valueLines != value) { _valueLines = value; RaisePropertyChanged("ValueLines"); } }
         }
 
         [XmlIgnore]
