@@ -1,6 +1,8 @@
 using GalaSoft.MvvmLight;
 using LannoRio.Pellalix.Engine.Providers.Database;
+using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
 using Pellalix.Common;
+using System;
 
 namespace LannoRio.Pellalix.Designer
 {
@@ -12,6 +14,7 @@ namespace LannoRio.Pellalix.Designer
     {
         private bool _isEnabled = true;
         private object _content;
+        private string _dirtyReason = String.Empty;
 
         public FrameworkDbProvider FrameworkDbProvider { get; set; }
 
@@ -55,6 +58,44 @@ namespace LannoRio.Pellalix.Designer
                     RaisePropertyChanged("Content");
                 }
             }
+        }
+
+        /// <summary>
+        /// Why the designer changed the edited element rather than the user, e.g. after an element
+        /// it refers to was deleted or replaced; empty when it did not. Giving a reason marks the
+        /// element dirty, so the change is saved.
+        /// </summary>
+        public string DirtyReason
+        {
+            get { return _dirtyReason; }
+            set
+            {
+                if (_dirtyReason != value)
+                {
+                    _dirtyReason = value;
+                    if (!string.IsNullOrEmpty(_dirtyReason))
+                    {
+                        PellalixBaseElement.IsDirty = true;
+                    }
+                    RaisePropertyChanged("DirtyReason");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called after a successful save, when the reason no longer applies.
+        /// </summary>
+        public void ResetDirtyReason()
+        {
+            DirtyReason = String.Empty;
+        }
+
+        /// <summary>
+        /// True when the graphic shows the framework's image with this ID.
+        /// </summary>
+        protected static bool IsDatabaseImage(ReportGraphic graphic, string id)
+        {
+            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }

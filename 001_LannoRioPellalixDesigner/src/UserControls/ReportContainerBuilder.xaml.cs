@@ -1,7 +1,11 @@
 using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder;
+using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
+using LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities;
+using Pellalix.Common;
 using System.Windows;
 using System.Windows.Controls;
+using Telerik.Windows.DragDrop;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {
@@ -14,6 +18,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             InitializeComponent();
             DataContextChanged += ReportContainerBuilder_DataContextChanged;
+            DragDropManager.AddDropHandler(tabControl, OnDropElement, true);
         }
 
         /// <summary>
@@ -31,6 +36,21 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 Shell.DisableAllControls(this, isEnabled: false);
                 new UserInfoDialog("You do not have access to edit SystemElements!", "SystemElement", UserDialogTypes.UserInformation, UserInfoDialogButton.OK);
             }
+        }
+
+        /// <summary>
+        /// A report dropped from the solution browser is linked to the container and a filter is
+        /// associated with it, where Shell.AllowDropElements allows the drop.
+        /// </summary>
+        private void OnDropElement(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
+        {
+            ReportContainerBuilderViewModel vm = DataContext as ReportContainerBuilderViewModel;
+            IPellalixBaseElement element = (DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") as DragRequest)?.Item as IPellalixBaseElement;
+            if (vm == null || !(element is Report || element is Filter) || !Shell.AllowDropElements(element, vm.ReportContainerDefinition))
+                return;
+
+            vm.AddElement(element);
+            e.Handled = true;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LannoRio.Pellalix.Engine;
@@ -51,8 +52,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
         if (e.NewValue > e.OldValue && e.NewValue != null && e.OldValue != null)
         {
           // A rise in the spinner selects the last column, taken as the one just added, so its
-          // value lines show at once. This throws if Columns is empty at that point.
-          SelectedColumn = (DataContext as MultiReportLink).Columns[(DataContext as MultiReportLink).Columns.Count - 1];
+          // value lines show at once; with no column, none is selected.
+          SelectedColumn = (DataContext as MultiReportLink).Columns.LastOrDefault();
         }
         if (e.NewValue < e.OldValue && e.NewValue != null && e.OldValue != null)
         {
@@ -70,7 +71,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         if (e.NewValue > e.OldValue && e.NewValue != null && e.OldValue != null)
         {
           // Same rule as for columns: the last row is selected after an increase.
-          SelectedRow = (DataContext as MultiReportLink).Rows[(DataContext as MultiReportLink).Rows.Count - 1];
+          SelectedRow = (DataContext as MultiReportLink).Rows.LastOrDefault();
         }
         if (e.NewValue < e.OldValue && e.NewValue != null && e.OldValue != null)
         {

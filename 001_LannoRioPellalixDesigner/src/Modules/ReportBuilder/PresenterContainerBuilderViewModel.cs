@@ -21,7 +21,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
     public abstract class PresenterContainerBuilderViewModel : BaseViewModel
     {
         private QueryResult _queryResult;
-        private string _dirtyReason = String.Empty;
         private ObservableCollection<ReportStructureElement> _structureElements;
 
         protected PresenterContainerBuilderViewModel(FrameworkDbProvider provider)
@@ -70,27 +69,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
                 {
                     _queryResult = value;
                     RaisePropertyChanged("QueryResult");
-                }
-            }
-        }
-
-        /// <summary>
-        /// Why the designer changed the container rather than the user; empty when it did not.
-        /// Giving a reason marks the container dirty, so the change is saved.
-        /// </summary>
-        public string DirtyReason
-        {
-            get { return _dirtyReason; }
-            set
-            {
-                if (_dirtyReason != value)
-                {
-                    _dirtyReason = value;
-                    if (!string.IsNullOrEmpty(_dirtyReason))
-                    {
-                        PresenterContainer.IsDirty = true;
-                    }
-                    RaisePropertyChanged("DirtyReason");
                 }
             }
         }
@@ -258,14 +236,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
                 RaisePropertyChanged("PresenterContainer");
             };
             return element;
-        }
-
-        /// <summary>
-        /// True when the graphic shows the framework's image with this ID.
-        /// </summary>
-        protected static bool IsDatabaseImage(ReportGraphic graphic, string id)
-        {
-            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }

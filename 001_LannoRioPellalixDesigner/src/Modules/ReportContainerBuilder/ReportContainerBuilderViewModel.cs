@@ -18,7 +18,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
     public class ReportContainerBuilderViewModel : BaseViewModel
     {
         private ReportContainer _reportContainerDefinition;
-        private string _dirtyReason = String.Empty;
 
         public ReportContainerBuilderViewModel(FrameworkDbProvider provider, ReportContainer reportContainer)
         {
@@ -65,28 +64,19 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
         }
 
         /// <summary>
-        /// Why the container was changed by the designer rather than by the user; empty when it
-        /// was not.
+        /// Links the report to the container, or associates the filter, read through the
+        /// provider, with it.
         /// </summary>
-        public string DirtyReason
+        public void AddElement(IPellalixBaseElement element)
         {
-            get { return _dirtyReason; }
-            set
+            if (element is Report)
             {
-                if (_dirtyReason != value)
-                {
-                    _dirtyReason = value;
-                    RaisePropertyChanged("DirtyReason");
-                }
+                ReportContainerDefinition.ReportLinks.Add(new ReportLink { ReportID = element.ID, ReportContainerID = ID, Caption = element.Caption, Name = element.Name });
             }
-        }
-
-        /// <summary>
-        /// Called after a successful save, when the reason no longer applies.
-        /// </summary>
-        public void ResetDirtyReason()
-        {
-            DirtyReason = String.Empty;
+            else if (element is Filter)
+            {
+                ReportContainerDefinition.FilterAssociations.Add(new FilterAssociation(FrameworkDbProvider.GetFilterWithoutReports(element.ID)));
+            }
         }
 
         /// <summary>
@@ -165,11 +155,6 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
             {
                 DirtyReason = "Replaced the references to '" + id + "' with " + element.EntityType + " '" + element.Name + "' (" + element.ID + ")";
             }
-        }
-
-        private static bool IsDatabaseImage(ReportGraphic graphic, string id)
-        {
-            return graphic != null && graphic.SourceType == GraphicSourceType.Database && graphic.Source == id;
         }
     }
 }
