@@ -187,7 +187,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 panel.Drop += (sender, e) =>
                 {
                     CommonQueryDefinition query = (e.Data.GetData("DraggedData") as DragRequest)?.Item as CommonQueryDefinition;
-                    if (query != null)
+                    if (query != null && Shell.AllowDropElements(query, _viewModel.PellalixBaseElement))
                     {
                         (_viewModel as ReportBuilderViewModel).SetQuery(query.ID);
                         properties.DataContext = _viewModel.Query;

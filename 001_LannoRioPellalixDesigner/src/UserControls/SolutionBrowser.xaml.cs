@@ -7,13 +7,14 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Telerik.Windows.Controls.TreeView;
 
 namespace LannoRio.Pellalix.Designer.UserControls
 {
     /// <summary>
     /// Interaction logic for SolutionBrowser.xaml: the framework's folders and elements as a tree.
     /// A double click opens an element, dragging one starts a drag with a DragRequest for it under
-    /// "DraggedData", and the context menu adds or changes folders.
+    /// "DraggedData" (and the tree's drag options), and the context menu adds or changes folders.
     /// </summary>
     public partial class SolutionBrowser : UserControl
     {
@@ -59,7 +60,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
             if (element == null || element is PellalixFolder)
                 return;
 
-            DragDrop.DoDragDrop(tvSolution, new DataObject("DraggedData", new DragRequest() { Item = element }), DragDropEffects.Copy);
+            // The element goes both as a DragRequest under "DraggedData" and as a tree's drag
+            // options, the two forms the editors' drop handlers read.
+            DataObject data = new DataObject("DraggedData", new DragRequest() { Item = element });
+            data.SetData(TreeViewDragDropOptions.Key, new TreeViewDragDropOptions { DraggedItems = new object[] { element } });
+            DragDrop.DoDragDrop(tvSolution, data, DragDropEffects.Copy);
         }
 
         /// <summary>

@@ -31,6 +31,9 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
 
             //Set the remove panel as the drop handler for removing a Filter from its FilterGroup
             DragDropManager.AddDropHandler(spRemove, OnDropRemoveLabel, true);
+
+            //Set the filter list as the drop handler for adding Filters to the selected FilterGroup
+            DragDropManager.AddDropHandler(lbFiltersUsedByFilterGroup, DragDropListBox_OnDrop, true);
         }
 
         /// <summary>
@@ -222,9 +225,10 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
 
 
         /// <summary>
-        /// Handles a tree drag dropped onto the filter list. Setting DropAction to Delete stops the
-        /// source tree from keeping or reinserting the dragged items. Any drop that is not a tree
-        /// drag is marked handled and ignored.
+        /// Handles a tree drag dropped onto the filter list, such as one from the solution browser;
+        /// only the filters that Shell.AllowDropElements lets onto the selected group are taken.
+        /// Setting DropAction to Delete stops the source tree from keeping or reinserting the
+        /// dragged items. Any drop that is not a tree drag is marked handled and ignored.
         /// </summary>
         void DragDropListBox_OnDrop(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
         {
@@ -235,7 +239,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
                 options.DropAction = DropAction.Delete;
 
                 //Just in case it was dragged out by original drag
-                    HandleDrop(options.DraggedItems.ToObservableCollection());
+                    HandleDrop(options.DraggedItems.Where(x => x is Filter && Shell.AllowDropElements(x as Filter, lbFilterGroups.SelectedItem as FilterGroup)).ToObservableCollection());
             }
             else
             {

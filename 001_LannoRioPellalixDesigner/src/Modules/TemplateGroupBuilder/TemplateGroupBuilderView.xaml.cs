@@ -57,7 +57,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TemplateGroupBuilder
         {
             TemplateGroupBuilderViewModel vm = this.DataContext as TemplateGroupBuilderViewModel;
             IPellalixBaseElement element = (DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") as DragRequest)?.Item as IPellalixBaseElement;
-            if (vm == null || element == null)
+            if (vm == null || element == null || !Shell.AllowDropElements(element, vm.PellalixBaseElement))
                 return;
 
             UIServices.SetBusyState();
