@@ -82,26 +82,6 @@ namespace LannoRio.Pellalix.Designer.UserControls
             dataContext.Folder = folder;
         }
 
-        /// <summary>
-        /// Drops onto the properties node are refused, query nodes accept only QueryDefinition,
-        /// every other node accepts anything.
-        /// </summary>
-        private bool ValidateDrop(LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement targetStructureElement, object obj)
-        {
-            switch (targetStructureElement.Type)
-            {
-                case LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement.FilterStructureType.PROPERTIES:
-                    return false;
-                case LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement.FilterStructureType.QUERY:
-                    if (obj is QueryDefinition)
-                        return true;
-                    else
-                        return false;
-                default:
-                    return true;
-            }
-        }
-
         private void mnuReplaceImage_Click(object sender, RoutedEventArgs e)
         {
             //prompt that new id will be used

@@ -312,6 +312,21 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         }
 
         /// <summary>
+        /// Makes the query with this ID, read with its connection, the filter's query; the result
+        /// of the old query is dropped.
+        /// </summary>
+        public void SetQuery(string queryId)
+        {
+            CommonQueryDefinition query = FrameworkDbProvider.GetQuery(queryId, (Application.Current as App).MainShell.Connections);
+            if (query == null)
+            {
+                return;
+            }
+            FilterDefinition.Query = query;
+            QueryResult = null;
+        }
+
+        /// <summary>
         /// A filter refers to one element, its query: a deleted query is removed from the filter.
         /// </summary>
         public void DeleteElementReference(PellalixEntityType type, string id)
