@@ -107,7 +107,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
         }
 
         /// <summary>
-        /// Refreshes the filter group combo with the current available filter groups
+        /// Refreshes the filter group combo with the current available filter groups and selects
+        /// the filter's group
         /// </summary>
         /// <param name="filterToo">If true, also refreshes the filter</param>
         private void RefreshFilterGroupCombo(bool filterToo = false)
@@ -122,7 +123,20 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 // The leading empty entry lets the combo show a filter with no group.
                 filterGroups.Insert(0, string.Empty);
                 cboFilterGroups.ItemsSource = filterGroups;
+                cboFilterGroups.SelectedItem = vm.FilterDefinition.FilterGroup?.Name ?? string.Empty;
             }
+        }
+
+        /// <summary>
+        /// The chosen group becomes the filter's group; the empty entry leaves the filter without
+        /// one. Selecting the group the filter already has changes nothing.
+        /// </summary>
+        private void cboFilterGroups_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var vm = DataContext as FilterBuilderViewModel;
+            var name = cboFilterGroups.SelectedItem as string;
+            if (vm == null || name == null || name == (vm.FilterDefinition.FilterGroup?.Name ?? string.Empty)) return;
+            vm.FilterDefinition.FilterGroup = vm.FrameworkDbProvider.GetFilterGroups().FirstOrDefault(x => x.Name == name);
         }
         
         /// <summary>
@@ -378,6 +392,14 @@ namespace LannoRio.Pellalix.Designer.UserControls
             // This assignment is the only place the selector receives its columns, so it has none
             // until the checkbox is first checked.
             qcsDefaultExpansionLevelColumn.QueryColumns = columns;
+        }
+
+        /// <summary>
+        /// The column chosen in the selector is stored as the default expansion level column.
+        /// </summary>
+        private void qcsDefaultExpansionLevelColumn_SelectedQueryColumnChangedCallback(object sender, KeyValuePair<string, string> selectedQueryColumn)
+        {
+            DefaultExpansionLevelColumn = selectedQueryColumn.Key;
         }
 
         /// <summary>
