@@ -1,4 +1,5 @@
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
+using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 
@@ -19,6 +20,15 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
 
             this.DataContext = vm;
             this.ctrlMenuGroupProperties.DataContext = vm.MenuDefinition;
+        }
+
+        /// <summary>
+        /// A role ticked or unticked is a change of the menu group, so Save All saves it and the
+        /// roles with it.
+        /// </summary>
+        private void cbRole_Click(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MenuBuilderViewModel).MenuDefinition.IsDirty = true;
         }
 
         /// <summary>
