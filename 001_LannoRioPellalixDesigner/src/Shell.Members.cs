@@ -1067,28 +1067,13 @@ namespace LannoRio.Pellalix.Designer
         /// </summary>
         public void CreateNewImage(object sender)
         {
-            Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
-            openFileDialog.CheckFileExists = true;
-            openFileDialog.CheckPathExists = true;
-            openFileDialog.DefaultExt = ".png";
-            openFileDialog.Title = "Select image to upload";
-            openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG|All files (*.*)|*.*";
-            if (openFileDialog.ShowDialog() != true || string.IsNullOrEmpty(openFileDialog.FileName))
-            {
-                return;
-            }
-
-            Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider contentTypeProvider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
-            if (!contentTypeProvider.TryGetContentType(openFileDialog.FileName, out string contentType))
-            {
-                new UserInfoDialog("The type of '" + openFileDialog.SafeFileName + "' is not known.", "Unknown image type", UserDialogTypes.UserError);
-                return;
-            }
-
             Image image = new Image();
             image.InitializeNewImage();
             Modules.Images.ImageBuilderViewModel viewModel = new Modules.Images.ImageBuilderViewModel(CurrentProvider, image);
-            viewModel.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            if (!UserControls.ImageBuilder.OpenImageFile(viewModel))
+            {
+                return;
+            }
             viewModel.Folder = SolutionBrowser?.GetDefaultFolder(PellalixEntityType.Image);
             OpenDocumentPane(new Modules.Images.ImageBuilderView(viewModel));
         }

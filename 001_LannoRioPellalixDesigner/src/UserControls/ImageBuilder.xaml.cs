@@ -82,15 +82,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
             dataContext.Folder = folder;
         }
 
-        private void mnuReplaceImage_Click(object sender, RoutedEventArgs e)
+        /// <summary>
+        /// Asks for an image file and loads it, with its MIME type, into the view model; false when
+        /// no file was chosen or its type is not known. Replace image and the shell's new image
+        /// both open their file here.
+        /// </summary>
+        internal static bool OpenImageFile(Modules.Images.ImageBuilderViewModel dataContext)
         {
-            //prompt that new id will be used
-            if (new UserInfoDialog("In addition to using a new image, this will create a new ID for the image and replace all references in ReportContainers, Reports, Menus and Queries with the new ID. Do you want to continue?",
-                                   "Replace image",
-                                   UserDialogTypes.UserExclamation,
-                                   UserInfoDialogButton.YesNo).DialogResult == false)
-                return;
-
             //select new image
             var openFileDialog = new OpenFileDialog();
             openFileDialog.CheckFileExists = true;
@@ -101,9 +99,31 @@ namespace LannoRio.Pellalix.Designer.UserControls
             openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG;|All files (*.*)|*.*";
 
             if (openFileDialog.ShowDialog() == false)
-                return;
+                return false;
 
             if (string.IsNullOrEmpty(openFileDialog.FileName))
+                return false;
+
+            var provider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
+
+            // A file whose extension has no known MIME type is not loaded, and the user is told.
+            if (!provider.TryGetContentType(openFileDialog.FileName, out string contentType))
+            {
+                new UserInfoDialog("The type of '" + openFileDialog.SafeFileName + "' is not known.", "Unknown image type", UserDialogTypes.UserError);
+                return false;
+            }
+
+            dataContext.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            return true;
+        }
+
+        private void mnuReplaceImage_Click(object sender, RoutedEventArgs e)
+        {
+            //prompt that new id will be used
+            if (new UserInfoDialog("In addition to using a new image, this will create a new ID for the image and replace all references in ReportContainers, Reports, Menus and Queries with the new ID. Do you want to continue?",
+                                   "Replace image",
+                                   UserDialogTypes.UserExclamation,
+                                   UserInfoDialogButton.YesNo).DialogResult == false)
                 return;
 
             var dataContext = this.DataContext as Modules.Images.ImageBuilderViewModel;
@@ -111,16 +131,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
             if (dataContext == null)
                 return;
 
-            var provider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
-
-            // Files whose extension has no known MIME type are silently skipped, so the image is
-            // never replaced.
-            if (!provider.TryGetContentType(openFileDialog.FileName, out string contentType))
-                return;
-
             // Loads the file into the view model before the ID is swapped, so the new ID goes with
             // the new image content.
-            dataContext.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            if (!OpenImageFile(dataContext))
+                return;
 
             //kind of does what regular IMAGE.SAVE would do except also have to save new ID
             var currentCursor = this.Cursor;
