@@ -83,23 +83,38 @@ namespace LannoRio.Pellalix.Designer.UserControls
         }
 
         /// <summary>
-        /// Drops onto the properties node are refused, query nodes accept only QueryDefinition,
-        /// every other node accepts anything.
+        /// Asks for an image file and loads it, with its MIME type, into the view model; false when
+        /// no file was chosen or its type is not known. Replace image and the shell's new image
+        /// both open their file here.
         /// </summary>
-        private bool ValidateDrop(LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement targetStructureElement, object obj)
+        internal static bool OpenImageFile(Modules.Images.ImageBuilderViewModel dataContext)
         {
-            switch (targetStructureElement.Type)
+            //select new image
+            var openFileDialog = new OpenFileDialog();
+            openFileDialog.CheckFileExists = true;
+            openFileDialog.CheckPathExists = true;
+            openFileDialog.DefaultExt = ".png";
+            openFileDialog.Title = "Select image to upload";
+            // The trailing ';' before the second '|' adds an empty pattern to the image filter.
+            openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG;|All files (*.*)|*.*";
+
+            if (openFileDialog.ShowDialog() == false)
+                return false;
+
+            if (string.IsNullOrEmpty(openFileDialog.FileName))
+                return false;
+
+            var provider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
+
+            // A file whose extension has no known MIME type is not loaded, and the user is told.
+            if (!provider.TryGetContentType(openFileDialog.FileName, out string contentType))
             {
-                case LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement.FilterStructureType.PROPERTIES:
-                    return false;
-                case LannoRio.Pellalix.Designer.Modules.FilterBuilder.FilterStructureElement.FilterStructureType.QUERY:
-                    if (obj is QueryDefinition)
-                        return true;
-                    else
-                        return false;
-                default:
-                    return true;
+                new UserInfoDialog("The type of '" + openFileDialog.SafeFileName + "' is not known.", "Unknown image type", UserDialogTypes.UserError);
+                return false;
             }
+
+            dataContext.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            return true;
         }
 
         private void mnuReplaceImage_Click(object sender, RoutedEventArgs e)
@@ -111,36 +126,15 @@ namespace LannoRio.Pellalix.Designer.UserControls
                                    UserInfoDialogButton.YesNo).DialogResult == false)
                 return;
 
-            //select new image
-            var openFileDialog = new OpenFileDialog();
-            openFileDialog.CheckFileExists = true;
-            openFileDialog.CheckPathExists = true;
-            openFileDialog.DefaultExt = ".png";
-            openFileDialog.Title = "Select image to upload";
-            // The trailing ';' before the second '|' adds an empty pattern to the image filter.
-            openFileDialog.Filter = "Image Files(*.PNG;*.JPG)|*.PNG;*.JPG;|All files (*.*)|*.*";
-
-            if (openFileDialog.ShowDialog() == false)
-                return;
-
-            if (string.IsNullOrEmpty(openFileDialog.FileName))
-                return;
-
             var dataContext = this.DataContext as Modules.Images.ImageBuilderViewModel;
 
             if (dataContext == null)
                 return;
 
-            var provider = new Microsoft.AspNetCore.StaticFiles.FileExtensionContentTypeProvider();
-
-            // Files whose extension has no known MIME type are silently skipped, so the image is
-            // never replaced.
-            if (!provider.TryGetContentType(openFileDialog.FileName, out string contentType))
-                return;
-
             // Loads the file into the view model before the ID is swapped, so the new ID goes with
             // the new image content.
-            dataContext.OpenImage(openFileDialog.FileName, openFileDialog.SafeFileName, contentType);
+            if (!OpenImageFile(dataContext))
+                return;
 
             //kind of does what regular IMAGE.SAVE would do except also have to save new ID
             var currentCursor = this.Cursor;
