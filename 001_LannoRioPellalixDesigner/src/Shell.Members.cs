@@ -715,11 +715,6 @@ namespace LannoRio.Pellalix.Designer
             DeletePane(paneGroupDocumentHost.SelectedPane);
         }
 
-        private void mnuClose_Click(object sender, RoutedEventArgs e)
-        {
-            OnClosePane(paneGroupDocumentHost.SelectedPane);
-        }
-
         private void mnuNewTemplateGroup_Click(object sender, RoutedEventArgs e)
         {
             CreateNewTemplateGroup(null);

@@ -2,6 +2,8 @@ using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Designer.CommonControls;
 using System.Windows;
 using Telerik.Windows.Controls;
+using System.Windows.Input;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
@@ -41,6 +43,11 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             {
                 new UserInfoDialog(ElementValidator.ValidationMesage, "Missing query connection", UserDialogTypes.UserInformation);
             }
+        }
+
+        private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ClosePane.Send(this);
         }
     }
 }

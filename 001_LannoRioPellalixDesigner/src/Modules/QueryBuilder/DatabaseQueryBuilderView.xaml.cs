@@ -4,6 +4,8 @@ using LannoRio.Pellalix.Engine.Query.Definition;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
+using System.Windows.Input;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
@@ -61,6 +63,11 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             // Runs after DataContext is assigned because it reads the view model. Without a
             // DatabaseQueryBuilderViewModel it does nothing.
             this.Validate();
+        }
+
+        private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ClosePane.Send(this);
         }
     }
 }

@@ -4,6 +4,8 @@ using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
+using System.Windows.Input;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 
@@ -52,4 +54,8 @@ public partial class DaxQueryBuilderView : RadPane
         }
     }
 
+    private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+    {
+        ClosePane.Send(this);
+    }
 }

@@ -12,6 +12,7 @@ using Telerik.Windows.Controls;
 using LannoRio.Pellalix.Engine.Messages;
 using System.Data.Common;
 using LannoRio.Pellalix.Designer.Common;
+using System.Windows.Input;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 {
@@ -100,6 +101,11 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             {
                 new UserInfoDialog(ElementValidator.ValidationMesage, "Missing query connection", UserDialogTypes.UserInformation);
             }
+        }
+
+        private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ClosePane.Send(this);
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using Telerik.Windows.Controls;
 using LannoRio.Pellalix.Designer.Modules;
+using System.Windows.Input;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
 {
@@ -39,6 +41,11 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportContainerBuilder
             DataContext = viewModel;
             // The inner control is given the same view model directly, not left to inherit it.
             ctrlReportContainerBuilder.DataContext = viewModel;
+        }
+
+        private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ClosePane.Send(this);
         }
     }
 }
