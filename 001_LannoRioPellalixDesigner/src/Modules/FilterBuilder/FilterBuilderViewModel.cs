@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Providers;
@@ -238,11 +239,9 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         public async void ExecuteQuery()
         {
             CommonQueryDefinition query = FilterDefinition.Query;
-            PellalixClient pellalixClient = (Application.Current as App).MainShell.PellalixClient;
-            ISqlQuery sqlQuery = (Application.Current as App).MainShell.SqlQuery;
             try
             {
-                QueryResult = await Task.Run(() => GetQueryResult(query, pellalixClient, sqlQuery));
+                QueryResult = await Task.Run(() => GetQueryResult(query));
             }
             catch (Exception ex)
             {
@@ -258,7 +257,7 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         {
             try
             {
-                QueryResult = GetQueryResult(FilterDefinition.Query, (Application.Current as App).MainShell.PellalixClient, (Application.Current as App).MainShell.SqlQuery);
+                QueryResult = GetQueryResult(FilterDefinition.Query);
             }
             catch (Exception ex)
             {
@@ -268,33 +267,16 @@ namespace LannoRio.Pellalix.Designer.Modules.FilterBuilder
         }
 
         /// <summary>
-        /// Runs an Analysis Services query as MDX through the server and a database query as SQL
-        /// with the framework's global variables; null for a filter without a query or
-        /// connection, or for another server type.
+        /// Runs the filter's query through QueryRunner, as its text pane shows it; null for a filter
+        /// without a query or connection.
         /// </summary>
-        private QueryResult GetQueryResult(CommonQueryDefinition queryDefinition, PellalixClient pellalixClient, ISqlQuery sqlQuery)
+        private QueryResult GetQueryResult(CommonQueryDefinition queryDefinition)
         {
             if (queryDefinition == null || queryDefinition.Connection == null)
             {
                 return null;
             }
-
-            if (queryDefinition.Connection.ServerType == ServerTypes.AnalysisServices)
-            {
-                SSASProviderApi provider = new SSASProviderApi(queryDefinition.Connection, pellalixClient);
-                QueryState queryState = new QueryState(queryDefinition);
-                return provider.ExecuteMdx(queryState.Mdx);
-            }
-
-            if (queryDefinition.Connection.ServerType == ServerTypes.DatabaseEngine)
-            {
-                BaseSqlProvider provider = new BaseSqlProvider(queryDefinition.Connection, sqlQuery);
-                QueryState queryState = new QueryState(queryDefinition);
-                queryState.GlobalVariables = FrameworkDbProvider.GetGlobalVariables();
-                return provider.ExecuteSql(queryState.Sql, queryDefinition.Connection);
-            }
-
-            return null;
+            return QueryRunner.Run(queryDefinition, out _);
         }
 
         /// <summary>

@@ -83,36 +83,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         #region public Methods
         /// <summary>
-        /// Builds the SQL through the engine's QueryState, with the global variables, and runs it
-        /// on the query's connection; the result goes to the result panes through
-        /// QueryExecutedMessage.
-        /// </summary>
-        public void ExecuteQuery()
-        {
-            if (QueryDefinition.Connection == null)
-            {
-                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
-                return;
-            }
-
-            UIServices.SetBusyState();
-            try
-            {
-                BaseSqlProvider provider = new BaseSqlProvider(QueryDefinition.Connection, (Application.Current as App).MainShell.SqlQuery);
-                QueryState state = new QueryState(QueryDefinition);
-                if (FrameworkDbProvider != null)
-                    state.GlobalVariables = FrameworkDbProvider.GetGlobalVariables();
-
-                QueryResult = provider.ExecuteSql(state.Sql, QueryDefinition.Connection);
-                QueryExecutedMessage.Send(new QueryExecutedPayload { QueryState = state, QueryResult = QueryResult, QueryDefinitionID = QueryDefinition.ID });
-            }
-            catch (Exception ex)
-            {
-                new UserInfoDialog(ex, "The query could not run.", "Query failed");
-            }
-        }
-
-        /// <summary>
         /// Records the default of a hybrid filter inserted into an expression, so the query can
         /// run before the filter has a value.
         /// </summary>

@@ -99,58 +99,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         public RelayCommand ExecuteQueryCommand { get; private set; }
         #endregion
 
-        #region public Methods
-        /// <summary>
-        /// Builds the DAX through the engine's DaxState and runs it on the query's Analysis
-        /// Services connection; the result goes to the result panes through
-        /// DaxQueryExecutedMessage.
-        /// </summary>
-        public void ExecuteQuery()
-        {
-            QueryResult result = RunDaxQuery(QueryDefinition, FrameworkDbProvider, out DaxState state);
-            if (result != null)
-            {
-                QueryResult = result;
-                DaxQueryExecutedMessage.Send(new DaxQueryExecutedPayload { DaxQueryState = state, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
-            }
-        }
-
-        /// <summary>
-        /// Runs the DAX of the query; null, after telling the user why, when it could not run.
-        /// </summary>
-        internal static QueryResult RunDaxQuery(DaxQueryDefinition queryDefinition, FrameworkDbProvider frameworkDbProvider, out DaxState state)
-        {
-            state = null;
-            Shell shell = (Application.Current as App).MainShell;
-            if (queryDefinition.Connection == null)
-            {
-                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
-                return null;
-            }
-            if (shell.PellalixClient == null)
-            {
-                new UserInfoDialog("No Pellalix server is set, so the query cannot run on Analysis Services.", "No server", UserDialogTypes.UserInformation);
-                return null;
-            }
-
-            UIServices.SetBusyState();
-            try
-            {
-                SSASProviderApi provider = new SSASProviderApi(queryDefinition.Connection, shell.PellalixClient);
-                state = new DaxState(queryDefinition);
-                if (frameworkDbProvider != null)
-                    state.GlobalVariables = frameworkDbProvider.GetGlobalVariables();
-
-                return provider.ExecuteDax(state);
-            }
-            catch (Exception ex)
-            {
-                new UserInfoDialog(ex, "The query could not run.", "Query failed");
-                return null;
-            }
-        }
-        #endregion
-
         #region protected Methods
         protected override void SendQueryChangedMessage()
         {

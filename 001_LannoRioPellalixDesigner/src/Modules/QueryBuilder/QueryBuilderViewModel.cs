@@ -230,45 +230,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         #region public Methods
         /// <summary>
-        /// Builds the MDX through the engine's QueryState and runs it on the query's Analysis
-        /// Services connection; the result goes to the result panes through QueryExecutedMessage.
-        /// </summary>
-        public void ExecuteQuery()
-        {
-            Shell shell = (Application.Current as App).MainShell;
-            if (QueryDefinition.Connection == null)
-            {
-                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
-                return;
-            }
-            if (shell.PellalixClient == null)
-            {
-                new UserInfoDialog("No Pellalix server is set, so the query cannot run on Analysis Services.", "No server", UserDialogTypes.UserInformation);
-                return;
-            }
-
-            UIServices.SetBusyState();
-            try
-            {
-                SSASProviderApi provider = new SSASProviderApi(QueryDefinition.Connection, shell.PellalixClient);
-                QueryState state = new QueryState(QueryDefinition);
-                string mdx = state.Mdx;
-                if (String.IsNullOrEmpty(mdx))
-                {
-                    new UserInfoDialog(state.StatusMessage ?? "No MDX could be built from the query.", "Query not run", UserDialogTypes.UserError);
-                    return;
-                }
-
-                QueryResult = provider.ExecuteMdx(mdx);
-                QueryExecutedMessage.Send(new QueryExecutedPayload { QueryState = state, QueryResult = QueryResult, QueryDefinitionID = QueryDefinition.ID });
-            }
-            catch (Exception ex)
-            {
-                new UserInfoDialog(ex, "The query could not run.", "Query failed");
-            }
-        }
-
-        /// <summary>
         /// Records the default of a hybrid filter inserted into an expression, so the query can
         /// run before the filter has a value.
         /// </summary>

@@ -1,4 +1,10 @@
+using LannoRio.Pellalix.Designer.Common;
+using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Engine.Messages;
+using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.Query.State;
+using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.Result;
 using Pellalix.Common;
 using System;
@@ -81,6 +87,30 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         #endregion
 
         #region public Methods
+        /// <summary>
+        /// Runs the query through QueryRunner, as its text pane shows it; the result becomes
+        /// QueryResult and goes, with the state it ran from, to the result panes through
+        /// QueryExecutedMessage (DaxQueryExecutedMessage for DAX). A query that cannot run or
+        /// fails is shown to the user and keeps the previous result.
+        /// </summary>
+        public void ExecuteQuery()
+        {
+            UIServices.SetBusyState();
+            try
+            {
+                QueryResult result = QueryRunner.Run(QueryDefinition, out object state);
+                QueryResult = result;
+                if (state is DaxState daxState)
+                    DaxQueryExecutedMessage.Send(new DaxQueryExecutedPayload { DaxQueryState = daxState, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
+                else
+                    QueryExecutedMessage.Send(new QueryExecutedPayload { QueryState = state as QueryState, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
+            }
+            catch (Exception ex)
+            {
+                new UserInfoDialog(ex, "The query could not run.", "Query failed");
+            }
+        }
+
         public virtual void Dispose()
         {
             if (_queryDefinition != null)

@@ -1,4 +1,5 @@
 using LannoRio.Pellalix.Designer.CommonControls;
+using LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 using LannoRio.Pellalix.Engine.Providers;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -100,9 +101,8 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         }
 
         /// <summary>
-        /// MDX and DAX go to Analysis Services through SSASProviderApi, SQL to the database through
-        /// BaseSqlProvider with the global variables of the framework. Null when the report has no
-        /// query or connection, or the server type is neither.
+        /// Runs the report's query through QueryRunner, as its text pane shows it. Null when the
+        /// report has no query or connection.
         /// </summary>
         private QueryResult ExecuteQuery(string alternativeColumnAxisId, int maxRows)
         {
@@ -111,31 +111,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
             {
                 return null;
             }
-
-            Shell shell = (Application.Current as App).MainShell;
-            if (query.Connection.ServerType == ServerTypes.AnalysisServices)
-            {
-                SSASProviderApi provider = new SSASProviderApi(query.Connection, shell.PellalixClient);
-                if (query is DaxQueryDefinition)
-                {
-                    return provider.ExecuteDax(new DaxState(query as DaxQueryDefinition));
-                }
-                QueryState state = new QueryState(query);
-                state.AlternativeColumnAxisID = alternativeColumnAxisId;
-                return provider.ExecuteMdx(state.Mdx);
-            }
-
-            if (query.Connection.ServerType == ServerTypes.DatabaseEngine)
-            {
-                BaseSqlProvider provider = new BaseSqlProvider(query.Connection, shell.SqlQuery);
-                QueryState state = new QueryState(query);
-                if (shell.CurrentProvider != null)
-                {
-                    state.GlobalVariables = shell.CurrentProvider.GetGlobalVariables();
-                }
-                return provider.ExecuteSql(state.Sql, query.Connection, 0, maxRows);
-            }
-            return null;
+            return QueryRunner.Run(query, out _, alternativeColumnAxisId, maxRows);
         }
 
         /// <summary>

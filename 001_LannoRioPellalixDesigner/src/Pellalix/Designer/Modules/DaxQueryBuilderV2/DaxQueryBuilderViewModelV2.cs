@@ -56,21 +56,6 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
 
         #region public Methods
         /// <summary>
-        /// Builds the DAX through the engine's DaxState and runs it on the query's Analysis
-        /// Services connection; the result goes to the result panes through
-        /// DaxQueryExecutedMessage.
-        /// </summary>
-        public void ExecuteQuery()
-        {
-            QueryResult result = DaxQueryBuilderViewModel.RunDaxQuery(QueryDefinition, FrameworkDbProvider, out DaxState state);
-            if (result != null)
-            {
-                QueryResult = result;
-                DaxQueryExecutedMessage.Send(new DaxQueryExecutedPayload { DaxQueryState = state, QueryResult = result, QueryDefinitionID = QueryDefinition.ID });
-            }
-        }
-
-        /// <summary>
         /// Records the default of a hybrid filter inserted into an expression, so the query can
         /// run before the filter has a value.
         /// </summary>
