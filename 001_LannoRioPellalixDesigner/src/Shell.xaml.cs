@@ -477,7 +477,7 @@ namespace LannoRio.Pellalix.Designer
             // Without standard designer use, the connection browser is never added.
             if (!AllowStandardUseOfDesigner) return;
 
-            var vm = new ConnectionBrowserViewModel(CurrentProvider);
+            var vm = new ConnectionBrowserViewModel(CurrentProvider, this);
             var view = new ConnectionBrowserView(vm);
 
             pg.Items.Add(view);

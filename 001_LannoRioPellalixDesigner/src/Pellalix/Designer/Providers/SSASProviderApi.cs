@@ -33,22 +33,22 @@ namespace Pellalix.Designer.Providers
         public string DataSource => queryConnection.Server;
         public string InitialCatalog => queryConnection.InitialCatalog;
 
-        public List<CommonDatabase> GetCatalogs() => Call<List<CommonDatabase>>("catalogs", null);
-        public List<Cube> GetCubes() => Call<List<Cube>>("cubes", null);
+        public List<CommonDatabase> GetCatalogs() => Browse<CommonDatabase>("catalogs", null);
+        public List<Cube> GetCubes() => Browse<Cube>("cubes", null);
         public List<Action> GetActions(string CatalogName, string SchemaName, string CubeName, string ActionName, string ActionType, string Coordinate, string CoordinateType, string Invocation)
             => Call<List<Action>>("actions", new { CatalogName, SchemaName, CubeName, ActionName, ActionType, Coordinate, CoordinateType, Invocation });
-        public List<Dimension> GetDimensions(string cubeName) => Call<List<Dimension>>("dimensions", new { cubeName });
-        public List<Hierarchy> GetHierarchies(string cubeName, string dimensionUniqueName) => Call<List<Hierarchy>>("hierarchies", new { cubeName, dimensionUniqueName });
-        public List<Level> GetLevels(string cubeName, string dimensionUniqueName, string hierarchyUniqueName) => Call<List<Level>>("levels", new { cubeName, dimensionUniqueName, hierarchyUniqueName });
-        public List<MeasureGroup> GetMeasureGroups(string cubeName) => Call<List<MeasureGroup>>("measuregroups", new { cubeName });
+        public List<Dimension> GetDimensions(string cubeName) => Browse<Dimension>("dimensions", new { cubeName });
+        public List<Hierarchy> GetHierarchies(string cubeName, string dimensionUniqueName) => Browse<Hierarchy>("hierarchies", new { cubeName, dimensionUniqueName });
+        public List<Level> GetLevels(string cubeName, string dimensionUniqueName, string hierarchyUniqueName) => Browse<Level>("levels", new { cubeName, dimensionUniqueName, hierarchyUniqueName });
+        public List<MeasureGroup> GetMeasureGroups(string cubeName) => Browse<MeasureGroup>("measuregroups", new { cubeName });
         public List<string> GetNonEmptyMeasureGroups(string cubeName) => Call<List<string>>("nonemptymeasuregroups", new { cubeName });
         public List<Member> GetMemberMembers(string cubeName, string dimensionUniqueName, string hierarchyUniqueName, string levelUniqueName, string levelNumber, string memberUniqueName, int maxNumbers)
-            => Call<List<Member>>("membermembers", new { cubeName, dimensionUniqueName, hierarchyUniqueName, levelUniqueName, levelNumber, memberUniqueName, maxNumbers });
-        public List<Measure> GetMeasures(string cubeName, string measureGroup) => Call<List<Measure>>("measures", new { cubeName, measureGroup });
+            => Browse<Member>("membermembers", new { cubeName, dimensionUniqueName, hierarchyUniqueName, levelUniqueName, levelNumber, memberUniqueName, maxNumbers });
+        public List<Measure> GetMeasures(string cubeName, string measureGroup) => Browse<Measure>("measures", new { cubeName, measureGroup });
         public List<Member> GetMembers(string cubeName, string dimensionUniqueName, string hierarchyUniqueName, string levelUniqueName, string levelNumber, int maxNumbers)
-            => Call<List<Member>>("members", new { cubeName, dimensionUniqueName, hierarchyUniqueName, levelUniqueName, levelNumber, maxNumbers });
-        public List<Set> GetSets(string cubeName) => Call<List<Set>>("sets", new { cubeName });
-        public List<KPI> GetKpis(string cubeName) => Call<List<KPI>>("kpis", new { cubeName });
+            => Browse<Member>("members", new { cubeName, dimensionUniqueName, hierarchyUniqueName, levelUniqueName, levelNumber, maxNumbers });
+        public List<Set> GetSets(string cubeName) => Browse<Set>("sets", new { cubeName });
+        public List<KPI> GetKpis(string cubeName) => Browse<KPI>("kpis", new { cubeName });
         public List<Interface> GetFunctions() => Call<List<Interface>>("functions", null);
 
         public QueryResult ExecuteMdx(string mdx, int executionTimeout = 0) => Call<QueryResult>("executemdx", new { mdx, executionTimeout });
@@ -66,6 +66,17 @@ namespace Pellalix.Designer.Providers
 
         public Task<DataTable> ExecuteMdxReturnDataTableAsync(string Query, int executionTimeout = 30)
             => Task.FromResult(Call<DataTable>("executemdxdatatable", new { Query, executionTimeout }));
+
+        /// <summary>
+        /// The elements a browse member reads get this provider, as those of SSASProviderDirect do
+        /// (the JSON does not carry it), so that they read their children through it.
+        /// </summary>
+        private List<T> Browse<T>(string member, object arguments) where T : SchemaBaseElement
+        {
+            List<T> elements = Call<List<T>>(member, arguments);
+            elements.ForEach(x => x.Provider = this);
+            return elements;
+        }
 
         private T Call<T>(string member, object arguments)
         {
