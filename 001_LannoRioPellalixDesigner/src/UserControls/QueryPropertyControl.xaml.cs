@@ -179,10 +179,23 @@ namespace LannoRio.Pellalix.Designer.UserControls
             var viewModel = this.DataContext as QueryBuilderViewModel;   
             if (viewModel != null)
             {
-                // Both formatting boxes write to the same view model property. The box being
-                // edited is assumed to be bound to SelectedElementExpression.
-                viewModel.SelectedElementExpression = targetText;
+                // Each formatting box writes to the calculated member it edits.
+                SetFormatExpression((FindAndReplaceSupportingTextBox)sender, targetText);
             }
+        }
+
+        /// <summary>
+        /// Puts an inserted or dropped text into the bold or underline box and, as leaving the box
+        /// does, into the calculated member the box edits (FontFlags or CustomLineFormatFlag).
+        /// </summary>
+        private void SetFormatExpression(FindAndReplaceSupportingTextBox box, string text)
+        {
+            box.Text = text;
+            box.GetBindingExpression(TextBox.TextProperty).UpdateSource();
+            if (box == this.txtBoldExpression)
+                txtBoldExpression_LostFocus(box, null);
+            else
+                txtUnderlineExpression_LostFocus(box, null);
         }
 
         private void HandleDropOnDrillDownNonEmptyExpression(object draggedelem)
@@ -309,7 +322,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             targetText = targetText.Insert(selectionStart, selectedElem.Caption);
 
             // Update the view model
-            viewModel.SelectedElementExpression = targetText;
+            SetFormatExpression(sender == this.miBoldInsertParameter ? this.txtBoldExpression : this.txtUnderlineExpression, targetText);
         }
 
         private void miFindAndReplace_Click(object sender, RoutedEventArgs e)
@@ -395,7 +408,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             targetText = targetText.Insert(selectionStart, globalVar.VariableID);
 
             // Update the view model
-            viewModel.SelectedElementExpression = targetText;
+            SetFormatExpression(sender == this.miBoldInsertGlobalVariable ? this.txtBoldExpression : this.txtUnderlineExpression, targetText);
         }
 
         /// <summary>

@@ -259,8 +259,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         /// <summary>
-        /// Replaces the text in the expressions of all calculated members; without match case
-        /// the search ignores case.
+        /// Replaces the text in the expressions of all calculated members but the selected one,
+        /// whose text the find and replace window has already replaced in the expression box, which
+        /// pushes it to the member; without match case the search ignores case.
         /// </summary>
         public void ReplaceInAllMembers(string find, string replace, bool? matchCase)
         {
@@ -269,7 +270,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
             foreach (CalculatedMember calculatedMember in QueryDefinition.CalculatedMembers)
             {
-                if (String.IsNullOrEmpty(calculatedMember.Expression))
+                if (String.IsNullOrEmpty(calculatedMember.Expression) || calculatedMember == SelectedElement)
                     continue;
 
                 if (matchCase == false)
@@ -410,12 +411,14 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         {
             base.AddQueryDefinitionHandlers(queryDefinition);
             queryDefinition.QueryProperties.PropertyChanged += QueryProperties_PropertyChanged;
+            queryDefinition.CalculatedMembers.PropertyChanged += QueryProperties_PropertyChanged;
         }
 
         protected override void RemoveQueryDefinitionHandlers(QueryDefinition queryDefinition)
         {
             base.RemoveQueryDefinitionHandlers(queryDefinition);
             queryDefinition.QueryProperties.PropertyChanged -= QueryProperties_PropertyChanged;
+            queryDefinition.CalculatedMembers.PropertyChanged -= QueryProperties_PropertyChanged;
         }
         #endregion
 
@@ -465,8 +468,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         /// <summary>
-        /// QueryProperties does not mark the definition dirty itself, so a change of it does it
-        /// here.
+        /// QueryProperties and the calculated members (among them the bold and underline
+        /// expressions, FontFlags and CustomLineFormatFlag) do not mark the definition dirty
+        /// themselves, so a change of them, selected or not, does it here.
         /// </summary>
         private void QueryProperties_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -478,7 +482,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         /// <summary>
         /// The query elements do not mark the definition dirty, so an edit of the selected one
-        /// does it here.
+        /// does it here; that of a calculated member is marked by QueryProperties_PropertyChanged.
         /// </summary>
         private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -488,7 +492,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             if (e.PropertyName == "Expression")
                 RaisePropertyChanged("SelectedElementExpression");
 
-            MarkQueryChanged();
+            if (!(sender is CalculatedMember))
+                MarkQueryChanged();
         }
         #endregion
     }
