@@ -36,18 +36,19 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
             BitmapImage bitmap = null;
 
-            // Custom filters and order-by elements keep the direction combo disabled. Order-by
-            // elements also disable the optional checkbox.
+            // Custom filters and group-by elements keep the direction combo disabled. Group-by
+            // elements also disable the optional checkbox: the engine uses both for order-by
+            // elements only.
             if (element.Type == DatabaseQueryElement.DatabaseQueryElementType.CustomFilter)
             {
                 this.cboDirection.IsEnabled = false;
                 bitmap = new BitmapImage(new Uri("\\Images\\QueryProperties.png", UriKind.Relative));
             }
-            else if (element.Type == DatabaseQueryElement.DatabaseQueryElementType.OrderBy)
+            else if (element.Type == DatabaseQueryElement.DatabaseQueryElementType.GroupBy)
             {
                 this.cboDirection.IsEnabled = false;
                 this.cbOptional.IsEnabled = false;
-                bitmap = new BitmapImage(new Uri("\\Images\\OrderBy_32.png", UriKind.Relative));
+                bitmap = new BitmapImage(new Uri("\\Images\\GroupBy_32.png", UriKind.Relative));
             }
             else
             {
@@ -63,7 +64,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
                 this.cboDirection.ItemsSource = modDirections;
                 this.cboDirection.IsEnabled = true;
-                bitmap = new BitmapImage(new Uri("\\Images\\GroupBy_32.png", UriKind.Relative));
+                bitmap = new BitmapImage(new Uri("\\Images\\OrderBy_32.png", UriKind.Relative));
             }
 
             if (bitmap != null)
