@@ -78,7 +78,6 @@ namespace Pellalix.Common
         FavoritePresenter = 570,
         VideoPresenter = 580,
         Axis = 590,
-        QUERYELEMENT = 600,
         /// <summary>
         /// CloneOnly and FullModel are single bits above the other numbers, so the two can be
         /// OR-ed (QueryDefinitionBaseElement's default) without giving another member's value.

@@ -327,7 +327,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
                 return;
             }
 
-            if (item is ICopyableObject && (item as ICopyableObject).CopyType == CopyableObjectType.QUERYELEMENT)
+            if (item is ICopyableObject && (item as ICopyableObject).CopyType == CopyableObjectType.AppInsightsParameter)
             {
                 var element = item as ICopyableObject;
 
@@ -364,10 +364,10 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             }
 
 
-            // Only a query element can be pasted, and only onto the container whose ID is
+            // Only a parameter can be pasted, and only onto the container whose ID is
             // "PARAMETERS". Any other target, or content that is not an AppInsightsParameter, is
             // ignored.
-            if (element.CopyType == CopyableObjectType.QUERYELEMENT)
+            if (element.CopyType == CopyableObjectType.AppInsightsParameter)
             {
                 if (container.ID == "PARAMETERS")
                 {
