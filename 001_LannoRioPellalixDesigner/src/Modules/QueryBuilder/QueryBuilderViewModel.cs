@@ -230,45 +230,6 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         #region public Methods
         /// <summary>
-        /// Builds the MDX through the engine's QueryState and runs it on the query's Analysis
-        /// Services connection; the result goes to the result panes through QueryExecutedMessage.
-        /// </summary>
-        public void ExecuteQuery()
-        {
-            Shell shell = (Application.Current as App).MainShell;
-            if (QueryDefinition.Connection == null)
-            {
-                new UserInfoDialog("The query has no connection. Select a connection before running it.", "No connection", UserDialogTypes.UserInformation);
-                return;
-            }
-            if (shell.PellalixClient == null)
-            {
-                new UserInfoDialog("No Pellalix server is set, so the query cannot run on Analysis Services.", "No server", UserDialogTypes.UserInformation);
-                return;
-            }
-
-            UIServices.SetBusyState();
-            try
-            {
-                SSASProviderApi provider = new SSASProviderApi(QueryDefinition.Connection, shell.PellalixClient);
-                QueryState state = new QueryState(QueryDefinition);
-                string mdx = state.Mdx;
-                if (String.IsNullOrEmpty(mdx))
-                {
-                    new UserInfoDialog(state.StatusMessage ?? "No MDX could be built from the query.", "Query not run", UserDialogTypes.UserError);
-                    return;
-                }
-
-                QueryResult = provider.ExecuteMdx(mdx);
-                QueryExecutedMessage.Send(new QueryExecutedPayload { QueryState = state, QueryResult = QueryResult, QueryDefinitionID = QueryDefinition.ID });
-            }
-            catch (Exception ex)
-            {
-                new UserInfoDialog(ex, "The query could not run.", "Query failed");
-            }
-        }
-
-        /// <summary>
         /// Records the default of a hybrid filter inserted into an expression, so the query can
         /// run before the filter has a value.
         /// </summary>
@@ -298,8 +259,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         /// <summary>
-        /// Replaces the text in the expressions of all calculated members; without match case
-        /// the search ignores case.
+        /// Replaces the text in the expressions of all calculated members but the selected one,
+        /// whose text the find and replace window has already replaced in the expression box, which
+        /// pushes it to the member; without match case the search ignores case.
         /// </summary>
         public void ReplaceInAllMembers(string find, string replace, bool? matchCase)
         {
@@ -308,7 +270,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
             foreach (CalculatedMember calculatedMember in QueryDefinition.CalculatedMembers)
             {
-                if (String.IsNullOrEmpty(calculatedMember.Expression))
+                if (String.IsNullOrEmpty(calculatedMember.Expression) || calculatedMember == SelectedElement)
                     continue;
 
                 if (matchCase == false)
@@ -449,12 +411,14 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         {
             base.AddQueryDefinitionHandlers(queryDefinition);
             queryDefinition.QueryProperties.PropertyChanged += QueryProperties_PropertyChanged;
+            queryDefinition.CalculatedMembers.PropertyChanged += QueryProperties_PropertyChanged;
         }
 
         protected override void RemoveQueryDefinitionHandlers(QueryDefinition queryDefinition)
         {
             base.RemoveQueryDefinitionHandlers(queryDefinition);
             queryDefinition.QueryProperties.PropertyChanged -= QueryProperties_PropertyChanged;
+            queryDefinition.CalculatedMembers.PropertyChanged -= QueryProperties_PropertyChanged;
         }
         #endregion
 
@@ -504,8 +468,9 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
         }
 
         /// <summary>
-        /// QueryProperties does not mark the definition dirty itself, so a change of it does it
-        /// here.
+        /// QueryProperties and the calculated members (among them the bold and underline
+        /// expressions, FontFlags and CustomLineFormatFlag) do not mark the definition dirty
+        /// themselves, so a change of them, selected or not, does it here.
         /// </summary>
         private void QueryProperties_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -517,7 +482,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
         /// <summary>
         /// The query elements do not mark the definition dirty, so an edit of the selected one
-        /// does it here.
+        /// does it here; that of a calculated member is marked by QueryProperties_PropertyChanged.
         /// </summary>
         private void SelectedElement_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -527,7 +492,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             if (e.PropertyName == "Expression")
                 RaisePropertyChanged("SelectedElementExpression");
 
-            MarkQueryChanged();
+            if (!(sender is CalculatedMember))
+                MarkQueryChanged();
         }
         #endregion
     }
