@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace LannoRio.Pellalix.Designer
@@ -33,6 +35,22 @@ namespace LannoRio.Pellalix.Designer
                 return element as T;
             }
             return FindVisualParent<T>(element);
+        }
+
+        /// <summary>
+        /// The data of the tree node under the mouse once the left button, pressed at start, has
+        /// moved the system's drag distance; null before that or off a node.
+        /// </summary>
+        public static object GetDraggedTreeItem(TreeView tree, MouseEventArgs e, Point start)
+        {
+            if (e.LeftButton != MouseButtonState.Pressed)
+                return null;
+
+            Vector moved = e.GetPosition(tree) - start;
+            if (System.Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && System.Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
+                return null;
+
+            return FindVisualParent<TreeViewItem>(e.OriginalSource as DependencyObject)?.DataContext;
         }
     }
 }

@@ -48,15 +48,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
         private void tvSolution_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton != MouseButtonState.Pressed)
-                return;
-
-            Vector moved = e.GetPosition(tvSolution) - _dragStart;
-            if (System.Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && System.Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
-                return;
-
-            TreeViewItem container = Functions.FindVisualParent<TreeViewItem>(e.OriginalSource as DependencyObject);
-            IPellalixBaseElement element = container == null ? null : container.DataContext as IPellalixBaseElement;
+            IPellalixBaseElement element = Functions.GetDraggedTreeItem(tvSolution, e, _dragStart) as IPellalixBaseElement;
             if (element == null || element is PellalixFolder)
                 return;
 

@@ -2,7 +2,6 @@ using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.Schemas;
 using LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites;
 using Pellalix.Common.Olap;
-using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -46,14 +45,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ConnectionBrowser
 
         private void tvConnections_PreviewMouseMove(object sender, MouseEventArgs e)
         {
-            if (e.LeftButton != MouseButtonState.Pressed)
-                return;
-
-            Vector moved = e.GetPosition(tvConnections) - _dragStart;
-            if (Math.Abs(moved.X) < SystemParameters.MinimumHorizontalDragDistance && Math.Abs(moved.Y) < SystemParameters.MinimumVerticalDragDistance)
-                return;
-
-            object element = Functions.FindVisualParent<TreeViewItem>(e.OriginalSource as DependencyObject)?.DataContext;
+            object element = Functions.GetDraggedTreeItem(tvConnections, e, _dragStart);
             if (element is BaseElement && !(element is CommonDatabase) || element is DaxDefinitionBaseElement || element is DaxDefinitionTable)
                 DragDrop.DoDragDrop(tvConnections, new DataObject("DraggedData", element), DragDropEffects.Copy);
         }
