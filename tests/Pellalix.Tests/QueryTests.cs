@@ -226,6 +226,28 @@ public class QueryTests
         Assert.Equal(dax.ReplaceLineEndings(), dax);
     }
 
+    [Fact]
+    public void TabularModelJsonKeepsTheTypesOfTableAndFolderChildren()
+    {
+        var table = new DaxDefinitionTable { Name = "Sales" };
+        var folder = new DaxDefinitionFolder { Name = "Amounts" };
+        folder.Children.Add(new DaxDefinitionMeasure { Name = "Sales Amount" });
+        table.Children.Add(new DaxDefinitionColumn { TableName = "Sales", ColumnName = "Region" });
+        table.Children.Add(new DaxDefinitionMeasure { Name = "Qty" });
+        table.Children.Add(folder);
+        var model = new DaxDefinitionModel { Name = "Model" };
+        model.Tables.Add(table);
+
+        // As the designer's client reads the server's answer: default settings.
+        string json = Newtonsoft.Json.JsonConvert.SerializeObject(new List<DaxDefinitionModel> { model });
+        var children = Newtonsoft.Json.JsonConvert.DeserializeObject<List<DaxDefinitionModel>>(json)![0].Tables[0].Children;
+
+        Assert.Equal("Region", Assert.IsType<DaxDefinitionColumn>(children[0]).ColumnName);
+        Assert.IsType<DaxDefinitionMeasure>(children[1]);
+        var readFolder = Assert.IsType<DaxDefinitionFolder>(children[2]);
+        Assert.Equal("Sales Amount", Assert.IsType<DaxDefinitionMeasure>(Assert.Single(readFolder.Children)).Name);
+    }
+
     private static Tuple DateTuple(string uniqueName, string caption)
     {
         var tuple = new Tuple();

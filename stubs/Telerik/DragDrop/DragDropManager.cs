@@ -1,5 +1,6 @@
 // Stand-in for Telerik UI for WPF, which no package registry serves: drop and drag-over handlers
 // on top of WPF's drag and drop.
+using System.Collections.Generic;
 using System.Windows;
 
 namespace Telerik.Windows.DragDrop
@@ -7,12 +8,27 @@ namespace Telerik.Windows.DragDrop
     /// <summary>
     /// Each handler is added for WPF's Drop or DragOver event of the element, which then accepts
     /// drops. The handler gets the WPF event's data, effects and Handled, and its Effects and
-    /// Handled are written back to the WPF event.
+    /// Handled are written back to the WPF event. A drag over an element with a drop handler
+    /// starts from the drag's allowed effects, whatever WPF's own handling (a text box's, for
+    /// data that is not text) set before, and its drag-over handlers may still refuse it.
     /// </summary>
     public static class DragDropManager
     {
         public static readonly DependencyProperty AllowDropProperty = DependencyProperty.RegisterAttached(
             "AllowDrop", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false, OnAllowDropChanged));
+
+        private static readonly DependencyProperty DragOverHandlersProperty = DependencyProperty.RegisterAttached(
+            "DragOverHandlers", typeof(List<EventHandler<DragEventArgs>>), typeof(DragDropManager), new PropertyMetadata(null));
+
+        private static readonly DependencyProperty HasDropHandlerProperty = DependencyProperty.RegisterAttached(
+            "HasDropHandler", typeof(bool), typeof(DragDropManager), new PropertyMetadata(false));
+
+        /// <summary>
+        /// The WPF drag-over event whose effects an element with a drop handler has already started;
+        /// the elements it bubbles to after that keep them.
+        /// </summary>
+        [ThreadStatic]
+        private static System.Windows.DragEventArgs startedDragOver;
 
         public static bool GetAllowDrop(DependencyObject element)
         {
@@ -27,11 +43,13 @@ namespace Telerik.Windows.DragDrop
         public static void AddDropHandler(UIElement element, EventHandler<DragEventArgs> handler, bool handledEventsToo)
         {
             AddHandler(element, System.Windows.DragDrop.DropEvent, handler, handledEventsToo);
+            element.SetValue(HasDropHandlerProperty, true);
+            GetDragOverHandlers(element);
         }
 
         public static void AddDragOverHandler(UIElement element, EventHandler<DragEventArgs> handler, bool handledEventsToo)
         {
-            AddHandler(element, System.Windows.DragDrop.DragOverEvent, handler, handledEventsToo);
+            GetDragOverHandlers(element).Add(handler);
         }
 
         private static void AddHandler(UIElement element, RoutedEvent routedEvent, EventHandler<DragEventArgs> handler, bool handledEventsToo)
@@ -44,6 +62,38 @@ namespace Telerik.Windows.DragDrop
                 e.Effects = args.Effects;
                 e.Handled = args.Handled;
             }), handledEventsToo);
+        }
+
+        /// <summary>
+        /// The element's drag-over handlers, run in the order they were added by one WPF handler
+        /// that the first call adds (with handled events too).
+        /// </summary>
+        private static List<EventHandler<DragEventArgs>> GetDragOverHandlers(UIElement element)
+        {
+            var handlers = (List<EventHandler<DragEventArgs>>)element.GetValue(DragOverHandlersProperty);
+            if (handlers == null)
+            {
+                handlers = new List<EventHandler<DragEventArgs>>();
+                element.SetValue(DragOverHandlersProperty, handlers);
+                element.AllowDrop = true;
+                element.AddHandler(System.Windows.DragDrop.DragOverEvent, new System.Windows.DragEventHandler((sender, e) =>
+                {
+                    var effects = e.Effects;
+                    if ((bool)element.GetValue(HasDropHandlerProperty) && startedDragOver != e)
+                    {
+                        startedDragOver = e;
+                        effects = e.AllowedEffects;
+                    }
+                    var args = new DragEventArgs(e.RoutedEvent, e.OriginalSource) { Data = e.Data, Effects = effects, Handled = e.Handled };
+                    foreach (EventHandler<DragEventArgs> handler in handlers)
+                    {
+                        handler(sender, args);
+                    }
+                    e.Effects = args.Effects;
+                    e.Handled = args.Handled;
+                }), true);
+            }
+            return handlers;
         }
 
         private static void OnAllowDropChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

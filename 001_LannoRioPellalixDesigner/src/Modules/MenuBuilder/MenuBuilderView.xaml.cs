@@ -1,7 +1,11 @@
+using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
+using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
+using Pellalix.Common;
 using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
+using Telerik.Windows.DragDrop;
 
 namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
 {
@@ -20,6 +24,22 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
 
             this.DataContext = vm;
             this.ctrlMenuGroupProperties.DataContext = vm.MenuDefinition;
+            DragDropManager.AddDropHandler(svMenus, OnDropElement, true);
+        }
+
+        /// <summary>
+        /// A report container dropped from the solution browser gets a menu in the group, where
+        /// Shell.AllowDropElements allows the drop.
+        /// </summary>
+        private void OnDropElement(object sender, Telerik.Windows.DragDrop.DragEventArgs e)
+        {
+            MenuBuilderViewModel vm = DataContext as MenuBuilderViewModel;
+            IPellalixBaseElement element = (DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") as DragRequest)?.Item as IPellalixBaseElement;
+            if (vm == null || !(element is ReportContainer) || !Shell.AllowDropElements(element, vm.MenuDefinition))
+                return;
+
+            vm.AddMenu(element);
+            e.Handled = true;
         }
 
         /// <summary>

@@ -119,6 +119,24 @@ namespace LannoRio.Pellalix.Designer.Modules.MenuBuilder
             }
         }
 
+        /// <summary>
+        /// Adds a menu that opens the report container, last in the group. Adding it marks the
+        /// group dirty and, with an authorization service, gives it its roles.
+        /// </summary>
+        public void AddMenu(IPellalixBaseElement reportContainer)
+        {
+            MenuDefinition.Menus.Add(new Menu
+            {
+                GroupID = MenuDefinition.ID,
+                Name = reportContainer.Name,
+                Caption = reportContainer.Caption,
+                ReportContainerID = reportContainer.ID,
+                ReportContainerName = reportContainer.Name,
+                ReportContainerCaption = reportContainer.Caption,
+                SortOrder = (short)MenuDefinition.Menus.Count
+            });
+        }
+
         private void AddMenuRoles(Menu menu)
         {
             MenuRoleViewModel menuRoles = new MenuRoleViewModel(menu, _authorizationServiceProvider);

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
@@ -18,6 +19,11 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             get { return DefinitionObjectType.Folder; }
         }
 
+        /// <summary>
+        /// Each element is written to JSON with its type, so that columns, measures, hierarchies
+        /// and folders are read back as themselves rather than as the base element.
+        /// </summary>
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Objects)]
         public List<DaxDefinitionBaseElement> Children
         {
             get

@@ -1,3 +1,4 @@
+using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +29,11 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
 
         public bool IsVisible { get; set; } = true;
 
+        /// <summary>
+        /// Each element is written to JSON with its type, so that columns, measures, hierarchies
+        /// and folders are read back as themselves rather than as the base element.
+        /// </summary>
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Objects)]
         public List<DaxDefinitionBaseElement> Children
         {
             get
