@@ -4,8 +4,6 @@ using LannoRio.Pellalix.Designer.CommonControls;
 using LannoRio.Pellalix.Designer.Common;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
-using System.Windows.Input;
-using LannoRio.Pellalix.Engine.Messages.UserControlMessages;
 
 namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder;
 
@@ -54,8 +52,4 @@ public partial class DaxQueryBuilderView : RadPane
         }
     }
 
-    private void imgClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-    {
-        ClosePane.Send(this);
-    }
 }

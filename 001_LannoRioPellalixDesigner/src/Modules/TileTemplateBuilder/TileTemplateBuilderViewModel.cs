@@ -14,6 +14,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
     {
         private readonly TileTemplate _tileTemplateDefinition;
         private Report _reportDefinitionReference;
+        private ReportBuilderViewModel _reportBuilderViewModel;
 
         public TileTemplateBuilderViewModel(FrameworkDbProvider provider, TileTemplate tileTemplate) : base(provider)
         {
@@ -36,8 +37,8 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
         }
 
         /// <summary>
-        /// The report the template is previewed with. A new report drops the old result and is
-        /// handed to the template's presenters.
+        /// The report the template is previewed with. A new report drops the old result and
+        /// builder and is handed to the template's presenters.
         /// </summary>
         public Report ReportDefinitionReference
         {
@@ -47,6 +48,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                 if (_reportDefinitionReference != value)
                 {
                     _reportDefinitionReference = value;
+                    _reportBuilderViewModel = null;
                     QueryResult = null;
                     SetPresenterReferences();
                     RaisePropertyChanged("ReportDefinitionReference");
@@ -57,7 +59,8 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
 
         /// <summary>
         /// The builder of the report the template is previewed with: that report's open editor
-        /// when there is one, else a new builder of it; null without a report.
+        /// when there is one, else the one builder of it that this template keeps, so that its
+        /// result stays for every editor that asks; null without a report.
         /// </summary>
         public ReportBuilderViewModel GetReportBuilderViewModel()
         {
@@ -66,7 +69,7 @@ namespace LannoRio.Pellalix.Designer.Modules.TileTemplateBuilder
                 return null;
             }
             return (Application.Current as App).MainShell.GetReportBuilderViewModel(ReportDefinitionReference.ID)
-                ?? new ReportBuilderViewModel(FrameworkDbProvider, ReportDefinitionReference);
+                ?? (_reportBuilderViewModel ??= new ReportBuilderViewModel(FrameworkDbProvider, ReportDefinitionReference));
         }
 
         /// <summary>
