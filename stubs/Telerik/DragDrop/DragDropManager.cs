@@ -42,7 +42,7 @@ namespace Telerik.Windows.DragDrop
 
         public static void AddDropHandler(UIElement element, EventHandler<DragEventArgs> handler, bool handledEventsToo)
         {
-            AddHandler(element, System.Windows.DragDrop.DropEvent, handler, handledEventsToo);
+            element.AddHandler(System.Windows.DragDrop.DropEvent, new System.Windows.DragEventHandler((sender, e) => Raise(sender, e, e.Effects, new[] { handler })), handledEventsToo);
             element.SetValue(HasDropHandlerProperty, true);
             GetDragOverHandlers(element);
         }
@@ -52,16 +52,19 @@ namespace Telerik.Windows.DragDrop
             GetDragOverHandlers(element).Add(handler);
         }
 
-        private static void AddHandler(UIElement element, RoutedEvent routedEvent, EventHandler<DragEventArgs> handler, bool handledEventsToo)
+        /// <summary>
+        /// Runs the handlers on one set of arguments built from the WPF event, starting from
+        /// effects, and writes their Effects and Handled back to it.
+        /// </summary>
+        private static void Raise(object sender, System.Windows.DragEventArgs e, DragDropEffects effects, IEnumerable<EventHandler<DragEventArgs>> handlers)
         {
-            element.AllowDrop = true;
-            element.AddHandler(routedEvent, new System.Windows.DragEventHandler((sender, e) =>
+            var args = new DragEventArgs(e.RoutedEvent, e.OriginalSource) { Data = e.Data, Effects = effects, Handled = e.Handled };
+            foreach (EventHandler<DragEventArgs> handler in handlers)
             {
-                var args = new DragEventArgs(e.RoutedEvent, e.OriginalSource) { Data = e.Data, Effects = e.Effects, Handled = e.Handled };
                 handler(sender, args);
-                e.Effects = args.Effects;
-                e.Handled = args.Handled;
-            }), handledEventsToo);
+            }
+            e.Effects = args.Effects;
+            e.Handled = args.Handled;
         }
 
         /// <summary>
@@ -84,13 +87,7 @@ namespace Telerik.Windows.DragDrop
                         startedDragOver = e;
                         effects = e.AllowedEffects;
                     }
-                    var args = new DragEventArgs(e.RoutedEvent, e.OriginalSource) { Data = e.Data, Effects = effects, Handled = e.Handled };
-                    foreach (EventHandler<DragEventArgs> handler in handlers)
-                    {
-                        handler(sender, args);
-                    }
-                    e.Effects = args.Effects;
-                    e.Handled = args.Handled;
+                    Raise(sender, e, effects, handlers);
                 }), true);
             }
             return handlers;
