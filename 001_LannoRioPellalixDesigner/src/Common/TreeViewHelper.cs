@@ -141,7 +141,8 @@ namespace LannoRio.Pellalix.Designer.Common
                         }
                     }
 
-                    currentContainer.IsExpanded = wasExpanded;
+                    if (currentContainer.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+                        currentContainer.IsExpanded = wasExpanded;
                 }
             }
 
@@ -234,7 +235,8 @@ namespace LannoRio.Pellalix.Designer.Common
                         }
                     }
 
-                    currentContainer.IsExpanded = wasExpanded;
+                    if (currentContainer.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+                        currentContainer.IsExpanded = wasExpanded;
                 }
             }
 
