@@ -92,7 +92,7 @@ namespace LannoRio.Pellalix.Designer.CommonControls
                     // Value is read before Minimum changes, because changing Minimum can coerce
                     // it. Reassigning it afterwards puts the original back.
                     double? value = radNumericUpDown.Value;
-                    radNumericUpDown.Minimum = 0;
+                    radNumericUpDown.Minimum = this.MinValue;
                     radNumericUpDown.Value = value;
                 }
             }
