@@ -371,19 +371,17 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
             {
                 if (container.ID == "PARAMETERS")
                 {
-                    // The cast goes through object first so the clipboard interface can be cast to
-                    // the concrete parameter type. If the content is of another type, the result
-                    // is null.
-                    var parameter = element as object as AppInsightsParameter;
+                    // A copy of the clipboard content, cast to the concrete parameter type. If the
+                    // content is of another type, the result is null.
+                    var parameter = element.Copy() as AppInsightsParameter;
 
                     if (parameter == null)
                     {
                         return;
                     }
 
-                    // The clipboard object itself is added and is not copied again here. Pasting
-                    // twice adds the same instance twice unless the clipboard is refilled in
-                    // between.
+                    // A fresh copy of the clipboard object is added, so each paste adds a separate
+                    // instance.
                     container.Items.Add(parameter);
                 }
             }
