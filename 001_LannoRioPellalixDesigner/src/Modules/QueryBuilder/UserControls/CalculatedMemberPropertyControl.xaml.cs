@@ -292,7 +292,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                             // The binding uses UpdateSourceTrigger=Explicit, so the typed name
                             // reaches the member only here. Each check below runs after the new
                             // name is already written. A revert sets the TextBox text back and
-                            // leaves the source updated.
+                            // the old name is written to the source again afterwards.
                             bindingExpession.UpdateSource();
                         }
 
@@ -331,6 +331,11 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                             }
                         }
 
+                        if (bindingExpession != null && txt.Text == oldMemberName)
+                        {
+                            bindingExpession.UpdateSource();
+                        }
+
                         if (txt.Text != oldMemberName)
                         {
                             SetDocTypesCombo();//update in case of new doctypes
@@ -361,9 +366,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
 
         private void UserControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // Casts without a null check. A DataContext that is not a QueryBuilderViewModel throws
-            // here.
-            if ((DataContext as QueryBuilderViewModel).SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is CalculatedMember)
+            // A DataContext that is not a QueryBuilderViewModel, or is null, skips the update.
+            if ((DataContext as QueryBuilderViewModel)?.SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is CalculatedMember)
             {
                 AddItemIfNeeeded(cboFormatString, ((DataContext as QueryBuilderViewModel).SelectedElement as CalculatedMember).FormatString);
 
