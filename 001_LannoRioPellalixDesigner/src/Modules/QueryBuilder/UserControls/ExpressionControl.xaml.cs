@@ -208,7 +208,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 SetDocTypesCombo();
 
             // also refresh format string combox if selected one is not in the list -> add it
-            if ((DataContext as QueryBuilderViewModel).SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement)
+            if (DataContext is QueryBuilderViewModel && (DataContext as QueryBuilderViewModel).SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement)
             {
                 // The element's current format string is added to the combo when it is missing, so
                 // that custom formats stay visible.
@@ -581,8 +581,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
         private void ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
             // only enabled for doc type id elements
-            if((DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement && !QueryBuilderViewModel.IsBaseElementDocTypeIdMember((DataContext as QueryBuilderViewModel).SelectedElement as QueryDefinitionBaseElement))
-                this.miInsertDocType.IsEnabled = false;
+            this.miInsertDocType.IsEnabled = !((DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement && !QueryBuilderViewModel.IsBaseElementDocTypeIdMember((DataContext as QueryBuilderViewModel).SelectedElement as QueryDefinitionBaseElement));
 
             // Fill custom filter menu
             BuildCustomFilterMenu(miInsertCustomFilter, ValueMenu_Click, DataContext as QueryBuilderViewModel);
@@ -730,7 +729,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
             {
                 MenuItem value01SubMenu = new MenuItem();
                 
-                // Only values 1 and 2 get a Tag that carries the filter ID, the name and that
+                // Each value gets a Tag that carries the filter ID, the name and that
                 // value's default.
                 if (i == 1)
                 {
@@ -741,13 +740,13 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                         FilterDefault = item.CustomFilterProperties.GetDefaultValue(1)
                     };
                 }
-                else if (i == 2)
+                else
                 {
                     value01SubMenu.Tag = new CustomFilterDefaultInfo
                     {
                         FilterID = item.ID,
                         FilterName = item.Name,
-                        FilterDefault = item.CustomFilterProperties.GetDefaultValue(2)
+                        FilterDefault = item.CustomFilterProperties.GetDefaultValue(i)
                     };
                 }
 
@@ -1063,6 +1062,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                         SetDocTypesCombo();
                         isUpdatingComboBoxWithNew = false;
                         (sender as ComboBox).SelectedItem = DocTypes.SingleOrDefault(x => x.ID == newDocType.ID);
+                        return;
                     }
                 }
                 (sender as ComboBox).SelectedItem = e.RemovedItems[0];
