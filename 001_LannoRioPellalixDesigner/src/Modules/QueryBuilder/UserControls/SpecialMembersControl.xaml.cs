@@ -81,7 +81,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
         private static void selectedSpecialMemberPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             SpecialMembersControl _this = d as SpecialMembersControl;
-            if (_this == null)
+            if (_this == null || _this.SelectedSpecialMember == null)
                 return;
             //
             // In case of DocTypes in Tiles special member the example code depends on the query definition.
