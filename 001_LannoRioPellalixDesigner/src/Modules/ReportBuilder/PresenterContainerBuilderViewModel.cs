@@ -213,7 +213,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
                 Caption = columns ? "Columns" : "Rows",
                 Type = columns ? ReportStructureElement.ReportStructureType.COLUMNS : ReportStructureElement.ReportStructureType.ROWS
             };
-            // Items first: its setter records the count, and with ItemType set it would add one more.
+            // The Items setter records the count of the container's columns or rows.
             element.Items = columns ? new ObservableCollection<object>(PresenterContainer.Columns) : new ObservableCollection<object>(PresenterContainer.Rows);
             element.ItemType = itemType;
             element.Items.CollectionChanged += (sender, e) =>

@@ -82,7 +82,8 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
                 {
                     this._items = value;
                     this._items.CollectionChanged += new NotifyCollectionChangedEventHandler(_items_CollectionChanged);
-                    this.NoOfItems = this._items.Count;
+                    this._noIfItems = this._items.Count;
+                    this.RaisePropertyChanged("NoOfItems");
                     this.RaisePropertyChanged("Items");
                 }
             }
@@ -122,7 +123,7 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
         /// </summary>
         public Int32 NoOfItems
         {
-            get { return this._items.Count; }
+            get { return this.Items.Count; }
             set
             {
                 if (this._noIfItems != value)
@@ -139,13 +140,13 @@ namespace LannoRio.Pellalix.Designer.Modules.ReportBuilder
                                 // star-sized grid length.
                                 rd.Size.Type = ReportGridLengthType.RATIO;
                                 rd.Size.Size = 1;
-                                this._items.Add(rd);
+                                this.Items.Add(rd);
                                 break;
                             case ItemTypes.Columns:
                                 ColDef cd = new ColDef() { Caption = "C" + this._noIfItems.ToString() };
                                 cd.Size.Type = ReportGridLengthType.RATIO;
                                 cd.Size.Size = 1;
-                                this._items.Add(cd);
+                                this.Items.Add(cd);
                                 break;
                             // Other item types add nothing but still record the new count.
                             default:
