@@ -64,8 +64,8 @@ namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
             {
                 if (_foldersViewModel == null)
                 {
-                    // Created lazily from FrameworkDbProvider, not from SolutionServerProvider.
-                    _foldersViewModel = new LannoRio.Pellalix.Designer.Modules.Folders.FoldersViewModel(this.FrameworkDbProvider);
+                    // Created lazily from SolutionServerProvider, or from FrameworkDbProvider while none is set.
+                    _foldersViewModel = new LannoRio.Pellalix.Designer.Modules.Folders.FoldersViewModel(this.SolutionServerProvider ?? this.FrameworkDbProvider);
 
                 }
                 return _foldersViewModel;
@@ -122,8 +122,7 @@ namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
 
         /// <summary>
         /// Format is "server\catalog", for example "SRV01\Reports", or just the server when the
-        /// catalog is blank. The null check is on SolutionServerProvider, but the values come from
-        /// FrameworkDbProvider.
+        /// catalog is blank. The values come from SolutionServerProvider.
         /// </summary>
         public string DataSource
         {
@@ -134,13 +133,13 @@ namespace LannoRio.Pellalix.Designer.Modules.SolutionBrowser
                     return string.Empty;
                 }
 
-                if (!string.IsNullOrWhiteSpace(this.FrameworkDbProvider.InitialCatalog))
+                if (!string.IsNullOrWhiteSpace(this.SolutionServerProvider.InitialCatalog))
                 {
-                    return FrameworkDbProvider.DataSource + "\\" + this.FrameworkDbProvider.InitialCatalog;
+                    return SolutionServerProvider.DataSource + "\\" + this.SolutionServerProvider.InitialCatalog;
                 }
                 else
                 {
-                    return FrameworkDbProvider.DataSource;
+                    return SolutionServerProvider.DataSource;
                 }
             }
         }
