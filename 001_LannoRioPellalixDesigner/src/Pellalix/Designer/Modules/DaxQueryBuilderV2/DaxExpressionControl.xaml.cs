@@ -109,8 +109,8 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
                 }
                 else if (senderData is DaxDefinitionTable)
                 {
-                    // An extra single quote is added after the quoted table name.
-                    t = t.Insert(index, DaxHelperFunctions.EnsureSingleQuotes((senderData as DaxDefinitionTable).DaxName) + "'");
+                    // Tables are written as the quoted table name.
+                    t = t.Insert(index, DaxHelperFunctions.EnsureSingleQuotes((senderData as DaxDefinitionTable).DaxName));
                 }
                 else if (senderData is DaxDefinitionValue)
                 {
