@@ -127,10 +127,11 @@ public partial class ClickActionCommon : UserControl
     }
 
     /// <summary>
-    /// Items are appended, not replaced. ContextMenu_Closed clears them.
+    /// Existing items are replaced. ContextMenu_Closed rebuilds them.
     /// </summary>
     private void BuildMenuForColumns(QueryResult queryResult)
     {
+        miInsertMacroFromQuery.Items.Clear();
         foreach (var queryColumn in queryResult.Columns)
         {
             BuildMenuForColumn(miInsertMacroFromQuery, Menu_Click, queryColumn);
@@ -194,10 +195,14 @@ public partial class ClickActionCommon : UserControl
     }
 
     /// <summary>
-    /// Removes the generated column entries once the menu closes.
+    /// Clears the generated column entries once the menu closes and rebuilds them from the current query result.
     /// </summary>
     private void ContextMenu_Closed(object sender, RoutedEventArgs e)
     {
         miInsertMacroFromQuery.Items.Clear();
+        if (QueryResult != null)
+        {
+            BuildMenuForColumns(QueryResult);
+        }
     }
 }
