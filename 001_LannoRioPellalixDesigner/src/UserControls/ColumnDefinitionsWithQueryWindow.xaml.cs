@@ -26,7 +26,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             // Runs for every close, including the title-bar button.
             this.columnDefinitionsWithQuery.Cleanup();
-            this.DialogResult = false;
+            if (this.DialogResult != true)
+                this.DialogResult = false;
         }
     }
 }
