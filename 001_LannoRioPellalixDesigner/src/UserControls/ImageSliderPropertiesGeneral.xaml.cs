@@ -81,7 +81,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             // Tag is a comma-separated list, for example "a, b" becomes ["a", "b"]. This matches
             // the ", " join in cboTags_SelectionChanged.
-            this.selectedTags = new List<string>((this.DataContext as ImageSliderPresenter).Tag.Split(',').Select(s => s.Trim()));
+            this.selectedTags = new List<string>((this.DataContext as ImageSliderPresenter).Tag.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0));
             cboTags.SelectedItems.Clear();
 
             foreach (var tag in this.selectedTags)
@@ -98,22 +98,26 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 // Blank tags from the service are dropped and the rest are sorted, so the list
                 // does not depend on the order the service returns them in.
                 this.availableTagsFromFileService = this.fileServiceProvider.GetTags().Where(x => !string.IsNullOrWhiteSpace(x)).OrderBy(x => x).ToList();
-                this.cboTags.ItemsSource = this.availableTagsFromFileService;
+                var presenterTags = ((this.DataContext as ImageSliderPresenter).Tag ?? string.Empty).Split(',').Select(s => s.Trim()).Where(s => s.Length > 0);
 
-                bool foundSelectedTag = false;
-
-                foreach (var itemInControl in this.cboTags.ItemsSource)
+                foreach (var presenterTag in presenterTags)
                 {
-                    // This compares each available tag with the whole Tag string, not with the
-                    // separate parts.
-                    if (itemInControl is string && (itemInControl as string).Equals((this.DataContext as ImageSliderPresenter).Tag))
-                        foundSelectedTag = true;
+                    bool foundSelectedTag = false;
+
+                    foreach (var itemInControl in this.availableTagsFromFileService)
+                    {
+                        // This compares each available tag with one separate part of the Tag string.
+                        if (itemInControl is string && (itemInControl as string).Equals(presenterTag))
+                            foundSelectedTag = true;
+                    }
+
+                    // When no service tag equals that part, the part is appended to the list
+                    // behind cboTags.
+                    if (!foundSelectedTag)
+                        this.availableTagsFromFileService.Add(presenterTag);
                 }
 
-                // When no service tag equals the full Tag string, that string is appended to the
-                // list behind cboTags.
-                if (!foundSelectedTag)
-                    this.availableTagsFromFileService.Add((this.DataContext as ImageSliderPresenter).Tag);
+                this.cboTags.ItemsSource = this.availableTagsFromFileService;
 
             }
         }
