@@ -5,6 +5,7 @@ using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Result;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -75,14 +76,15 @@ namespace LannoRio.Pellalix.Designer.UserControls
     {
       UIServices.SetBusyState();
       var existingItem = cboInputDefinitions.SelectedItem as InputDefinition;
-      // The collection is replaced, so selection is restored by position, not by matching the
-      // definition.
-      int existingIndex = cboInputDefinitions.SelectedIndex;
+      // The collection is replaced, so selection is restored by matching the definition's
+      // InputID, not by position.
       PopulateInputDefinitionCombo();
       // Selection is restored only when an item was selected before the refresh.
       if (existingItem != null)
       {
-        cboInputDefinitions.SelectedIndex = existingIndex;
+        var match = InputDefinitions.FirstOrDefault(d => d.InputID == existingItem.InputID);
+        if (match != null)
+          cboInputDefinitions.SelectedItem = match;
       }
     }
 
