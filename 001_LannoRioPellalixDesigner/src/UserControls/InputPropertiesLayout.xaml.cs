@@ -72,6 +72,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
       if (!foundItem)
       {
         this.fontFamilies.Add(value);
+        comboBox.Items.Refresh();
       }
     }
 

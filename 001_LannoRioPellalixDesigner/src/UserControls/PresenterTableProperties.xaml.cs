@@ -176,6 +176,7 @@ public partial class PresenterTableProperties : UserControl
         if (!found)
         {
             fontFamilies.Add(value);
+            comboBox.Items.Refresh();
         }
     }
 
