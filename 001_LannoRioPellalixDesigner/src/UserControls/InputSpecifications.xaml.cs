@@ -182,7 +182,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 return;
 
             if (OptionsGrid.SelectedItem is not InputOption)
+            {
+                ResetDragDrop();
                 return;
+            }
 
             var selected = (InputOption)OptionsGrid.SelectedItem;
             if (!ReferenceEquals(DraggedItem, selected))
