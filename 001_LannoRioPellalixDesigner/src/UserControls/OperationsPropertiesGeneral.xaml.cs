@@ -210,9 +210,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
         private void RefreshComboBoxSelections()
         {
-            // An empty Tags string splits into a single empty entry, which is then added as a
-            // selected item as well.
-            this.selectedTags = (this.DataContext as OperationsPresenter).Tags.Split(',').Select(s => s.Trim()).ToList();
+            // Blank entries, such as the one an empty Tags string splits into, are skipped.
+            this.selectedTags = (this.DataContext as OperationsPresenter).Tags.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
             this.cboTags.SelectedItems.Clear();
             foreach (var s in this.selectedTags)
             {
@@ -245,25 +244,28 @@ namespace LannoRio.Pellalix.Designer.UserControls
                                                .Where(x => !string.IsNullOrWhiteSpace(x))
                                                .OrderBy(x => x).ToList();
 
-                this.cboTags.ItemsSource = this.availableTagsFromFileService;
-
-                // Compares the whole stored Tags string with each single tag, so a stored list of
-                // several tags never matches and gets appended as one extra item.
-                var exists = false;
-                foreach (var itemsSourceTag in this.cboTags.ItemsSource)
+                // Compares each non-blank stored tag with each single tag, and appends any stored
+                // tag that the file service did not return.
+                foreach (var storedTag in (this.DataContext as OperationsPresenter).Tags.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
                 {
-                    if (itemsSourceTag is string && (itemsSourceTag as string).Equals((this.DataContext as OperationsPresenter).Tags))
+                    var exists = false;
+                    foreach (var itemsSourceTag in this.availableTagsFromFileService)
                     {
-                        exists = true;
+                        if (itemsSourceTag is string && (itemsSourceTag as string).Equals(storedTag))
+                        {
+                            exists = true;
+                        }
+                    }
+
+                    if (!exists)
+                    {
+                        this.availableTagsFromFileService.Add(storedTag);
                     }
                 }
 
-                if (!exists)
-                {
-                    // The list is already the ItemsSource, so this item is added after binding,
-                    // without a collection change notification.
-                    this.availableTagsFromFileService.Add((this.DataContext as OperationsPresenter).Tags);
-                }
+                // Bound after the stored tags are added, since a plain list raises no change
+                // notification.
+                this.cboTags.ItemsSource = this.availableTagsFromFileService;
             }
         }
     }
