@@ -425,7 +425,7 @@ public partial class PresenterTableProperties : UserControl
                     presenter.EnableColumnFilters = false;
                     break;
                 case "AlternativeAxesMode":
-                    presenter.AlternativeAxesMode = AlternativeAxesMode.ForceEnable;
+                    presenter.AlternativeAxesMode = AlternativeAxesMode.PopUp;
                     break;
             }
         }
