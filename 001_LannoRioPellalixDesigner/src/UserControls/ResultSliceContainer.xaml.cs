@@ -147,15 +147,12 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 IsRowSectionEnabled = this.IsRowSectionEnabled,
             };
 
-            // SetSlicer is called only when the DataContext already holds a slice; a false result
-            // means the clone failed and the dialog is not shown.
+            // With no slice in the DataContext, SetSlicer builds one from the flags above; a false
+            // result from SetSlicer means the clone failed and the dialog is not shown.
             var slice = this.DataContext as ResultSlice;
 
-            if (slice is not null)
-            {
-                if (!sectionizer.SetSlicer(slice))
-                    return;
-            }
+            if (!sectionizer.SetSlicer(slice))
+                return;
 
             sectionizer.Height = 600;
             sectionizer.Width = 900;
