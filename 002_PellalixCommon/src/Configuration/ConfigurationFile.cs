@@ -242,10 +242,9 @@ namespace Pellalix.Common.Configuration
 
             try
             {
-                // A node that exists but has an empty Value is not updated. It falls through and
-                // gets a second sibling with the same name.
+                // A node that exists, even with an empty or missing Value, is updated in place.
                 string existingValue = GetSetting(source, parentNode + "." + key);
-                if (!string.IsNullOrEmpty(existingValue))
+                if (existingValue != null)
                 {
                     // Just update the value
                     return UpdateSetting(source, parentNode + "." + key, value);
