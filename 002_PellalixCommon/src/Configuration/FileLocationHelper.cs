@@ -107,7 +107,7 @@ namespace Pellalix.Common.Configuration
                         }
                     }
                 }
-                Log.LogDebug("Config file path: " + configPath);
+                Log?.LogDebug("Config file path: " + configPath);
                 return configPath;
                 }
         }
@@ -121,7 +121,7 @@ namespace Pellalix.Common.Configuration
             {
                 // The log text names the other property, but this one returns the application base
                 // directory.
-                Log.LogDebug("Getting the ServerConfigurationFilePath");
+                Log?.LogDebug("Getting the ServerConfigurationFilePath");
                 return AppDomain.CurrentDomain.BaseDirectory;
             }
         }
