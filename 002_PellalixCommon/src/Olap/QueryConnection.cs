@@ -356,7 +356,7 @@ namespace Pellalix.Common.Olap
 					// referenced connection do not update FullTextSearchConnectionID. The
 					// comparison above is by reference, so an equal but different instance still
 					// counts as a change.
-					FullTextSearchConnectionID = value.ID;
+					FullTextSearchConnectionID = value != null ? value.ID : string.Empty;
 					RaisePropertyChanged("FullTextSearchConnection");
 				}
 			}
@@ -750,7 +750,7 @@ namespace Pellalix.Common.Olap
                     else if (Authentication == AuthenticationTypes.SQLServerAuthentication)
                     {
 
-                        passWord = Password;
+                        passWord = EncryptedPassword;
                         if (!PasswordIsDecrypted)
                         {
                             passWord = Security.Crypto.Decrypt(passWord, true);
