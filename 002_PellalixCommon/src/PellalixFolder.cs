@@ -971,6 +971,14 @@ namespace Pellalix.Common
             // Setting the new ID raises "ID" to the shared subscribers and marks the copy dirty.
             sf.ID = Guid.NewGuid().ToString();
 
+            // The copy gets its own collections holding the same items, with handlers bound to the copy.
+            sf._children = null;
+            sf._folders = null;
+            foreach (IPellalixBaseElement elem in this.Children)
+                sf.Children.Add(elem);
+            foreach (PellalixFolder folder in this.Folders)
+                sf.Folders.Add(folder);
+
             return sf;
         }
 
