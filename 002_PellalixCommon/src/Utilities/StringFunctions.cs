@@ -215,6 +215,10 @@ namespace Pellalix.Common.Utilities
             while ((index = text.IndexOf(startPattern, index)) != -1)
             {
                 var endIndex = text.IndexOf(endPattern, index);
+                if (endIndex == -1)
+                {
+                    break;
+                }
                 var newString = text.Substring(index, (endIndex + endPattern.Length) - index);
                 foundedStrings.Add(newString);
                 index += startPattern.Length;
