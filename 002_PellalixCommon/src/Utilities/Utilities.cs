@@ -192,7 +192,7 @@ namespace Pellalix.Common.Utilities
         /// </summary>
         public static string CreateDBDateString(DateTime theDate)
         {
-            return "'" + CreateDBDateStringValue(theDate) + "'";
+            return theDate == DateTime.MinValue ? CreateDBDateStringValue(theDate) : "'" + CreateDBDateStringValue(theDate) + "'";
         }
 
         /// <summary>
