@@ -695,6 +695,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
             while (indexOpenTranslation > 0)
             {
                 var indexCloseTranslation = content.IndexOf("]]", indexOpenTranslation);
+                if (indexCloseTranslation < 0) break;
                 try
                 {
                     var translationId = content.Substring(indexOpenTranslation, indexCloseTranslation - indexOpenTranslation + 2);
@@ -970,6 +971,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
             while (indexSubstitution > 0)
             {
                 var endIndexSubstitution = content.IndexOf("}}", indexSubstitution);
+                if (endIndexSubstitution < 0) break;
                 try
                 {
                     var variableId = content.Substring(indexSubstitution, endIndexSubstitution - indexSubstitution + 2);
