@@ -448,11 +448,12 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
                 {
                     _selected = value;
                     // A selection change also asks bindings on this node and on the root to
-                    // re-read AnyCustomizations.
+                    // re-read AnySelected and AnyCustomizations.
                     RaisePropertyChanged("Selected");
                     RaisePropertyChanged("AnySelected");
                     RaisePropertyChanged("AnyCustomizations");
                     RaisePropertyChangedOnRoot("AnyCustomizations");
+                    RaisePropertyChangedOnRoot("AnySelected");
                 }
             }
         }
@@ -537,8 +538,8 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
         }
 
         /// <summary>
-        /// Every node raises its own Selected events plus one on the root. A tree of n nodes
-        /// therefore gives n root notifications.
+        /// Every node raises its own Selected events plus two on the root. A tree of n nodes
+        /// therefore gives 2n root notifications.
         /// </summary>
         public static void SetAllAsSelected(PellalixElementNode node)
         {
