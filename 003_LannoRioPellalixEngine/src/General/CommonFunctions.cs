@@ -178,7 +178,7 @@ namespace LannoRio.Pellalix.Engine.General
                         // In the fallback list the date picker caption always comes first, and
                         // date picker entries in the applied items are skipped so it is not listed
                         // twice.
-                        if (qState.DatePickerAfi != null)
+                        if (qState.DatePickerAfi != null && qState.DatePickerAfi.TupleCP != null && qState.DatePickerAfi.TupleCP.Elements.Count > 0)
                         {
                             selectedFiltersString = selectedFiltersString + qState.DatePickerAfi.TupleCP.Elements[0].Caption + ", ";
                         }
