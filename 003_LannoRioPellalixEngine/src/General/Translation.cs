@@ -204,8 +204,10 @@ namespace LannoRio.Pellalix.Engine.General
         public void AddTranslationText(TranslationText tt)
         {
             tt.PropertyChanged += new PropertyChangedEventHandler(t_PropertyChanged);
-            // This writes to the field directly, so it throws when Translations has never been
-            // read or assigned.
+            // This writes to the field directly; an empty collection is created first when
+            // Translations has never been read or assigned.
+            if (_translations == null)
+                Translations = new ObservableCollectionEx<TranslationText>();
             _translations.Add(tt);
         }
 
@@ -253,13 +255,13 @@ namespace LannoRio.Pellalix.Engine.General
             if (clonedTranslation != null)
             {
                 // The clone gets its own collection, so a shallow copy does not share it. The
-                // loop, however, adds the original TranslationText objects, not their clones.
+                // loop adds clones of the TranslationText objects.
                 clonedTranslation.Translations = new ObservableCollectionEx<TranslationText>();
 
                 foreach (TranslationText tt in this.Translations)
                 {
-                    if (tt.Clone() is TranslationText)
-                        clonedTranslation.AddTranslationText(tt);
+                    if (tt.Clone() is TranslationText clonedText)
+                        clonedTranslation.AddTranslationText(clonedText);
                 }
                 return clonedTranslation;
             }
@@ -326,13 +328,13 @@ namespace LannoRio.Pellalix.Engine.General
             }
 
             // Add the rest of the properties
-            XmlAttribute xmlID = xmlToParse.FirstChild.Attributes["ID"];
-            XmlAttribute xmlCaption = xmlToParse.FirstChild.Attributes["Caption"];
-            XmlAttribute xmlName = xmlToParse.FirstChild.Attributes["Name"];
-            XmlAttribute xmlDescription = xmlToParse.FirstChild.Attributes["Description"];
-            XmlAttribute xmlOrder = xmlToParse.FirstChild.Attributes["ImportOrder"];
-            XmlAttribute xmlTranslationType = xmlToParse.FirstChild.Attributes["TranslationType"];
-            XmlAttribute xmlTranslationCategory = xmlToParse.FirstChild.Attributes["TranslationCategory"];
+            XmlAttribute xmlID = xmlToParse.DocumentElement.Attributes["ID"];
+            XmlAttribute xmlCaption = xmlToParse.DocumentElement.Attributes["Caption"];
+            XmlAttribute xmlName = xmlToParse.DocumentElement.Attributes["Name"];
+            XmlAttribute xmlDescription = xmlToParse.DocumentElement.Attributes["Description"];
+            XmlAttribute xmlOrder = xmlToParse.DocumentElement.Attributes["ImportOrder"];
+            XmlAttribute xmlTranslationType = xmlToParse.DocumentElement.Attributes["TranslationType"];
+            XmlAttribute xmlTranslationCategory = xmlToParse.DocumentElement.Attributes["TranslationCategory"];
 
             t.ID = xmlID != null ? xmlID.InnerText : string.Empty;
             // Caption and Description setters ignore their values, so these two assignments have

@@ -58,11 +58,13 @@ namespace LannoRio.Pellalix.Engine.General
 
         /// <summary>
         /// Shallow copy; strings are immutable, so assigning new text to the copy leaves the
-        /// original's values unchanged.
+        /// original's values unchanged. The copy starts without the original's subscribers.
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone();
+            TranslationText copy = (TranslationText)this.MemberwiseClone();
+            copy.PropertyChanged = null;
+            return copy;
         }
 
         protected void RaisePropertyChanged(string propertyName)
