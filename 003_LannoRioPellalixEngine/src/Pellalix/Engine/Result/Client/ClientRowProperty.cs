@@ -15,7 +15,7 @@ namespace Pellalix.Engine.Result.Client
         [JsonProperty(
             PropertyName = "name",
             NullValueHandling = NullValueHandling.Include,
-            Required = Required.Always)]
+            Required = Required.AllowNull)]
         public string Name { get; set; }
 
         [JsonProperty(
