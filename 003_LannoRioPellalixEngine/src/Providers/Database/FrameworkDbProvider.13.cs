@@ -235,6 +235,15 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
 
                         vg.VariableValue = VariableValue;
                         vg.VariableDescription = VariableDescription;
+                        string Variabletype = GetDataRowField<string>(dr, "Variabletype");
+                        try
+                        {
+                            vg.VariableType = Variabletype.StringToEnum<GlobalVariableType>();
+                        }
+                        catch (Exception eType)
+                        {
+                            log.LogError(eType, string.Empty);
+                        }
                     }
                     catch (Exception ex)
                     {
