@@ -417,7 +417,28 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         foreach (ReportState reportState in favorite.ReportStates)
                         {
                             if (reportState.IsNew)
+                            {
+                                reportState.ReportStateId = Guid.NewGuid();
                                 sqlBulder.AppendLine(SQLStatements.InsertReportState(reportState, favorite));
+
+                                if (reportState.DrillDowns != null)
+                                {
+                                    foreach (StateMember stateMember in reportState.DrillDowns)
+                                    {
+                                        stateMember.StateMemberId = Guid.NewGuid();
+                                        sqlBulder.AppendLine(SQLStatements.InsertStateMember(stateMember, reportState, "DrillDown"));
+                                    }
+                                }
+
+                                if (reportState.UnDrillDowns != null)
+                                {
+                                    foreach (StateMember stateMember in reportState.UnDrillDowns)
+                                    {
+                                        stateMember.StateMemberId = Guid.NewGuid();
+                                        sqlBulder.AppendLine(SQLStatements.InsertStateMember(stateMember, reportState, "UnDrillDown"));
+                                    }
+                                }
+                            }
                             else
                                 sqlBulder.AppendLine(SQLStatements.UpdateReportState(reportState, favorite));
                         }
