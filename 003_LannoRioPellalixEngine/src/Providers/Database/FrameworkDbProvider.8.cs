@@ -925,7 +925,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         #region Followers
         public List<Followers.Follower> GetFollowers(string Actor = null)
         {
-            return GetFollowers(QueryConnection, null);
+            return GetFollowers(QueryConnection, Actor);
         }
         #endregion
     }
