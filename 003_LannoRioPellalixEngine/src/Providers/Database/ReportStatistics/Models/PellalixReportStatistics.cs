@@ -61,12 +61,12 @@ namespace LannoRio.Pellalix.Engine.Providers.Database.ReportStatistics.Models
                 sbFirst.AppendLine("UserName,");
                 sbSecond.AppendLine("'" + SQLStatements.RemoveHarmfulSQLCharacters(UserName) + "'" + ",");
             }
-            if (!string.IsNullOrEmpty("'" + LoginUserName))
+            if (!string.IsNullOrEmpty(LoginUserName))
             {
                 sbFirst.AppendLine("LoginUserName,");
                 sbSecond.AppendLine("'" + SQLStatements.RemoveHarmfulSQLCharacters(LoginUserName) + "'" + ",");
             }
-            if (!string.IsNullOrEmpty("'" + ReportContainerId))
+            if (!string.IsNullOrEmpty(ReportContainerId))
             {
                 sbFirst.AppendLine("ReportContainerId,");
                 sbSecond.AppendLine("'" + SQLStatements.RemoveHarmfulSQLCharacters(ReportContainerId) + "'" + ",");
