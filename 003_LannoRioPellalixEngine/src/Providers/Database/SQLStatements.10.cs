@@ -631,7 +631,6 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 {
                     sColumns.Append("[FiltersetParentGroupId], ");
                 }
-                sColumns.Append("[FiltersetGroupOwner], ");
                 sColumns.Append("[FiltersetGroupOwnerStore], ");
                 sColumns.Append("[IsPublic], ");
                 sColumns.Append("[UserId], ");
