@@ -57,7 +57,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 sqlSetStatement.AppendLine(String.Format("AssemblyURI = '{0}',", RemoveHarmfulSQLCharacters(Menu.AssemblyUri)));
                 sqlSetStatement.AppendLine(String.Format("AssemblyStartupClass = '{0}',", RemoveHarmfulSQLCharacters(Menu.AssemblyStartupClass)));
                 string serializedMenu = StringFunctions.Serialize(Menu, null);
-                sqlSetStatement.AppendLine(String.Format("MenuXML = '{0}',", RemoveHarmfulSQLCharacters(serializedMenu)));
+                sqlSetStatement.AppendLine(String.Format("MenuXML = '{0}'", RemoveHarmfulSQLCharacters(serializedMenu)));
 
                 sqlWhereStatement.AppendLine(String.Format("MenuID = '{0}'", RemoveHarmfulSQLCharacters(Menu.ID)));
                 if (ignoreTimeStamp == false)
