@@ -217,7 +217,7 @@ public static partial class SQLStatements
             setValues.AppendLine($"FiltersetGroupName = '{RemoveHarmfulSQLCharacters(group.FiltersetGroupName)}',");
             setValues.AppendLine($"FiltersetGroupDescription = '{RemoveHarmfulSQLCharacters(group.FiltersetGroupDescription)}',");
             setValues.AppendLine($"IsPublic = {(group.IsPublic == true ? 1 : 0)},");
-            setValues.AppendLine($"FiltersetParentGroupId = '{RemoveHarmfulSQLCharacters(group.FiltersetParentGroupId.ToString()!)}',");
+            setValues.AppendLine($"FiltersetParentGroupId = '{RemoveHarmfulSQLCharacters(group.FiltersetParentGroupId.ToString()!)}'");
             whereValues.AppendLine($"FiltersetGroupId = '{RemoveHarmfulSQLCharacters(group.FiltersetGroupId.ToString()!)}'");
             sb.AppendLine($"UPDATE FiltersetGroups");
             sb.AppendLine($"SET {setValues.ToString().TrimEnd(',')}");
