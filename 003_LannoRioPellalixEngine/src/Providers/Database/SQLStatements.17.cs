@@ -469,7 +469,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         /// <summary>
         /// Selects the history rows that may be pruned: everything outside the keep set. The keep
         /// set holds all revisions newer than days days before now (UTC), plus the earliest
-        /// revision per query for each DATEPART(day) value. Example: with days = 30, a revision
+        /// revision per query for each calendar day. Example: with days = 30, a revision
         /// made 40 days ago survives only if it is that query's first in its group.
         /// </summary>
         internal static string GetCleanupQueryHistoryCandidates(int days)
@@ -493,7 +493,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             $"\t\t\t\t(\r\n" +
             $"\t\t\t\t\tSELECT MIN(RevisionDate)\r\n" +
             $"\t\t\t\t\tFROM QueriesHistory\r\n" +
-            $"\t\t\t\t\tGROUP BY DATEPART(day, RevisionDate), QueryID\r\n" +
+            $"\t\t\t\t\tGROUP BY CAST(RevisionDate AS date), QueryID\r\n" +
             $"\t\t\t\t)\r\n" +
             $"\r\n" +
             $"             )\r\n" +
@@ -646,7 +646,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             $"\t\t\t\t(\r\n" +
             $"\t\t\t\t\tSELECT MIN(RevisionDate)\r\n" +
             $"\t\t\t\t\tFROM TemplateGroupsHistory\r\n" +
-            $"\t\t\t\t\tGROUP BY DATEPART(day, RevisionDate), TemplateGroupID\r\n" +
+            $"\t\t\t\t\tGROUP BY CAST(RevisionDate AS date), TemplateGroupID\r\n" +
             $"\t\t\t\t)\r\n" +
             $"\r\n" +
             $"             )\r\n" +
