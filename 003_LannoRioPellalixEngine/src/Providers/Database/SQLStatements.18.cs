@@ -4,6 +4,7 @@ using LannoRio.Pellalix.Engine.Providers.Database.ReportStatistics.Models;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Text;
 
 namespace LannoRio.Pellalix.Engine.Providers.Database
@@ -371,8 +372,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             foreach (var item in updateLog)
             {
                 sb.Append(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementId], [ElementType], [ElementName], [ElementCaption], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc).Append("', ");
-                sb.Append("'").Append(logDateUtc).Append("', ");
+                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(Convert.ToString(item.ID))).Append("', ");
@@ -391,8 +392,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // Summary rows leave out ElementId, ElementName and ElementCaption, so those
                 // columns take their table defaults.
                 sb.AppendLine(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementType], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc).Append("', ");
-                sb.Append("'").Append(logDateUtc).Append("', ");
+                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append("SystemObjects").Append("', ");
@@ -404,8 +405,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             if (includeTranslations)
             {
                 sb.AppendLine(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementType], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc).Append("', ");
-                sb.Append("'").Append(logDateUtc).Append("', ");
+                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append("Translations").Append("', ");
