@@ -446,7 +446,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
             names.Append(string.Format("'{0}',", EscapeSqlLiteral(unName)));
           }
           string nameList = names.ToString();
-          strb.AppendLine("AND a.UniqueName IN (" + nameList.Trim().TrimEnd(',') + ")");
+          strb.AppendLine("AND a.UniqueName IN (" + (ActorUniqueNames.Count == 0 ? "NULL" : nameList.Trim().TrimEnd(',')) + ")");
         }
 
         strb.AppendLine("ORDER BY a.Name, a.ActorId");
@@ -494,8 +494,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
       string safeTranslationId = EscapeSqlLiteral(translationId);
       // Each table's XML is concatenated with string_agg into one NVARCHAR(MAX) value, so each
       // table needs one LIKE test instead of one per row. string_agg over an empty table yields
-      // NULL. A NULL operand makes its LIKE unknown, and if nothing matches, the NOT(...) stays
-      // unknown and CASE falls through to 0.
+      // NULL. A NULL operand makes its LIKE unknown, and if nothing matches, the condition is not
+      // true and CASE falls through to 1.
       string sql =
         $"DECLARE @totalReportXml NVARCHAR(MAX) = (SELECT string_agg(CAST(ReportXml AS NVARCHAR(MAX)), '') FROM Reports) " +
         $"DECLARE @totalReportContainerXml NVARCHAR(MAX) = (SELECT string_agg(CAST(ReportContainerXml AS NVARCHAR(MAX)), '') FROM ReportContainers) " +
@@ -506,7 +506,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
         $"DECLARE @totalTemplateGroupXml NVARCHAR(MAX) = (SELECT string_agg(CAST(TemplateGroupXML AS NVARCHAR(MAX)), '') FROM TemplateGroups) " +
         $"DECLARE @totalInputXML NVARCHAR(MAX) = (SELECT string_agg(CAST(InputXML AS NVARCHAR(MAX)), '') FROM InputDefinitions) " +
         $"SELECT CASE " +
-        $"WHEN NOT(@totalReportXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
+        $"WHEN (@totalReportXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
         $"OR @totalReportContainerXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
         $"OR @totalQueryXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
         $"OR @totalFilterXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
@@ -515,7 +515,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database {
         $"OR @totalTemplateGroupXml LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
         $"OR @totalInputXML LIKE CONCAT('%', REPLACE('{safeTranslationId}', '[', '[[]'), '%') " +
         $")" +
-        $" THEN 1 ELSE 0 END AS unused";
+        $" THEN 0 ELSE 1 END AS unused";
 
       return sql;
     }
