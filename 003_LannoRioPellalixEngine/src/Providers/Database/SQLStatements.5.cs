@@ -107,7 +107,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 {
                     sbSql.AppendLine($"AND UserId = '{RemoveHarmfulSQLCharacters(userId)}'");
                 }
-                if (!string.IsNullOrEmpty(userId))
+                if (!string.IsNullOrEmpty(providerId))
                 {
                     sbSql.AppendLine($"AND ProviderId = '{RemoveHarmfulSQLCharacters(providerId)}'");
                 }
