@@ -271,8 +271,11 @@ public class PellalixDataReader
             if (captionColumnIndex == -1)
             {
                 captionColumnIndex = 0;
-                columnsConsumed.Add(0);
-                columnNameDictionary.Add(0, "caption");
+                if (!columnsConsumed.Contains(0))
+                {
+                    columnsConsumed.Add(0);
+                    columnNameDictionary.Add(0, "caption");
+                }
             }
 
             int colIndex = 0;
@@ -393,9 +396,9 @@ public class PellalixDataReader
                         if (name == "caption")
                             continue;
 
-                        // Column-tied properties are matched by name alone, so two owners sharing
-                        // a property name both resolve to the first entry found.
-                        BaseSqlProvider.SpecialColumnEntry sce = speicalColumns.Find((p) => p.Name == rppName);
+                        // Column-tied properties are matched by their column index, so two owners
+                        // sharing a property name each resolve to their own entry.
+                        BaseSqlProvider.SpecialColumnEntry sce = speicalColumns.Find((p) => p.ColumnIndex == c);
 
                         // Repeated names for the same owner keep only the first value.
                         if (queryRow.HasRowProperty(rppName, sce?.MasterUniqueName))
