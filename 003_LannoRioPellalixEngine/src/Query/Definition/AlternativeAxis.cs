@@ -558,6 +558,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             ret.cloningAxis = true;
             ret.Axis = (Axis)Axis.Clone();            
             ret.ID = Guid.NewGuid().ToString();
+            ret.DisabledWhen = new ObservableCollection<string>(DisabledWhen);
             ret.cloningAxis = false;
             return ret;
         }
