@@ -152,10 +152,14 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             {
                 if (_orderBy != value)
                 {
-                    // Unlike WhereClauses, an assigned collection gets no change handlers, so
-                    // later edits inside it raise no OrderBy notification unless the collection
-                    // was created by the getter.
+                    // As with WhereClauses, an assigned collection gets the change handlers, so
+                    // later edits inside it raise the OrderBy notification.
                     _orderBy = value;
+                    if (_orderBy != null)
+                    {
+                        _orderBy.CollectionChanged += _orderBy_CollectionChanged;
+                        _orderBy.PropertyChanged += OrderBy_PropertyChanged;
+                    }
                     RaisePropertyChanged("OrderBy");
                 }
             }
@@ -178,9 +182,14 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             {
                 if (_groupBy != value)
                 {
-                    // As with OrderBy, an assigned collection is not subscribed, so edits to its
-                    // items do not raise GroupBy.
+                    // As with OrderBy, an assigned collection is subscribed, so edits to its
+                    // items raise GroupBy.
                     _groupBy = value;
+                    if (_groupBy != null)
+                    {
+                        _groupBy.CollectionChanged += _groupBy_CollectionChanged;
+                        _groupBy.PropertyChanged += GroupBy_PropertyChanged;
+                    }
                     RaisePropertyChanged("GroupBy");
                 }
             }
