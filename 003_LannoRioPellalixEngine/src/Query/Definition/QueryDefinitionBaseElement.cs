@@ -110,7 +110,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             Name = BaseElement.Name;
             ImageKey = BaseElement.ImageKey;
             QueryConnection=  BaseElement.QueryConnection;
-            Expression = BaseElement.UniqueName;
+            Expression = UniqueName;
             // Unlike the schema constructor, this one also recognises KPIMember and copies
             // QueryConnection.
             switch (BaseElement.GetType().Name)
@@ -221,7 +221,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
                             break;
                         case "doctypeid":
                             if (thisElementCalcMember != null && parentElementCalcMember != null)
-                                parentElementCalcMember.docTypeId = thisElementCalcMember.docTypeId;
+                                parentElementCalcMember.DocTypeId = thisElementCalcMember.DocTypeId;
                             break;
                         case "isset":
                             ParentDefinition.IsSet = IsSet;
