@@ -104,12 +104,18 @@ namespace LannoRio.Pellalix.Engine.Query.State
             axis.ImageKey = this.ImageKey;
             axis.Name = this.Name;
             axis.UniqueName = this.UniqueName;
+            axis.Hierarchize = this.Hierarchize;
+            axis.HierarchicalSorting = this.HierarchicalSorting;
 
             foreach (Hierarchy hierarchy in this.Hierarchies)
             {
                 foreach (QueryDefinitionBaseElement baseElement in hierarchy.Elements)
                 {
                     axis.AddElement(baseElement);
+                }
+                foreach (var freeTextTuple in hierarchy.FreeTextTuples)
+                {
+                    axis.AddFreeTextTuple(freeTextTuple);
                 }
             }
             return axis;
