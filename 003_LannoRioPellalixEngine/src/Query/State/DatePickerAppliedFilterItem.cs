@@ -1580,11 +1580,10 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
         public DateTime? SelectedDate
         {
-            // .Value throws InvalidOperationException when no date has been set, so callers must
-            // set it before reading.
+            // Returns null when no date has been set.
             get
             {
-                return _selectedDate.Value;
+                return _selectedDate;
             }
             set
             {
@@ -1596,13 +1595,13 @@ namespace LannoRio.Pellalix.Engine.Query.State
         }
 
         /// <summary>
-        /// Reading before a value is assigned throws, because .Value is used on the nullable.
+        /// Reading before a value is assigned returns null.
         /// </summary>
         public DateTime? SqlStartDate
         {
             get
             {
-                return _sqlStartDate.Value;
+                return _sqlStartDate;
             }
             set
             {
@@ -1617,7 +1616,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         {
             get
             {
-                return _sqlEndDate.Value;
+                return _sqlEndDate;
             }
             set
             {
@@ -1630,7 +1629,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
         /// <summary>
         /// A non-empty SqlAllDates takes precedence and is placed inside IN (...) exactly as
-        /// stored. Otherwise both SqlStartDate and SqlEndDate must be set.
+        /// stored. Otherwise both SqlStartDate and SqlEndDate must be set, or it is empty.
         /// </summary>
         public string SqlMemberName
         {
@@ -1642,6 +1641,10 @@ namespace LannoRio.Pellalix.Engine.Query.State
                 }
 
                 string member = string.Empty;
+                if (SqlStartDate == null || SqlEndDate == null)
+                {
+                    return member;
+                }
                 // The format string pins yyyy-MM-dd. For example, a start on 5 Jan gives
                 // "...-01-05" whatever the culture.
                 string startDate = string.Format(CultureInfo.CurrentCulture, "{0:yyyy-MM-dd}", SqlStartDate.Value);
