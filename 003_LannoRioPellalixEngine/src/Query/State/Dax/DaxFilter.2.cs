@@ -236,9 +236,8 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
                     this.filterValueCollection = new ObservableCollection<string>();
                     if (!string.IsNullOrWhiteSpace(FilterValue))
                     {
-                        // Splitting on every comma also breaks apart quoted values that contain
-                        // commas.
-                        string[] values = FilterValue.Split(',');
+                        // Commas inside double-quoted values do not split them.
+                        List<string> values = SplitOutsideQuotes(FilterValue);
                         foreach (var v in values)
                         {
                             this.filterValueCollection.Add(v.Trim());
@@ -258,6 +257,27 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax
             // The values are written back joined with ", ", which is not the "," format the
             // constructors produce.
             this.FilterValue = string.Join(", ", this.filterValueCollection.Select(x => x.Trim()));
+        }
+
+        private static List<string> SplitOutsideQuotes(string text)
+        {
+            var parts = new List<string>();
+            bool inQuotes = false;
+            int start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                if (text[i] == '"')
+                {
+                    inQuotes = !inQuotes;
+                }
+                else if (text[i] == ',' && !inQuotes)
+                {
+                    parts.Add(text.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
         }
 
 
