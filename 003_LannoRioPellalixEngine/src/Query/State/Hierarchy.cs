@@ -116,7 +116,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
         }
         /// <summary>
         /// Yields the element set followed by " ON 0 FROM (SELECT " and a pair set per free-text
-        /// tuple; every tuple must have at least two elements.
+        /// tuple, joined by " +"; every tuple must have at least two elements.
         /// </summary>
         private string BuildSubCubeExpression()
         {
@@ -128,8 +128,14 @@ namespace LannoRio.Pellalix.Engine.Query.State
                 
 
             }
+            bool firstTuple = true;
             foreach (Tuple item in this.FreeTextTuples)
             {
+                if (!firstTuple)
+                {
+                    expressionBuilder.Append(" +");
+                }
+                firstTuple = false;
                 expressionBuilder.Append(" {");
                 expressionBuilder.Append(item.Elements[0].Expression);
                 expressionBuilder.Append(",");
