@@ -521,7 +521,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
             }
         }
 
-        [XmlArray("CellProperties")]
+        [XmlElement("CellProperties")]
         public CellProperties CellProperties { get; set; }
 
         [XmlArray("YAxisDrills")]
@@ -1241,6 +1241,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
             if (GlobalVariables != null)
             {
+                qsCopy.GlobalVariables = new ObservableCollection<GlobalVariable>();
                 foreach (GlobalVariable kvp in GlobalVariables)
                 {
                     if (qsCopy.GlobalVariables != null)
@@ -2745,8 +2746,8 @@ namespace LannoRio.Pellalix.Engine.Query.State
                 {
                     if (!sbAxisColumns.ToString().ToLower().Contains("member_key"))
                     {
-                        int index = sbAxisColumns.ToString().ToLower().IndexOf("position");
-                        sbAxisColumns.Insert(index + 8, "Member_Key, ");
+                        int index = sbAxisColumns.ToString().ToLower().IndexOf("properties");
+                        sbAxisColumns.Insert(index + 10, " Member_Key,");
                     }
                 }
             }
@@ -2995,7 +2996,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
                     if (!sbAxisRows.ToString().ToLower().Contains("member_key"))
                     {
                         int index = sbAxisRows.ToString().ToLower().IndexOf("properties");
-                        sbAxisRows.Insert(index + 8, "Member_Key, ");
+                        sbAxisRows.Insert(index + 10, " Member_Key,");
                     }
                 }
             }
