@@ -886,7 +886,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
                 return response;
 
             // Reading these getters creates the default axes, so both checks are always true. The
-            // second value axis is not cloned here.
+            // second value axis is cloned only when present.
             if (ChartAxisX != null)
             {
                 response.ChartAxisX = ChartAxisX.Clone() as AmChartAxis;
@@ -894,6 +894,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             if (ChartAxisY != null)
             {
                 response.ChartAxisY = ChartAxisY.Clone() as AmChartAxis;
+            }
+            if (ChartAxisY2 != null)
+            {
+                response.ChartAxisY2 = ChartAxisY2.Clone() as AmChartAxis;
             }
 
             // clone series

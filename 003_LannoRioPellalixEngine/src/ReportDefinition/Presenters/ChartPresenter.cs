@@ -476,8 +476,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         /// <summary>
         /// Copies through base.Clone(), then replaces the X and Y axes, the series and the click
         /// actions with per-item clones, so editing the copy leaves those parts of this presenter
-        /// alone. ChartAxisY2, Plotbands and the excluded sections are not re-cloned here, so they
-        /// stay as base.Clone() left them.
+        /// alone. ChartAxisY2 is cloned when present. Plotbands and the excluded sections are not
+        /// re-cloned here, so they stay as base.Clone() left them.
         /// </summary>
         public override object Clone()
         {
@@ -495,6 +495,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             if (ChartAxisY != null)
             {
                 my.ChartAxisY = ChartAxisY.Clone() as ChartAxis;
+            }
+            if (ChartAxisY2 != null)
+            {
+                my.ChartAxisY2 = ChartAxisY2.Clone() as ChartAxis;
             }
 
             // Assigning a fresh collection through the setter hooks this presenter's change

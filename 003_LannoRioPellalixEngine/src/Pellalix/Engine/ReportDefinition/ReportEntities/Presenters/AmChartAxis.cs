@@ -268,11 +268,12 @@ namespace Pellalix.Engine.ReportDefinition.ReportEntities.Presenters {
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// This is a shallow copy. Value-type and string fields are copied, and the PropertyChanged
-        /// delegate field is copied too, so the clone notifies the same subscribers as the source.
+        /// This is a shallow copy. Value-type and string fields are copied; the copied
+        /// PropertyChanged subscribers are cleared, so the clone does not notify the source's.
         /// </summary>
         public object Clone() {
             AmChartAxis c = this.MemberwiseClone() as AmChartAxis;
+            c.PropertyChanged = null;
             return c;
 
         }
