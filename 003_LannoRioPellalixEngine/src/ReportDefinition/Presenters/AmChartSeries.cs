@@ -570,12 +570,17 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 
         public object Clone()
         {
-            // MemberwiseClone shares Columns, ExtendedProperties and QueryResult with the
-            // original; only the section is cloned below.
+            // MemberwiseClone shares QueryResult with the original; the section is cloned and
+            // the Columns and ExtendedProperties lists are copied below.
             AmChartSeries clone = this.MemberwiseClone() as AmChartSeries;
             if (clone == null) return clone;
+            clone.ClearPropertyChangedSubscribers();
 
             clone.Section = this.Section?.Clone() as ResultSection;
+            clone.columns = null;
+            clone._extendedProperties = null;
+            foreach (var c in this.Columns) clone.Columns.Add(c);
+            foreach (var p in this.ExtendedProperties) clone.ExtendedProperties.Add(new ExtendedProperty { Name = p.Name, Value = p.Value });
 
             return clone;
         }

@@ -119,5 +119,14 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// A memberwise copy also copies the PropertyChanged subscribers; Clone calls this on the
+        /// copy, so the source's listeners do not hear the copy's changes.
+        /// </summary>
+        protected void ClearPropertyChangedSubscribers()
+        {
+            PropertyChanged = null;
+        }
     }
 }

@@ -827,6 +827,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 				// The result here is always null, returned unchanged to the caller.
 				return ret;
 			}
+			ret.ClearPropertyChangedSubscribers();
 
 			// Only the data section from the base class gets its own copy here. The result is cast
 			// with "as", so it becomes null if Section.Clone returns anything other than a
