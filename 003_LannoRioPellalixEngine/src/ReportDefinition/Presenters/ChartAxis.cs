@@ -13,6 +13,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
     /// </summary>
     public class ChartAxis : INotifyPropertyChanged
     {
+        public ChartAxis()
+        {
+            _crosshair.PropertyChanged += _crosshair_PropertyChanged;
+        }
 
 
         private bool _showCaption = true;
@@ -546,7 +550,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 
 
         /// <summary>
-        /// Gives the copy its own PointSection and MajorGridLines, and assigning them through the
+        /// Gives the copy its own PointSection, MajorGridLines and MinorGridLines, and assigning them through the
         /// setters attaches the copy's forwarding handlers. Reading them through the getters first
         /// creates them on this axis if they were unset, so cloning can change the source.
         /// </summary>
@@ -554,9 +558,11 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         {
             ChartAxis a = this.MemberwiseClone() as ChartAxis;
             if (a == null) return a;
+            a.PropertyChanged = null;
 
             a.PointSection = this.PointSection.Clone() as ResultSections.ResultSection;
             a.MajorGridLines = this.MajorGridLines.Clone() as ChartGridLines;
+            a.MinorGridLines = this.MinorGridLines.Clone() as ChartGridLines;
             return a;
         }
 
@@ -628,7 +634,9 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone() as ChartGridLines;
+            ChartGridLines g = this.MemberwiseClone() as ChartGridLines;
+            g.PropertyChanged = null;
+            return g;
         }
     }
 }
