@@ -150,6 +150,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         {
             ChartPlotbands f = this.MemberwiseClone() as ChartPlotbands;
             if (f == null) return f;
+            f.PropertyChanged = null;
 
             f.Section = this.Section == null ? null : this.Section.Clone() as ResultSections.ResultSection;
             return f;
