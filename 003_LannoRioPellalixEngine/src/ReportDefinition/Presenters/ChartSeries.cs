@@ -667,6 +667,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 						Source = SectionSource.Column,
 						SectionIdentificationMode = SectionIdentificationMode.Tuples
 					};
+					_serieColorSection.PropertyChanged += _serieColorSection_PropertyChanged;
 				}
 
 				return _serieColorSection;
@@ -818,9 +819,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 		public object Clone()
 		{
 			// MemberwiseClone copies fields one by one. Value fields and strings are simply
-			// duplicated. Reference fields such as _serieColorSection end up shared, so the clone
-			// and the original point to the same colour section object until one of them is
-			// assigned a new one.
+			// duplicated. Reference fields such as _serieColorSection end up shared at first, so
+			// the colour section is given its own copy below.
 			var ret = MemberwiseClone() as ChartSeries;
 			if (ret == null)
 			{
@@ -829,10 +829,19 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 			}
 			ret.ClearPropertyChangedSubscribers();
 
-			// Only the data section from the base class gets its own copy here. The result is cast
+			// The data section from the base class gets its own copy here. The result is cast
 			// with "as", so it becomes null if Section.Clone returns anything other than a
 			// ResultSection. Section must not be null at this point, or the call throws.
 			ret.Section = Section.Clone() as ResultSection;
+
+			if (_serieColorSection != null)
+			{
+				ret._serieColorSection = _serieColorSection.Clone() as ResultSection;
+				if (ret._serieColorSection != null)
+				{
+					ret._serieColorSection.PropertyChanged += ret._serieColorSection_PropertyChanged;
+				}
+			}
 
 			return ret;
 		}
