@@ -178,9 +178,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             hashcode = hashcode * -1521134295 + obj.Max.GetHashCode();
             hashcode = hashcode * -1521134295 + obj.MaxEnabled.GetHashCode();
             hashcode = hashcode * -1521134295 + obj.NumberOfDecimals.GetHashCode();
-            // InputMask is hashed by direct call, so a null mask would throw here while Equals
-            // accepts it.
-            hashcode = hashcode * -1521134295 + obj.InputMask.GetHashCode();
+            // InputMask may be null, as Equals accepts; a null mask hashes to zero.
+            hashcode = hashcode * -1521134295 + (obj.InputMask?.GetHashCode() ?? 0);
             hashcode = hashcode * -1521134295 + obj.VisibleOnWeb.GetHashCode();
             hashcode = hashcode * -1521134295 + obj.VisibleOnTablet.GetHashCode();
             hashcode = hashcode * -1521134295 + obj.VisibleOnMobile.GetHashCode();
