@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Serialization;
 
@@ -178,7 +179,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         /// </summary>
         private void CalculateFontSizeValue()
         {
-            Value = $"{_fontSize}{_fontSizeUnit}";
+            Value = FormattableString.Invariant($"{_fontSize}{_fontSizeUnit}");
             // Raised here too, so listeners hear of the rebuild even when the new string equals
             // the old one and the Value setter returned early.
             RaisePropertyChanged("Value");
@@ -196,13 +197,17 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                if (Value.Contains("px"))
+                if (Value != null && Value.Contains("px"))
                 {
-                    _fontSize = Convert.ToDouble(Value.Substring(0, Value.IndexOf("px")).Trim());
+                    _fontSize = Convert.ToDouble(Value.Substring(0, Value.IndexOf("px")).Trim(), CultureInfo.InvariantCulture);
                 }
-                else if (Value.Contains("em"))
+                else if (Value != null && Value.Contains("rem"))
                 {
-                    _fontSize = Convert.ToDouble(Value.Substring(0, Value.IndexOf("em")).Trim());
+                    _fontSize = Convert.ToDouble(Value.Substring(0, Value.IndexOf("rem")).Trim(), CultureInfo.InvariantCulture);
+                }
+                else if (Value != null && Value.Contains("em"))
+                {
+                    _fontSize = Convert.ToDouble(Value.Substring(0, Value.IndexOf("em")).Trim(), CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -243,7 +248,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
 
                 // "em" anywhere in Value selects "em". Everything else, including a value with no
                 // unit, reads as "px".
-                _fontSizeUnit = Value.Contains("em") ? "em" : "px";
+                _fontSizeUnit = Value != null && Value.Contains("em") ? "em" : "px";
                 return _fontSizeUnit;
             }
             set
@@ -270,7 +275,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         /// </summary>
         private void CalculateCssSizeValue()
         {
-            Value = $"{_cssSizeTop}{_cssSizeUnit} {_cssSizeRight}{_cssSizeUnit} {_cssSizeBottom}{_cssSizeUnit} {_cssSizeLeft}{_cssSizeUnit}";
+            Value = FormattableString.Invariant($"{_cssSizeTop}{_cssSizeUnit} {_cssSizeRight}{_cssSizeUnit} {_cssSizeBottom}{_cssSizeUnit} {_cssSizeLeft}{_cssSizeUnit}");
             RaisePropertyChanged("Value");
         }
 
@@ -288,7 +293,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                 {
                     string part = Value.Replace("px", "").Trim().Split(' ')[index];
                     double result;
-                    if (!double.TryParse(part, out result))
+                    if (!double.TryParse(part, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         return "0";
                     }
@@ -299,7 +304,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                 {
                     string part = Value.Replace("em", "").Trim().Split(' ')[index];
                     double result;
-                    if (!double.TryParse(part, out result))
+                    if (!double.TryParse(part, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result))
                     {
                         return "0";
                     }
@@ -331,7 +336,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
 
                 // A missing side reads as 5, so "10px" alone reads as top 10 with right, bottom
                 // and left 5.
-                _cssSizeTop = Convert.ToDouble(GetCssSizePart(0));
+                _cssSizeTop = Convert.ToDouble(GetCssSizePart(0), CultureInfo.InvariantCulture);
                 return _cssSizeTop;
             }
             set
@@ -363,7 +368,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _cssSizeRight = Convert.ToDouble(GetCssSizePart(1));
+                _cssSizeRight = Convert.ToDouble(GetCssSizePart(1), CultureInfo.InvariantCulture);
                 return _cssSizeRight;
             }
             set
@@ -394,7 +399,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _cssSizeBottom = Convert.ToDouble(GetCssSizePart(2));
+                _cssSizeBottom = Convert.ToDouble(GetCssSizePart(2), CultureInfo.InvariantCulture);
                 return _cssSizeBottom;
             }
             set
@@ -425,7 +430,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _cssSizeLeft = Convert.ToDouble(GetCssSizePart(3));
+                _cssSizeLeft = Convert.ToDouble(GetCssSizePart(3), CultureInfo.InvariantCulture);
                 return _cssSizeLeft;
             }
             set
@@ -646,7 +651,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         /// </summary>
         private void CalculateShadowValue()
         {
-            Value = $"{_shadowColor} {_shadowSize1}{_shadowSizeUnit} {_shadowSize2}{_shadowSizeUnit} {_shadowSize3}{_shadowSizeUnit}";
+            Value = FormattableString.Invariant($"{_shadowColor} {_shadowSize1}{_shadowSizeUnit} {_shadowSize2}{_shadowSizeUnit} {_shadowSize3}{_shadowSizeUnit}");
             RaisePropertyChanged("Value");
         }
 
@@ -725,7 +730,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _shadowSize1 = Convert.ToDouble(GetShadowSizePart(1));
+                _shadowSize1 = Convert.ToDouble(GetShadowSizePart(1), CultureInfo.InvariantCulture);
                 return _shadowSize1;
             }
             set
@@ -756,7 +761,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _shadowSize2 = Convert.ToDouble(GetShadowSizePart(2));
+                _shadowSize2 = Convert.ToDouble(GetShadowSizePart(2), CultureInfo.InvariantCulture);
                 return _shadowSize2;
             }
             set
@@ -787,7 +792,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     return 0;
                 }
 
-                _shadowSize3 = Convert.ToDouble(GetShadowSizePart(3));
+                _shadowSize3 = Convert.ToDouble(GetShadowSizePart(3), CultureInfo.InvariantCulture);
                 return _shadowSize3;
             }
             set
