@@ -215,7 +215,23 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     RaisePropertyChanged("PrintPaperHeight");
                 }
             }
-            // Outside Portrait, value is never recalculated, so the scale is set back to 100.
+            else
+            {
+                // In Landscape the default width and height are swapped.
+                if (fromHeight)
+                {
+                    value = ((1 + (_printPaperHeight - defaultPaperWidth) / defaultPaperWidth) * 100);
+                    _printPaperWidth = System.Math.Round(defaultPaperHeight * (value / 100));
+                    RaisePropertyChanged("PrintPaperWidth");
+                }
+                else
+                {
+                    value = ((1 + (_printPaperWidth - defaultPaperHeight) / defaultPaperHeight) * 100);
+                    _printPaperHeight = System.Math.Round(defaultPaperWidth * (value / 100));
+                    RaisePropertyChanged("PrintPaperHeight");
+                }
+            }
+            // The scale is rounded to a whole percentage.
             _printSpace = System.Math.Round(value);
             RaisePropertyChanged("PrintSpace");
         }
