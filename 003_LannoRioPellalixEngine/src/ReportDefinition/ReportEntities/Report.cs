@@ -1761,6 +1761,8 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     if (_navigationProperties != null)
                         _navigationProperties.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(properties_PropertyChanged);
                     _navigationProperties = value;
+                    if (_navigationProperties != null)
+                        _navigationProperties.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(properties_PropertyChanged);
                     RaisePropertyChanged("NavigationProperties");                  
                 }
             }
