@@ -245,7 +245,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
             }
             set
             {
-                _embeddedImageData = null;
+                _embeddedImageData = value;
             }
         }
 
