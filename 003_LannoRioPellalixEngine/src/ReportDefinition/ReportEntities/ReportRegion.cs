@@ -623,8 +623,6 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     _presenter = value;
                     if (_presenter != null)
                     {
-                        _presenter.PropertyChanged += _presenter_PropertyChanged;
-
                         if (_presenter is TextPresenter)
                         {
                             ((TextPresenter)_presenter).PropertyChanged += _presenter_PropertyChanged;
@@ -681,6 +679,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                         {
                             ((InputPresenter)_presenter).PropertyChanged += _presenter_PropertyChanged;
                         }
+                        else
+                        {
+                            _presenter.PropertyChanged += _presenter_PropertyChanged;
+                        }
 
                     }
 
@@ -694,6 +696,13 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                     }
                     else
                     {
+                        // The cached list still holds the previous presenter, so it is emptied and
+                        // refilled on the next read of Items.
+                        if (_items != null)
+                        {
+                            _items.Clear();
+                        }
+
                         // Gives the presenter a link back to its owning region by ID and by
                         // reference.
                         _presenter.ParentID = ID;
