@@ -129,9 +129,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ResultSections
 
         public object Clone()
         {
-            // MemberwiseClone also copies the PropertyChanged field, so the copy starts with the
-            // original's subscribers. The range assignment below notifies them.
+            // MemberwiseClone also copies the PropertyChanged field, so the copy's subscribers are
+            // cleared before the range assignment below.
             ResultSection cpy = this.MemberwiseClone() as ResultSection;
+            cpy.PropertyChanged = null;
             if (cpy.SectionCellRange != null)
                 cpy.SectionCellRange = this.SectionCellRange.Clone();
             return cpy;

@@ -286,9 +286,10 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ResultSections
         public object Clone()
         {
             ResultSlice cpy = this.MemberwiseClone() as ResultSlice;
+            cpy.PropertyChanged = null;
             // Reading the sections creates them on the original if absent. Going through the
-            // setters subscribes the copy to its own cloned sections. Because the PropertyChanged
-            // field is copied, the original's subscribers hear these assignments.
+            // setters subscribes the copy to its own cloned sections. The copied PropertyChanged
+            // subscribers are cleared above, so the original's subscribers do not hear them.
             cpy.ColumnSection = this.ColumnSection.Clone() as ResultSection;
             cpy.RowSection = this.RowSection.Clone() as ResultSection;
             // The cloned slice range replaces the ranges cloned with the sections, so the copy's
