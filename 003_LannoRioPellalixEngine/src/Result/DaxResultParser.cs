@@ -385,10 +385,9 @@ namespace LannoRio.Pellalix.Engine.Result
                             continue;
                         }
                     }
-                    // rowIndex has already been incremented past the row just added, so rowIndex-1
-                    // is that row's Y. For a duplicate row this still points at the most recently
-                    // added row, not at the duplicate's own Index.
-                    ResolveCells_ColumnCrossJoin((int)columnIndex, rowIndex-1, row, newRow);
+                    // The row's own Index is its Y, both for a newly added row and for a
+                    // duplicate row found earlier.
+                    ResolveCells_ColumnCrossJoin((int)columnIndex, newRow.Index, row, newRow);
 
                 }
             }
@@ -637,12 +636,12 @@ namespace LannoRio.Pellalix.Engine.Result
             }
             else
             {
-                // Existing properties are matched by name only, ignoring owner. A non-string value
-                // becomes null here, unlike the first insert, which uses ToString.
-                var prop = qRow.RowProperties.Find(p => p.Name == daxVal.PropertyName);
+                // Existing properties are matched by name and owner. The value is stored as text,
+                // as on the first insert.
+                var prop = qRow.RowProperties.Find(p => p.Name == daxVal.PropertyName && p.OwnerColumn == ownerColumn);
                 if (prop != null)
                 {
-                    prop.Value = value as string;
+                    prop.Value = value?.ToString() ?? "";
                 }
             }
         }
@@ -651,7 +650,7 @@ namespace LannoRio.Pellalix.Engine.Result
 
         private void ResolveCells_ColumnCrossJoin(int X, int Y, DataRow dr, QueryRow queryRow)
         {
-            long columnIndex = dr.Table.Columns.Contains("_ColumnIndex_") ? (long)dr["_ColumnIndex_"] : (long)0;
+            long columnIndex = dr.Table.Columns.Contains("_ColumnIndex_") && dr["_ColumnIndex_"] != DBNull.Value ? (long)dr["_ColumnIndex_"] : (long)0;
 
             if (this.state.Values.Count > 0)
             {
