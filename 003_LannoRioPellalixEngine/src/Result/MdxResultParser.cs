@@ -63,12 +63,14 @@ namespace LannoRio.Pellalix.Engine.Result
 
                 // The second dimension of 10 caps level depth. A member deeper than level 9
                 // indexes out of range and fails the whole parse.
-                columnsParentUniqueName = new string[cellSet.Axes[0].Set.Hierarchies.Count, 10];
-                rowsParentUniqueName = new string[cellSet.Axes[1].Set.Hierarchies.Count, 10];
+                int columnHierarchyCount = cellSet.Axes.Count > 0 ? cellSet.Axes[0].Set.Hierarchies.Count : 0;
+                int rowHierarchyCount = cellSet.Axes.Count > 1 ? cellSet.Axes[1].Set.Hierarchies.Count : 0;
+                columnsParentUniqueName = new string[columnHierarchyCount, 10];
+                rowsParentUniqueName = new string[rowHierarchyCount, 10];
 
-                rowsLevelCaption = new string[cellSet.Axes[1].Set.Hierarchies.Count, 10];
+                rowsLevelCaption = new string[rowHierarchyCount, 10];
                 // One cached dimension name per row hierarchy, filled lazily by AddRow.
-                rowsDimension = new string[cellSet.Axes[1].Set.Hierarchies.Count];
+                rowsDimension = new string[rowHierarchyCount];
 
                 this.Parse();
 
@@ -130,6 +132,11 @@ namespace LannoRio.Pellalix.Engine.Result
 
         private void AddColumns()
         {
+            if (cellSet.Axes.Count == 0)
+            {
+                return;
+            }
+
             for (int tuplesCounter = 0; tuplesCounter < cellSet.Axes[0].Set.Tuples.Count; tuplesCounter++)
             {
                 Microsoft.AnalysisServices.AdomdClient.Tuple adomdTuple = cellSet.Axes[0].Set.Tuples[tuplesCounter];
