@@ -72,9 +72,7 @@ namespace LannoRio.Pellalix.Engine.Result
             QueryCell t = obj as QueryCell;
             if(t!=null)
             {
-                if (t.Value < this.Value) return -1;
-                else if (t.Value == this.Value) return 0;
-                else return 1;
+                return System.Nullable.Compare(t.Value, this.Value);
             }
 
             return 0;
