@@ -817,6 +817,7 @@ namespace LannoRio.Pellalix.Engine.Result
             // Drill-down cell Y 0 lands on parent+1. With parent 2, drill-down Y 0, 1, 2 become 3,
             // 4, 5.
             int j = parentRow.Index + 1;
+            _cellsArray = null;
             foreach (QueryCell cell in DrillDownResult.Cells)
             {
                 QueryCell newCell = cell.Clone();
@@ -903,6 +904,7 @@ namespace LannoRio.Pellalix.Engine.Result
             {
                 cell.Y = cell.Y - numberOfRowsToBePushedUp;
             }
+            _cellsArray = null;
         }
 
         public QueryResult Clone()
@@ -1028,7 +1030,7 @@ namespace LannoRio.Pellalix.Engine.Result
                 j = 0;
                 for (int i = 0; i < Columns.Count; i++)
                 {
-                    r["c" + j.ToString()] = this.CellsArray[row.Index, i].FormattedValue;
+                    r["c" + j.ToString()] = this.CellsArray[row.Index, i] == null ? null : this.CellsArray[row.Index, i].FormattedValue;
                     j++;
                 }
                 rows.Add(r);
@@ -1760,9 +1762,9 @@ namespace LannoRio.Pellalix.Engine.Result
                 if (queryRow1 != null && queryRow2 != null)
                 {
                     if (_sortOrder == QueryResultSortOrder.DESC)
-                        res = (queryRow1.Caption).CompareTo(queryRow2.Caption);
-                    else
                         res = (queryRow2.Caption).CompareTo(queryRow1.Caption);
+                    else
+                        res = (queryRow1.Caption).CompareTo(queryRow2.Caption);
                 }
                 return res;
             }
@@ -1787,9 +1789,9 @@ namespace LannoRio.Pellalix.Engine.Result
                     double number2 = 0;
                     double.TryParse(queryRow2.Caption, out number2);
                     if (_sortOrder == QueryResultSortOrder.DESC)
-                        res = number1.CompareTo(number2);
-                    else
                         res = number2.CompareTo(number1);
+                    else
+                        res = number1.CompareTo(number2);
                 }
                 return res;
             }
@@ -1887,6 +1889,7 @@ namespace LannoRio.Pellalix.Engine.Result
                     qc.Y = test.NewRowIndex;
                 }
             }
+            _cellsArray = null;
             this.SortRowsByIndex(QueryResultSortOrder.ASC);
             return;
         }
