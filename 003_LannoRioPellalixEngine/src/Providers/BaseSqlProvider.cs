@@ -376,10 +376,9 @@ namespace LannoRio.Pellalix.Engine.Providers
                         nextMember.UniqueName = nextRowData.ItemArray[uniqueNameColumnIndex].ToString();
                     else
                         nextMember.UniqueName = i.ToString();
-                    // A direct cast, so the column value must be a boxed Int32; any other type or
-                    // DBNull throws and aborts parsing of the whole result.
-                    if (levelNoColumnIndex >= 0)
-                        nextMember.LevelDepth = (int)nextRowData.ItemArray[levelNoColumnIndex];
+                    // Any integer type is converted; DBNull keeps the default.
+                    if (levelNoColumnIndex >= 0 && nextRowData.ItemArray[levelNoColumnIndex] != DBNull.Value)
+                        nextMember.LevelDepth = Convert.ToInt32(nextRowData.ItemArray[levelNoColumnIndex]);
                     if (levelNameColumnIndex >= 0)
                         nextMember.LevelName = nextRowData.ItemArray[levelNameColumnIndex].ToString();
                     if (dimensionColumnIndex >= 0)
@@ -388,8 +387,8 @@ namespace LannoRio.Pellalix.Engine.Providers
                         nextMember.Hierarchy = nextRowData.ItemArray[hierarchyColumnIndex].ToString();
                     if (parentUniqueNameColumnIndex >= 0)
                         nextMember.ParentUniqueName = nextRowData.ItemArray[parentUniqueNameColumnIndex].ToString();
-                    if (childCountColumnIndex >= 0)
-                        nextMember.ChildCount = (int)nextRowData.ItemArray[childCountColumnIndex];
+                    if (childCountColumnIndex >= 0 && nextRowData.ItemArray[childCountColumnIndex] != DBNull.Value)
+                        nextMember.ChildCount = Convert.ToInt32(nextRowData.ItemArray[childCountColumnIndex]);
 
                     nextRow.Members.Add(nextMember);
                     int cellIndex = 0;

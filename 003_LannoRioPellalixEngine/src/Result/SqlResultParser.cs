@@ -75,6 +75,7 @@ namespace LannoRio.Pellalix.Engine.Result
                 // ParsingDurationStopWatched is not reset, though, so elapsed time builds up
                 // across calls.
                 this.columnsParentUniqueName = new string[10];
+                this.columnCounterWithoutSpecialityColumns = 0;
 
                 this.colIndexesWithByteArrays = new List<bool>();
                 this.colIndexesWithBits = new List<bool>();
@@ -338,8 +339,8 @@ namespace LannoRio.Pellalix.Engine.Result
         {
             if (this.queryMemberColumnIndexes.ContainsKey(propName))
             {
-                // Member property values go through ToString. The integer ones are cast directly
-                // and throw if the column is not an int, which fails the whole parse.
+                // Member property values go through ToString. The integer ones are converted
+                // and fall back to the default when the value is empty.
                 return dataRow.ItemArray[this.queryMemberColumnIndexes[propName]].ToString();
             }
             else
@@ -352,7 +353,12 @@ namespace LannoRio.Pellalix.Engine.Result
         {
             if (this.queryMemberColumnIndexes.ContainsKey(propName))
             {
-                return (int)dataRow.ItemArray[this.queryMemberColumnIndexes[propName]];
+                object value = dataRow.ItemArray[this.queryMemberColumnIndexes[propName]];
+                if (value == null || value == DBNull.Value)
+                {
+                    return defaultValue;
+                }
+                return Convert.ToInt32(value);
             }
             else
             {
