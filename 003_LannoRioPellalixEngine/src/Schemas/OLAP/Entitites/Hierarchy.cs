@@ -144,7 +144,7 @@ namespace LannoRio.Pellalix.Engine.Schemas.OLAP.Entitites
                         _members.Add(set);
                     }
 
-                    foreach (Level level in Levels)
+                    foreach (Level level in Levels ?? new List<Level>())
                     {
                         _members.Add(level);
                     }
