@@ -57,7 +57,7 @@ namespace LannoRio.Export
                     else if (value is Boolean)
                     {
                         Element.SetAttributeValue(XLConstants.DATA_TYPE, XLConstants.BOOLEAN);
-                        Element.Add(new XElement(XLWorkbook.SheetNS + XLConstants.CELL_VALUE, value));
+                        Element.Add(new XElement(XLWorkbook.SheetNS + XLConstants.CELL_VALUE, (Boolean)value ? "1" : "0"));
                     }
                     else
                     {
