@@ -136,6 +136,8 @@ namespace LannoRio.Export
                     } else if (color.Attributes("rgb").FirstOrDefault() == null) {
                         var attr = new XAttribute("rgb", xlsxcolorValue);
                         color.Add(attr);
+                    } else {
+                        color.SetAttributeValue("rgb", xlsxcolorValue);
                     }
                 } else if (color != null) {
                     color.Remove();
