@@ -85,7 +85,7 @@ namespace LannoRio.Export
         //// Override for comparison calls 
         //// </summary>
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return FormatCode.GetHashCode();
         }
 
 
@@ -97,9 +97,9 @@ namespace LannoRio.Export
         {
             if (fmt == null || fmt.Length == 0)
             {
-                // An empty .NET format gives the code "d" for DateTime and no code for anything
-                // else.
-                if (dataType == typeof(DateTime)) { return "d"; }
+                // An empty .NET format is read as the short date "d" for DateTime and gives no
+                // code for anything else.
+                if (dataType == typeof(DateTime)) { fmt = "d"; }
                 else { return string.Empty; }
             }
 
