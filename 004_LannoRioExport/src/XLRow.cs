@@ -95,7 +95,8 @@ namespace LannoRio.Export
         {
             XLCell cell = new XLCell(element);
             _cells[_cellCount++] = cell;
-            Element.Add(cell.Element);
+            if (cell.Element.Parent != Element)
+                Element.Add(cell.Element);
             return cell;
         }
     }
