@@ -21,11 +21,13 @@ namespace LannoRio.Export
                 this.Document = document;
                 this._strings = new Dictionary<int, string>();
                 this._currentKey = 0;
-                // Keys follow document order of every t element, starting at 0, which is the index
+                // Keys follow document order of every si element, starting at 0, which is the index
                 // cells use to refer to a string.
-                foreach(var s in document.Descendants(XLWorkbook.SheetNS + "t"))
+                foreach(var s in document.Descendants(XLWorkbook.SheetNS + "si"))
                 {
-                    this._strings[this._currentKey++] = s.Value;
+                    this._strings[this._currentKey++] = string.Concat(s.Descendants(XLWorkbook.SheetNS + "t")
+                        .Where(t => t.Parent.Name != XLWorkbook.SheetNS + "rPh")
+                        .Select(t => t.Value));
                 }
             }
         }
