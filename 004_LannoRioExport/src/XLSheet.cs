@@ -48,14 +48,19 @@ namespace LannoRio.Export
             {
                 return this._summaryBelow;
             }
-            // Each assignment appends another outlinePr under sheetPr and never replaces an
-            // earlier one.
+            // The first assignment appends an outlinePr under sheetPr; later ones update that
+            // same element.
             set
             {
                 this._summaryBelow = value;
-                XElement outlinePr = new XElement(XLWorkbook.SheetNS + "outlinePr");
+                XElement sheetPr = this.Document.Descendants(XLWorkbook.SheetNS + "sheetPr").First();
+                XElement outlinePr = sheetPr.Element(XLWorkbook.SheetNS + "outlinePr");
+                if (outlinePr == null)
+                {
+                    outlinePr = new XElement(XLWorkbook.SheetNS + "outlinePr");
+                    sheetPr.Add(outlinePr);
+                }
                 outlinePr.SetAttributeValue("summaryBelow", value ? 1 : 0);
-                this.Document.Descendants(XLWorkbook.SheetNS + "sheetPr").First().Add(outlinePr);
             }
         }
 
