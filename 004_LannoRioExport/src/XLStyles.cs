@@ -30,7 +30,7 @@ namespace LannoRio.Export
             // implicit entry.
             this.AddImplicitNumFmts();
 
-            foreach (XElement numFmt in document.Descendants(XLWorkbook.SheetNS + "numFmt"))
+            foreach (XElement numFmt in document.Descendants(XLWorkbook.SheetNS + "numFmts").Elements(XLWorkbook.SheetNS + "numFmt"))
             {
                 XLNumberFormat nf = new XLNumberFormat(numFmt);
                 // Number formats are keyed by their own id, not by position, because ids are
@@ -40,23 +40,23 @@ namespace LannoRio.Export
 
             this._fonts = new Dictionary<int, XLFont>();
             int i = 0;
-            // Descendants matches every font element in the part, including those outside the
-            // fonts table, so positions stay right only if fonts appear nowhere else.
-            foreach (XElement font in document.Descendants(XLWorkbook.SheetNS + "font"))
+            // Only the font elements directly inside the fonts table are read, so positions match
+            // the indexes that cell formats refer to.
+            foreach (XElement font in document.Descendants(XLWorkbook.SheetNS + "fonts").Elements(XLWorkbook.SheetNS + "font"))
             {
                 this._fonts[i++] = new XLFont(font);
             }
 
             this._fills = new Dictionary<int, XLFill>();
             i = 0;
-            foreach (XElement fill in document.Descendants(XLWorkbook.SheetNS + "fill"))
+            foreach (XElement fill in document.Descendants(XLWorkbook.SheetNS + "fills").Elements(XLWorkbook.SheetNS + "fill"))
             {
                 this._fills[i++] = new XLFill(fill);
             }
 
             this._borders = new Dictionary<int, XLBorder>();
             i = 0;
-            foreach (XElement border in document.Descendants(XLWorkbook.SheetNS + "border"))
+            foreach (XElement border in document.Descendants(XLWorkbook.SheetNS + "borders").Elements(XLWorkbook.SheetNS + "border"))
             {
                 this._borders[i++] = new XLBorder(border);
             }
@@ -162,7 +162,12 @@ namespace LannoRio.Export
                     }
 
                     newId = numFmt.Id.Value;
-                    parent = this.Document.Descendants(XLWorkbook.SheetNS + "numFmts").First();
+                    parent = this.Document.Descendants(XLWorkbook.SheetNS + "numFmts").FirstOrDefault();
+                    if (parent == null)
+                    {
+                        parent = new XElement(XLWorkbook.SheetNS + "numFmts");
+                        this.Document.Root.AddFirst(parent);
+                    }
                     element = numFmt.Element;
                 }
                 else if (typeof(T) == typeof(XLFont))

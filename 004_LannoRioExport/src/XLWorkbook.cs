@@ -27,8 +27,7 @@ namespace LannoRio.Export
 
         public XLWorkbook()
         {
-            // Index 0 is the default in every style table. The template holds no dxfs, because
-            // XLStyles counts every font, fill and border element in the part.
+            // Index 0 is the default in every style table.
             this.Styles = new XLStyles(new XDocument(
                 new XElement(SheetNS + "styleSheet",
                     new XElement(SheetNS + XLConstants.NUMBER_FORMATS, new XAttribute(XLConstants.COUNT, 0)),
