@@ -1,4 +1,6 @@
 using System.Data;
+using LannoRio.Pellalix.Engine.General;
+using LannoRio.Pellalix.Engine.MyPellalix.Filtersets;
 using LannoRio.Pellalix.Engine.Providers;
 using LannoRio.Pellalix.Engine.Providers.Database;
 using LannoRio.Pellalix.Engine.Query.Definition;
@@ -72,6 +74,39 @@ public class ProviderTests
     }
 
     [Fact]
+    public void AnUpdatedMenuHasNoCommaBeforeItsWhereClause()
+    {
+        var sql = new FakeSqlQuery();
+        var menu = new LannoRio.Pellalix.Engine.ReportDefinition.Menu.Menu { ID = "m-1", Caption = "Sales", GroupID = "g-1" };
+
+        Assert.True(Provider(sql).SaveMenu(menu, false));
+        string update = Assert.Single(sql.Writes);
+        Assert.StartsWith("UPDATE Menus", update);
+        Assert.DoesNotMatch(@",\s*WHERE", update);
+    }
+
+    [Fact]
+    public async Task AFiltersetGroupIsInsertedUpdatedAndListedWithWellFormedStatements()
+    {
+        var sql = new FakeSqlQuery();
+        var provider = Provider(sql);
+        var group = new FiltersetGroup { FiltersetGroupId = Guid.NewGuid(), FiltersetParentGroupId = Guid.NewGuid(), FiltersetGroupName = "Regions", UserId = "anna", ProviderId = "ad", IsNew = true };
+
+        Assert.True(await provider.SaveFiltersetGroupAsync(group));
+        string[] insert = sql.Writes[0].Split('(', ')');
+        Assert.Equal(insert[1].Split(',').Length, insert[3].Split(',').Length);
+
+        group.IsNew = false;
+        Assert.True(await provider.SaveFiltersetGroupAsync(group));
+        Assert.StartsWith("UPDATE FiltersetGroups", sql.Writes[1]);
+        Assert.DoesNotMatch(@",\s*WHERE", sql.Writes[1]);
+
+        await provider.GetFiltersetGroupsAsync(userId: "anna");
+        Assert.Contains("AND UserId = 'anna'", sql.Reads[0]);
+        Assert.DoesNotContain("ProviderId =", sql.Reads[0]);
+    }
+
+    [Fact]
     public void AReportIsReadBackFromItsRows()
     {
         var stored = new Report { ID = "r-1", Caption = "Sales", Description = "Owned by {{Owner}}", LastSaved = "2000-01-01 00:00:00.000" };
@@ -135,6 +170,20 @@ public class ProviderTests
         Assert.False(filter.Query.SystemElementNoOverride);
         Report user = Assert.Single(filter.Reports);
         Assert.Equal(("r-1", "Sales", "sales"), (user.ID, user.Caption, user.Name));
+    }
+
+    [Fact]
+    public void AGlobalVariableIsReadBackWithItsType()
+    {
+        var sql = new FakeSqlQuery
+        {
+            Answer = s => Table("VariableID, VariableValue, VariableType", new object[] { "{{Accent}}", "#C00000", "Color" })
+        };
+
+        GlobalVariable variable = Provider(sql).GetGlobalVariable("{{Accent}}");
+
+        Assert.Contains("AND VariableID = '{{Accent}}'", Assert.Single(sql.Reads));
+        Assert.Equal(("#C00000", GlobalVariableType.Color), (variable.VariableValue, variable.VariableType));
     }
 
     [Fact]
@@ -304,12 +353,16 @@ public class ProviderTests
 
         public void TestConnection(QueryConnection queryConnection) => throw new NotSupportedException();
         public DataTable GetSchemaElements(QueryConnection queryConnection, string collectionName, string[] restrictions) => throw new NotSupportedException();
-        public Task<DataTable> ExecuteReadSQLAsync(string sqlStatement, QueryConnection queryConnection, string interactionGuid = null, int executionTimeout = 0) => throw new NotSupportedException();
+        public Task<DataTable> ExecuteReadSQLAsync(string sqlStatement, QueryConnection queryConnection, string interactionGuid = null, int executionTimeout = 0) => Task.FromResult(ExecuteReadSQL(sqlStatement, queryConnection));
         public DataTable ExecuteReadSQL(string sqlStatement, IDictionary<string, object> parameters, QueryConnection queryConnection) => throw new NotSupportedException();
         public int ExecuteWriteSQL(string sqlStatement, IDictionary<string, object> parameters, QueryConnection queryConnection, bool useTransaction = true) => throw new NotSupportedException();
         public Task<bool> ExecuteWriteSQLAsync(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true) => throw new NotSupportedException();
         public void ExecuteWriteSQLNoRowsAffectedRequired(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true) => throw new NotSupportedException();
-        public Task<bool> ExecuteWriteSQLNoRowsAffectedRequiredAsync(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true, bool rejectDuplicateKey = false) => throw new NotSupportedException();
+        public Task<bool> ExecuteWriteSQLNoRowsAffectedRequiredAsync(string sqlStatement, QueryConnection queryConnection, bool useTransaction = true, bool rejectDuplicateKey = false)
+        {
+            Writes.Add(sqlStatement);
+            return Task.FromResult(true);
+        }
         public Task StoreActivityLogRecords(IEnumerable<ActivityLogRecord> activityRecords, QueryConnection queryConnection) => throw new NotSupportedException();
         public Task UpdateFollowers(string actor, IEnumerable<string> storesToFollow, QueryConnection queryConnection) => throw new NotSupportedException();
         public Task<string> SaveInput(Input input, QueryConnection queryConnection) => throw new NotSupportedException();

@@ -1,3 +1,4 @@
+using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.Query.State.Dax;
@@ -48,6 +49,19 @@ public class QueryTests
             "WHERE (",
             "  [Date].[Year].&[2024]",
             ")"), state.Mdx.ReplaceLineEndings("\n"));
+
+        // Free-text filters on one hierarchy join into one set.
+        var freeText = new QueryState(SalesByCategory());
+        foreach (string[] cities in new[] { new[] { "Oslo", "Bergen" }, new[] { "Molde", "Alta" } })
+        {
+            var item = new AppliedFilterItem { FilterID = cities[0], IsFreeTextFilterMember = true };
+            foreach (string city in cities)
+                item.Tuple.Elements.Add(new QueryStateBaseElement { Dimension = "[Customer]", Hierarchy = "[Customer].[City]", Expression = $"[Customer].[City].&[{city}]" });
+            freeText.AddFilterItem(item);
+        }
+        Assert.EndsWith(Lines(
+            "  [Date].[Year].&[2024], {[Customer].[City].&[Oslo],[Customer].[City].&[Bergen]} + {[Customer].[City].&[Molde],[Customer].[City].&[Alta]}",
+            ")"), freeText.Mdx.ReplaceLineEndings("\n"));
     }
 
     [Fact]
@@ -77,6 +91,12 @@ public class QueryTests
             "",
             "  )",
             "ON ROWS"), drilled.Mdx.ReplaceLineEndings("\n"));
+
+        // The drilled query translates the global variables too.
+        var withVariable = SalesByCategory();
+        withVariable.FilterAxis.Elements[0] = Element(ElementSourceType.Member, "[Date]", "[Date].[Year]", "<<CURRENT_YEAR>>");
+        var variableState = new QueryState(withVariable) { GlobalVariables = new() { new GlobalVariable { VariableID = "<<CURRENT_YEAR>>", VariableValue = "[Date].[Year].&[2024]" } } };
+        Assert.EndsWith(Lines("WHERE (", "  [Date].[Year].&[2024]", ")"), variableState.DrillY(row).ReplaceLineEndings("\n"));
     }
 
     [Fact]
@@ -224,6 +244,12 @@ public class QueryTests
         Assert.DoesNotContain(",\n)", text);
         Assert.Equal(dax.Count(c => c == '('), dax.Count(c => c == ')'));
         Assert.Equal(dax.ReplaceLineEndings(), dax);
+
+        // A comma inside a quoted value does not split it.
+        var definition = SalesPerCategoryDax();
+        definition.Filters[0].FilterValue = "\"Red, dark\", \"Blue\"";
+        definition.Filters[0].UseMembers = true;
+        Assert.Contains("TREATAS({(\"Red, dark\"),(\"Blue\")},", new DaxState(definition).ToDax(false));
     }
 
     [Fact]

@@ -1,8 +1,10 @@
 using System.Data;
+using System.Globalization;
 using System.Xml;
 using LannoRio.Pellalix.Engine.ElementDependencies;
 using LannoRio.Pellalix.Engine.General;
 using LannoRio.Pellalix.Engine.Query.Definition;
+using LannoRio.Pellalix.Engine.Query.State;
 using LannoRio.Pellalix.Engine.ReportDefinition.Containers;
 using LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities;
 using LannoRio.Pellalix.Engine.ReportDefinition.Helpers;
@@ -247,6 +249,17 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void AnUnclosedTranslationTagInANameDoesNotStopTheDependencyLookup()
+    {
+        var provider = new FakeFrameworkProvider();
+        provider.ReportContainers.Add(new ReportContainer { ID = "rc-1", Name = "Overview [[draft" });
+
+        PellalixElementNode node = ElementDependencies.GetNode(provider, "rc-1", PellalixEntityType.ReportContainer);
+
+        Assert.Equal("Overview [[draft", node.Name);
+    }
+
+    [Fact]
     public void HtmlTemplateSubstitutesItsMacros()
     {
         var template = new HtmlTemplate { RawHtmlTemplate = "<h1 style=\"font-size:{{TitleSize}}\">{{Title}}</h1><p>{{Title}}</p>" };
@@ -288,6 +301,51 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void HtmlTemplateMacroWritesCssNumbersWithAPointInAnyCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var fontSize = new HtmlTemplateMacro { ID = "Size", ValueType = "FontSize", Value = "12px" };
+            Assert.Equal("px", fontSize.FontSizeUnit);
+            fontSize.FontSize = 12.5;
+            Assert.Equal("12.5px", fontSize.Value);
+            Assert.Equal(12.5, fontSize.FontSize);
+            Assert.Equal(1.5, new HtmlTemplateMacro { ValueType = "FontSize", Value = "1.5rem" }.FontSize);
+
+            var padding = new HtmlTemplateMacro { ID = "Padding", ValueType = "CssSize", Value = "1px 2px 3px 4px" };
+            Assert.Equal("px", padding.CssSizeUnit);
+            Assert.Equal(new double[] { 1, 2, 3, 4 }, new[] { padding.CssSizeTop, padding.CssSizeRight, padding.CssSizeBottom, padding.CssSizeLeft });
+            padding.CssSizeTop = 0.5;
+            Assert.Equal("0.5px 2px 3px 4px", padding.Value);
+            Assert.Equal(0.5, padding.CssSizeTop);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void RegionShowsAndForwardsOnlyItsCurrentPresenter()
+    {
+        var text = new TextPresenter();
+        var table = new TablePresenter();
+        var region = new ReportRegion { Presenter = text };
+        Assert.Same(text, region.Items.Single());
+        var changes = new List<string>();
+        region.PropertyChanged += (_, e) => changes.Add(e.PropertyName);
+
+        region.Presenter = table;
+        text.Caption = "Old";
+        table.Caption = "New";
+
+        Assert.Same(table, region.Items.Single());
+        Assert.Single(changes, "Caption");
+    }
+
+    [Fact]
     public void TextPresenterShowsReportPropertiesAndAResultCell()
     {
         var table = new DataTable();
@@ -319,5 +377,15 @@ public class ReportModelTests
         member.ValueSection.RowSection.SectionIdentificationMode = SectionIdentificationMode.Indexes;
         member.ValueSection.RowSection.SectionIdentificationQuery = "1";
         Assert.Equal("South", CommonFunctions.ResolveTextContents(report, member, result, null));
+    }
+
+    [Fact]
+    public void SelectedFilterTextListsTheFiltersWhileTheDatePickerHasNoDay()
+    {
+        var state = new QueryState { DatePickerAfi = new DatePickerAppliedFilterItem() };
+        state.AppliedFilterItems.Add(new AppliedFilterItem { FilterID = "f-region", Caption = "North" });
+        var selected = new TextPresenter { PropertyElement = ReportPropertyElement.SelectedFilter };
+
+        Assert.Equal("North", CommonFunctions.ResolveTextContents(new Report(), selected, new QueryResult(), state));
     }
 }

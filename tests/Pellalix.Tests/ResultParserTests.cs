@@ -1,5 +1,7 @@
 using System.Data;
+using System.Text.RegularExpressions;
 using System.Xml;
+using LannoRio.Pellalix.Engine.Query.Definition;
 using LannoRio.Pellalix.Engine.Query.State.Dax;
 using LannoRio.Pellalix.Engine.Result;
 using Microsoft.AnalysisServices.AdomdClient;
@@ -42,6 +44,43 @@ public class ResultParserTests
     }
 
     [Fact]
+    public void SqlLevelDepthOfAnotherIntegerTypeOrNull()
+    {
+        var table = new DataTable();
+        table.Columns.Add("__Caption__", typeof(string));
+        table.Columns.Add("__LevelDepth__", typeof(long));
+        table.Columns.Add("Sales", typeof(double));
+        table.Rows.Add("All", 0L, 30.0);
+        table.Rows.Add("North", 1L, 10.0);
+        table.Rows.Add("South", DBNull.Value, 20.0);
+        var result = new QueryResult();
+
+        new SqlResultParser().FillQueryResult(table, ref result);
+
+        Assert.Null(result.ParsingErrorMessage);
+        Assert.Equal(new[] { 0, 1, 0 }, result.Rows.Select(r => r.Members[0].LevelDepth));
+    }
+
+    [Fact]
+    public void SortedRowsShowTheirOwnCells()
+    {
+        var table = new DataTable();
+        table.Columns.Add("__Caption__", typeof(string));
+        table.Columns.Add("Sales", typeof(double));
+        table.Rows.Add("North", 10.0);
+        table.Rows.Add("South", 20.0);
+        var result = new QueryResult();
+        new SqlResultParser().FillQueryResult(table, ref result);
+        result.ToDynamicObjects();
+
+        result.SortRowsByColumn(QueryResultSortOrder.DESC, result.Columns[0]);
+
+        Assert.Equal(new[] { "South=20", "North=10" }, result.ToDynamicObjects().Select(r => $"{r["r0"]}={r["c0"]}"));
+        result.SortRowsByCaption(QueryResultSortOrder.ASC);
+        Assert.Equal(new[] { "North", "South" }, result.Rows.Select(r => r.Caption));
+    }
+
+    [Fact]
     public void DaxResultIntoQueryResult()
     {
         // The table as SUMMARIZECOLUMNS returns it for QueryTests.SalesPerCategoryDax: the total row first.
@@ -66,6 +105,36 @@ public class ResultParserTests
         Assert.Equal(new[] { 0, 1, 1 }, result.Rows.Select(r => r.Members[0].LevelDepth));
         Assert.Equal(new[] { "", "[ALL_MEMBER]", "[ALL_MEMBER]" }, result.Rows.Select(r => r.Members[0].ParentUniqueName));
         Assert.Equal("(0,0)=300/300 (0,1)=200/200 (0,2)=100/100", Cells(result));
+    }
+
+    [Fact]
+    public void DaxCrossJoinRowsKeepTheirCells()
+    {
+        // Years on columns: the first table holds the years, the second the values year by year,
+        // so each category comes back once per year, after the other categories.
+        DaxQueryDefinition definition = QueryTests.SalesPerCategoryDax();
+        definition.ColumnAxes[0].Elements.Add(new DaxDefinitionColumn { TableName = "Date", ColumnName = "Year", DaxName = "'Date'[Year]", Caption = "Year", Included = true });
+        var years = new DataTable();
+        years.Columns.Add("Date[Year]", typeof(string));
+        years.Rows.Add("2023");
+        years.Rows.Add("2024");
+        var table = new DataTable();
+        table.Columns.Add("Product[Category]", typeof(string));
+        table.Columns.Add("[IsGrandTotalRowTotal]", typeof(bool));
+        table.Columns.Add("[Sales]", typeof(double));
+        table.Columns.Add("[ColumnIndex]", typeof(long));
+        table.Rows.Add("Bikes", false, 1.0, 0L);
+        table.Rows.Add("Clothing", false, 2.0, 0L);
+        table.Rows.Add("Bikes", false, 3.0, 1L);
+        table.Rows.Add("Clothing", false, 4.0, 1L);
+        var dataSet = new DataSet();
+        dataSet.Tables.Add(years);
+        dataSet.Tables.Add(table);
+
+        QueryResult result = new DaxResultParser(new DaxState(definition)).GetQueryResult(dataSet);
+
+        Assert.Equal(new[] { "Bikes", "Clothing" }, result.Rows.Select(r => r.Caption));
+        Assert.Equal("(0,0)=1/1 (0,1)=2/2 (1,0)=3/3 (1,1)=4/4", Cells(result));
     }
 
     /// <summary>
@@ -149,5 +218,19 @@ public class ResultParserTests
         RowProperty color = Assert.Single(result.Rows[1].RowProperties);
         Assert.Equal(("color", "[[15]]"), (color.Name, color.Value));
         Assert.Equal("[Measures].[Amount]", color.OwnerColumn, ignoreCase: true);
+    }
+
+    [Fact]
+    public void MdxCellSetWithOnlyAColumnAxis()
+    {
+        string xml = Regex.Replace(CellSetXml, @"<AxisInfo name=""Axis1"">.*?</AxisInfo>|<Axis name=""Axis1"">.*?</Axis>", "", RegexOptions.Singleline);
+        CellSet cellSet = CellSet.LoadXml(XmlReader.Create(new StringReader(xml)));
+        var result = new QueryResult();
+
+        new MdxResultParser().FillQueryResult(cellSet, ref result);
+
+        Assert.Null(result.ParsingErrorMessage);
+        Assert.Equal(new[] { "[Measures].[Amount]", "[Measures].[Qty]" }, result.Columns.Select(c => c.Members[0].UniqueName));
+        Assert.Empty(result.Rows);
     }
 }
