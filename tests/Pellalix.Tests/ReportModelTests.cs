@@ -119,7 +119,7 @@ public class ReportModelTests
     [Fact]
     public void MultiReportLinkGoesToXmlAndBack()
     {
-        // As the repository stores a container (SQLStatements.14) and reads it back.
+        // As the repository stores a container (SQLStatements.UpdateReportContainer) and reads it back.
         var column = new ColDef { Caption = "Year", ValueLines = new() { new ValueLine { Name = "Sales", Label = "Sales 2024" } } };
         var container = new ReportContainer { ID = "rc-1", MultiReportLink = new MultiReportLink() };
         container.MultiReportLink.Columns.Add(column);
@@ -136,7 +136,7 @@ public class ReportModelTests
     [Fact]
     public void StoredXmlAnswersTheRepositoryQueries()
     {
-        // The XPath of the repository's SQL (SQLStatements.2/.3/.18) over the XML it stores.
+        // The XPath of the repository's SQL (SQLStatements.GetGeneral, .GetReportsAndFilters and .InUseAndCompare) over the XML it stores.
         var report = new Report { ID = "r-1" };
         var table = new TablePresenter();
         table.TableColumnDefinitions.Add(new TableColumnDefinition { InputDefinitionId = "in-col" });
