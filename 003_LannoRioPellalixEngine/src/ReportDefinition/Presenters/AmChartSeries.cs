@@ -532,7 +532,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
                 {
                     // A column is added only when it is not already the query of a series taken
                     // from the query result and is not yet in Columns, which keeps Columns free of
-                    // duplicates; such a series with no section throws here.
+                    // duplicates.
                     if (!amChartPresenter.Series.Any(x => x.NotFromQueryResult == false && x.Section.SectionIdentificationQuery == column.UniqueName) 
                         && !Columns.Contains(column.UniqueName))
                     { 
