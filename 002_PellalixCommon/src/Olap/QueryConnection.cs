@@ -998,9 +998,7 @@ namespace Pellalix.Common.Olap
             // MemberwiseClone makes a shallow copy. The clone shares the QueriesUsing list, the
             // FullTextSearchConnection instance and the logger. It also copies the PropertyChanged
             // delegate, so the clone's events reach the original's subscribers.
-            var queryConnection_result = this.MemberwiseClone() as QueryConnection;
-
-            return queryConnection_result;
+            return this.MemberwiseClone() as QueryConnection;
         }
     }
 }

@@ -36,8 +36,7 @@ namespace LannoRio.Pellalix.Engine.General
             ms.Write(imageBytes, 0, imageBytes.Length);
             // Image.FromStream needs its stream open for the lifetime of the image, so the stream
             // is deliberately not disposed here.
-            Image returnValue = Image.FromStream(ms, true);
-            return returnValue;
+            return Image.FromStream(ms, true);
         }
 
         /// <summary>
@@ -53,8 +52,7 @@ namespace LannoRio.Pellalix.Engine.General
                 byte[] imageBytes = ms.ToArray();
 
                 // Convert byte[] to Base64 String
-                string base64String = Convert.ToBase64String(imageBytes);
-                return base64String;
+                return Convert.ToBase64String(imageBytes);
             }
         }
 
@@ -75,8 +73,7 @@ namespace LannoRio.Pellalix.Engine.General
         public static Image byteArrayToImage(byte[] byteArrayIn)
         {
             var ms = new MemoryStream(byteArrayIn);
-            Image returnImage = Image.FromStream(ms, true);
-            return returnImage;
+            return Image.FromStream(ms, true);
         }
 
         /// <summary>

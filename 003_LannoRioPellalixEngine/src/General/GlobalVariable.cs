@@ -179,8 +179,7 @@ namespace LannoRio.Pellalix.Engine.General
         /// <returns>true if no errors or warnings were detected.</returns>
         public bool Validate()
         {
-            bool returnValue = true;
-            return returnValue;
+            return true;
         }
 
         public object Clone()

@@ -36,8 +36,7 @@ namespace LannoRio.Pellalix.Engine.General
         public object Clone()
         {
             // This is a shallow copy:
-            var theClone = MemberwiseClone() as InputDefinitionFilter;
-            return theClone;
+            return MemberwiseClone() as InputDefinitionFilter;
         }
 
         /// <summary>

@@ -93,8 +93,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.FilterEntities
         /// </summary>
         public object Clone()
         {
-            ContextFilter newContextFilter = MemberwiseClone() as ContextFilter;
-            return newContextFilter;
+            return MemberwiseClone() as ContextFilter;
         }
 
         /// <summary>

@@ -66,8 +66,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Image
 
 		public bool Validate()
 		{
-			bool isValid = true;
-			return isValid;
+			return true;
 		}
 
 		public object Clone()

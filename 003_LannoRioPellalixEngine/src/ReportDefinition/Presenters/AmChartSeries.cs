@@ -369,8 +369,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             {
                 // A new collection is built on every read, so changes made to the returned items
                 // are not kept; use Columns to change the series.
-                var potentialColumns = MergeColumnsWithSeries();
-                return potentialColumns;
+                return MergeColumnsWithSeries();
             }
         }
 

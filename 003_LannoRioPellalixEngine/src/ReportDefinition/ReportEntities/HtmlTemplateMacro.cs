@@ -956,8 +956,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
         /// </summary>
         public object Clone()
         {
-            HtmlTemplateMacro clone = this.MemberwiseClone() as HtmlTemplateMacro;
-            return clone;
+            return this.MemberwiseClone() as HtmlTemplateMacro;
         }
 
         public bool CompareTo(object obj)
