@@ -64,7 +64,7 @@ namespace Pellalix.Common.Utilities
             {
                 modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
 
             return columnName;
@@ -173,7 +173,7 @@ namespace Pellalix.Common.Utilities
         /// <returns>The new string without the tags.</returns>
         public static string RemoveTranslationTags(string text)
         {
-            string newText = text.ToString();
+            string newText = text;
 
             if (text.StartsWith("[["))
             {

@@ -946,7 +946,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
             }
             else
             {
-                return clone as object;
+                return clone;
             }
         }
 

@@ -171,7 +171,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
             PropertyChangedEventHandler eventHandler = this.PropertyChanged;
             if (eventHandler != null)
             {
-                eventHandler((object)this, new PropertyChangedEventArgs(propertyName));
+                eventHandler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
