@@ -2155,12 +2155,12 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
             {
                 // Removing a filter also removes its parameter link, matched by FilterID. Only the
                 // first matching parameter association is removed for each filter.
-                foreach (FilterAssociation fpa in e.OldItems)
+                foreach (FilterAssociation fa in e.OldItems)
                 {
-                    DBQuery.Definition.FilterParameterAssociation fpam = FilterParameterAssociations.Where(c => c.FilterID == fpa.FilterID).FirstOrDefault();
-                    if (fpam != null)
+                    DBQuery.Definition.FilterParameterAssociation fpa = FilterParameterAssociations.Where(c => c.FilterID == fa.FilterID).FirstOrDefault();
+                    if (fpa != null)
                     {
-                        FilterParameterAssociations.Remove(fpam);
+                        FilterParameterAssociations.Remove(fpa);
                     }
                 }
                 RaisePropertyChanged("FilterAssociations");                               
@@ -2303,14 +2303,14 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                 o.AlternativeViews.Add(av.Clone() as AlternativeView);
             }
             o.AvailableHierarchyContextFilterLinks = new ObservableCollectionEx<HierarchyContextFilterLink>();
-            foreach (HierarchyContextFilterLink av in AvailableHierarchyContextFilterLinks)
+            foreach (HierarchyContextFilterLink link in AvailableHierarchyContextFilterLinks)
             {
-                o.AvailableHierarchyContextFilterLinks.Add(av.Clone() as HierarchyContextFilterLink);
+                o.AvailableHierarchyContextFilterLinks.Add(link.Clone() as HierarchyContextFilterLink);
             }
             o.ContextFilterAssociations = new ObservableCollectionEx<ContextFilterAssociation>();
-            foreach (ContextFilterAssociation av in ContextFilterAssociations)
+            foreach (ContextFilterAssociation association in ContextFilterAssociations)
             {
-                o.ContextFilterAssociations.Add(av.Clone() as ContextFilterAssociation);
+                o.ContextFilterAssociations.Add(association.Clone() as ContextFilterAssociation);
             }
 
             // ContextFilterAssociations must already be filled at this point. Each add here raises
@@ -2325,9 +2325,9 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
             // FilterAssociations is filled before FilterParameterAssociations. The handler that
             // runs on each added parameter association resolves its filter from this collection.
             o.FilterAssociations = new ObservableCollectionEx<FilterAssociation>();
-            foreach (FilterAssociation av in FilterAssociations)
+            foreach (FilterAssociation association in FilterAssociations)
             {
-                o.FilterAssociations.Add(av.Clone() as FilterAssociation);
+                o.FilterAssociations.Add(association.Clone() as FilterAssociation);
             }
             // Adding any item here marks the clone as dirty. A clone of a report that has filter
             // parameter associations therefore starts out dirty.
@@ -2337,30 +2337,30 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                 o.FilterParameterAssociations.Add(fpa.Clone() as DBQuery.Definition.FilterParameterAssociation);
             }
             o.FreeTextFilterAssociations = new ObservableCollectionEx<FreeTextFilterAssociation>();
-            foreach (FreeTextFilterAssociation av in FreeTextFilterAssociations)
+            foreach (FreeTextFilterAssociation association in FreeTextFilterAssociations)
             {
-                o.FreeTextFilterAssociations.Add(av.Clone() as FreeTextFilterAssociation);
+                o.FreeTextFilterAssociations.Add(association.Clone() as FreeTextFilterAssociation);
             }
 
             o.HierarchyContextFilterLinks = new ObservableCollectionEx<HierarchyContextFilterLink>();
-            foreach (HierarchyContextFilterLink av in HierarchyContextFilterLinks)
+            foreach (HierarchyContextFilterLink link in HierarchyContextFilterLinks)
             {
-                o.HierarchyContextFilterLinks.Add(av.Clone() as HierarchyContextFilterLink);
+                o.HierarchyContextFilterLinks.Add(link.Clone() as HierarchyContextFilterLink);
             }
             o.Regions = new ObservableCollectionEx<ReportRegion>();
-            foreach (ReportRegion av in Regions)
+            foreach (ReportRegion region in Regions)
             {
-                o.Regions.Add(av.Clone() as ReportRegion);
+                o.Regions.Add(region.Clone() as ReportRegion);
             }
             o.Rows = new ObservableCollectionEx<RowDef>();
-            foreach (RowDef av in Rows)
+            foreach (RowDef row in Rows)
             {
-                o.Rows.Add(av.Clone() as RowDef);
+                o.Rows.Add(row.Clone() as RowDef);
             }
             o.Columns = new ObservableCollectionEx<ColDef>();
-            foreach (ColDef av in Columns)
+            foreach (ColDef column in Columns)
             {
-                o.Columns.Add(av.Clone() as ColDef);
+                o.Columns.Add(column.Clone() as ColDef);
             }
             return o;
 
