@@ -292,21 +292,21 @@ namespace Pellalix.Common.Utilities
                 return true;
             }
 
-            string method = text.Replace("[[", ("" + magicCharOpen)).Replace("]]", ("" + magicCharClose));
+            string markedText = text.Replace("[[", ("" + magicCharOpen)).Replace("]]", ("" + magicCharClose));
 
-            if (method.Contains(("" + magicCharOpen) + "[")
-                || method.Contains("[" + magicCharOpen)
-                || method.Contains(("" + magicCharOpen) + "]")
-                || method.Contains("]" + magicCharOpen)
-                || method.Contains(("" + magicCharClose) + "[")
-                || method.Contains("[" + magicCharClose)
-                || method.Contains(("" + magicCharClose) + "]")
-                || method.Contains("]" + magicCharClose))
+            if (markedText.Contains(("" + magicCharOpen) + "[")
+                || markedText.Contains("[" + magicCharOpen)
+                || markedText.Contains(("" + magicCharOpen) + "]")
+                || markedText.Contains("]" + magicCharOpen)
+                || markedText.Contains(("" + magicCharClose) + "[")
+                || markedText.Contains("[" + magicCharClose)
+                || markedText.Contains(("" + magicCharClose) + "]")
+                || markedText.Contains("]" + magicCharClose))
             {
                 return false;
             }
 
-            if (method.Count(x => x == magicCharOpen) != method.Count(x => x == magicCharClose))
+            if (markedText.Count(x => x == magicCharOpen) != markedText.Count(x => x == magicCharClose))
             {
                 return false;
             }
@@ -314,19 +314,19 @@ namespace Pellalix.Common.Utilities
             char waitingFor = '\0';
             bool waiting = false; 
             long i = 0;
-            for (i = 0; i < method.Length; i++)
+            for (i = 0; i < markedText.Length; i++)
             {
-                if (waiting && method[((int)(i))] == waitingFor)
+                if (waiting && markedText[((int)(i))] == waitingFor)
                 {
                     return false;
                 }
-                else if (!waiting && method[((int)(i))] == magicCharClose)
+                else if (!waiting && markedText[((int)(i))] == magicCharClose)
                 {
                     return false;
                 }
-                else if (method[((int)(i))] == magicCharOpen || method[((int)(i))] == magicCharClose)
+                else if (markedText[((int)(i))] == magicCharOpen || markedText[((int)(i))] == magicCharClose)
                 {
-                    waitingFor = method[((int)(i))];
+                    waitingFor = markedText[((int)(i))];
                     waiting = true;
                 }
             }

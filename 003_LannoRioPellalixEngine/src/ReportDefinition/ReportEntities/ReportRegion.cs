@@ -474,12 +474,12 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
                 // Tile-template presenters use the visibility column as their data rule. All other
                 // regions use AdvancedDataRule. UseVisibilityColumn has no effect here for a
                 // non-template presenter.
-                var a = Presenter != null && Presenter.BelongsToTileTemplate ? UseVisibilityColumn : AdvancedDataRule;
+                var dataRuleInUse = Presenter != null && Presenter.BelongsToTileTemplate ? UseVisibilityColumn : AdvancedDataRule;
 
                 // True as soon as any visibility setting differs from its default. The defaults
                 // are PrintInclude and the three VisibleOn flags true, and the other flags false.
                 // VisibilityRules must be non-null here.
-                return    VisibilityRules.IsInUse || a
+                return    VisibilityRules.IsInUse || dataRuleInUse
                         || !PrintInclude 
                         || OnlyVisibleBeforeReportQueryExecuted
                         || OnlyVisibleWhanAtLeastOneRecordFound 
