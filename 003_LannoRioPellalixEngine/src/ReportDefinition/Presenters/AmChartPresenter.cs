@@ -48,7 +48,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         private bool oneSeriesForAllColumns = false;
         private AmChartSeries defaultSeries = null;
         private string _stackedChart = string.Empty;
-        private SectionIdentificationMode section = SectionIdentificationMode.Tuples;
+        private SectionIdentificationMode sectionIdentificationMode = SectionIdentificationMode.Tuples;
         private AmChartAxis _chartAxisX = null;
         private AmChartAxis _chartAxisY = null;
         private AmChartAxis _chartAxisY2 = null;
@@ -748,12 +748,12 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
         [XmlElement("SectionIdentificationMode")]
         public SectionIdentificationMode SectionIdentificationMode
         {
-            get { return section; }
+            get { return sectionIdentificationMode; }
             set
             {
-                if (section != value)
+                if (sectionIdentificationMode != value)
                 {
-                    section = value;
+                    sectionIdentificationMode = value;
                     // Series are pruned before the change notifications so listeners of
                     // PotentialSeries rebuild from the already pruned collection.
                     UpdateSeries();
