@@ -368,7 +368,7 @@ namespace Pellalix.Common
             get
             {
                 // Check the children to see if any are checked.
-                if ((Status != PellalixBaseElementStatus.Equal) && (Status != 0))
+                if ((Status != PellalixBaseElementStatus.Equal) && (Status != PellalixBaseElementStatus.None))
                 {
                     foreach (IPellalixBaseElement elem in Children)
                     {
