@@ -134,10 +134,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 if (sourceMenu == null)
                     return;
 
-                string name, element, dimension, defaultvalue, custfilter;
-                // The clicked menu item carries name, element, dimension, default value and filter
+                string filterID, filterName, filterDefault, value, custfilter;
+                // The clicked menu item carries filter id, name, default value, value number and filter
                 // text. Only the filter text goes into the expression.
-                ExpressionControl.ParseMenuItem(sourceMenu, out name, out element, out dimension, out defaultvalue, out custfilter);
+                ExpressionControl.ParseMenuItem(sourceMenu, out filterID, out filterName, out filterDefault, out value, out custfilter);
 
                 string expression = this.tbExpression.Text;
                 int caretIndex = this.tbExpression.SelectionStart;
@@ -150,11 +150,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 dq.Expression = expression;
                 // The expression is set first, then the view model adds a default for the filter
                 // when one is needed.
-                viewModel.AddCustomFilterDefaultIfNeeded(name, element, dimension, defaultvalue, custfilter);
+                viewModel.AddCustomFilterDefaultIfNeeded(filterID, filterName, filterDefault, value, custfilter);
 
-                // A blank dimension brings up a warning that the hybrid filter has no default
+                // A blank default brings up a warning that the hybrid filter has no default
                 // value.
-                if (string.IsNullOrWhiteSpace(dimension))
+                if (string.IsNullOrWhiteSpace(filterDefault))
                 {
                     UserInfoDialog userInfo = new UserInfoDialog("This Hybrid Filter does not have a default value. The query may not run.", "HybridFilter default", UserDialogTypes.UserWarning, UserInfoDialogButton.OK);
                 }

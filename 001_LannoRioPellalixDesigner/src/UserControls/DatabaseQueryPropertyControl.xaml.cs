@@ -468,8 +468,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
           return;
         }
         // get the value from the menu item and create the syntax to be inserted into the query
-        string table, column, defaultValue, alias, textToInsert;
-        ExpressionControl.ParseMenuItem(menuItem, out table, out column, out defaultValue, out alias, out textToInsert);
+        string filterID, filterName, defaultValue, value, textToInsert;
+        ExpressionControl.ParseMenuItem(menuItem, out filterID, out filterName, out defaultValue, out value, out textToInsert);
 
         var query = this.DataContext as DatabaseQueryDefinition;
         if (query == null)
@@ -484,7 +484,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
         // The filter text is inserted first, then the view model records a default value for it if
         // needed.
-        databaseQueryBuilderViewModel.AddCustomFilterDefaultIfNeeded(table, column, defaultValue, alias, textToInsert);
+        databaseQueryBuilderViewModel.AddCustomFilterDefaultIfNeeded(filterID, filterName, defaultValue, value, textToInsert);
 
         if (String.IsNullOrWhiteSpace(defaultValue) == true)
         {

@@ -187,18 +187,18 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
 
             int iStart = this.txtExpression.SelectionStart;
 
-            // Each filter menu item carries the filter id, version, default value, display name
-            // and parameter name; only the parameter name goes into the text.
-            ExpressionControl.ParseMenuItem(item, out string filterId, out string filterVersion, out string value, out string displayName, out string paramName);
+            // Each filter menu item carries the filter id, name, default value, value number
+            // and custom filter expression; only the expression goes into the text.
+            ExpressionControl.ParseMenuItem(item, out string filterId, out string filterName, out string filterDefault, out string value, out string customFilterExpression);
 
-            text = text.Insert(iStart, paramName);
+            text = text.Insert(iStart, customFilterExpression);
             data.SelectedElementExpression = text;
 
             // The default is recorded after the text changes, so the parameter inserted into the
             // expression also gets a default value where one is needed.
-            data.AddCustomFilterDefaultIfNeeded(filterId, filterVersion, value, displayName, paramName);
+            data.AddCustomFilterDefaultIfNeeded(filterId, filterName, filterDefault, value, customFilterExpression);
 
-            if (String.IsNullOrWhiteSpace(value))
+            if (String.IsNullOrWhiteSpace(filterDefault))
                 new UserInfoDialog("This Hybrid Filter does not have a default value. The query may not run.", "HybridFilter default",
                     UserDialogTypes.UserWarning);
         }

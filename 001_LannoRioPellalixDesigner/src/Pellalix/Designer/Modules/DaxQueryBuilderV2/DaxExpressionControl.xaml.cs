@@ -315,15 +315,15 @@ namespace Pellalix.Designer.Modules.DaxQueryBuilderV2
                 return;
             var t = txtExpression.Text;
             var index = txtExpression.SelectionStart;
-            string oName, oTable, oDefaultValue, oOperator, oTechnicalName;
-            ExpressionControl.ParseMenuItem(customFilter, out oName, out oTable, out oDefaultValue, out oOperator,
+            string oFilterID, oFilterName, oDefaultValue, oValue, oTechnicalName;
+            ExpressionControl.ParseMenuItem(customFilter, out oFilterID, out oFilterName, out oDefaultValue, out oValue,
                 out oTechnicalName);
             // The technical name is inserted into the text before AddCustomFilterDefaultIfNeeded
             // is called for the same filter.
             t = t.Insert(index, oTechnicalName);
             txtExpression.Text = t;
 
-            ViewModel.AddCustomFilterDefaultIfNeeded(oName, oTable, oDefaultValue, oOperator, oTechnicalName);
+            ViewModel.AddCustomFilterDefaultIfNeeded(oFilterID, oFilterName, oDefaultValue, oValue, oTechnicalName);
 
             // A filter with a blank default value is still inserted; the user only gets a warning.
             if (string.IsNullOrWhiteSpace(oDefaultValue))
