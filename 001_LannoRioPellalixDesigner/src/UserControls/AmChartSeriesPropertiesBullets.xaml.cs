@@ -15,13 +15,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public AmChartSeriesPropertiesBullets()
     {
       this.InitializeComponent();
-      this.cboShape.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<PointBulletShapeType>();
+      this.cboShape.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<PointBulletShapeType>();
       // The size list is shown in descending enum order, so the highest-valued size comes first in
       // the drop-down.
-      this.cboSize.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<PointBulletSizeType>().OrderByDescending<PointBulletSizeType, PointBulletSizeType>((System.Func<PointBulletSizeType, PointBulletSizeType>) (x => x));
-      this.cboType.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<LabelBulletType>();
-      this.cboPosition.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<LabelBulletPositionType>();
-      this.cboPieLabelStyles.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<PieLabelStyleType>();
+      this.cboSize.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<PointBulletSizeType>().OrderByDescending<PointBulletSizeType, PointBulletSizeType>(x => x);
+      this.cboType.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<LabelBulletType>();
+      this.cboPosition.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<LabelBulletPositionType>();
+      this.cboPieLabelStyles.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<PieLabelStyleType>();
     }
   }
 }

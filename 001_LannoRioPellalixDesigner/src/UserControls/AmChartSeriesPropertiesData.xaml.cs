@@ -22,25 +22,25 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public List<SectionIdentificationMode> MatchTypes
     {
       get => (List<SectionIdentificationMode>) this.GetValue(AmChartSeriesPropertiesData.MatchTypesProperty);
-      set => this.SetValue(AmChartSeriesPropertiesData.MatchTypesProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesData.MatchTypesProperty, value);
     }
 
     public LannoRio.Pellalix.Designer.Modules.ReportBuilder.PresenterContainerBuilderViewModel PresenterContainerBuilderViewModel
     {
       get => (LannoRio.Pellalix.Designer.Modules.ReportBuilder.PresenterContainerBuilderViewModel) this.GetValue(AmChartSeriesPropertiesData.PresenterContainerBuilderViewModelProperty);
-      set => this.SetValue(AmChartSeriesPropertiesData.PresenterContainerBuilderViewModelProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesData.PresenterContainerBuilderViewModelProperty, value);
     }
 
     public AmChartPresenter AmChartPresenter
     {
       get => (AmChartPresenter) this.GetValue(AmChartSeriesPropertiesData.AmChartPresenterProperty);
-      set => this.SetValue(AmChartSeriesPropertiesData.AmChartPresenterProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesData.AmChartPresenterProperty, value);
     }
 
     public bool DefaultSeriesMode
     {
       get => (bool) this.GetValue(AmChartSeriesPropertiesData.DefaultSeriesModeProperty);
-      set => this.SetValue(AmChartSeriesPropertiesData.DefaultSeriesModeProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesData.DefaultSeriesModeProperty, value);
     }
 
     /// <summary>
@@ -54,13 +54,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
       propertiesDataUserControl.NotDefaultSeriesMode = !propertiesDataUserControl.DefaultSeriesMode;
     }
 
-    public static readonly DependencyProperty DefaultSeriesModeProperty = DependencyProperty.Register(nameof (DefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesData), new PropertyMetadata((object) false, new PropertyChangedCallback(AmChartSeriesPropertiesData.propertyChangedCallback)));
-    public static readonly DependencyProperty NotDefaultSeriesModeProperty = DependencyProperty.Register(nameof (NotDefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesData), new PropertyMetadata((object) false));
+    public static readonly DependencyProperty DefaultSeriesModeProperty = DependencyProperty.Register(nameof (DefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesData), new PropertyMetadata(false, new PropertyChangedCallback(AmChartSeriesPropertiesData.propertyChangedCallback)));
+    public static readonly DependencyProperty NotDefaultSeriesModeProperty = DependencyProperty.Register(nameof (NotDefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesData), new PropertyMetadata(false));
 
     public bool NotDefaultSeriesMode
     {
       get => (bool) this.GetValue(AmChartSeriesPropertiesData.NotDefaultSeriesModeProperty);
-      set => this.SetValue(AmChartSeriesPropertiesData.NotDefaultSeriesModeProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesData.NotDefaultSeriesModeProperty, value);
     }
 
     public AmChartSeriesPropertiesData()
@@ -68,7 +68,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
       this.InitializeComponent();
       // None is left out of the offered match types, so a series criterion can only be set to
       // one of the explicit modes.
-      this.MatchTypes = global::Pellalix.Common.Utilities.Utilities.EnumToList<SectionIdentificationMode>().Where<SectionIdentificationMode>((Func<SectionIdentificationMode, bool>) (x => x != SectionIdentificationMode.None)).ToList<SectionIdentificationMode>();
+      this.MatchTypes = global::Pellalix.Common.Utilities.Utilities.EnumToList<SectionIdentificationMode>().Where<SectionIdentificationMode>(x => x != SectionIdentificationMode.None).ToList<SectionIdentificationMode>();
       // Set here too because the callback only fires on a change, and DefaultSeriesMode starts at
       // false without one.
       this.NotDefaultSeriesMode = !this.DefaultSeriesMode;
@@ -97,7 +97,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
           new UserInfoDialog("A Series can not have an empty criteria, reverting to old value.", "Series Criteria", UserDialogTypes.UserWarning, UserInfoDialogButton.OK);
           originalSource.Text = old;
         }
-        else if (amChartPresenter.PotentialSeries.Count<AmChartSeries>((Func<AmChartSeries, bool>) (x => x.Section != null && x.Section.SectionIdentificationQuery.Equals(originalSource.Text, StringComparison.CurrentCultureIgnoreCase))) > 1)
+        else if (amChartPresenter.PotentialSeries.Count<AmChartSeries>(x => x.Section != null && x.Section.SectionIdentificationQuery.Equals(originalSource.Text, StringComparison.CurrentCultureIgnoreCase)) > 1)
         {
           new UserInfoDialog("You can not have two Series with the same criteria, reverting to old value.", "Series Criteria", UserDialogTypes.UserWarning, UserInfoDialogButton.OK);
           // If the old value itself matches a duplicate, reverting would keep the clash, so a

@@ -9,12 +9,12 @@ namespace LannoRio.Pellalix.Designer.UserControls
 {
   public partial class AmChartSeriesPropertiesGeneral : UserControl
   {
-    public static readonly DependencyProperty DefaultSeriesModeProperty = DependencyProperty.Register(nameof (DefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesGeneral), new PropertyMetadata((object) false));
+    public static readonly DependencyProperty DefaultSeriesModeProperty = DependencyProperty.Register(nameof (DefaultSeriesMode), typeof (bool), typeof (AmChartSeriesPropertiesGeneral), new PropertyMetadata(false));
 
     public bool DefaultSeriesMode
     {
       get => (bool) this.GetValue(AmChartSeriesPropertiesGeneral.DefaultSeriesModeProperty);
-      set => this.SetValue(AmChartSeriesPropertiesGeneral.DefaultSeriesModeProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesGeneral.DefaultSeriesModeProperty, value);
     }
 
     /// <summary>
@@ -23,10 +23,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public AmChartSeriesPropertiesGeneral()
     {
       this.InitializeComponent();
-      this.cboLineType.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<ChartLineType>();
+      this.cboLineType.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<ChartLineType>();
       // Only handling values up to ValueRefToAxis are offered; any enum members after it never
       // appear in this drop-down.
-      this.cboMissingValues.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<MissingValuesHandling>().Where<MissingValuesHandling>((System.Func<MissingValuesHandling, bool>) (x => x <= MissingValuesHandling.ValueRefToAxis)).ToList<MissingValuesHandling>();
+      this.cboMissingValues.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<MissingValuesHandling>().Where<MissingValuesHandling>(x => x <= MissingValuesHandling.ValueRefToAxis).ToList<MissingValuesHandling>();
     }
   }
 }

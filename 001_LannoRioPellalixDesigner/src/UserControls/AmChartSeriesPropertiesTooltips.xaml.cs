@@ -16,13 +16,13 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public AmChartPresenter AmChartPresenter
     {
       get => (AmChartPresenter) this.GetValue(AmChartSeriesPropertiesTooltips.AmChartPresenterProperty);
-      set => this.SetValue(AmChartSeriesPropertiesTooltips.AmChartPresenterProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesTooltips.AmChartPresenterProperty, value);
     }
 
     public PresenterContainerBuilderViewModel PresenterContainerBuilderViewModel
     {
       get => (PresenterContainerBuilderViewModel) this.GetValue(AmChartSeriesPropertiesTooltips.PresenterContainerBuilderViewModelProperty);
-      set => this.SetValue(AmChartSeriesPropertiesTooltips.PresenterContainerBuilderViewModelProperty, (object) value);
+      set => this.SetValue(AmChartSeriesPropertiesTooltips.PresenterContainerBuilderViewModelProperty, value);
     }
 
     private QueryResult QueryResult { get; set; }
@@ -30,7 +30,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
     public AmChartSeriesPropertiesTooltips()
     {
       this.InitializeComponent();
-      this.cboTooltipType.ItemsSource = (System.Collections.IEnumerable) global::Pellalix.Common.Utilities.Utilities.EnumToList<TooltipType>();
+      this.cboTooltipType.ItemsSource = global::Pellalix.Common.Utilities.Utilities.EnumToList<TooltipType>();
     }
 
     private void CheckBox_Checked(object sender, RoutedEventArgs e)
@@ -39,7 +39,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
       ExtendedSummaryColumn dataContext1 = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
       // SingleOrDefault assumes a column name appears at most once in Columns; a duplicate entry
       // would make it throw.
-      string str = dataContext?.Columns.SingleOrDefault<string>((Func<string, bool>) (x => x == dataContext1.Column));
+      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == dataContext1.Column);
       // Adds the column only when it is not already listed, so checking twice never duplicates it.
       if (dataContext == null || !string.IsNullOrWhiteSpace(str))
         return;
@@ -50,7 +50,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
     {
       AmChartSeries dataContext = this.DataContext as AmChartSeries;
       ExtendedSummaryColumn dataContext1 = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
-      string str = dataContext?.Columns.SingleOrDefault<string>((Func<string, bool>) (x => x == dataContext1.Column));
+      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == dataContext1.Column);
       // Removes the column only when it is present, so unchecking an unlisted column does nothing.
       if (dataContext == null || string.IsNullOrWhiteSpace(str))
         return;
