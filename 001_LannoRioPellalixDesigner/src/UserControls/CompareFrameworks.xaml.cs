@@ -126,11 +126,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
         }
 
-        private void lbActions_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void lbActions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
         }
 
-        private void btnCheckAll_Click_1(object sender, RoutedEventArgs e)
+        private void btnCheckAll_Click(object sender, RoutedEventArgs e)
         {
             // The cursor is captured before the try, so the finally restores it on the early
             // return for a missing model as well.
@@ -150,7 +150,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
         }
 
-        private void btnUnCheckAll_Click_1(object sender, RoutedEventArgs e)
+        private void btnUnCheckAll_Click(object sender, RoutedEventArgs e)
         {
             var currentCursor = this.Cursor;
             try
@@ -169,7 +169,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
         }
 
-        private void lbActions_MouseDoubleClick_1(object sender, MouseButtonEventArgs e)
+        private void lbActions_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             var item = lbActions.SelectedItem as IPellalixBaseElement;
             if (item == null)
@@ -191,7 +191,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             RequestOpenElementMessage.Send(new ActionOnElementPayload { ObjectToHandle = item });
         }
 
-        private void btnCheckAllInSource_Click_1(object sender, RoutedEventArgs e)
+        private void btnCheckAllInSource_Click(object sender, RoutedEventArgs e)
         {
             var currentCursor = this.Cursor;
             try
@@ -209,7 +209,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             }
         }
 
-        private void btnUnCheckAllInSource_Click_1(object sender, RoutedEventArgs e)
+        private void btnUnCheckAllInSource_Click(object sender, RoutedEventArgs e)
         {
             var currentCursor = this.Cursor;
             try

@@ -19,7 +19,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         /// Wired to PreviewMouseDown, so any mouse button on the Remove text triggers it. Does
         /// nothing without an AdministrationViewModel context or a selected string server name.
         /// </summary>
-        private void imgRemoveServer_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void imgRemoveServer_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             var vm = this.DataContext as AdministrationViewModel;
             if (vm == null) return;

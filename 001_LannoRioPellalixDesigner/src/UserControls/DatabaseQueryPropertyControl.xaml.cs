@@ -334,7 +334,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
     #region Misc Buttons
 
-    private void miInsertDatabaseFromConnection_Click_1(object sender, RoutedEventArgs e)
+    private void miInsertDatabaseFromConnection_Click(object sender, RoutedEventArgs e)
     {
       var query = this.DataContext as DatabaseQueryDefinition;
       if (query == null)

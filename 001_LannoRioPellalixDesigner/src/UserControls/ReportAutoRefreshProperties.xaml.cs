@@ -31,7 +31,7 @@ public partial class ReportAutoRefreshProperties : UserControl
     /// Each start-type radio button writes its own value when checked. The Unchecked handlers do
     /// nothing, since checking the next button already replaces the value.
     /// </summary>
-    private void rbOnLoaded_Checked_1(object sender, RoutedEventArgs e)
+    private void rbOnLoaded_Checked(object sender, RoutedEventArgs e)
     {
         // Does nothing when the data context is not a Report.
         var report = this.DataContext as Report;
@@ -44,12 +44,12 @@ public partial class ReportAutoRefreshProperties : UserControl
         report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.WhenReportLoads;
     }
 
-    private void rbOnLoaded_Unchecked_1(object sender, RoutedEventArgs e)
+    private void rbOnLoaded_Unchecked(object sender, RoutedEventArgs e)
     {
 
     }
 
-    private void rbOnNextInterval_Checked_1(object sender, RoutedEventArgs e)
+    private void rbOnNextInterval_Checked(object sender, RoutedEventArgs e)
     {
         var report = this.DataContext as Report;
 
@@ -61,12 +61,12 @@ public partial class ReportAutoRefreshProperties : UserControl
         report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.OnNextWholeHour;
     }
 
-    private void rbOnNextInterval_Unchecked_1(object sender, RoutedEventArgs e)
+    private void rbOnNextInterval_Unchecked(object sender, RoutedEventArgs e)
     {
 
     }
 
-    private void rbAt_Checked_1(object sender, RoutedEventArgs e)
+    private void rbAt_Checked(object sender, RoutedEventArgs e)
     {
         var report = this.DataContext as Report;
 
@@ -78,7 +78,7 @@ public partial class ReportAutoRefreshProperties : UserControl
         report.AutoRefreshIntervalStartType = AutoRefreshIntervalStartType.AtProvidedTime;
     }
 
-    private void rbAt_Unchecked_1(object sender, RoutedEventArgs e)
+    private void rbAt_Unchecked(object sender, RoutedEventArgs e)
     {
 
     }

@@ -53,7 +53,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
                 lbTemplates.SelectedItem = viewModel.FilteredHtmlTemplates[0];
         }
 
-        private void imgAddHtmlTemplate_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void imgAddHtmlTemplate_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             AdministrationViewModel viewModel = this.DataContext as AdministrationViewModel;
             if (viewModel == null)
@@ -74,7 +74,7 @@ namespace LannoRio.Pellalix.Designer.Modules.Administration
             lbTemplates.SelectedItem = newTemplate;
         }
 
-        private void imgRemoveHtmlTemplate_MouseLeftButtonDown_1(object sender, MouseButtonEventArgs e)
+        private void imgRemoveHtmlTemplate_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             AdministrationViewModel viewModel = this.DataContext as AdministrationViewModel;
             if (viewModel == null)
