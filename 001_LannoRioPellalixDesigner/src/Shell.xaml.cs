@@ -134,9 +134,7 @@ namespace LannoRio.Pellalix.Designer
             // Everything after the prefix is taken up to the end of the part, so the part must
             // already be cut at ';'.
             int delimiterIndex = connectionString.IndexOf(prefix) + prefix.Length;
-            string part = connectionString.Substring(delimiterIndex);
-
-            return part;
+            return connectionString.Substring(delimiterIndex);
         }
 
         /// <summary>

@@ -79,8 +79,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 {
                     var provider = new global::Pellalix.Designer.Providers.SSASProviderApi(queryDefinition.Connection, (System.Windows.Application.Current as App).MainShell.PellalixClient);
                     var theState = new QueryState(queryDefinition);
-                    var queryResult = provider.ExecuteMdx(theState.Mdx);
-                    return queryResult;
+                    return provider.ExecuteMdx(theState.Mdx);
                 }
 
                 if (queryDefinition.Connection.ServerType == global::Pellalix.Common.ServerTypes.DatabaseEngine)
@@ -94,8 +93,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                     if (currentProvider != null)
                         queryState.GlobalVariables = currentProvider.GetGlobalVariables();
 
-                    var queryResult = provider.ExecuteSql(queryState.Sql, queryDefinition.Connection);
-                    return queryResult;
+                    return provider.ExecuteSql(queryState.Sql, queryDefinition.Connection);
                 }
             }
 
