@@ -36,25 +36,25 @@ namespace LannoRio.Pellalix.Designer.UserControls
     private void CheckBox_Checked(object sender, RoutedEventArgs e)
     {
       AmChartSeries dataContext = this.DataContext as AmChartSeries;
-      ExtendedSummaryColumn dataContext1 = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
+      ExtendedSummaryColumn summaryColumn = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
       // SingleOrDefault assumes a column name appears at most once in Columns; a duplicate entry
       // would make it throw.
-      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == dataContext1.Column);
+      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == summaryColumn.Column);
       // Adds the column only when it is not already listed, so checking twice never duplicates it.
       if (dataContext == null || !string.IsNullOrWhiteSpace(str))
         return;
-      dataContext.Columns.Add(dataContext1.Column);
+      dataContext.Columns.Add(summaryColumn.Column);
     }
 
     private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
     {
       AmChartSeries dataContext = this.DataContext as AmChartSeries;
-      ExtendedSummaryColumn dataContext1 = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
-      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == dataContext1.Column);
+      ExtendedSummaryColumn summaryColumn = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
+      string str = dataContext?.Columns.SingleOrDefault<string>(x => x == summaryColumn.Column);
       // Removes the column only when it is present, so unchecking an unlisted column does nothing.
       if (dataContext == null || string.IsNullOrWhiteSpace(str))
         return;
-      dataContext.Columns.Remove(dataContext1.Column);
+      dataContext.Columns.Remove(summaryColumn.Column);
     }
 
     private void cboTooltipType_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -380,8 +380,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
       {
         return;
       }
-      var findCalcMember = wnd.SelectedObject as GlobalVariable;
-      if (findCalcMember == null)
+      var globalVariable = wnd.SelectedObject as GlobalVariable;
+      if (globalVariable == null)
       {
         return;
       }
@@ -396,7 +396,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
       // member handlers. Both normally match because the binding updates on every keystroke.
       var str = this.txtExpression.Text;
       var index = this.txtExpression.SelectionStart;
-      str = str.Insert(index, findCalcMember.VariableID);
+      str = str.Insert(index, globalVariable.VariableID);
       _DataContext.Expression = str;
     }
 
@@ -412,8 +412,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
       {
         return;
       }
-      var findCalcMember = wnd.SelectedObject as Engine.ReportDefinition.Containers.ReportContainer;
-      if (findCalcMember == null)
+      var reportContainer = wnd.SelectedObject as Engine.ReportDefinition.Containers.ReportContainer;
+      if (reportContainer == null)
       {
         return;
       }
@@ -427,7 +427,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
       var str = this.txtExpression.Text;
       var index = this.txtExpression.SelectionStart;
       // The container ID is inserted as a quoted SQL string literal.
-      str = str.Insert(index, "'" + findCalcMember.ID + "'");
+      str = str.Insert(index, "'" + reportContainer.ID + "'");
       _DataContext.Expression = str;
     }
 

@@ -61,8 +61,8 @@ namespace LannoRio.Pellalix.Designer.UserControls
             var summaryColumn = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
             // SingleOrDefault throws if the column is already listed twice; a null or blank result
             // is taken as "not yet included", which keeps the list free of duplicates.
-            var test = presenter?.IncludedTooltipTuples.SingleOrDefault(x => x == summaryColumn.Column);
-            if (presenter != null && string.IsNullOrWhiteSpace(test))
+            var includedColumn = presenter?.IncludedTooltipTuples.SingleOrDefault(x => x == summaryColumn.Column);
+            if (presenter != null && string.IsNullOrWhiteSpace(includedColumn))
             {
                 presenter.IncludedTooltipTuples.Add(summaryColumn.Column);
             }
@@ -72,10 +72,10 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             var presenter = DataContext as MapPresenter;
             var summaryColumn = (sender as FrameworkElement).DataContext as ExtendedSummaryColumn;
-            var test = presenter?.IncludedTooltipTuples.SingleOrDefault(x => x == summaryColumn.Column);
+            var includedColumn = presenter?.IncludedTooltipTuples.SingleOrDefault(x => x == summaryColumn.Column);
             // Only removes when a non-blank match exists, so unchecking a column that was never
             // added does nothing.
-            if (presenter != null && !string.IsNullOrWhiteSpace(test))
+            if (presenter != null && !string.IsNullOrWhiteSpace(includedColumn))
             {
                 presenter.IncludedTooltipTuples.Remove(summaryColumn.Column);
             }

@@ -29,12 +29,12 @@ namespace LannoRio.Pellalix.Designer.UserControls
             if (folder == null)
                 return;
 
-            var reportDefinition = this.DataContext as MenuGroup;
+            var menuGroup = this.DataContext as MenuGroup;
 
-            if (reportDefinition == null)
+            if (menuGroup == null)
                 return;
 
-            reportDefinition.Folder = folder.ID;
+            menuGroup.Folder = folder.ID;
         }
 
         /// <summary>

@@ -395,10 +395,10 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
             if (e.RemovedItems.Count == 1 && e.RemovedItems[0].ToString() == "None" && e.AddedItems.Count == 1 &&
                 e.AddedItems[0].ToString() != "None")
             {
-                var wantToUse = (DataContext as QueryBuilderViewModel).SelectedElement as CalculatedMember;
-                if (wantToUse != null)
+                var calculatedMember = (DataContext as QueryBuilderViewModel).SelectedElement as CalculatedMember;
+                if (calculatedMember != null)
                 {
-                    wantToUse.FormatString = null;
+                    calculatedMember.FormatString = null;
                 }
             }
 

@@ -26,8 +26,8 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
         private void OnDragOver(object sender, DragEventArgs e)
         {
             // expect a passed object and that it's of type BaseElement
-            bool isValth = DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") is BaseElement;
-            if (!isValth)
+            bool isBaseElement = DragDropPayloadManager.GetDataFromObject(e.Data, "DraggedData") is BaseElement;
+            if (!isBaseElement)
             {
                 // Anything that is not a BaseElement under the "DraggedData" key is refused, and
                 // the drop cursor shows this.
