@@ -78,7 +78,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
             App app = Application.Current as App;
             SelectQueryElementDialog wnd = new SelectQueryElementDialog(this.ViewModel, DatabaseQueryStructureElement.DatabaseQueryStructureType.PARAMETERS);
-            wnd.Owner = (Window)app.MainShell;
+            wnd.Owner = app.MainShell;
 
             var showDialog = wnd.ShowDialog();
             if (showDialog == false)

@@ -38,11 +38,11 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 if (((sender as ListBox).SelectedItem as CommonQueryDefinition).IsMDXQuery)
                 {
-                    ((Application.Current as App).MainShell as Shell).DoOpenMdxQuery(null, ((sender as ListBox).SelectedItem as CommonQueryDefinition).ID, true);
+                    (Application.Current as App).MainShell.DoOpenMdxQuery(null, ((sender as ListBox).SelectedItem as CommonQueryDefinition).ID, true);
                 }
                 else
                 {
-                    ((Application.Current as App).MainShell as Shell).DoOpenDaxQuery(null, ((sender as ListBox).SelectedItem as CommonQueryDefinition).ID, true);
+                    (Application.Current as App).MainShell.DoOpenDaxQuery(null, ((sender as ListBox).SelectedItem as CommonQueryDefinition).ID, true);
                 }
             }
         }
@@ -56,7 +56,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         {
             if (!string.IsNullOrWhiteSpace(this.DocTypeId))
             {
-                this.Queries = ((Application.Current as App).MainShell as Shell).CurrentProvider.GetQueriesUsingDocType(this.DocTypeId);
+                this.Queries = (Application.Current as App).MainShell.CurrentProvider.GetQueriesUsingDocType(this.DocTypeId);
             }
         }
     }

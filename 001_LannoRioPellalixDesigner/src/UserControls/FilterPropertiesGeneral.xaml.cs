@@ -24,7 +24,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         /// </summary>
         public static readonly DependencyProperty IsDynamicDefaultExpansionLevelProperty =
             DependencyProperty.Register("IsDynamicDefaultExpansionLevel", typeof(bool),
-            typeof(FilterPropertiesGeneral), new PropertyMetadata((bool)false));
+            typeof(FilterPropertiesGeneral), new PropertyMetadata(false));
 
         public bool IsDynamicDefaultExpansionLevel {
             get { return (bool)GetValue(IsDynamicDefaultExpansionLevelProperty); }
@@ -39,7 +39,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
         /// </summary>
         public static readonly DependencyProperty DefaultExpansionLevelColumnProperty =
             DependencyProperty.Register("DefaultExpansionLevelColumn", typeof(string),
-            typeof(FilterPropertiesGeneral), new PropertyMetadata((string)"", new PropertyChangedCallback(
+            typeof(FilterPropertiesGeneral), new PropertyMetadata("", new PropertyChangedCallback(
                 defaultExpansionLevelColumnChangedCallback)));
 
         public string DefaultExpansionLevelColumn {

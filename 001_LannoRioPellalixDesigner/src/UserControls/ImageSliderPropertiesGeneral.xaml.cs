@@ -107,7 +107,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                     foreach (var itemInControl in this.availableTagsFromFileService)
                     {
                         // This compares each available tag with one separate part of the Tag string.
-                        if (itemInControl is string && (itemInControl as string).Equals(presenterTag))
+                        if (itemInControl is string && itemInControl.Equals(presenterTag))
                             foundSelectedTag = true;
                     }
 

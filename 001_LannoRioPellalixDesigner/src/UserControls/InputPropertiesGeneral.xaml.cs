@@ -45,7 +45,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
     {
       // Copies the shell's definitions into a new collection, so the placeholder inserted below
       // never reaches the shell's list.
-      var definitions = new ObservableCollection<InputDefinition>((System.Windows.Application.Current as App).MainShell.InputDefinitions as IEnumerable<InputDefinition>);
+      var definitions = new ObservableCollection<InputDefinition>((System.Windows.Application.Current as App).MainShell.InputDefinitions);
       // Index 0 is an empty entry that stands for no definition; the selection handler relies on
       // that position.
       definitions.Insert(0, new InputDefinition() { InputID = "" });

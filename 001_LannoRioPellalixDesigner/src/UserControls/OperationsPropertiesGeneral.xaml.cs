@@ -251,7 +251,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                     var exists = false;
                     foreach (var itemsSourceTag in this.availableTagsFromFileService)
                     {
-                        if (itemsSourceTag is string && (itemsSourceTag as string).Equals(storedTag))
+                        if (itemsSourceTag is string && itemsSourceTag.Equals(storedTag))
                         {
                             exists = true;
                         }

@@ -49,7 +49,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
             {
                 return;
             }
-            Parameter = picked != null ? picked.Clone() as Parameter : new Parameter { Caption = cboParameter.Text.Trim() };
+            Parameter = picked != null ? picked.Clone() : new Parameter { Caption = cboParameter.Text.Trim() };
             Parameter.DefaultValue = tbDefaultValue.Text;
             DialogResult = true;
         }

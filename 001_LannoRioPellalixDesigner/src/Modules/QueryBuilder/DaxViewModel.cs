@@ -150,7 +150,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder
 
             using (System.IO.Stream memStream = new System.IO.MemoryStream())
             {
-                serializer.Serialize(memStream, (QueryResult)qr);
+                serializer.Serialize(memStream, qr);
 
                 result = GetStringFromMemoryStream(memStream);
 

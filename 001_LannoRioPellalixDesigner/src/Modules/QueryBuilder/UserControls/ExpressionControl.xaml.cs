@@ -315,7 +315,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 return;
 
             // get new selected object
-            QueryDefinitionBaseElement baseElement = selectElementDialog.SelectedElement as QueryDefinitionBaseElement;
+            QueryDefinitionBaseElement baseElement = selectElementDialog.SelectedElement;
             if (baseElement == null)
                 return;
 
@@ -523,7 +523,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
 
             UIServices.SetBusyState();
 
-            SelectObjectFromList selectElementDialog = new SelectObjectFromList((FrameworkDbProvider)currentApp.MainShell.CurrentProvider);
+            SelectObjectFromList selectElementDialog = new SelectObjectFromList(currentApp.MainShell.CurrentProvider);
             selectElementDialog.Type = SelectObjectTypes.Translations;
             selectElementDialog.Height = 600;
             selectElementDialog.Owner = currentApp.MainShell;
@@ -650,7 +650,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                     {
                         // create main item for new letter (lets call it 'a')
                         MenuItem subMenu = new MenuItem();
-                        ((MenuItem)subMenu).Header = subList.Key;
+                        subMenu.Header = subList.Key;
 
                         // default style is with Icon, for sub menus that don;t have an icon, we need to 
                         // set a empty one without icon.
@@ -703,7 +703,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
 
             // Create One Filter Menu header
             MenuItem defaultMenu = new MenuItem();
-            ((MenuItem)defaultMenu).Header = item.Name;
+            defaultMenu.Header = item.Name;
             defaultMenu.ToolTip = item.ID;
 
             // default style is with Icon, for value menus that don;t have an icon, we need to 
@@ -751,7 +751,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 }
 
 
-                ((MenuItem)value01SubMenu).Header = string.Format("Value{0:D2}", i);
+                value01SubMenu.Header = string.Format("Value{0:D2}", i);
                 value01SubMenu.Click += new RoutedEventHandler(valueMenu_Click);
 
                 defaultMenu.Items.Add(value01SubMenu);
@@ -783,7 +783,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 foreach (var item in columnList)
                 {
                     MenuItem columnMenu = new MenuItem();
-                    ((MenuItem)columnMenu).Header = item;
+                    columnMenu.Header = item;
 
                     columnMenu.Click += new RoutedEventHandler(valueMenu_Click);
                     menuItem.Items.Add(columnMenu);

@@ -35,7 +35,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
             if (dialog.ShowDialog() == false)
                 return;
 
-            QueryDefinitionBaseElement obj = dialog.SelectedElement as QueryDefinitionBaseElement;
+            QueryDefinitionBaseElement obj = dialog.SelectedElement;
 
             if (null == obj)
                 return;
@@ -220,7 +220,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
 
             // The provider comes from the main shell's current provider, not from the view model
             // as in the other insert handlers.
-            SelectObjectFromList dialog = new SelectObjectFromList((Engine.Providers.Database.FrameworkDbProvider)udsApp.MainShell.CurrentProvider, null, SelectionMode.Single);
+            SelectObjectFromList dialog = new SelectObjectFromList(udsApp.MainShell.CurrentProvider, null, SelectionMode.Single);
             dialog.Type = SelectObjectTypes.Translations;
             dialog.Height = 600;
             dialog.Owner = udsApp.MainShell;

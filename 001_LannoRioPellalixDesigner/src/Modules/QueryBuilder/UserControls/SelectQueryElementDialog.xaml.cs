@@ -71,7 +71,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 // The count covers only the query's own parameters. When it is zero the
                 // constructor returns before PopulateListboxes, so the system, coordinate,
                 // operations and e-mail tabs stay empty too.
-                if (((Pellalix.Engine.Query.Definition.DatabaseQueryDefinition)(model.QueryDefinition)).Parameters.Count < 1)
+                if (model.QueryDefinition.Parameters.Count < 1)
                 {
                     MessageBox.Show("No parameters defined in the query.", "No parameters defined");
                     return;
