@@ -87,7 +87,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                                                   Roles = fav.Field<string>("Roles"),
 
                                                                   ReportStateId = fav.Field<Guid?>("ReportStateId"),
-                                                                  ReportId_Fav = fav.Field<string>("ReportId1"),
+                                                                  ReportStateReportId = fav.Field<string>("ReportId1"),
                                                                   SortBy = fav.Field<string>("SortBy"),
                                                                   SortType = fav.Field<string>("SortType"),
                                                                   AlternativeAxisX = fav.Field<Guid?>("AlternativeAxisX"),
@@ -184,7 +184,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
               DrillDowns = new List<StateMember>(),
               UnDrillDowns = new List<StateMember>(),
               ReportStateId = x.Key,
-              ReportId = x.First().ReportId_Fav,
+              ReportId = x.First().ReportStateReportId,
               SortBy = x.First().SortBy,
               SortType = x.First().SortType,
               AlternativeAxisX = x.First().AlternativeAxisX.ToString(),
