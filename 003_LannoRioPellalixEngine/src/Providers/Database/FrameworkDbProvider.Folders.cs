@@ -195,27 +195,27 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                                     // properties.
                                     if (entityType == PellalixEntityType.TemplateGroup)
                                     {
-                                        var tmp1 = GetTemplateGroup(templg.ID);
-                                        if (tmp1 != null)
+                                        var templateGroupComplete = GetTemplateGroup(templg.ID);
+                                        if (templateGroupComplete != null)
                                         {
-                                            if (tmp1.Image != null)
+                                            if (templateGroupComplete.Image != null)
                                             {
                                                 //Dadurch wird das Laden sehr langsam - aber da es nur einmal am Anfang pro Sitzung ist - akzeptabel.
-                                                if (tmp1.Image.EmbeddedImageData != null)
+                                                if (templateGroupComplete.Image.EmbeddedImageData != null)
                                                 {
                                                     // Only groups that have embedded image bytes are
                                                     // rescaled. The loaded group is changed in place
                                                     // before its image is copied onto the list entry.
-                                                    RescaleImage(tmp1);
+                                                    RescaleImage(templateGroupComplete);
                                                 }
                                             }
                                             // The list entry takes over the image and the save
                                             // metadata from the fully loaded group. Its other
                                             // properties keep the values read from the folder row.
-                                            templg.Image = tmp1.Image;
-                                            templg.LastSaved = tmp1.LastSaved;
-                                            templg.LastSavedBy = tmp1.LastSavedBy;
-                                            templg.FrameworkBuildNumber = tmp1.FrameworkBuildNumber;
+                                            templg.Image = templateGroupComplete.Image;
+                                            templg.LastSaved = templateGroupComplete.LastSaved;
+                                            templg.LastSavedBy = templateGroupComplete.LastSavedBy;
+                                            templg.FrameworkBuildNumber = templateGroupComplete.FrameworkBuildNumber;
                                         }
                                     }
                                     templg.IsDirty = false;

@@ -656,7 +656,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     if (children != null && children.Count() > 0)
                     {
                         var folds = new ObservableCollectionEx<PellalixFolder>();
-                        var sages = new ObservableCollectionEx<IPellalixBaseElement>();
+                        var childElements = new ObservableCollectionEx<IPellalixBaseElement>();
 
                         // Split the children into PellalixFolders and PellalixBaseElements
                         foreach (var child in children)
@@ -671,7 +671,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             }
                             else if (child is IPellalixBaseElement)
                             {
-                                sages.Add(child as IPellalixBaseElement);
+                                childElements.Add(child as IPellalixBaseElement);
                             }
                             else
                             {
@@ -682,7 +682,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                         // Folders and Children are replaced only when there is at least one child,
                         // so childless folders keep whatever collections they had.
                         fold.Folders = folds;
-                        fold.Children = sages;
+                        fold.Children = childElements;
                         fold.IsDirty = false;
                     }
                 }
@@ -745,10 +745,10 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         {
             foreach (var fold in folders)
             {
-                PellalixFolder uzi = GetDefaultFolderForTemplateGroupRecursive(fold);
-                if (uzi != null)
+                PellalixFolder defaultFolder = GetDefaultFolderForTemplateGroupRecursive(fold);
+                if (defaultFolder != null)
                 {
-                    return uzi;
+                    return defaultFolder;
                 }
             }
             return null;
