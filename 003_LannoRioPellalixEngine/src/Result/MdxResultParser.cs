@@ -429,12 +429,12 @@ namespace LannoRio.Pellalix.Engine.Result
 
         private void AddCell(int columnTupleCounter, int rowTupleCounter, Microsoft.AnalysisServices.AdomdClient.Cell adomdCell)
         {
-            int emp = 0;
+            int specialityColumnsBefore = 0;
             if (lookForSpecialityColumns && this.colIndexesForSpecialityColumns.Count > 0)
             {
-                // emp counts the helper columns to the left of this one, so that a cell's X
+                // specialityColumnsBefore counts the helper columns to the left of this one, so that a cell's X
                 // matches the gap-free QueryColumn.Index.
-                emp = this.colIndexesForSpecialityColumns.Where(p => p < columnTupleCounter).Count();
+                specialityColumnsBefore = this.colIndexesForSpecialityColumns.Where(p => p < columnTupleCounter).Count();
             }
 
 
@@ -512,7 +512,7 @@ namespace LannoRio.Pellalix.Engine.Result
                 queryResult.CellErrors++;
             }
 
-            qCell.X = columnTupleCounter - emp;
+            qCell.X = columnTupleCounter - specialityColumnsBefore;
             qCell.Y = rowTupleCounter;
 
             queryResult.Cells.Add(qCell);
@@ -613,11 +613,11 @@ namespace LannoRio.Pellalix.Engine.Result
                 // The dictionary name comes from the last dot segment and may differ from the
                 // entry's Name. IsSpecialCell uses the dictionary only for the parentuniquename
                 // check.
-                int ttt = uniqueName.LastIndexOf(".");
-                string ded = uniqueName.Substring(ttt + 1);
-                ded = ded.Trim(new char[] { '[', ']', '_' });
+                int lastDotIndex = uniqueName.LastIndexOf(".");
+                string specialityColumnName = uniqueName.Substring(lastDotIndex + 1);
+                specialityColumnName = specialityColumnName.Trim(new char[] { '[', ']', '_' });
 
-                this.nameOfSpecialityColumns.Add(tuplesCounter, ded);
+                this.nameOfSpecialityColumns.Add(tuplesCounter, specialityColumnName);
 
                 SpecialColumnEntry sce = new SpecialColumnEntry()
                 {

@@ -1883,10 +1883,10 @@ namespace LannoRio.Pellalix.Engine.Result
             // A cell whose Y matches no row keeps its Y.
             foreach (QueryCell qc in Cells)
             {
-                SortHelper test = helpers.Where(p => p.OldRowIndex == qc.Y).FirstOrDefault();
-                if (test != null)
+                SortHelper sh = helpers.Where(p => p.OldRowIndex == qc.Y).FirstOrDefault();
+                if (sh != null)
                 {
-                    qc.Y = test.NewRowIndex;
+                    qc.Y = sh.NewRowIndex;
                 }
             }
             _cellsArray = null;
