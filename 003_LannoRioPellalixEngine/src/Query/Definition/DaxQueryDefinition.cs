@@ -1689,14 +1689,14 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
         /// both keeps HierarchySource.Row. Its list holds only the AxisInfo of the first axis that
         /// used it.
         /// </summary>
-        private static void AddItem(Dictionary<string, Tuple<HierarchySource, ObservableCollectionEx<ReportDefinition.ReportEntities.AxisInfo>>> result, DaxDefinitionAxis item, DaxDefinitionColumn item2, HierarchySource hierarchySource)
+        private static void AddItem(Dictionary<string, Tuple<HierarchySource, ObservableCollectionEx<ReportDefinition.ReportEntities.AxisInfo>>> result, DaxDefinitionAxis definitionAxis, DaxDefinitionColumn column, HierarchySource hierarchySource)
         {
-            string hierarchyKey = DaxHelperFunctions.InternalEnsureBrackets(item2.TableName) + "."+ DaxHelperFunctions.InternalEnsureBrackets(item2.ColumnName);
+            string hierarchyKey = DaxHelperFunctions.InternalEnsureBrackets(column.TableName) + "."+ DaxHelperFunctions.InternalEnsureBrackets(column.ColumnName);
 
             var axis = new ReportDefinition.ReportEntities.AxisInfo();
 
-            axis.AxisCaption = item.Caption;
-            axis.AxisIsDefault = item.IsDefault;
+            axis.AxisCaption = definitionAxis.Caption;
+            axis.AxisIsDefault = definitionAxis.IsDefault;
 
             var a1 = new ObservableCollectionEx<ReportDefinition.ReportEntities.AxisInfo>();
             a1.Add(axis);
