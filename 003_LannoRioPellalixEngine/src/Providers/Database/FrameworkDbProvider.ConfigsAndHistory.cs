@@ -836,7 +836,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             FiltersetOwnerStore = rOwnerStore,
                             StatusNo = rStatusNo,
                             OrderNo = rOrderNo ?? 0,
-                            FiltersetType = (int)rFiltersetType,
+                            FiltersetType = rFiltersetType,
                             CreatedDate = rCreatedDate,
                             FilterId = rFilterId,
                             Availability = rAvailability.GetValueOrDefault(10),

@@ -109,7 +109,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             UserId = userId,
                             ProviderId = providerId,
                             CreatedDate = createdDate,
-                            Availability = (int)(availability ?? 10),
+                            Availability = availability ?? 10,
                             Roles = !String.IsNullOrEmpty(roles) ? roles.ToString().Split(',').ToList()
                             : new List<string>()
                         };

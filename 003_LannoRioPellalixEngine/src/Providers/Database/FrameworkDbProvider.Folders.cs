@@ -695,7 +695,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     // Entries in Folders that are not PellalixFolder are skipped, not added.
                     if (fo is PellalixFolder)
                     {
-                        GetSubFolders(fo as PellalixFolder, ref folders);
+                        GetSubFolders(fo, ref folders);
                     }
                 }
 

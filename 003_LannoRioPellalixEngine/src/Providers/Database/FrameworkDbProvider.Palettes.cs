@@ -171,7 +171,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     {
                         var paletteColorID = GetDataRowField<string>(dr, "PaletteColorID");
                         var paletteID = GetDataRowField<string>(dr, "PaletteID");
-                        var colorID = (short)GetDataRowField<short>(dr, "ColorID");
+                        var colorID = GetDataRowField<short>(dr, "ColorID");
                         var colorStart = GetDataRowField<string>(dr, "Start");
                         var colorEnd = GetDataRowField<string>(dr, "End");
 

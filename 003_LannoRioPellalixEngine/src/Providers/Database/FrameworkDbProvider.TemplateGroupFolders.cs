@@ -671,7 +671,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             }
                             else if (child is IPellalixBaseElement)
                             {
-                                childElements.Add(child as IPellalixBaseElement);
+                                childElements.Add(child);
                             }
                             else
                             {

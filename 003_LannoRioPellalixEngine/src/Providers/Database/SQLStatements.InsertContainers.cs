@@ -160,7 +160,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 sColumns.Append("ContentPrintPageAfterBreak, ");
                 sColumns.Append("ContentXML ");
 
-                string sContainerReportXML = global::Pellalix.Common.Utilities.StringFunctions.Serialize((ReportLink)report);
+                string sContainerReportXML = global::Pellalix.Common.Utilities.StringFunctions.Serialize(report);
 
                 sValues.Append(string.Format("'{0}',", RemoveHarmfulSQLCharacters(reportContainer.ID))); //ReportContainerID
                 sValues.Append(string.Format("{0},", RemoveHarmfulSQLCharacters(report.Row.ToString()))); //ContentRow

@@ -66,7 +66,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
             Tuple a = new Tuple();
             foreach (QueryStateBaseElement e in this.Elements)
             {
-                a.Elements.Add((QueryStateBaseElement)e.Clone());
+                a.Elements.Add(e.Clone());
             }
             return a;
         }

@@ -176,7 +176,7 @@ namespace LannoRio.Pellalix.Engine.Result.Client
                     // this member as its parent. This relies on rows being in display order with
                     // children directly after their parent, and on the next row having at least as
                     // many members as this one.
-                    if (this.QueryResult.Rows[(int)row.Index + 1].Members[row.Members.Count - 1].ParentUniqueName == initiatorMember.UniqueName)
+                    if (this.QueryResult.Rows[row.Index + 1].Members[row.Members.Count - 1].ParentUniqueName == initiatorMember.UniqueName)
                     {
                         r.isExpanded = true;
                         r.canDrill = true;
