@@ -735,7 +735,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
                 if (region.Presenter != null)
                 {
                     var reportContent = StringFunctions.Serialize(report);
-                    if (region.Presenter.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.ToString().Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
+                    if (region.Presenter.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
                     {
                         PopulateDependency(frameworkDbProvider, result, DependencyType.UsedBy, PellalixEntityType.Report, report.ID, report.Name, report.LastSaved, report.LastSavedBy, includeContent, reportContent, report);
                     }
@@ -743,7 +743,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
                     {
                         foreach (var chartSeries in (region.Presenter as ChartPresenter).Series)
                         {
-                            if (chartSeries.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.ToString().Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
+                            if (chartSeries.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
                             {
                                 PopulateDependency(frameworkDbProvider, result, DependencyType.UsedBy, PellalixEntityType.Report, report.ID, report.Name, report.LastSaved, report.LastSavedBy, includeContent, reportContent, report);
                             }
@@ -753,7 +753,7 @@ namespace LannoRio.Pellalix.Engine.ElementDependencies
                     {
                         foreach (var tableColumnDefinition in (region.Presenter as TablePresenter).TableColumnDefinitions)
                         {
-                            if (tableColumnDefinition.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.ToString().Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
+                            if (tableColumnDefinition.ClickActions.Any(x => x.ReportContainerId != null && x.ReportContainerId.Equals(id) || x.ActionArgument != null && x.ActionArgument.ToString().Equals(id)))
                             {
                                 PopulateDependency(frameworkDbProvider, result, DependencyType.UsedBy, PellalixEntityType.Report, report.ID, report.Name, report.LastSaved, report.LastSavedBy, includeContent, reportContent, report);
                             }

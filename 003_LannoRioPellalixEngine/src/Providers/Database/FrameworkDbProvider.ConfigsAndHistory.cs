@@ -840,7 +840,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             CreatedDate = rCreatedDate,
                             FilterId = rFilterId,
                             Availability = rAvailability.GetValueOrDefault(10),
-                            Roles = string.IsNullOrEmpty(rRoles) ? [] : [.. rRoles.ToString().Split(',')]
+                            Roles = string.IsNullOrEmpty(rRoles) ? [] : [.. rRoles.Split(',')]
                         };
 
                         if (!string.IsNullOrEmpty(filtersetId))

@@ -110,7 +110,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                             ProviderId = providerId,
                             CreatedDate = createdDate,
                             Availability = availability ?? 10,
-                            Roles = !String.IsNullOrEmpty(roles) ? roles.ToString().Split(',').ToList()
+                            Roles = !String.IsNullOrEmpty(roles) ? roles.Split(',').ToList()
                             : new List<string>()
                         };
 
