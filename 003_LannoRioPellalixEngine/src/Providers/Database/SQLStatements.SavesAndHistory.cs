@@ -450,8 +450,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             }
             try
             {
-                var result = $"SELECT * FROM QueriesHistory WHERE QueryID = '{EscapeSqlLiteral(queryId)}'";
-                return result;
+                return $"SELECT * FROM QueriesHistory WHERE QueryID = '{EscapeSqlLiteral(queryId)}'";
             }
             catch (Exception)
             {
@@ -607,8 +606,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             }
             try
             {
-                var result = $"SELECT * FROM TemplateGroupsHistory WHERE TemplateGroupID = '{EscapeSqlLiteral(templateGroupId)}'";
-                return result;
+                return $"SELECT * FROM TemplateGroupsHistory WHERE TemplateGroupID = '{EscapeSqlLiteral(templateGroupId)}'";
             }
             catch (Exception)
             {

@@ -223,9 +223,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             }
             try
             {
-                string sql = "SELECT TOP (1) [BuildNumber] FROM [dbo].[vBuildNumber]";
-
-                return sql;
+                return "SELECT TOP (1) [BuildNumber] FROM [dbo].[vBuildNumber]";
             }
             finally
             {

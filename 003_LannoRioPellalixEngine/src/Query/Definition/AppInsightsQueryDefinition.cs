@@ -102,8 +102,7 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
         public override object Clone()
         {
             // Shallow copy only
-            AppInsightsQueryDefinition cloned = this.MemberwiseClone() as AppInsightsQueryDefinition;
-            return cloned;
+            return this.MemberwiseClone() as AppInsightsQueryDefinition;
         }
 
         public override bool Validate()

@@ -1698,9 +1698,8 @@ namespace LannoRio.Pellalix.Engine.Query.Definition
             axis.AxisCaption = definitionAxis.Caption;
             axis.AxisIsDefault = definitionAxis.IsDefault;
 
-            var a1 = new ObservableCollectionEx<ReportDefinition.ReportEntities.AxisInfo>();
-            a1.Add(axis);
-            var axisInfo = a1;
+            var axisInfo = new ObservableCollectionEx<ReportDefinition.ReportEntities.AxisInfo>();
+            axisInfo.Add(axis);
 
             // Duplicates are skipped rather than merged, so the AxisInfo built above is simply
             // discarded when the key already exists.

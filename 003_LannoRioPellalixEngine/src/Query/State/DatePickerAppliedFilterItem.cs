@@ -1700,8 +1700,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
             {
                 // Requires SelectedDate to be set. The result is the bare yyyy-MM-dd text without
                 // quotes.
-                var member = string.Format(CultureInfo.CurrentCulture, "{0:yyyy-MM-dd}", SelectedDate.Value);
-                return member;
+                return string.Format(CultureInfo.CurrentCulture, "{0:yyyy-MM-dd}", SelectedDate.Value);
             }
         }
 

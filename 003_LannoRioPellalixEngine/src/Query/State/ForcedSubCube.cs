@@ -195,8 +195,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
         private AppliedFilterItem FindFilterExpression()
         {
-            AppliedFilterItem filterItem = SingleAppliedValueFilterItem;
-            return filterItem;
+            return SingleAppliedValueFilterItem;
         }
         /// <summary>
         /// The single value filter item, when set, supplies the column set from its first tuple

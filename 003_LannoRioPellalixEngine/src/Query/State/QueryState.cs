@@ -3533,9 +3533,7 @@ namespace LannoRio.Pellalix.Engine.Query.State
                 cube.AppliedCustomFilterItems.Add(afi);
             }
 
-            string tempCube = $"{Environment.NewLine}{Environment.NewLine}-- FORCED SUBCUBE{Environment.NewLine}----------------------------{Environment.NewLine}({cube.Mdx}){Environment.NewLine}----------------------------{Environment.NewLine}{Environment.NewLine}";
-
-            return tempCube;
+            return $"{Environment.NewLine}{Environment.NewLine}-- FORCED SUBCUBE{Environment.NewLine}----------------------------{Environment.NewLine}({cube.Mdx}){Environment.NewLine}----------------------------{Environment.NewLine}{Environment.NewLine}";
         }
 
         private void AddDesigntimeFilters(Axis tempFilterAxis)

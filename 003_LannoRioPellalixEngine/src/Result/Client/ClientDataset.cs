@@ -48,8 +48,7 @@ namespace LannoRio.Pellalix.Engine.Result.Client
         public string ToJsonString()
         {
             var lst = this.ToList();
-            string ret = JsonConvert.SerializeObject(lst, Newtonsoft.Json.Formatting.Indented);
-            return ret;
+            return JsonConvert.SerializeObject(lst, Newtonsoft.Json.Formatting.Indented);
         }
         
         private List<ExpandoObject> CreateExpandoRows()

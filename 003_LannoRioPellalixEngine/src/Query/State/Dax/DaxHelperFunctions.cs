@@ -19,8 +19,7 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax {
         /// <returns> tableName and columnName concatenated and seperated by [] and '', like 'DimDate'[CalendarDate].
         /// </returns>
         public static string CreateDaxName(string tableName, string columnName) {
-            var daxName = EnsureSingleQuotes(tableName) + EnsureSquareBrackets(columnName);
-            return daxName;
+            return EnsureSingleQuotes(tableName) + EnsureSquareBrackets(columnName);
         }
 
         /// <summary>
