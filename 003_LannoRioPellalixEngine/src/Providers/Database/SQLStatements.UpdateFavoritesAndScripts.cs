@@ -429,19 +429,19 @@ END"
         sb.AppendLine();
 
         // Only include custom colors
-        foreach (Engine.General.SystemColor item in colors.Where(x => x.ColorID >= 1000))
+        foreach (Engine.General.SystemColor item in colors.Where(x => x.ColorID >= GlobalConstants.SystemColorIdOffset))
         {
             SaveColor(sb, item, userName);
         }
 
         // Only include if palette has custom colors
-        foreach (Engine.General.Palette item in palettes.Where(x => x.Colors.Count > 0 && x.Colors.All(y => y.ColorID >= 1000)))
+        foreach (Engine.General.Palette item in palettes.Where(x => x.Colors.Count > 0 && x.Colors.All(y => y.ColorID >= GlobalConstants.SystemColorIdOffset)))
         {
             SavePalette(sb, item, userName);
         }
 
         // Only include custom palette colors
-        foreach (Engine.General.PaletteColor item in paletteColors.Where(x => x.ColorId >= 1000))
+        foreach (Engine.General.PaletteColor item in paletteColors.Where(x => x.ColorId >= GlobalConstants.SystemColorIdOffset))
         {
             SavePaletteColor(sb, item, userName);
         }
