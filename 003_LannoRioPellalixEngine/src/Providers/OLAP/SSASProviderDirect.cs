@@ -809,8 +809,8 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
 						if (reader != null)
 						{
-							var tt = new PellalixDataReader(reader, 0);
-							dt = tt.ToDataTable();
+							var pellalixReader = new PellalixDataReader(reader, 0);
+							dt = pellalixReader.ToDataTable();
 						}
 
 						foreach (DataRow row in dt.Rows)
@@ -1702,8 +1702,8 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
 							if (dr != null)
 							{
-								var tt = new PellalixDataReader(dr, 0);
-								XmlFromMde = tt.ToDataTable();
+								var pellalixReader = new PellalixDataReader(dr, 0);
+								XmlFromMde = pellalixReader.ToDataTable();
 							}
 
 							Console.WriteLine(cmd.ExecuteXmlReader().ReadOuterXml());
