@@ -422,15 +422,15 @@ namespace LannoRio.Pellalix.Engine.Result
 
                                 //calculate master uniquename and add entry
                                 var start = colname.IndexOf("__");
-                                var sbs = colname.Substring(start + 2);
+                                var propertyName = colname.Substring(start + 2);
 
-                                sbs = sbs.Replace("__", "");
+                                propertyName = propertyName.Replace("__", "");
 
                                 string mUName = colname.Substring(0, start);
 
                                 SpecialColumnEntry sce = new SpecialColumnEntry()
                                 {
-                                    Name = sbs,
+                                    Name = propertyName,
                                     MasterUniqueName = mUName,
                                     ColumnIndex = resultTable.Columns.IndexOf(columnAttributeProperties)
                                 };
@@ -452,10 +452,10 @@ namespace LannoRio.Pellalix.Engine.Result
                     else
                     {
                         int start = colname.IndexOf("__");
-                        string sbs = colname.Substring(start + 2);
-                        sbs = sbs.Replace("__", "");
+                        string propertyName = colname.Substring(start + 2);
+                        propertyName = propertyName.Replace("__", "");
 
-                        nameOfSpecialityColumns.Add(resultTable.Columns.IndexOf(columnAttributeProperties), sbs);
+                        nameOfSpecialityColumns.Add(resultTable.Columns.IndexOf(columnAttributeProperties), propertyName);
                     }
                 }
             }

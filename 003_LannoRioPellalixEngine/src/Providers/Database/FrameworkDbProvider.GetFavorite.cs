@@ -43,12 +43,12 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         if (string.IsNullOrEmpty(SQL))
           return null;
 
-        DataTable ds = await sqlQuery.ExecuteReadSQLAsync(SQL, QueryConnection);
-        if (ds == null)
+        DataTable dt = await sqlQuery.ExecuteReadSQLAsync(SQL, QueryConnection);
+        if (dt == null)
           return null;
 
         // No rows means the favourite id does not exist, and the result is null, not an exception.
-        if (ds.Rows.Count <= 0)
+        if (dt.Rows.Count <= 0)
           return null;
 
         // The query returns one flat row per combination of report state, state member, filterset,
@@ -57,7 +57,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         // (CreatedDate1, UserId2, IsPublic1 and so on), and each suffix is tied to the position of
         // its table in the SQL. Changing the join order in the SQL statement changes which table
         // each suffixed column belongs to.
-        var query = from fav in ds.AsEnumerable()
+        var query = from fav in dt.AsEnumerable()
                                                                 select new
                                                                 {
                                                                   FavoriteId = fav.Field<Guid?>("FavoriteId"),
