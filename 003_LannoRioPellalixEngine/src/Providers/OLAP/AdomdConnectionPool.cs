@@ -152,10 +152,8 @@ public class AdomdConnectionPool : IAdomdConnectionPool
                         // disposed.
                         if (pool.TryRemove(kvp.Key, out PoolMetadata queue))
                         {
-                            foreach (AdomdConnection queuedConnection in queue.Queue)
+                            foreach (AdomdConnection conn in queue.Queue)
                             {
-                                var conn = queuedConnection;
-
                                 conn.Close();
                                 conn.Dispose();
                             }

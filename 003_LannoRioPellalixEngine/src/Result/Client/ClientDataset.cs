@@ -121,9 +121,8 @@ namespace LannoRio.Pellalix.Engine.Result.Client
                 QueryMember initiatorMember = row.Members[row.Members.Count - 1];
                 // Double quotes in captions are turned into single quotes before the caption goes
                 // to the client.
-                string cap0 = initiatorMember.Caption != null ? initiatorMember.Caption.Replace("\"", "'") : "";
-                cap0 = cap0.Replace("\'", "'");
-                var cap = cap0;
+                string cap = initiatorMember.Caption != null ? initiatorMember.Caption.Replace("\"", "'") : "";
+                cap = cap.Replace("\'", "'");
                 
                 r.rc = cap;
                 r.rc0 = cap;
