@@ -2533,10 +2533,8 @@ namespace LannoRio.Pellalix.Engine.Query.State
         /// </summary>
         private static string GetDateValue(string uniqueName)
         {
-            string uniqueNameFull = uniqueName;
-            int index = uniqueNameFull.IndexOf("&");
-            string uniqueNameEnd = uniqueNameFull.Substring(index + 1);
-            string[] allKeyValues = uniqueNameEnd.Split('&');
+            int index = uniqueName.IndexOf("&");
+            string uniqueNameEnd = uniqueName.Substring(index + 1);
             return uniqueNameEnd.Replace("[", "").Replace("]", "").Replace("{", "").Replace("}", "").Replace("&", "");
         }
 

@@ -11,9 +11,8 @@ namespace LannoRio.Pellalix.Engine.Query.State.Dax {
         /// whole name is used.
         /// </summary>
         private static string GetDateValue(string uniqueName) {
-            string value = uniqueName;
-            int index = value.IndexOf("&");
-            return value.Substring(index + 1).Replace("[", "").Replace("]", "").Replace("{", "").Replace("}", "");
+            int index = uniqueName.IndexOf("&");
+            return uniqueName.Substring(index + 1).Replace("[", "").Replace("]", "").Replace("{", "").Replace("}", "");
         }
 
         /// <returns> tableName and columnName concatenated and seperated by [] and '', like 'DimDate'[CalendarDate].
