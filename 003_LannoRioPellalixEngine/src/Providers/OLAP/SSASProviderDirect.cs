@@ -1760,7 +1760,6 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		/// </summary>
 		public System.Threading.Tasks.Task<XmlReader> ExecuteMdxReturnXmlAsync(string Query, int executionTimeout = 30)
 		{
-			var _message = new DataTable();
 			AdomdConnection conn;
 			System.Xml.XmlReader xmlReader = null;
 

@@ -1398,10 +1398,8 @@ namespace LannoRio.Pellalix.Engine.Query.State
 
             // NB: We need to guess a Dimension & Hierarchy for Today_Day_Member + Today_WeekDay_Member since this is not known by the Template we have saved...
             string dpFilterHierarchy = ResolveDatePickerHierarchy(dpAfi.Tuple.Elements[0].Hierarchy, dpAfi.Tuple.Elements[0].Dimension);
-            string dpFilterDimension = dpAfi.Tuple.Elements[0].Dimension;
 
             string dpCompHierarchy = ResolveDatePickerHierarchy(dpAfi.TuplePP.Elements[0].Hierarchy, dpAfi.TuplePP.Elements[0].Dimension);
-            string dpCompDimension = dpAfi.TuplePP.Elements[0].Dimension;
 
 
             this.DatePickerAfi = dpAfi;
