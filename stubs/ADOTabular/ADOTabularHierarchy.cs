@@ -1,6 +1,6 @@
 // Stand-in for DAX Studio's ADOTabular library, which no package registry serves: a small
 // working replacement holding only the members SSASProviderDirect calls (GetDaxMetaStructure,
-// BuildDaxMetaTree and AddColumnNode in 003_LannoRioPellalixEngine/src/Providers/OLAP).
+// BuildDaxMetaTree and AddColumnNode in LannoRio.Pellalix.Engine/src/Providers/OLAP).
 namespace ADOTabular
 {
     /// <summary>

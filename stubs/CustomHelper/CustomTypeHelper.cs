@@ -1,6 +1,6 @@
 // Stand-in for the outside CustomHelper library, which no package registry serves: a small working
 // replacement holding only the members the engine calls (TranslationWrapper in
-// 003_LannoRioPellalixEngine/src/General/Translation.cs).
+// LannoRio.Pellalix.Engine/src/General/Translation.cs).
 using System.ComponentModel;
 
 namespace CustomHelper
