@@ -366,14 +366,17 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
         internal static string LogCompareFrameworks(List<IPellalixBaseElement> updateLog, DateTime compareStartedDateUtc, string userName, string target, bool includeSystemObjects, bool includeTranslations, string systemObjectsMessage, string translationsMessage)
         {
             var sb = new StringBuilder();
-            var logDateUtc = DateTime.UtcNow;
+            // Both dates are written once, in the ISO 8601 form that SQL Server reads the same way
+            // under every language and date format.
+            string compareStarted = compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture);
+            string logDate = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture);
 
             // Log elements
             foreach (var item in updateLog)
             {
                 sb.Append(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementId], [ElementType], [ElementName], [ElementCaption], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
-                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(compareStarted).Append("', ");
+                sb.Append("'").Append(logDate).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(Convert.ToString(item.ID))).Append("', ");
@@ -392,8 +395,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                 // Summary rows leave out ElementId, ElementName and ElementCaption, so those
                 // columns take their table defaults.
                 sb.AppendLine(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementType], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
-                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(compareStarted).Append("', ");
+                sb.Append("'").Append(logDate).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append("SystemObjects").Append("', ");
@@ -405,8 +408,8 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
             if (includeTranslations)
             {
                 sb.AppendLine(@"INSERT [CompareFrameworksLog] ([CompareStartedDateUtc], [LogDateUtc], [UserName], [Target], [ElementType], [Message]) VALUES (");
-                sb.Append("'").Append(compareStartedDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
-                sb.Append("'").Append(logDateUtc.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)).Append("', ");
+                sb.Append("'").Append(compareStarted).Append("', ");
+                sb.Append("'").Append(logDate).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(userName)).Append("', ");
                 sb.Append("'").Append(RemoveHarmfulSQLCharacters(target)).Append("', ");
                 sb.Append("'").Append("Translations").Append("', ");
