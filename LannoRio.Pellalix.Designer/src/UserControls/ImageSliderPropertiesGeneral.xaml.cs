@@ -102,18 +102,9 @@ namespace LannoRio.Pellalix.Designer.UserControls
 
                 foreach (var presenterTag in presenterTags)
                 {
-                    bool foundSelectedTag = false;
-
-                    foreach (var itemInControl in this.availableTagsFromFileService)
-                    {
-                        // This compares each available tag with one separate part of the Tag string.
-                        if (itemInControl is string && itemInControl.Equals(presenterTag))
-                            foundSelectedTag = true;
-                    }
-
-                    // When no service tag equals that part, the part is appended to the list
-                    // behind cboTags.
-                    if (!foundSelectedTag)
+                    // When no service tag equals that part of the Tag string, the part is appended
+                    // to the list behind cboTags.
+                    if (!this.availableTagsFromFileService.Contains(presenterTag))
                         this.availableTagsFromFileService.Add(presenterTag);
                 }
 

@@ -248,16 +248,7 @@ namespace LannoRio.Pellalix.Designer.UserControls
                 // tag that the file service did not return.
                 foreach (var storedTag in (this.DataContext as OperationsPresenter).Tags.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0))
                 {
-                    var exists = false;
-                    foreach (var itemsSourceTag in this.availableTagsFromFileService)
-                    {
-                        if (itemsSourceTag is string && itemsSourceTag.Equals(storedTag))
-                        {
-                            exists = true;
-                        }
-                    }
-
-                    if (!exists)
+                    if (!this.availableTagsFromFileService.Contains(storedTag))
                     {
                         this.availableTagsFromFileService.Add(storedTag);
                     }
