@@ -208,7 +208,7 @@ namespace LannoRio.Pellalix.Designer.Modules.QueryBuilder.UserControls
                 SetDocTypesCombo();
 
             // also refresh format string combox if selected one is not in the list -> add it
-            if (DataContext is QueryBuilderViewModel && (DataContext as QueryBuilderViewModel).SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement)
+            if ((DataContext as QueryBuilderViewModel)?.SelectedElement != null && (DataContext as QueryBuilderViewModel).SelectedElement is QueryDefinitionBaseElement)
             {
                 // The element's current format string is added to the combo when it is missing, so
                 // that custom formats stay visible.
