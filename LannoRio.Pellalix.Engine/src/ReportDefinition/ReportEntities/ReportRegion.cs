@@ -686,23 +686,16 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ReportEntities
 
                     }
 
-                    if (_presenter == null)
+                    // The cached list still holds the previous presenter, so it is emptied; with a
+                    // presenter it is refilled on the next read of Items, without one Items returns
+                    // null.
+                    if (_items != null)
                     {
-                        // With no presenter, Items returns null, so the cached list is emptied.
-                        if (_items != null)
-                        {
-                            _items.Clear();
-                        }
+                        _items.Clear();
                     }
-                    else
-                    {
-                        // The cached list still holds the previous presenter, so it is emptied and
-                        // refilled on the next read of Items.
-                        if (_items != null)
-                        {
-                            _items.Clear();
-                        }
 
+                    if (_presenter != null)
+                    {
                         // Gives the presenter a link back to its owning region by ID and by
                         // reference.
                         _presenter.ParentID = ID;
