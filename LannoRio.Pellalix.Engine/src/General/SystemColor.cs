@@ -484,7 +484,7 @@ namespace LannoRio.Pellalix.Engine.General
         [XmlIgnore]
         [JsonIgnore]
         [BsonIgnore]
-        public PellalixEntityType EntityType => PellalixEntityType.ImageStyle;
+        public PellalixEntityType EntityType => PellalixEntityType.TextStyle;
 
         [XmlIgnore]
         [JsonIgnore]
