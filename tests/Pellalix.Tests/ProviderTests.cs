@@ -291,6 +291,12 @@ public class ProviderTests
     }
 
     [Fact]
+    public void TheEntityUpdatesHoldTheAttributeModelMerge()
+    {
+        Assert.Contains("merge [dbo].[AttributeModels]", Assert.Single(SQLStatements.GetEntityUpdateStatements()).Value);
+    }
+
+    [Fact]
     public void ComparedElementsAreMissingNewestOrEqualAsTheirRowsMatch()
     {
         DateTime older = new DateTime(2024, 1, 1), newer = new DateTime(2024, 2, 1);

@@ -296,6 +296,7 @@ namespace LannoRio.Pellalix.Engine.Providers.Database
                     sb.AppendLine("WHEN NOT MATCHED BY SOURCE THEN");
                     sb.AppendLine("UPDATE SET DeletedDate = GetDate()  ;");
                     sb.AppendLine("set identity_insert [dbo].[AttributeModels] off ;");
+                    qList.Add(new KeyValuePair<Int16, string>(1, sb.ToString()));
                 }
             }
 
