@@ -346,6 +346,18 @@ public class ReportModelTests
     }
 
     [Fact]
+    public void ACopiedChartsAxesHaveTheirOwnGridLinesAndCrosshair()
+    {
+        var chart = new ChartPresenter();
+        var copy = (ChartPresenter)chart.Clone();
+
+        copy.ChartAxisX.MinorGridLines.Stroke = "#00FF00";
+        copy.ChartAxisX.Crosshair.Color = "#00FF00";
+
+        Assert.Equal(("", ""), (chart.ChartAxisX.MinorGridLines.Stroke, chart.ChartAxisX.Crosshair.Color));
+    }
+
+    [Fact]
     public void TextPresenterShowsReportPropertiesAndAResultCell()
     {
         var table = new DataTable();

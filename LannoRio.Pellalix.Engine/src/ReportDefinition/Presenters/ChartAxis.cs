@@ -550,7 +550,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
 
 
         /// <summary>
-        /// Gives the copy its own PointSection, MajorGridLines and MinorGridLines, and assigning them through the
+        /// Gives the copy its own PointSection, MajorGridLines, MinorGridLines and Crosshair, and assigning them through the
         /// setters attaches the copy's forwarding handlers. Reading them through the getters first
         /// creates them on this axis if they were unset, so cloning can change the source.
         /// </summary>
@@ -563,6 +563,7 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             a.PointSection = this.PointSection.Clone() as ResultSections.ResultSection;
             a.MajorGridLines = this.MajorGridLines.Clone() as ChartGridLines;
             a.MinorGridLines = this.MinorGridLines.Clone() as ChartGridLines;
+            a.Crosshair = this.Crosshair.Clone() as ChartCrosshair;
             return a;
         }
 

@@ -63,5 +63,12 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.Presenters
             if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         public event PropertyChangedEventHandler PropertyChanged;
+
+        public object Clone()
+        {
+            ChartCrosshair c = this.MemberwiseClone() as ChartCrosshair;
+            c.PropertyChanged = null;
+            return c;
+        }
     }
 }
