@@ -99,10 +99,9 @@ namespace LannoRio.Pellalix.Engine.ReportDefinition.ResultSections
             get { return _sliceCellRange; }
             set
             {
-                // Raises on every assignment, even of the same range, and uses the name
-                // "SliceCellRange" rather than the property name.
+                // Raises on every assignment, even of the same range.
                 _sliceCellRange = value;
-                this.RaisePropertyChanged("SliceCellRange");
+                this.RaisePropertyChanged("SectionCellRange");
 
             }
         }
