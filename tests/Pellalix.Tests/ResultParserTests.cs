@@ -221,6 +221,18 @@ public class ResultParserTests
     }
 
     [Fact]
+    public void RowsSortByTheValuesOfCellsFormattedAsCurrency()
+    {
+        string xml = CellSetXml.Replace("<FmtValue>1,200.50", "<FmtValue>$1,200.50").Replace("<FmtValue>800.00", "<FmtValue>$800.00");
+        var result = new QueryResult();
+        new MdxResultParser().FillQueryResult(CellSet.LoadXml(XmlReader.Create(new StringReader(xml))), ref result);
+
+        result.SortRowsByColumn(QueryResultSortOrder.ASC, result.Columns[0]);
+
+        Assert.Equal(new[] { "Clothing", "Bikes" }, result.Rows.Select(r => r.Caption));
+    }
+
+    [Fact]
     public void MdxCellSetWithOnlyAColumnAxis()
     {
         string xml = Regex.Replace(CellSetXml, @"<AxisInfo name=""Axis1"">.*?</AxisInfo>|<Axis name=""Axis1"">.*?</Axis>", "", RegexOptions.Singleline);

@@ -1854,7 +1854,12 @@ namespace LannoRio.Pellalix.Engine.Result
                 }
             }
             if (onlyNumbers)
+            {
+                // Numbers sort by the cells' values: formatted text such as "$1,200.50" or "12 %"
+                // does not parse as a number.
+                helpers.ForEach(h => h.Value = GetQueryCell(h.OldRowIndex, qCol.Index).Value);
                 helpers.Sort(new SortHelperNumericComparer(sortOrder));
+            }
             else if (onlyDateTime)
                 helpers.Sort(new SortHelperDateComparer(sortOrder));
             else
