@@ -301,11 +301,15 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 			{
 				stpConnClosing.Start();
 				// Only connections that ended in OK or an MDX error go back to the pool.
-				// After a connection or general error the connection is neither returned nor
-				// closed here.
+				// After any other end the connection is closed here.
 				if (ExecutionStatus == ExecutionStatus.OK || ExecutionStatus == ExecutionStatus.MdxExceptionics)
 				{
 					pool.Return(ConnectionString, conn);
+				}
+				else
+				{
+					conn.Close();
+					conn.Dispose();
 				}
 				stpConnClosing.Stop();
 
@@ -1002,7 +1006,7 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 							IsCalculated = false,
 							Expression = row["EXPRESSION"].ToString(),
 							IsVisible = Convert.ToBoolean(row["MEASURE_IS_VISIBLE"]),
-							CatalogName = row[""].ToString(),
+							CatalogName = row["CATALOG_NAME"].ToString(),
 							CubeName = row["CUBE_NAME"].ToString(),
 							Dimension = "[Measures]",
 							Hierarchy = "[Measures]",
@@ -1718,22 +1722,26 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 							{
 								msg = msg + item.ErrorCode.ToString() + " : " + item.Message + Environment.NewLine;
 							}
+							log.LogError(eErrorResponse, msg);
 							return System.Threading.Tasks.Task.FromResult(XmlFromMde);
 
 						}
 						catch (AdomdConnectionException eConnectionResponse)
 						{
 							string errorMessage = string.Format("An AdomdConnectionException was raised while executing query. ErrorMessage: {0}", eConnectionResponse.Message);
+							log.LogError(eConnectionResponse, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(XmlFromMde);
 						}
 						catch (AdomdException eResponse)
 						{
 							string errorMessage = string.Format("An AdomdException was raised while executing query. ErrorMessage: {0}", eResponse.Message);
+							log.LogError(eResponse, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(XmlFromMde);
 						}
 						catch (Exception e)
 						{
 							string errorMessage = string.Format("An Exception was raised while executing query. ErrorMessage: {0}", e.Message);
+							log.LogError(e, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(XmlFromMde);
 						}
 
@@ -1755,8 +1763,8 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 		}
 
 		/// <summary>
-		/// Executes the query and returns its XmlReader. The reader has already been read through
-		/// and its connection is disposed when the method returns. Failures return null.
+		/// Executes the query and returns a reader over the whole XML it gave, which needs no open
+		/// connection. Failures return null.
 		/// </summary>
 		public System.Threading.Tasks.Task<XmlReader> ExecuteMdxReturnXmlAsync(string Query, int executionTimeout = 30)
 		{
@@ -1783,13 +1791,15 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 
 						try
 						{
-							xmlReader = cmd.ExecuteXmlReader();
-							Microsoft.AnalysisServices.AdomdClient.CellSet.LoadXml(xmlReader);
-
-
-							var result = xmlReader.ReadOuterXml();
+							// The server's reader is read into text, so the reader handed back holds
+							// the whole XML and outlives the connection.
+							System.Xml.XmlReader serverReader = cmd.ExecuteXmlReader();
+							serverReader.MoveToContent();
+							var result = serverReader.ReadOuterXml();
+							Microsoft.AnalysisServices.AdomdClient.CellSet.LoadXml(XmlReader.Create(new System.IO.StringReader(result)));
 
 							Console.WriteLine("XML: " + result);
+							xmlReader = XmlReader.Create(new System.IO.StringReader(result));
 
 
 
@@ -1802,22 +1812,26 @@ namespace LannoRio.Pellalix.Engine.Providers.OLAP
 							{
 								msg = msg + item.ErrorCode.ToString() + " : " + item.Message + Environment.NewLine;
 							}
+							log.LogError(eErrorResponse, msg);
 							return System.Threading.Tasks.Task.FromResult(xmlReader);
 
 						}
 						catch (AdomdConnectionException eConnectionResponse)
 						{
 							string errorMessage = string.Format("An AdomdConnectionException was raised while executing query. ErrorMessage: {0}", eConnectionResponse.Message);
+							log.LogError(eConnectionResponse, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(xmlReader);
 						}
 						catch (AdomdException eResponse)
 						{
 							string errorMessage = string.Format("An AdomdException was raised while executing query. ErrorMessage: {0}", eResponse.Message);
+							log.LogError(eResponse, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(xmlReader);
 						}
 						catch (Exception e)
 						{
 							string errorMessage = string.Format("An Exception was raised while executing query. ErrorMessage: {0}", e.Message);
+							log.LogError(e, errorMessage);
 							return System.Threading.Tasks.Task.FromResult(xmlReader);
 						}
 
