@@ -150,23 +150,26 @@ namespace LannoRio.Pellalix.Designer.Common
         }
 
         /// <summary>
-        /// Static, so it is shared by every tree and every search. It holds the Index of the last
-        /// matched container, and only containers with a greater Index can match next.
+        /// Static, so it is shared by every tree and every search. It holds the item of the last
+        /// hit, and only items the search walks past after it can match next.
         /// </summary>
-        private static int _currentIndex = -1;
+        private static IPellalixBaseElement _lastFoundItem;
+        private static bool _lastFoundItemPassed = true;
 
         /// <summary>
-        /// When nothing matches after the last hit, the index resets to -1 and the search runs once
-        /// more from the start. When the index is already -1 there is no second pass.
+        /// When nothing matches after the last hit, it is forgotten and the search runs once more
+        /// from the start. When there was no last hit there is no second pass.
         /// </summary>
         public static void SearchForItem(this RadTreeView treeView, string caption)
         {
             // Search first in the whole tree:
+            _lastFoundItemPassed = _lastFoundItem == null;
             bool found = SearchForAndSelectItem(treeView, caption);
-            if (!found && _currentIndex > -1)
+            if (!found && _lastFoundItem != null)
             {
                 // Search next from the beginning of tree
-                _currentIndex = -1;
+                _lastFoundItem = null;
+                _lastFoundItemPassed = true;
                 SearchForAndSelectItem(treeView, caption);
             }
         }
@@ -177,7 +180,7 @@ namespace LannoRio.Pellalix.Designer.Common
                 RadTreeViewItem container = parentContainer.ItemContainerGenerator.ContainerFromItem(item) as RadTreeViewItem;
                 // Only Caption is lower-cased, and caption is used as given, so callers should
                 // pass it in lower case.
-                if (container != null && container.Index > _currentIndex && item.Caption.ToLower().Contains(caption))
+                if (container != null && _lastFoundItemPassed && item.Caption.ToLower().Contains(caption))
                 {
                     container.IsSelected = true;
                     container.BringIntoView();
@@ -190,8 +193,13 @@ namespace LannoRio.Pellalix.Designer.Common
                         parent = parent.ParentItem;
                     }
                     // Remembered so the next call continues past this hit.
-                    _currentIndex = container.Index;
+                    _lastFoundItem = item;
+                    _lastFoundItemPassed = false;
                     return true;
+                }
+                if (item == _lastFoundItem)
+                {
+                    _lastFoundItemPassed = true;
                 }
             }
 
